@@ -1,0 +1,9 @@
+public enum ProductID
+{
+	FewGems,
+	LotsOfGems,
+	/// <summary>
+	/// Size equals the number of products only while it stays the last member.
+	/// </summary>
+	Size
+}
