@@ -1,0 +1,143 @@
+// The start: a console host that does what the Unity scene and player do for the game. It builds the
+// main camera, the UI camera and the object that holds Main, then runs frames and feeds the commands
+// read from stdin or from a script file: frames N, wait SECONDS, tap NAME-OR-PATH, drag NAME-OR-PATH DX DY,
+// back, type TEXT, pause, resume, offline, online, screen, quit.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Text;
+using UnityEngine;
+using PRIRORA.UI;
+
+public static class Program
+{
+	const float FRAME_TIME = 1f / 30f;
+
+	public static int Main(string[] args)
+	{
+		TextReader input = args.Length > 0 ? new StreamReader(args[0]) : Console.In;
+		EngineHost.Reset(Application.persistentDataPath);
+		CreateScene();
+		string line;
+		while (!EngineHost.QuitRequested && (line = input.ReadLine()) != null)
+		{
+			line = line.Trim();
+			if (line.Length == 0 || line.StartsWith("#")) continue;
+			Console.WriteLine("> " + line);
+			try
+			{
+				if (!Run(line)) break;
+			}
+			catch (Exception e)
+			{
+				Console.WriteLine("host: " + e.Message);
+			}
+		}
+		EngineHost.SendApplicationQuit();
+		return 0;
+	}
+
+	/// <summary>What Unity's scene holds: the main camera, the UI camera and the object with Main.</summary>
+	public static void CreateScene()
+	{
+		GameObject mainCamera = new GameObject("Main Camera");
+		mainCamera.tag = "MainCamera";
+		mainCamera.transform.position = new Vector3(0, 0, -10);
+		Camera camera = mainCamera.AddComponent<Camera>();
+		camera.isOrthoGraphic = true;
+		GameObject uiCamera = new GameObject("UI Camera");
+		uiCamera.transform.position = new Vector3(0, 0, -10);
+		uiCamera.AddComponent<Camera>().isOrthoGraphic = true;
+		uiCamera.AddComponent<UICamera>();
+		new GameObject("Main").AddComponent<global::Main>();
+	}
+
+	public static bool Run(string line)
+	{
+		string[] words = line.Split(' ', 2);
+		string rest = words.Length > 1 ? words[1].Trim() : "";
+		switch (words[0])
+		{
+		case "frames": Frames(int.Parse(rest)); break;
+		case "wait": Frames((int)Math.Ceiling(float.Parse(rest, CultureInfo.InvariantCulture) / FRAME_TIME)); break;
+		case "tap":
+			{
+				Vector2 at = ScreenPoint(rest);
+				EngineHost.QueueTouch(at, TouchPhase.Began);
+				EngineHost.QueueTouch(at, TouchPhase.Ended);
+				Frames(2);
+				break;
+			}
+		case "drag":
+			{
+				string[] parts = rest.Split(' ');
+				Vector2 at = ScreenPoint(string.Join(" ", parts.Take(parts.Length - 2)));
+				Vector2 by = new Vector2(float.Parse(parts[parts.Length - 2], CultureInfo.InvariantCulture), float.Parse(parts[parts.Length - 1], CultureInfo.InvariantCulture));
+				EngineHost.QueueTouch(at, TouchPhase.Began);
+				for (int i = 1; i <= 10; i++) EngineHost.QueueTouch(at + by * (i / 10f), TouchPhase.Moved);
+				EngineHost.QueueTouch(at + by, TouchPhase.Ended);
+				Frames(12);
+				break;
+			}
+		case "back": EngineHost.PressKey(KeyCode.Escape); Frames(1); break;
+		case "type": EngineHost.TypeText(rest); Frames(1); break;
+		case "pause": EngineHost.SendApplicationFocus(false); EngineHost.SendApplicationPause(true); Frames(1); break;
+		case "resume": EngineHost.SendApplicationPause(false); EngineHost.SendApplicationFocus(true); Frames(1); break;
+		case "offline": EngineHost.InternetReachable = false; break;
+		case "online": EngineHost.InternetReachable = true; break;
+		case "screen": Console.Write(Screen()); break;
+		case "quit": return false;
+		default: Console.WriteLine("host: unknown command " + words[0]); break;
+		}
+		return true;
+	}
+
+	public static void Frames(int count)
+	{
+		for (int i = 0; i < count && !EngineHost.QuitRequested; i++) EngineHost.Frame();
+	}
+
+	public static string PathOf(Transform t)
+	{
+		return t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name;
+	}
+
+	/// <summary>The active object whose name or path ends with the given name, the ones with a collider first.</summary>
+	public static GameObject FindObject(string nameOrPath)
+	{
+		var found = EngineHost.SceneObjects().Where(o => o.activeInHierarchy && (o.name == nameOrPath || PathOf(o.transform).EndsWith("/" + nameOrPath))).ToList();
+		if (found.Count == 0) throw new Exception("no active object " + nameOrPath);
+		return found.FirstOrDefault(o => o.GetComponent<BoxCollider2D>() != null) ?? found[0];
+	}
+
+	/// <summary>The screen point of an object's centre as the UI camera sees it.</summary>
+	public static Vector2 ScreenPoint(string nameOrPath)
+	{
+		GameObject obj = FindObject(nameOrPath);
+		BoxCollider2D box = obj.GetComponent<BoxCollider2D>();
+		Vector3 centre = box != null ? box.bounds.center : obj.transform.position;
+		return UICamera.Instance.camera.WorldToScreenPoint(centre);
+	}
+
+	/// <summary>Each active object that holds a collider or a text, with its path and its text.</summary>
+	public static string Screen()
+	{
+		StringBuilder sb = new StringBuilder();
+		foreach (GameObject obj in EngineHost.SceneObjects())
+		{
+			if (!obj.activeInHierarchy) continue;
+			string text = null;
+			TMPro.TextMeshPro tmp = obj.GetComponent<TMPro.TextMeshPro>();
+			TextMesh mesh = obj.GetComponent<TextMesh>();
+			if (tmp != null) text = tmp.text;
+			else if (mesh != null) text = mesh.text;
+			else if (obj.GetComponent<BoxCollider2D>() == null) continue;
+			sb.Append("  ").Append(PathOf(obj.transform));
+			if (!string.IsNullOrEmpty(text)) sb.Append(" \"").Append(text.Replace("\n", "\\n")).Append('"');
+			sb.AppendLine();
+		}
+		return sb.ToString();
+	}
+}

@@ -1,0 +1,41 @@
+// Stand-in for the Unity engine's value types: an RGBA colour of four bytes.
+using System;
+
+namespace UnityEngine
+{
+	public struct Color32
+	{
+		public byte r;
+		public byte g;
+		public byte b;
+		public byte a;
+
+		public Color32(byte r, byte g, byte b, byte a)
+		{
+			this.r = r;
+			this.g = g;
+			this.b = b;
+			this.a = a;
+		}
+
+		public static implicit operator Color32(Color c)
+		{
+			return new Color32(_ToByte(c.r), _ToByte(c.g), _ToByte(c.b), _ToByte(c.a));
+		}
+
+		public static implicit operator Color(Color32 c)
+		{
+			return new Color(c.r / 255f, c.g / 255f, c.b / 255f, c.a / 255f);
+		}
+
+		private static byte _ToByte(float f)
+		{
+			return (byte)Math.Round(Math.Clamp(f, 0f, 1f) * 255f);
+		}
+
+		public override string ToString()
+		{
+			return string.Format("RGBA({0}, {1}, {2}, {3})", r, g, b, a);
+		}
+	}
+}
