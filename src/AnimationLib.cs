@@ -3,7 +3,7 @@ using PRIRORA.Animation;
 
 public static class AnimationLib {
 
-    public static void AddSparkleAnimations(GameObject rootObj, float minSpeed, float maxSpeed) 
+    public static void AddSparkleAnimations(this GameObject rootObj, float minSpeed, float maxSpeed) 
     {
         if (SceneManager.Instance == null)
             return;
@@ -380,7 +380,7 @@ public static class AnimationLib {
         return ab;
     }
 
-    public static AnimationBehavior LerpLocalPosGameObject(GameObject obj, Vector3 destination, float durationInSeconds) {
+    public static AnimationBehavior LerpLocalPosGameObject(this GameObject obj, Vector3 destination, float durationInSeconds) {
         if (SceneManager.Instance == null)
             return null;
 
@@ -443,7 +443,7 @@ public static class AnimationLib {
         return ab;
     }
 
-    public static AnimationBehavior LerpLocalScaleGameObject(GameObject obj, Vector3 destination, float durationInSeconds) {
+    public static AnimationBehavior LerpLocalScaleGameObject(this GameObject obj, Vector3 destination, float durationInSeconds) {
         if (SceneManager.Instance == null)
             return null;
 
@@ -734,7 +734,7 @@ public static class AnimationLib {
         return ab;
     }
 
-    public static AnimationBehavior CountAnimation(TMPro.TextMeshPro tMesh, int source, int destination, float duration, string append = "") {
+    public static AnimationBehavior CountAnimation(TMPro.TextMeshPro tMesh, int source, int destination, float duration = 1f, string append = "") {
         if (SceneManager.Instance == null)
             return null;
 
@@ -976,7 +976,7 @@ public static class AnimationLib {
         return ab;
     }
 
-    public static AnimationBehavior FlickerColorAlpha(SVGImporter.SVGRenderer sRend, float speed, float duration = float.MaxValue) {
+    public static AnimationBehavior FlickerColorAlpha(SVGImporter.SVGRenderer sRend, float speed = 7f, float duration = float.MaxValue) {
         if (SceneManager.Instance == null)
             return null;
 

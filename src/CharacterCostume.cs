@@ -68,7 +68,7 @@ public struct CharacterCostume
     /// type. If fewer than n+1 entries match, the loop runs off the end and the empty CostumeInfo
     /// is used, while m_databaseIndex is left equal to the list length.
     /// </summary>
-    public CharacterCostume(int charIndex, Types costumeType, int costumeCharacterIndex)
+    public CharacterCostume(int charIndex, Types costumeType, int costumeCharacterIndex = 0)
     {
         m_databaseIndex = 0;
         m_ccIndex = costumeCharacterIndex;

@@ -480,6 +480,19 @@ public class DataManager : Manager
         }
     }
 
+    // Outfit slot of GetSpecialOutfitState; TanabataScene writes the wish to slot 0.
+    public enum SpecialOutfitCheck
+    {
+        TANABATA = 0
+    }
+
+    // Values of Character.InterestLevel (0..4).
+    public enum InterestGroups
+    {
+        LIKE_4 = 3,
+        LOVE_5 = 4
+    }
+
     public enum DataID
     {
         BGM_On,

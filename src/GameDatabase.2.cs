@@ -1,5 +1,3 @@
-using GameParam;
-using SimpleJSON;
 using System;
 
 public partial class GameDatabase {
@@ -10,8 +8,8 @@ public partial class GameDatabase {
     public static System.Collections.Generic.List<int> EffectiveCharacterList() {
         System.Collections.Generic.List<int> idList = new System.Collections.Generic.List<int>();
 
-        if(null != GameParam.GameParam.SectionsIncluded) {
-            if(GameParam.GameParam.SectionsIncluded.Contains(GameParam.GameParam.Sections.Section3A)) {
+        if(null != GameParam.SectionsIncluded) {
+            if(GameParam.SectionsIncluded.Contains(GameParam.Sections.Section3A)) {
                 for(int i = 0; i < Section3A.Length; ++i) {
                     // Every ID already in the list is skipped, so an ID found in more than one
                     // enabled section appears only once. For example, Section3A {5, 2} and
@@ -21,21 +19,21 @@ public partial class GameDatabase {
                     }
                 }
             }
-            if(GameParam.GameParam.SectionsIncluded.Contains(GameParam.GameParam.Sections.Section3B)) {
+            if(GameParam.SectionsIncluded.Contains(GameParam.Sections.Section3B)) {
                 for(int i = 0; i < Section3B.Length; ++i) {
                     if(false == idList.Contains(Section3B[i])) {
                         idList.Add(Section3B[i]);
                     }
                 }
             }
-            if(GameParam.GameParam.SectionsIncluded.Contains(GameParam.GameParam.Sections.Section3C)) {
+            if(GameParam.SectionsIncluded.Contains(GameParam.Sections.Section3C)) {
                 for(int i = 0; i < Section3C.Length; ++i) {
                     if(false == idList.Contains(Section3C[i])) {
                         idList.Add(Section3C[i]);
                     }
                 }
             }
-            if(GameParam.GameParam.SectionsIncluded.Contains(GameParam.GameParam.Sections.SchoolStaff)) {
+            if(GameParam.SectionsIncluded.Contains(GameParam.Sections.SchoolStaff)) {
                 for(int i = 0; i < SchoolStaff.Length; ++i) {
                     if(false == idList.Contains(SchoolStaff[i])) {
                         idList.Add(SchoolStaff[i]);

@@ -4,8 +4,16 @@ using System;
 using PRIRORA.UI;
 using PRIRORA.Animation;
 
-public class GameScene : Scene
+public partial class GameScene : Scene
 {
+    private enum EquipModes
+    {
+        HORIZONTAL,
+        VERTICAL,
+        INTERACT,
+        SIZE
+    }
+
     /// <summary>
     /// Looks up every HUD child by its name under m_root, so renaming or moving a child in the
     /// prefab quietly leaves its field null or skips its setup block.
@@ -144,7 +152,7 @@ public class GameScene : Scene
             _interactButton.SetAnimation(UIButton.HoverAnimTypes.SPRITE_SWAP, null, Resources.Load<SVGImporter.SVGAsset>("Source/UI/HUD/btn_interact_onpress"));
             // The pulse is stored paused so that other code can start it when an interaction is
             // available.
-            m_interactionSpecialAnim = AnimationLib.PingPongLocalScaleGameObject(m_interactionObj, Vector3.one, Vector3.one * 1.2f, 1f, false) as RepeatableAnimationBehavior;
+            m_interactionSpecialAnim = AnimationLib.PingPongLocalScaleGameObject(m_interactionObj, Vector3.one, Vector3.one * 1.2f, 1f, false);
             m_interactionSpecialAnim.Pause();
 
             // SPARKLE IF AVAIL
@@ -167,7 +175,7 @@ public class GameScene : Scene
 
             UIButton _flagButton = UILib.AddDefaultButton(_flagGiveBtn, _OnCafeFlagButtonPress, true);
             _flagButton.SetAnimation(UIButton.HoverAnimTypes.COLOR_CHANGE);
-            m_flagSpecialAnim = AnimationLib.PingPongLocalScaleGameObject(m_flagGivingObj, Vector3.one, Vector3.one * 1.2f, 1f, false) as RepeatableAnimationBehavior;
+            m_flagSpecialAnim = AnimationLib.PingPongLocalScaleGameObject(m_flagGivingObj, Vector3.one, Vector3.one * 1.2f, 1f, false);
             m_flagSpecialAnim.Pause();
         }
 

@@ -1,6 +1,5 @@
 using UnityEngine;
 using PRIRORA.Animation;
-using PRIRORA.Multiscreen;
 using SVGImporter;
 using TMPro;
 

@@ -5,104 +5,8 @@ using PRIRORA.UI;
 
 using SVGImporter;
 
-using LORRITOR.Characters;
-using LORRITOR.Items;
-using LORRITOR.Shops;
-
-using Prime31;
-
-using FBPortable;
-
 public partial class GameScene : Scene
 {
-    /// <summary>
-    /// Tables for areas 0..9 sit at their own index; table slots 10 and up are filled from areas
-    /// 12..16 shifted down by two, because areas 10 and 11 have no table.
-    /// </summary>
-    public const int PREV_AREA_TABLE_COUNT = 10;
-    /// <summary>
-    /// Area slot of the first whole-cafe circle. The second and third circles use slots 13 and 20,
-    /// and the areas from 12 on store their spots and circles two slots higher than their area
-    /// index.
-    /// </summary>
-    public const int PREV_AREA_OBJECT_COUNT = 12;
-
-    static public GameScene Instance { get { return (GameScene)Scene.Instance; } }
-
-    //large and small cafe areas.
-	public Transform[] m_areaTransforms;
-
-    //cache of the circle renderers
-    private SVGRenderer[] m_areaCircleRenderers;
-
-    //Surface for Items and Furniture
-    public Transform[] m_areaItemTransforms;
-    private SpriteRenderer[] m_areaItemRenderers;
-
-	//Surface for characters
-	private Transform[] m_areaCharacterSpots;
-	
-	//prefab areas (can include big AND small, but not in the m_areaTransform sense)
-	public GameObject[] m_areaTables;
-    public GameObject[] m_areaWaters;
-
-    public GameObject[] m_areaSplashes;
-
-    //cached hufferRend for small cafe
-    private SVGRenderer m_hufferRendA;
-    //cached hufferRend for large cafe
-    private SVGRenderer m_hufferRendB;
-    //cached hufferRend for the new large cafe
-    private SVGRenderer m_hufferRendC;
-
-    //WiFi related variables
-    private GameObject m_wifiObject; //wifi stand for the cafe, check if active
-
-    private GameObject[] m_senpaiObjects;
-
-    //plop the button to go back to equip mode inside this one
-    private GameObject m_backButtonObj;
-
-    //equip objects such as shop, buildmode, et cetera equip mode
-    private GameObject[] m_equipModeObjs;
-
-    //store all related buttons. they are specifically related to area's and this scene.
-    private List<UIButton> m_areaButtons;
-    private List<UIButton> m_smallAreaButtons;
-    private List<UIButton> m_largeAreaButtons;
-    private List<UIButton> m_splitAreaButtons;
-
-    bool m_senpaiPress;
-    int m_charIndexProfile;
-
-    /// <summary>
-    /// One sort offset for each of the 18 area transforms, indexed by area, not by creation slot.
-    /// It is added to the table, water and splash renderers, so changing an entry moves all three
-    /// at once. Entries 10 and 11 are zero and are never read, because those areas take the fixed
-    /// -10000 offset.
-    /// </summary>
-    public static readonly int[] m_areaSortingOrder = new int[]
-    {
-        -1009,
-        113,
-        -978,
-        11,
-        41,
-        -1,
-        36,
-        31,
-        6,
-        40,
-        0,
-        0,
-        -1001,
-        34,
-        37,
-        -1020,
-        10,
-        65,
-    };
-
     /// <summary>
     /// Finds every area node under bgRoot, fills the per-area caches and re-registers all area,
     /// seat and back buttons. It can run again for a new background, because old buttons are
@@ -285,7 +189,7 @@ public partial class GameScene : Scene
                                 SpriteRenderer tableRenderer = m_areaTables[i].GetComponent<SpriteRenderer>();
                                 if (tableRenderer != null)
                                 {
-                                    // Example: area 0's table order goes from s to s-1009, and its
+                                    // Example: area 0's table order goes from s to s-20000, and its
                                     // water and splash get the same shift, so they keep their
                                     // order relative to the table.
                                     tableRenderer.sortingOrder += m_areaSortingOrder[i];

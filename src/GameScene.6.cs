@@ -1,7 +1,6 @@
 using UnityEngine;
 using PRIRORA.Animation;
 using PRIRORA.UI;
-using SLMiniGames;
 using System;
 using System.Collections.Generic;
 using Vector3 = UnityEngine.Vector3;
@@ -12,12 +11,6 @@ using SVGAsset = SVGImporter.SVGAsset;
 
 public partial class GameScene : Scene
 {
-    enum SceneState
-    {
-        INIT,
-        RUNNING,
-    };
-
     /// <summary>
     /// Rebuilds the whole café view from the current cafe data: theme animations, dispenser fill
     /// sprites, characters, props and event buttons. Pass isInit as true on the first build so the

@@ -4,7 +4,6 @@ using UnityEngine;
 using PRIRORA.Animation;
 using Ads = PRIRORA.Ads;
 using PRIRORA.UI;
-using SVGAssetID = PRIRORA.Serialization.SVGAssetID;
 
 public partial class GameScene : Scene
 {

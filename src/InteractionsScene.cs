@@ -869,7 +869,7 @@ public class InteractionsScene : Scene
             for (int i = 0; i < heartsRoot.childCount; i++)
             {
                 m_heartsToTap.Add(heartsRoot.GetChild(i));
-                UIButton tempHeartButton = UILib.AddDefaultButton(heartsRoot.GetChild(i));
+                UIButton tempHeartButton = UILib.AddDefaultButton(heartsRoot.GetChild(i), null);
                 SVGImporter.SVGRenderer heartSVG = heartsRoot.GetChild(i).GetComponent<SVGImporter.SVGRenderer>();
                 if (heartSVG != null)
                 {

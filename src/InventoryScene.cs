@@ -519,7 +519,7 @@ public class InventoryScene : Scene
                 // so each list is built in descending cost. Example: costs 5, 10, 5 arrive in that
                 // order and give [10, 5(second), 5(first)].
                 int sortIndex = 0;
-                if (item.Currency == Item.PriceType.COIN)
+                if (item.Currency == Item.CurrencyType.COIN)
                 {
                     foreach (Item coinItem in coinItemList)
                     {

@@ -4,7 +4,6 @@ using System;
 using System.Collections.Generic;
 using Ionic.Zlib;
 using PRIRORA.Ads;
-using PRIRORA.Json;
 using PRIRORA.SocialPlatforms;
 using PRIRORA.UI;
 
@@ -204,7 +203,7 @@ public class Main : MonoBehaviour
 						}
 						TransitionAnimationManager.StartTransition (TransitionAnimationManager.TransitionTypes.BLACK_FADE_IN);
 						SceneManager.Instance.ReplaceCurrentScene<GameScene> ();
-						TransitionAnimationManager.CreateLoadingScreen (onClick: null, hasBar: true, text: "Loading");
+						TransitionAnimationManager.CreateLoadingScreen (null, true, "Loading");
 
 						if (GoogleDriveManager.Instance !=null)
 						{
@@ -288,7 +287,7 @@ public class Main : MonoBehaviour
 						}
 						TransitionAnimationManager.StartTransition (TransitionAnimationManager.TransitionTypes.BLACK_FADE_IN);
 						SceneManager.Instance.ReplaceCurrentScene<GameScene> ();
-						TransitionAnimationManager.CreateLoadingScreen (onClick: null, hasBar: true, text: "Loading");
+						TransitionAnimationManager.CreateLoadingScreen (null, true, "Loading");
 
 						if (GoogleDriveManager.Instance !=null)
 						{

@@ -93,7 +93,7 @@ public class NotificationManager : Manager
 		}
 	}
 	
-	public void ShowNotification (string title, string ticker, string message, string iconName, int delayInSeconds, int slotIndex)
+	public void ShowNotification (string title, string ticker, string message, string iconName, int delayInSeconds, int slotIndex = 0)
 	{
 		// A delay of zero or less schedules nothing.
 		if (delayInSeconds <= 0) return;

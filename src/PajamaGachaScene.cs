@@ -6,11 +6,9 @@ using PRIRORA.Animation;
 using PRIRORA;
 using TMPro;
 using PRIRORA.UI;
-using PRIRORA.LocalNotification;
 using System;
 using Facebook;
 using System.Collections.Generic;
-using JsonFx.Json;
 using UnityEngine;
 using Facebook.MiniJSON;
 
@@ -168,7 +166,7 @@ public class PajamaGachaScene : Scene  {
 			m_buyButtonTrans = frameTrans.FindChild("buyButton");
 			if(m_buyButtonTrans != null){
 				UIButton openButton = UILib.AddDefaultButton(m_buyButtonTrans, new UIButton.ButtonDelegate(() => { _OnOpenButtonPress(); }), true);
-				openButton.SetAnimation(UIButton.HoverAnimTypes.SPRITE_SWAP, pressSVGAsset: ResourceLoader.GetResource(SVGAssetID.RedLongButtonPress));
+				openButton.SetAnimation(UIButton.HoverAnimTypes.SPRITE_SWAP, null, ResourceLoader.GetResource(SVGAssetID.RedLongButtonPress));
 				
 				Transform textA = m_buyButtonTrans.FindChild("text");
 				Transform textB = m_buyButtonTrans.FindChild("text2");
@@ -298,7 +296,7 @@ public class PajamaGachaScene : Scene  {
 				Transform nextTrans = m_hiddenLabelsResults.FindChild("nextButton");
 				if(nextTrans != null) {
 					m_nextButton = UILib.AddDefaultButton(nextTrans, new UIButton.ButtonDelegate(_OnNextButtonPress), true);
-					m_nextButton.SetAnimation(UIButton.HoverAnimTypes.SPRITE_SWAP, pressSVGAsset: ResourceLoader.GetResource(SVGAssetID.RedButtonPress));
+					m_nextButton.SetAnimation(UIButton.HoverAnimTypes.SPRITE_SWAP, null, ResourceLoader.GetResource(SVGAssetID.RedButtonPress));
 
 					Transform textTrans = nextTrans.FindChild("text");
 					m_nextTMP = textTrans.GetComponent<TextMeshPro>();
@@ -326,7 +324,7 @@ public class PajamaGachaScene : Scene  {
 				Transform useTrans = m_hiddenLabelsResults.FindChild("useButton");
 				if(useTrans != null) {
 					m_useNowButton = UILib.AddDefaultButton(useTrans, new UIButton.ButtonDelegate(_OnUseNowButtonPress), true);
-					m_useNowButton.SetAnimation(UIButton.HoverAnimTypes.SPRITE_SWAP, pressSVGAsset: ResourceLoader.GetResource(SVGAssetID.BlueButtonPress));
+					m_useNowButton.SetAnimation(UIButton.HoverAnimTypes.SPRITE_SWAP, null, ResourceLoader.GetResource(SVGAssetID.BlueButtonPress));
 
 					Transform textTrans = useTrans.FindChild("text");
 					m_useTMP = textTrans.GetComponent<TextMeshPro>();
@@ -354,7 +352,7 @@ public class PajamaGachaScene : Scene  {
 		Transform backTrans = m_rootObj.transform.FindChild("UPPER_LEFT/back button");
 		if(backTrans != null) {
 			UIButton backButton = UILib.AddDefaultButton(backTrans, new UIButton.ButtonDelegate(_OnExitScene), true);
-			backButton.SetAnimation(UIButton.HoverAnimTypes.SPRITE_SWAP, pressSVGAsset: ResourceLoader.GetResource(SVGAssetID.BackButtonPress));
+			backButton.SetAnimation(UIButton.HoverAnimTypes.SPRITE_SWAP, null, ResourceLoader.GetResource(SVGAssetID.BackButtonPress));
 		}
 
 		// Each eyemask index 0..32 goes into exactly one of the two lists. They are built once per

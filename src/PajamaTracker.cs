@@ -5,7 +5,6 @@ using SVGImporter;
 using PRIRORA;
 using PRIRORA.UI;
 using PRIRORA.Animation;
-using PRIRORA.Audio;
 using PRIRORA.Security;
 /// <summary>
 /// Portrait board for the event: three pages of 11 portraits, an unlock progress bar, a grand prize
@@ -99,17 +98,17 @@ public class PajamaTracker : Scene
                 }
             }
             //====== elements ======
-            Transform trackerTrans = topTrans.FindChild("tracker");
-            if(trackerTrans != null)
+            Transform topTrackerTrans = topTrans.FindChild("tracker");
+            if(topTrackerTrans != null)
             {
-                Transform labelTrans = trackerTrans.FindChild("label");
+                Transform labelTrans = topTrackerTrans.FindChild("label");
                 UtilityLib.ChangeText(labelTrans, Translator.Translate(Translator.WordType.EXTRA333));
                     
-                Transform countTextTrans = trackerTrans.FindChild("countText");
+                Transform countTextTrans = topTrackerTrans.FindChild("countText");
                 m_counter = countTextTrans.GetComponent<TextMeshPro>();
                 UtilityLib.ChangeText(countTextTrans, PajamaPillowData.EyemaskUnlockedCount().ToString() + "/33");
                 
-                Transform countColorTrans = trackerTrans.FindChild("countColor");
+                Transform countColorTrans = topTrackerTrans.FindChild("countColor");
                 if(countColorTrans != null)
                 {
                     Transform countText = countColorTrans.FindChild("complete");

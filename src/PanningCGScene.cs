@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using PRIRORA.UI;
-using Royal;
 
 public class PanningCGScene : Scene
 {
@@ -16,6 +15,8 @@ public class PanningCGScene : Scene
         WhiteDayCG,
 		Size
     }
+    // Index of the last big CG (CGScene's special tab shows BIG_ENUM_MAX + 1 of them).
+    public const int BIG_ENUM_MAX = (int)BIGCGTYPE.Size - 1;
 
 
     protected GameObject m_rootObj;

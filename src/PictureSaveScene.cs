@@ -2,10 +2,8 @@ using UnityEngine;
 using System;
 using System.IO;
 using System.Collections.Generic;
-using SimpleDatabaseManager;
 using System.Diagnostics;
 using Facebook.MiniJSON;
-using JsonFx.Json;
 
 public class PictureSaveScene : Scene
 {
@@ -150,7 +148,7 @@ public class PictureSaveScene : Scene
 		if(profileButtonTrans != null)
 		{
 			var button = UILib.AddDefaultButton(profileButtonTrans, _OnProfileButtonPress, true);
-			button.SetAnimation(PRIRORA.UI.UIButton.HoverAnimTypes.SPRITE_SWAP, null, ResourceLoader.GetResource(SVGAssetID.OblongButtonPress) as Sprite);
+			button.SetAnimation(PRIRORA.UI.UIButton.HoverAnimTypes.SPRITE_SWAP, null, ResourceLoader.GetResource(SVGAssetID.OblongButtonPress));
 
 			var textObjTrans = button.transform.FindChild("text");
 			var textTrans2 = button.transform.FindChild("text/text");
@@ -185,7 +183,7 @@ public class PictureSaveScene : Scene
 		if(cafeButtonTrans != null)
 		{
 			var button = UILib.AddDefaultButton(cafeButtonTrans, _OnCafeButtonPress, true);
-			button.SetAnimation(PRIRORA.UI.UIButton.HoverAnimTypes.SPRITE_SWAP, null, ResourceLoader.GetResource(SVGAssetID.OblongButtonPress) as Sprite);
+			button.SetAnimation(PRIRORA.UI.UIButton.HoverAnimTypes.SPRITE_SWAP, null, ResourceLoader.GetResource(SVGAssetID.OblongButtonPress));
 
 			var textObjTrans = button.transform.FindChild("text");
 			var textTrans2 = button.transform.FindChild("text/text");
@@ -220,7 +218,7 @@ public class PictureSaveScene : Scene
 		if(backButtonTrans != null)
 		{
 			var button = UILib.AddDefaultButton(backButtonTrans, _OnExitScene, true);
-			button.SetAnimation(PRIRORA.UI.UIButton.HoverAnimTypes.SPRITE_SWAP, null, ResourceLoader.GetResource(SVGAssetID.BackButtonPress) as Sprite);
+			button.SetAnimation(PRIRORA.UI.UIButton.HoverAnimTypes.SPRITE_SWAP, null, ResourceLoader.GetResource(SVGAssetID.BackButtonPress));
 		}
 
 		var popupTrans = m_rootObj.transform.FindChild("Popup");
@@ -502,21 +500,21 @@ public class PictureSaveScene : Scene
 			if(twitterTrans != null)
 			{
 				var button = UILib.AddDefaultButton(twitterTrans, _OnTwitterButtonPress, true);
-				button.SetAnimation(PRIRORA.UI.UIButton.HoverAnimTypes.SPRITE_SWAP, null, ResourceLoader.GetResource(SVGAssetID.TwitterButtonPress) as Sprite);
+				button.SetAnimation(PRIRORA.UI.UIButton.HoverAnimTypes.SPRITE_SWAP, null, ResourceLoader.GetResource(SVGAssetID.TwitterButtonPress));
 			}
 
 			var facebookTrans = socialButTrans.FindChild("fb button");
 			if(facebookTrans != null)
 			{
 				var button = UILib.AddDefaultButton(facebookTrans, _OnFBButtonPress, true);
-				button.SetAnimation(PRIRORA.UI.UIButton.HoverAnimTypes.SPRITE_SWAP, null, ResourceLoader.GetResource(SVGAssetID.FBButtonPress) as Sprite);
+				button.SetAnimation(PRIRORA.UI.UIButton.HoverAnimTypes.SPRITE_SWAP, null, ResourceLoader.GetResource(SVGAssetID.FBButtonPress));
 			}
 
 			var deleteButTrans = m_rootObj.transform.FindChild("LOWER_LEFT/delete button");
 			if(deleteButTrans != null)
 			{
 				var button = UILib.AddDefaultButton(deleteButTrans, _OnExitScene, true);
-				button.SetAnimation(PRIRORA.UI.UIButton.HoverAnimTypes.SPRITE_SWAP, null, ResourceLoader.GetResource(SVGAssetID.RedButtonPress) as Sprite);
+				button.SetAnimation(PRIRORA.UI.UIButton.HoverAnimTypes.SPRITE_SWAP, null, ResourceLoader.GetResource(SVGAssetID.RedButtonPress));
 
 				var textTrans = deleteButTrans.FindChild("text");
 				var textTrans2 = deleteButTrans.FindChild("text/text");
@@ -551,7 +549,7 @@ public class PictureSaveScene : Scene
 			if(saveButTrans != null)
 			{
 				var button = UILib.AddDefaultButton(saveButTrans, _OnSaveButtonPress, true);
-				button.SetAnimation(PRIRORA.UI.UIButton.HoverAnimTypes.SPRITE_SWAP, null, ResourceLoader.GetResource(SVGAssetID.BlueButtonPress) as Sprite);
+				button.SetAnimation(PRIRORA.UI.UIButton.HoverAnimTypes.SPRITE_SWAP, null, ResourceLoader.GetResource(SVGAssetID.BlueButtonPress));
 
 				var textTrans = saveButTrans.FindChild("text");
 				var textTrans2 = saveButTrans.FindChild("text/text");

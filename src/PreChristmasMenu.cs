@@ -3,17 +3,12 @@ using System.Collections.Generic;
 using UnityEngine;
 using System.Security.Cryptography;
 
-using PO;
 using PRIRORA.Security;
 
 using PRIRORA.UI;
-using AniLib.Sprites;
-using AniLib.Twee;
-using Holiday;
 using TMPro;
 using SVGImporter;
 
-using Translator_Internal;
 
 
 /// <summary>

@@ -2,11 +2,8 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 
-using PO;
-using PO.Manual;
 
 using PRIRORA.UI;
-using PRIRORA.Data;
 using PRIRORA.Security;
 using TMPro;
 using SVGImporter;

@@ -1116,4 +1116,9 @@ public enum PrefabID
 	/// would not be counted.
 	/// </summary>
 	Size, 
+	// Theme numbers (Cafe.CafeTheme), not prefabs: the pie prizes grant Halloween 19 and Christmas 20.
+	CAFE_HLW = 19,
+	CAFE_THX = 20,
+	// Theme 0's background; theme n is IMG_CAFE_0 + n.
+	IMG_CAFE_0 = BG1,
 }

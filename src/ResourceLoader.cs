@@ -3,24 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 
-public enum ResourcePack : int
-{
-	Main = 0,
-	Game,
-	Options,
-	Title,
-	Character,
-	Item,
-	Egg,
-	Interaction,
-	Tanabata,
-	Minigames,
-	SportsDay,
-	Christmas,
-	PillowFight,
-    Size
-}
-
 /// <summary>
 /// This class is responsible for starting the loading of resource packs; it also keeps track of those that have
 /// finished loading, allowing them to be 'got' by other functions by sending the ID and getting the approriate

@@ -976,5 +976,12 @@ public enum SVGAssetID
 	/// not the number of real images. Keep it last so that it always bounds the whole list, for
 	/// example as an array length or a loop limit.
 	/// </summary>
-	Size
+	Size,
+	// Names the code uses for the first entry of a block; the index is added to them.
+	// Huffer fill dark/medium/light are the FULL/HALF/NONE blocks.
+	CAFE_HUFFER_DARKA_F = Basic_Huffer_FULL,
+	CAFE_HUFFER_MEDa_F = Basic_Huffer_HALF,
+	CAFE_HUFFER_LIGHTA_F = Basic_Huffer_NONE,
+	GAME_DISPLAY_247 = Basic_Beans,
+	NOTE_CHAR_BROCOLI = Nerd_Senpai_NOTE,
 }

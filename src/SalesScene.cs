@@ -242,20 +242,20 @@ public class SalesScene : Scene
                     UtilityLib.ChangeText(m_successTextTMP2, Translator.Translate(Translator.WordType.EXTRA182));
                 }
 
-                Transform coinTrans = m_successTrans.FindChild("comboCurrency/coinText");
-                if (coinTrans != null)
+                Transform successCoinTrans = m_successTrans.FindChild("comboCurrency/coinText");
+                if (successCoinTrans != null)
                 {
-                    m_successCoinTMP = coinTrans.GetComponent<TMPro.TextMeshPro>();
+                    m_successCoinTMP = successCoinTrans.GetComponent<TMPro.TextMeshPro>();
                     // The success popup is filled in once, from the totals as they are at
                     // start-up, so it always shows twice the undoubled payout. For example, 120
                     // coins and 3 gems display as 240 and 6.
                     UtilityLib.ChangeText(m_successCoinTMP, (m_totalCoins * 2).ToString());
                 }
 
-                Transform gemTrans = m_successTrans.FindChild("comboCurrency/gemText");
-                if (gemTrans != null)
+                Transform successGemTrans = m_successTrans.FindChild("comboCurrency/gemText");
+                if (successGemTrans != null)
                 {
-                    m_successGemTMP = gemTrans.GetComponent<TMPro.TextMeshPro>();
+                    m_successGemTMP = successGemTrans.GetComponent<TMPro.TextMeshPro>();
                     UtilityLib.ChangeText(m_successGemTMP, (m_totalGems * 2).ToString());
                 }
 

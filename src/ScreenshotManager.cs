@@ -1,4 +1,3 @@
-using HUD;
 using PRIRORA.UI;
 
 using System;

@@ -71,7 +71,7 @@ public class SenpaiScene : Scene
 					{
 						_OnNameChangePress(0);
 					},
-					isMouseOver:true);
+					true);
 				btn.SetAnimation(UIButton.HoverAnimTypes.NONE);
 
 				m_nameOneRend = name0.GetComponent<SVGRenderer>();
@@ -86,7 +86,7 @@ public class SenpaiScene : Scene
 					{
 						_OnNameChangePress(1);
 					},
-					isMouseOver:true);
+					true);
 				btn.SetAnimation(UIButton.HoverAnimTypes.NONE);
 
 				m_nameTwoRend = name1.GetComponent<SVGRenderer>();
@@ -101,7 +101,7 @@ public class SenpaiScene : Scene
 					{
 						_OnNameChangePress(2);
 					},
-					isMouseOver:true);
+					true);
 				btn.SetAnimation(UIButton.HoverAnimTypes.NONE);
 
 				m_nameThreeRend = name2.GetComponent<SVGRenderer>();
@@ -116,7 +116,7 @@ public class SenpaiScene : Scene
 					{
 						_OnNameChangePress(3);
 					},
-					isMouseOver:true);
+					true);
 				btn.SetAnimation(UIButton.HoverAnimTypes.NONE);
 
 				m_nameFourRend = name3.GetComponent<SVGRenderer>();
@@ -879,7 +879,7 @@ public class SenpaiScene : Scene
 
 		if(bgtutTrans != null)
 		{
-			UtilityLib.SetLossyScale<Transform>(bgtutTrans,new Vector3(UnityEngine.Screen.width, UnityEngine.Screen.height, 1f));
+			UtilityLib.SetLossyScale(bgtutTrans,new Vector3(UnityEngine.Screen.width, UnityEngine.Screen.height, 1f));
 			m_tutBGRend = bgtutTrans.GetComponent<SpriteRenderer>();
 		}
 		

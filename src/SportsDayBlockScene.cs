@@ -5,7 +5,6 @@ using UnityEngine;
 using TMPro;
 using PRIRORA.UI;
 
-using RSG;
 
 // This is for the Sports Fest Scene that block players from playing before the right timing to play and NOT already claimed. 
 

@@ -766,6 +766,11 @@ public enum SpriteID
     /// while it stays last.
     /// </summary>
     Size,
+    // Names the code uses for the first entry of a block; the index is added to them.
+    SPRITE_ITEM_38 = Stuffed_Bear,
+    SPRITE_ITEM_207 = Basic_Beans,
+    CGFirstPictoStart = Thumb_Nerd_Senpai_CG,
+    CGBdayStart = Thumb_Sensei_Senpai_CG_Birthday,
 }
 
 public enum SpritesheetID

@@ -2,8 +2,6 @@ using UnityEngine;
 using PRIRORA.UI;
 using SVGImporter;
 using TMPro;
-using PRIRORA.Utility;
-using PRIRORA.Database;
 using System.Collections.Generic;
 using System;
 using Sprite = UnityEngine.Sprite;
@@ -147,13 +145,13 @@ public class TargetMinigameScene : Scene
         {
             // These full-screen backgrounds are stretched to the screen size in pixels so they
             // cover any aspect ratio.
-            PRIRORA.UI.UILib.AutoPositionOnScreen(m_rootObj);
+            UILib.AutoPositionOnScreen(m_rootObj);
 
-            PRIRORA.UI.UtilityLib.SetLossyScale(m_rootObj.transform.FindChild("bg"), new Vector3(Screen.width, Screen.height, 1));
-            PRIRORA.UI.UtilityLib.SetLossyScale(m_rootObj.transform.FindChild("cover"), new Vector3(Screen.width, Screen.height, 1));
-            PRIRORA.UI.UtilityLib.SetLossyScale(m_rootObj.transform.FindChild("instructionsCover"), new Vector3(Screen.width, Screen.height, 1));
-            PRIRORA.UI.UtilityLib.SetLossyScale(m_rootObj.transform.FindChild("classroom"), new Vector3(Screen.width, Screen.height, 1));
-            PRIRORA.UI.UtilityLib.SetLossyScale(m_rootObj.transform.FindChild("MIDDLE_CENTER/ticketRoot/bg"), new Vector3(Screen.width, Screen.height, 1));
+            UtilityLib.SetLossyScale(m_rootObj.transform.FindChild("bg"), new Vector3(Screen.width, Screen.height, 1));
+            UtilityLib.SetLossyScale(m_rootObj.transform.FindChild("cover"), new Vector3(Screen.width, Screen.height, 1));
+            UtilityLib.SetLossyScale(m_rootObj.transform.FindChild("instructionsCover"), new Vector3(Screen.width, Screen.height, 1));
+            UtilityLib.SetLossyScale(m_rootObj.transform.FindChild("classroom"), new Vector3(Screen.width, Screen.height, 1));
+            UtilityLib.SetLossyScale(m_rootObj.transform.FindChild("MIDDLE_CENTER/ticketRoot/bg"), new Vector3(Screen.width, Screen.height, 1));
 
             m_sparkleAnim = m_rootObj.transform.FindChild("MIDDLE_CENTER/ticketRoot/base/ticketSparkles");
             m_sparkleExplosion = m_rootObj.transform.FindChild("MIDDLE_CENTER/ticketRoot/base/ticketExplosion");

@@ -20,6 +20,10 @@ public class TransitionAnimationManager : Manager
 		BOX_OUT,
 
 		NONE,
+
+		BLACK_HOLD,
+		INSTANT,
+		LOADING_SCREEN,
 	}
 
 	public delegate void OnFinishTransitionAnim();
@@ -98,7 +102,7 @@ public class TransitionAnimationManager : Manager
 	protected override void _Initialize(params object[] param)
 	{
 		m_loadscreenObj = Resources.Load<GameObject>("Source/Transition Animation/LoadingScreen");
-		m_loadscreenObj = Instantiate(m_loadscreenObj) as GameObject;
+		m_loadscreenObj = UnityEngine.Object.Instantiate(m_loadscreenObj) as GameObject;
 
 		if (m_loadscreenObj != null)
 		{

@@ -189,7 +189,7 @@ public static class UILib
 		UICamera.Instance.StartScreenShot(rect, onScreenShotSuccess);
 	}
 
-	public static UIButton AddDefaultButton(Transform buttonRoot, UIButton.ButtonDelegate onSuccess, bool willAddToScene = true)
+	public static UIButton AddDefaultButton(this Transform buttonRoot, UIButton.ButtonDelegate onSuccess, bool willAddToScene = true)
 	{
 		if(buttonRoot == null || SceneManager.Instance == null)
 			return null;

@@ -4,7 +4,7 @@ using UnityEngine.UI;
 using TMPro;
 using PRIRORA.UI;
 
-public class UtilityLib {
+public static class UtilityLib {
 	/// <summary>
 	/// Returns null when there is no parent, without creating anything. Initialize runs before
 	/// SetParent, so the manager is already set up when it is attached.
@@ -89,19 +89,19 @@ public class UtilityLib {
 		}
 	}
 
-	public static void SafeSetActive(GameObject gameObj, bool isActive) {
+	public static void SafeSetActive(this GameObject gameObj, bool isActive) {
 		if (gameObj != null) {
 			gameObj.SetActive(isActive);
 		}
 	}
 
-	public static void SafeSetActive(Transform gameObj, bool isActive) {
+	public static void SafeSetActive(this Transform gameObj, bool isActive) {
 		if (gameObj != null) {
 			SafeSetActive(gameObj.gameObject, isActive);
 		}
 	}
 
-	public static void SetLossyScale(GameObject gObj, Vector3 newScale) {
+	public static void SetLossyScale(this GameObject gObj, Vector3 newScale) {
 		if (gObj != null) {
 			SetLossyScale(gObj.transform, newScale);
 		}
@@ -111,7 +111,7 @@ public class UtilityLib {
 	/// Sets the local scale so that the world scale comes out as newScale. Example: with a parent
 	/// world scale of 2 and a wanted scale of 1, the local scale becomes 0.5.
 	/// </summary>
-	public static void SetLossyScale(Transform trans, Vector3 newScale) {
+	public static void SetLossyScale(this Transform trans, Vector3 newScale) {
 		if (trans == null) {
 			return;
 		}
@@ -157,7 +157,7 @@ public class UtilityLib {
 		}
 	}
 
-	public static void ChangeText(UIText textRoot, string newText) {
+	public static void ChangeText(this UIText textRoot, string newText) {
 		if (textRoot == null) {
 			return;
 		}
@@ -165,7 +165,7 @@ public class UtilityLib {
 		textRoot.text = newText;
 	}
 
-	public static void ChangeText(Transform textRoot, string newText) {
+	public static void ChangeText(this Transform textRoot, string newText) {
 		if (textRoot == null) {
 			return;
 		}
@@ -178,13 +178,13 @@ public class UtilityLib {
 		}
 	}
 
-	public static void ChangeText(TextMesh tMesh, string newText) {
+	public static void ChangeText(this TextMesh tMesh, string newText) {
 		if (tMesh != null) {
 			tMesh.text = newText;
 		}
 	}
 
-	public static void ChangeText(TextMeshPro tMesh, string newText) {
+	public static void ChangeText(this TextMeshPro tMesh, string newText) {
 		if (tMesh != null) {
 			tMesh.text = newText;
 		}

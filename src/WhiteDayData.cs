@@ -3,6 +3,9 @@
 /// through DataManager.
 /// </summary>
 public class WhiteDayData {
+    // Only the count is read: it sizes the button array, the same 15 as m_whiteDayCharTrans.
+    public enum WhiteDayWinterChars { SIZE = 15 }
+
     //////////////////////////////////////////////////////////////////////
     //	SENPAI WHITE DAY GIFT DATA
     //////////////////////////////////////////////////////////////////////

@@ -4,7 +4,6 @@ using UnityEngine;
 using TMPro;
 using SVGImporter;
 using PRIRORA.UI;
-using PRIRORA.Chibi;
 
 public class WinterChristmasTracker : Scene {
   private GameObject m_rootObj = null;

@@ -289,7 +289,17 @@ namespace UnityEngine
 				string where = "";
 				if (e.StackTrace != null)
 				{
-					where = " " + e.StackTrace.Split('\n')[0].Trim();
+					// The first frame, and the first frame of the game's own code when that is deeper.
+					string[] frames = e.StackTrace.Split('\n');
+					where = " " + frames[0].Trim();
+					foreach (string frame in frames)
+					{
+						if (frame.Contains(" in /") && !frame.Contains("/stubs/"))
+						{
+							if (frame != frames[0]) where += " ... " + frame.Trim();
+							break;
+						}
+					}
 				}
 				return e.GetType().FullName + ": " + e.Message + where;
 			}

@@ -62,8 +62,13 @@ namespace UnityEngine
 
 		public int childCount { get { return m_children.Count; } }
 
+		/// <summary>On a placeholder, the children up to the index asked are created, named by their index.</summary>
 		public Transform GetChild(int index)
 		{
+			while (gameObject.m_placeholder && index >= m_children.Count && index >= 0)
+			{
+				_CreatePlaceholderChild("child" + m_children.Count);
+			}
 			return m_children[index];
 		}
 
@@ -196,6 +201,18 @@ namespace UnityEngine
 		public void Rotate(float xAngle, float yAngle, float zAngle)
 		{
 			m_localRotation = m_localRotation * Quaternion.Euler(xAngle, yAngle, zAngle);
+		}
+
+		/// <summary>Turns the transform by angle degrees about the axis through a world point, moving its position too.</summary>
+		public void RotateAround(Vector3 point, Vector3 axis, float angle)
+		{
+			float length = (float)System.Math.Sqrt(axis.x * axis.x + axis.y * axis.y + axis.z * axis.z);
+			Vector3 n = new Vector3(axis.x / length, axis.y / length, axis.z / length);
+			float half = angle * (float)System.Math.PI / 360f;
+			float sin = (float)System.Math.Sin(half);
+			Quaternion q = new Quaternion(n.x * sin, n.y * sin, n.z * sin, (float)System.Math.Cos(half));
+			position = point + q * (position - point);
+			rotation = q * rotation;
 		}
 
 		/// <summary>Local point to world point, through every parent.</summary>

@@ -1,4 +1,3 @@
-using PRIRORA.GameRoot;
 using UnityEngine;
 using System.Collections.Generic;
 

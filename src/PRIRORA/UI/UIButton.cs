@@ -239,7 +239,7 @@ namespace PRIRORA.UI
         /// Must run before the hover effect works; the sprite renderer is preferred, and the SVG
         /// renderer is only looked up when there is none.
         /// </summary>
-        public void SetAnimation(UIButton.HoverAnimTypes animType, Sprite pressedSprite = null, SVGImporter.SVGAsset svgImage = null, float[] newColor = null)
+        public void SetAnimation(UIButton.HoverAnimTypes animType, Sprite pressedSprite = null, SVGImporter.SVGAsset btn_unpressed = null, float[] newColor = null)
         {
             if(m_transform == null)
             {
@@ -294,7 +294,7 @@ namespace PRIRORA.UI
                     }
                     else if(m_rendType == RendererTypes.SVG)
                     {
-                        m_pressedVG = svgImage;
+                        m_pressedVG = btn_unpressed;
                         if(m_svgRenderer != null)
                         {
                             m_defaultVG = m_svgRenderer.vectorGraphics;

@@ -19,7 +19,7 @@ namespace PRIRORA.UI
 		private int m_segments                  = 0;
 		private OnChangeSegment m_changeSegDeleg= null;
 		private UIElement m_jumpClick                   = null;
-		public UIScrollerButton (Transform trans, float minPos, float maxPos, UIScroller s)
+		public UIScrollerButton (Transform trans, float minPos, float maxPos, UIScroller s = null)
 			:base(trans)
 		{
 			m_toFollow = s;

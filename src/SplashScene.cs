@@ -1,0 +1,25 @@
+using UnityEngine;
+
+/// <summary>
+/// The first scene. It stands until the resource loader has nothing left to load and then
+/// replaces itself with the café.
+/// </summary>
+public class SplashScene : Scene
+{
+	private bool m_hasReplaced = false;
+
+	public SplashScene()
+	{
+	}
+
+	protected override void _UpdateScene(float dt)
+	{
+		if (m_hasReplaced) return;
+
+		if (ResourceLoader.HasFinishedLoading && SceneManager.Instance != null)
+		{
+			m_hasReplaced = true;
+			SceneManager.Instance.ReplaceCurrentScene<GameScene>();
+		}
+	}
+}
