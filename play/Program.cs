@@ -109,14 +109,14 @@ public static class Program
 	{
 		var found = EngineHost.SceneObjects().Where(o => o.activeInHierarchy && (o.name == nameOrPath || PathOf(o.transform).EndsWith("/" + nameOrPath))).ToList();
 		if (found.Count == 0) throw new Exception("no active object " + nameOrPath);
-		return found.FirstOrDefault(o => o.GetComponent<BoxCollider2D>() != null) ?? found[0];
+		return found.FirstOrDefault(o => EngineHost.PeekComponent<BoxCollider2D>(o) != null) ?? found[0];
 	}
 
 	/// <summary>The screen point of an object's centre as the UI camera sees it.</summary>
 	public static Vector2 ScreenPoint(string nameOrPath)
 	{
 		GameObject obj = FindObject(nameOrPath);
-		BoxCollider2D box = obj.GetComponent<BoxCollider2D>();
+		BoxCollider2D box = EngineHost.PeekComponent<BoxCollider2D>(obj);
 		Vector3 centre = box != null ? box.bounds.center : obj.transform.position;
 		return UICamera.Instance.camera.WorldToScreenPoint(centre);
 	}
@@ -125,15 +125,21 @@ public static class Program
 	public static string Screen()
 	{
 		StringBuilder sb = new StringBuilder();
+		string scenes = "";
+		for (Manager scene = SceneManager.Instance == null ? null : SceneManager.Instance.CurrentScene; scene is Scene; scene = scene.Parent)
+		{
+			scenes = scene.GetType().Name + (scenes.Length > 0 ? " > " + scenes : "");
+		}
+		sb.AppendLine("scenes: " + scenes);
 		foreach (GameObject obj in EngineHost.SceneObjects())
 		{
 			if (!obj.activeInHierarchy) continue;
 			string text = null;
-			TMPro.TextMeshPro tmp = obj.GetComponent<TMPro.TextMeshPro>();
-			TextMesh mesh = obj.GetComponent<TextMesh>();
+			TMPro.TextMeshPro tmp = EngineHost.PeekComponent<TMPro.TextMeshPro>(obj);
+			TextMesh mesh = EngineHost.PeekComponent<TextMesh>(obj);
 			if (tmp != null) text = tmp.text;
 			else if (mesh != null) text = mesh.text;
-			else if (obj.GetComponent<BoxCollider2D>() == null) continue;
+			else if (EngineHost.PeekComponent<BoxCollider2D>(obj) == null) continue;
 			sb.Append("  ").Append(PathOf(obj.transform));
 			if (!string.IsNullOrEmpty(text)) sb.Append(" \"").Append(text.Replace("\n", "\\n")).Append('"');
 			sb.AppendLine();

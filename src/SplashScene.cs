@@ -1,8 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// The first scene. It stands until the resource loader has nothing left to load and then
-/// replaces itself with the café.
+/// The first scene. It opens the loading screen, whose bar the café waits for, stands until the
+/// resource loader has nothing left to load and then replaces itself with the café.
 /// </summary>
 public class SplashScene : Scene
 {
@@ -15,6 +15,11 @@ public class SplashScene : Scene
 	protected override void _UpdateScene(float dt)
 	{
 		if (m_hasReplaced) return;
+
+		if (!TransitionAnimationManager.IsLoadingScreenActive)
+		{
+			TransitionAnimationManager.CreateLoadingScreen();
+		}
 
 		if (ResourceLoader.HasFinishedLoading && SceneManager.Instance != null)
 		{

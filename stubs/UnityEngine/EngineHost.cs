@@ -203,6 +203,12 @@ namespace UnityEngine
 			}
 			return list;
 		}
+
+		/// <summary>The object's component of that type, never adding one (GetComponent adds it on a placeholder).</summary>
+		public static T PeekComponent<T>(GameObject go) where T : Component
+		{
+			return go._Find(typeof(T)) as T;
+		}
 		#endregion
 
 		#region Objects
