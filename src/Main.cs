@@ -77,13 +77,10 @@ public class Main : MonoBehaviour
 					return;
 				}
 			}
-			else
-			{
-				// On a version change the stored version is not rewritten here, so every later
-				// launch still takes the loading-screen path.
-				PlayerPrefs.SetInt ("saveAppVersion", GameParam.APP_VERSION);
-				PlayerPrefs.Save ();
-			}
+			// On a first run or a version change the new version is stored, so later launches go
+			// straight to the database.
+			PlayerPrefs.SetInt ("saveAppVersion", GameParam.APP_VERSION);
+			PlayerPrefs.Save ();
 		}
 		catch (Exception e)
 		{

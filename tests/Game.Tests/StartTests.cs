@@ -28,4 +28,17 @@ public class StartTests
 			Assert.Contains("coin/text \"1500\"", run.Screen());
 		}
 	}
+
+	[Fact]
+	public void LeavingAndComingBackRebuildsTheCafeFromTheSave()
+	{
+		using (GameRun run = GameRun.PastTutorial())
+		{
+			GameScene before = GameScene.Instance;
+			run.Do("pause", "resume");
+			run.UntilCafe();
+			Assert.NotSame(before, GameScene.Instance);
+			Assert.Contains("coin/text \"1500\"", run.Screen());
+		}
+	}
 }
