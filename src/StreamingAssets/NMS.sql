@@ -9,12 +9,10 @@ INSERT INTO integersandbooleans (IB_id, val) VALUES
 	(0, 1), (1, 1), (2, 0), (3, 0), (4, 0), (5, 1500),
 	(6, 0), (7, 0), (8, -1), (9, 0), (10, -1);
 
--- StringID 0-11. DatabaseManager would insert 6-11, but its inserts write "" (double quotes),
--- which this SQLite reads as a column name and rejects; shipped here, those inserts are skipped.
+-- StringID 0-5; 6-11 are inserted by DatabaseManager.
 CREATE TABLE strings (S_id INTEGER PRIMARY KEY NOT NULL, val TEXT);
 INSERT INTO strings (S_id, val) VALUES
-	(0, ''), (1, ''), (2, ''), (3, ''), (4, ''), (5, ''),
-	(6, ''), (7, ''), (8, ''), (9, ''), (10, ''), (11, '');
+	(0, ''), (1, ''), (2, ''), (3, ''), (4, ''), (5, '');
 
 -- FloatingID 0-1; 2 is inserted by DatabaseManager.
 CREATE TABLE floating (F_id INTEGER PRIMARY KEY NOT NULL, val REAL);

@@ -30,6 +30,10 @@ namespace Mono.Data.Sqlite
 		{
 			try { m_inner.Open(); }
 			catch (MS.SqliteException e) { throw new SqliteException(e); }
+			// Mono's SQLite took "..." as a string where no column has that name; the served build
+			// turns that off, so it is turned back on for this connection (SQLITE_DBCONFIG_DQS_DML).
+			int dqs;
+			SQLitePCL.raw.sqlite3_db_config(m_inner.Handle, 1013, 1, out dqs);
 		}
 
 		public void Close()
