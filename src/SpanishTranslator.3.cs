@@ -7,12 +7,6 @@ using System.Collections.Generic;
 /// </summary>
 public partial class SpanishTranslator
 {
-	private const int CG_TEXT_COUNT = 49;
-
-	private const int CHAR_INFO_RECORD = 7;
-
-	private const int COSTUME_COUNT = 1271;
-
 	static SpanishTranslator()
 	{
 		// Each word's text is its own name.
@@ -23,20 +17,20 @@ public partial class SpanishTranslator
 			s_englishStrings[i] = ((WordType)i).ToString();
 		}
 
-		s_englishCoffeeItemStrings = _Numbered("Coffee ", GameConst.kItemTypeNum);
-		s_englishItemStrings = _Numbered("Item ", GameConst.kItemMaxNum);
-		CAFE_THEME_NAMES = _Numbered("Theme ", GameConst.kThemeMaxNum);
-		s_charInfoTexts = _CharacterRecords();
-		s_cgTexts = _Lines("CG ", CG_TEXT_COUNT);
-		s_cgSecondText = _Lines("Second CG ", DataManager.MAN_NUMBER);
-		s_cgThirdText = _Lines("Third CG ", DataManager.MAN_NUMBER);
-		s_cgBirthdayText = _Lines("Birthday CG ", DataManager.MAN_NUMBER);
-		s_costumeNameIndexConversion = new int[COSTUME_COUNT];
-		for (int i = 0; i < COSTUME_COUNT; ++i)
+		s_englishCoffeeItemStrings = Translator._Numbered("Coffee ", GameConst.kItemTypeNum);
+		s_englishItemStrings = Translator._Numbered("Item ", GameConst.kItemMaxNum);
+		CAFE_THEME_NAMES = Translator._Numbered("Theme ", GameConst.kThemeMaxNum);
+		s_charInfoTexts = Translator._CharacterRecords();
+		s_cgTexts = Translator._Lines("CG ", Translator.CG_TEXT_COUNT);
+		s_cgSecondText = Translator._Lines("Second CG ", DataManager.MAN_NUMBER);
+		s_cgThirdText = Translator._Lines("Third CG ", DataManager.MAN_NUMBER);
+		s_cgBirthdayText = Translator._Lines("Birthday CG ", DataManager.MAN_NUMBER);
+		s_costumeNameIndexConversion = new int[Translator.COSTUME_COUNT];
+		for (int i = 0; i < Translator.COSTUME_COUNT; ++i)
 		{
 			s_costumeNameIndexConversion[i] = i;
 		}
-		s_costumeNameTexts = _Numbered("Costume ", COSTUME_COUNT);
+		s_costumeNameTexts = Translator._Numbered("Costume ", Translator.COSTUME_COUNT);
 
 		// One caption per picture, named after its type.
 		s_cgTextDict = new Dictionary<PanningCGScene.BIGCGTYPE, string[]>();
@@ -46,63 +40,23 @@ public partial class SpanishTranslator
 			s_cgTextDict[type] = new string[] { type.ToString() };
 		}
 
-		m_smallText1 = _Numbered("Small Text 1 ", DataManager.MAN_NUMBER);
-		m_smallText2 = _Numbered("Small Text 2 ", DataManager.MAN_NUMBER);
-		m_smallText3 = _Numbered("Small Text 3 ", DataManager.MAN_NUMBER);
-		m_bigText1 = _Numbered("Big Text 1 ", DataManager.MAN_NUMBER);
-		m_bigText2 = _Numbered("Big Text 2 ", DataManager.MAN_NUMBER);
-		m_bigText3 = _Numbered("Big Text 3 ", DataManager.MAN_NUMBER);
-		m_tanabataText1 = _Numbered("Tanabata Text 1 ", DataManager.MAN_NUMBER);
-		m_tanabataText2 = _Numbered("Tanabata Text 2 ", DataManager.MAN_NUMBER);
-		m_tanabataText3 = _Numbered("Tanabata Text 3 ", DataManager.MAN_NUMBER);
-		m_senpaiWishText = _Numbered("Wish Text ", DataManager.MAN_NUMBER);
-		m_christmasText1 = _Numbered("Christmas Text 1 ", DataManager.MAN_NUMBER);
-		m_christmasText2 = _Numbered("Christmas Text 2 ", DataManager.MAN_NUMBER);
-		m_christmasText3 = _Numbered("Christmas Text 3 ", DataManager.MAN_NUMBER);
-		m_confessionText = _Numbered("Confession Text _ ", DataManager.MAN_NUMBER);
-		m_valentines_text = _Numbered("Valentines Text ", DataManager.MAN_NUMBER);
-		m_whitedayText = _Numbered("White Day Text ", DataManager.MAN_NUMBER);
+		m_smallText1 = Translator._Numbered("Small Text 1 ", DataManager.MAN_NUMBER);
+		m_smallText2 = Translator._Numbered("Small Text 2 ", DataManager.MAN_NUMBER);
+		m_smallText3 = Translator._Numbered("Small Text 3 ", DataManager.MAN_NUMBER);
+		m_bigText1 = Translator._Numbered("Big Text 1 ", DataManager.MAN_NUMBER);
+		m_bigText2 = Translator._Numbered("Big Text 2 ", DataManager.MAN_NUMBER);
+		m_bigText3 = Translator._Numbered("Big Text 3 ", DataManager.MAN_NUMBER);
+		m_tanabataText1 = Translator._Numbered("Tanabata Text 1 ", DataManager.MAN_NUMBER);
+		m_tanabataText2 = Translator._Numbered("Tanabata Text 2 ", DataManager.MAN_NUMBER);
+		m_tanabataText3 = Translator._Numbered("Tanabata Text 3 ", DataManager.MAN_NUMBER);
+		m_senpaiWishText = Translator._Numbered("Wish Text ", DataManager.MAN_NUMBER);
+		m_christmasText1 = Translator._Numbered("Christmas Text 1 ", DataManager.MAN_NUMBER);
+		m_christmasText2 = Translator._Numbered("Christmas Text 2 ", DataManager.MAN_NUMBER);
+		m_christmasText3 = Translator._Numbered("Christmas Text 3 ", DataManager.MAN_NUMBER);
+		m_confessionText = Translator._Numbered("Confession Text _ ", DataManager.MAN_NUMBER);
+		m_valentines_text = Translator._Numbered("Valentines Text ", DataManager.MAN_NUMBER);
+		m_whitedayText = Translator._Numbered("White Day Text ", DataManager.MAN_NUMBER);
 		NOTIF_TITLES = new string[] { "Coffee ready" };
 		NOTIF_TEXTS = new string[] { "Coffee is ready to add" };
-	}
-
-	private static string[] _Numbered(string prefix, int count)
-	{
-		string[] texts = new string[count];
-		for (int i = 0; i < count; ++i)
-		{
-			texts[i] = prefix + i;
-		}
-		return texts;
-	}
-
-	private static string[][] _Lines(string prefix, int count)
-	{
-		string[][] texts = new string[count][];
-		for (int i = 0; i < count; ++i)
-		{
-			texts[i] = new string[] { prefix + i };
-		}
-		return texts;
-	}
-
-	/// <summary>
-	/// Seven entries per character: title, description, four names, note.
-	/// </summary>
-	private static string[] _CharacterRecords()
-	{
-		string[] texts = new string[DataManager.MAN_NUMBER * CHAR_INFO_RECORD];
-		for (int c = 0; c < DataManager.MAN_NUMBER; ++c)
-		{
-			int record = c * CHAR_INFO_RECORD;
-			texts[record] = "Title " + c;
-			texts[record + 1] = "Description " + c;
-			texts[record + 2] = "Character " + c;
-			texts[record + 3] = "Character " + c + " Name 1";
-			texts[record + 4] = "Character " + c + " Name 2";
-			texts[record + 5] = "Character " + c + " Name 3";
-			texts[record + 6] = "Note " + c;
-		}
-		return texts;
 	}
 }

@@ -19,7 +19,7 @@ public partial class Translator
 	/// <summary>
 	/// CGScene.m_textIndexArray has 49 positions, one s_cgTexts entry each.
 	/// </summary>
-	private const int CG_TEXT_COUNT = 49;
+	internal const int CG_TEXT_COUNT = 49;
 
 	/// <summary>
 	/// Each character's record in s_charInfoTexts: title, description, four names, note.
@@ -30,7 +30,7 @@ public partial class Translator
 	/// Costumes in GameDatabase.CostumeMasterList; s_costumeNameIndexConversion maps each onto its
 	/// own name.
 	/// </summary>
-	private const int COSTUME_COUNT = 1271;
+	internal const int COSTUME_COUNT = 1271;
 
 	static Translator()
 	{
@@ -46,18 +46,7 @@ public partial class Translator
 		s_englishItemStrings = _Numbered("Item ", GameConst.kItemMaxNum);
 		CAFE_THEME_NAMES = _Numbered("Theme ", GameConst.kThemeMaxNum);
 
-		s_charInfoTexts = new string[DataManager.MAN_NUMBER * CHAR_INFO_RECORD];
-		for (int c = 0; c < DataManager.MAN_NUMBER; ++c)
-		{
-			int record = c * CHAR_INFO_RECORD;
-			s_charInfoTexts[record] = "Title " + c;
-			s_charInfoTexts[record + 1] = "Description " + c;
-			s_charInfoTexts[record + 2] = "Character " + c;
-			s_charInfoTexts[record + 3] = "Character " + c + " Name 1";
-			s_charInfoTexts[record + 4] = "Character " + c + " Name 2";
-			s_charInfoTexts[record + 5] = "Character " + c + " Name 3";
-			s_charInfoTexts[record + 6] = "Note " + c;
-		}
+		s_charInfoTexts = _CharacterRecords();
 
 		s_cgTexts = _Lines("CG ", CG_TEXT_COUNT);
 		s_cgSecondText = _Lines("Second CG ", DataManager.MAN_NUMBER);
@@ -104,7 +93,7 @@ public partial class Translator
 	/// <summary>
 	/// Returns count entries: prefix followed by the index.
 	/// </summary>
-	private static string[] _Numbered(string prefix, int count)
+	internal static string[] _Numbered(string prefix, int count)
 	{
 		string[] texts = new string[count];
 		for (int i = 0; i < count; ++i)
@@ -117,12 +106,32 @@ public partial class Translator
 	/// <summary>
 	/// Returns count one-line dialogues: prefix followed by the index.
 	/// </summary>
-	private static string[][] _Lines(string prefix, int count)
+	internal static string[][] _Lines(string prefix, int count)
 	{
 		string[][] texts = new string[count][];
 		for (int i = 0; i < count; ++i)
 		{
 			texts[i] = new string[] { prefix + i };
+		}
+		return texts;
+	}
+
+	/// <summary>
+	/// Returns CHAR_INFO_RECORD entries per character: title, description, four names, note.
+	/// </summary>
+	internal static string[] _CharacterRecords()
+	{
+		string[] texts = new string[DataManager.MAN_NUMBER * CHAR_INFO_RECORD];
+		for (int c = 0; c < DataManager.MAN_NUMBER; ++c)
+		{
+			int record = c * CHAR_INFO_RECORD;
+			texts[record] = "Title " + c;
+			texts[record + 1] = "Description " + c;
+			texts[record + 2] = "Character " + c;
+			texts[record + 3] = "Character " + c + " Name 1";
+			texts[record + 4] = "Character " + c + " Name 2";
+			texts[record + 5] = "Character " + c + " Name 3";
+			texts[record + 6] = "Note " + c;
 		}
 		return texts;
 	}
