@@ -700,11 +700,10 @@ public class ShopScene : Scene
             else
             {
                 m_currTab = TabTypes.ITEMS;
-                // The caller's index excludes the exchange tiles and the leading slot offset, so
-                // both are added back. Example: param 10 with buffer 2 gives 13, which falls on
-                // page 13 / 9 = 1.
-                m_currentSelectedIndex = (int)param[0] + m_buffer + 1;
-                m_currentPageIndex = m_currentSelectedIndex / MAX_ITEMS_PER_PAGE;
+                // The caller's index excludes the leading slot offset, so it is added back. Tiles
+                // are numbered page * 9 + tile - 1: param 10 with buffer 2 gives 12, on page 13 / 9 = 1.
+                m_currentSelectedIndex = (int)param[0] + m_buffer;
+                m_currentPageIndex = (m_currentSelectedIndex + 1) / MAX_ITEMS_PER_PAGE;
             }
         }
 
@@ -1453,7 +1452,7 @@ public class ShopScene : Scene
         {
             m_themeObjs = new ThemeScene.ThemeUIObj[4];
 
-            for (int ii = 0; ii < MAX_ITEMS_PER_PAGE; ii++)
+            for (int ii = 0; ii < m_themeObjs.Length; ii++)
             {
                 Transform root = m_themeObjRoot.FindChild(ii.ToString());
 

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -21,8 +22,27 @@ public sealed class GameRun : IDisposable
 		m_ownsDir = saveDir == null;
 		SaveDir = saveDir ?? Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
 		Console.SetOut(m_log);
+		_ResetStatics();
 		EngineHost.Reset(SaveDir);
 		Program.CreateScene();
+	}
+
+	/// <summary>
+	/// Each start of the program is a new process: the game's static fields go back to their
+	/// defaults and their initialisers run again (the runtime runs a type initialiser once, so its
+	/// body is called directly).
+	/// </summary>
+	private static unsafe void _ResetStatics()
+	{
+		foreach (Type type in typeof(Main).Assembly.GetTypes())
+		{
+			if (type.ContainsGenericParameters) continue;
+			foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+			{
+				if (!field.IsLiteral && !field.IsInitOnly) field.SetValue(null, field.FieldType.IsValueType ? Activator.CreateInstance(field.FieldType) : null);
+			}
+			if (type.TypeInitializer != null) ((delegate*<void>)type.TypeInitializer.MethodHandle.GetFunctionPointer())();
+		}
 	}
 
 	/// <summary>Everything the game and the stand-ins logged so far.</summary>
