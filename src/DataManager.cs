@@ -28,7 +28,9 @@ public class DataManager : Manager
 
     private const string REDEEM_CODE_PASSWORD = "REDEEM_CODE_SECRET_PLACEHOLDER";
 
-    private const string DEVICE_PATH = "/sdcard/save data backup/Notice Me Senpai";
+    // Device storage ("/sdcard" on the phone) lies in the sdcard/ folder of the save folder here.
+    public static string SdcardPath { get { return Application.persistentDataPath + "/sdcard"; } }
+    private static string DEVICE_PATH { get { return SdcardPath + "/save data backup/Notice Me Senpai"; } }
 
     public struct Data: ILoadTool, ISaveTool
     {
@@ -1976,10 +1978,11 @@ public class DataManager : Manager
         if (_IsValidManIndex(manIndex) == false)
             return;
 
-        if (_IsValidSlotIndex(slotIndex1) || _IsValidSlotIndex(slotIndex1 - DataManager.MAX_PHOTOS_PER_MAN))
+        // -1 clears a slot (an unmarked or deleted favourite).
+        if (slotIndex1 == -1 || _IsValidSlotIndex(slotIndex1) || _IsValidSlotIndex(slotIndex1 - DataManager.MAX_PHOTOS_PER_MAN))
             s_arrayData.favPhotoIndex[(manIndex * 2) + 0] = slotIndex1;
 
-        if (_IsValidSlotIndex(slotIndex2) || _IsValidSlotIndex(slotIndex2 - DataManager.MAX_PHOTOS_PER_MAN))
+        if (slotIndex2 == -1 || _IsValidSlotIndex(slotIndex2) || _IsValidSlotIndex(slotIndex2 - DataManager.MAX_PHOTOS_PER_MAN))
             s_arrayData.favPhotoIndex[(manIndex * 2) + 1] = slotIndex2;
 
         //check for similar indices, if two are equal

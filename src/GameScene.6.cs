@@ -788,8 +788,8 @@ public partial class GameScene : Scene
     }
 
     /// <summary>
-    /// Opens the Valentines HUD with the current character objects so flags can be given to the
-    /// seated characters.
+    /// Opens the HUD of the event that is on (Valentines first; flag giving for the sports festival)
+    /// with the current character objects so flags can be given to the seated characters.
     /// </summary>
     public void _OnCafeFlagButtonPress()
     {
@@ -805,7 +805,11 @@ public partial class GameScene : Scene
             UtilityLib.SafeSetActive(m_flagGivingObj, false);
             m_menuButton.transform.gameObject.SetActive(false);
             m_salesButton.transform.parent.gameObject.SetActive(false);
-            SceneManager.Instance.SetCurrentSceneChild<ValentinesHUD>(m_senpaiObjects);
+            if (GameParam.IsValentinesAvailable) SceneManager.Instance.SetCurrentSceneChild<ValentinesHUD>(m_senpaiObjects);
+            else if (GameParam.IsWhiteDayAvailable) SceneManager.Instance.SetCurrentSceneChild<WhiteDayHUD>(m_senpaiObjects);
+            else if (GameParam.IsHalloweenAvailable) SceneManager.Instance.SetCurrentSceneChild<HalloweenHUD>(m_senpaiObjects);
+            else if (GameParam.DaysLeftWinterChristmas > 0) SceneManager.Instance.SetCurrentSceneChild<WinterChristmasHUD>(m_senpaiObjects);
+            else SceneManager.Instance.SetCurrentSceneChild<FlagGivingHUD>(m_senpaiObjects);
         }
     }
 

@@ -348,7 +348,7 @@ public partial class GameScene : Scene
                 newPos.x = 69;
             }
             m_flagGivingObj.transform.localPosition = newPos;
-            m_flagGivingObj.SetActive(hasValentines && GameParam.IsValentinesAvailable);
+            m_flagGivingObj.SetActive(hasValentines && (GameParam.IsValentinesAvailable || GameParam.IsWhiteDayAvailable || GameParam.IsHalloweenAvailable || GameParam.DaysLeftWinterChristmas > 0 || GameParam.DaysLeftSportsFest > 0));
 
             if(m_flagGivingObj.activeInHierarchy && hasSpecialSenpai)
             {
@@ -425,6 +425,14 @@ public partial class GameScene : Scene
             _OnChangeScreen<WhiteDayTracker>();
             return;
         }
+
+        // The other events' menus and trackers open from here too, by the switch that is on. The
+        // special guide lets only MiniGameMenu through, from this button.
+        if (GameParam.IsHalloweenAvailable) { _OnChangeScreen<HalloweenTracker>(); }
+        else if (GameParam.DaysTilHalloween > 0) { _OnChangeScreen<PreHalloweenMenu>(); }
+        else if (GameParam.DaysLeftChristmas > 0) { _OnChangeScreen<PreChristmasMenu>(); }
+        else if (GameParam.DaysLeftWinterChristmas > 0) { _OnChangeScreen<WinterChristmasTracker>(); }
+        else if (GameParam.IsMiniGameAvailable) { _OnChangeScreen<MiniGameMenu>(); }
 
         if(SoundManager.Instance != null) {
             SoundManager.Instance.PlaySFX(SoundManager.SfxID.Confirm);

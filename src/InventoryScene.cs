@@ -231,7 +231,7 @@ public class InventoryScene : Scene
             // Theme pages hold 4 tiles, matching the "* 4" paging in _OnEquipThemeButtonPress and
             // _OnThemeTabButtonPress.
             m_themeObjs = new ThemeScene.ThemeUIObj[4];
-            for (int i = 0; i < MAX_ITEMS_PER_PAGE; ++i)
+            for (int i = 0; i < m_themeObjs.Length; ++i)
             {
                 Transform objTrans = m_themeObjRoot.FindChild(i.ToString());
                 if (objTrans != null)

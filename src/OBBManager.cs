@@ -52,6 +52,7 @@ public class OBBManager : Scene
 
         if (m_downloadObjectRoot != null)
         {
+            m_rootObj = m_downloadObjectRoot.gameObject;
             // The child path must match the prefab hierarchy exactly; if it is not found, the
             // button is silently left unwired.
             Transform t = m_downloadObjectRoot.transform.FindChild("MIDDLE_CENTER/ok button");

@@ -431,7 +431,7 @@ public class PictureSaveScene : Scene
 	//============================================================
 	private class PicturePopupScene : Scene
 	{
-		private const string DEVICE_PATH = "/sdcard/screen shot/Notice Me Senpai";
+		private static string DEVICE_PATH { get { return DataManager.SdcardPath + "/screen shot/Notice Me Senpai"; } }
 
 		private int m_charIndex = -1;
 		private bool m_isSmall = true;

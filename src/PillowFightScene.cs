@@ -1286,7 +1286,7 @@ public class PillowFightScene : Scene {
                                                     // game time. At m_timer 20 it jumps to 23, which
                                                     // shortens the round and moves difficulty forward.
                                                     m_timer += 3f;
-                                                    m_mainGameTimer.Percentage = m_timer/4f;
+                                                    m_mainGameTimer.Percentage = m_timer/DEFAULT_TIME;
 
                                                     AnimationBehavior glowLeft = AnimationLib.LerpAlphaColorChange(m_glowLeft, 0f, 0.5f, 0.25f, false);
                                                     glowLeft.onEnd = () =>

@@ -1858,16 +1858,16 @@ public class SenpaiScene : Scene
 				Transform senpaiClass = editableTrans.FindChild("classTMP");
 		
 				if(senpaiClass != null)
-					m_nameTextTMP = senpaiClass.GetComponent<TMPro.TextMeshPro>();
+					m_classTextTMP = senpaiClass.GetComponent<TMPro.TextMeshPro>();
 				
-				m_TMPList.Add(m_nameTextTMP);
+				m_TMPList.Add(m_classTextTMP);
 				
 				Transform name = editableTrans.FindChild("nameTMP");
 				
 				if(name != null)
-					m_classTextTMP = name.GetComponent<TMPro.TextMeshPro>();
+					m_nameTextTMP = name.GetComponent<TMPro.TextMeshPro>();
 				
-				m_TMPList.Add(m_classTextTMP);
+				m_TMPList.Add(m_nameTextTMP);
 				
 				Transform height = editableTrans.FindChild("heightTMP");
 				

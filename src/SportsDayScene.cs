@@ -46,7 +46,7 @@ public class SportsDayScene : Scene
     /// </summary>
     private class PicturePopupScene : Scene
     {
-        private const string DEVICE_PATH = "/sdcard/screen shot/Notice Me Senpai";
+        private static string DEVICE_PATH { get { return DataManager.SdcardPath + "/screen shot/Notice Me Senpai"; } }
 
         private GameObject m_rootObj;
         private Texture2D m_photoTexture;

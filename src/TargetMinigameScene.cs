@@ -539,9 +539,9 @@ public class TargetMinigameScene : Scene
                         DatabaseManager.Instance.SetIntegerValue(DatabaseManager.IntBoolID.TICKET_COUNT, ticketCount + m_hits);
                         m_ticketTotal.text = DatabaseManager.Instance.GetIntegerValue(DatabaseManager.IntBoolID.TICKET_COUNT).ToString();
 
-                        // MINI_PRIZE_INDEX is stored counting from 1. The index must fall inside
-                        // PrizeScene.m_prizeRequirement or this read throws.
-                        int index = DatabaseManager.Instance.GetIntegerValue(DatabaseManager.IntBoolID.MINI_PRIZE_INDEX) - 1;
+                        // MINI_PRIZE_INDEX is the next prize to exchange (PrizeScene saves one past
+                        // the poster taken), as in the frappe game.
+                        int index = DatabaseManager.Instance.GetIntegerValue(DatabaseManager.IntBoolID.MINI_PRIZE_INDEX);
 
                         // Once the saved total reaches the next prize's cost, the prize button is
                         // offered instead of reset and back.

@@ -272,9 +272,8 @@ public class ValentinesHUD : Scene {
     /////////////////////////////////
     private void _OnSenpaiPress(int index, int charIndex) {
         if (SceneManager.Instance == null || GameManager.Instance == null || CharacterManager.Instance == null) return;
-        // The press only goes ahead when the Christmas cookie visit check passes for this
-        // character.
-        if (!WinterChristmasData.isXmasCookieNewVisit(charIndex)) return;
+        // The press only goes ahead when the Valentine visit check that shows the button passes.
+        if (!ValentinesData.isValentinesNewVisit(charIndex)) return;
 
         if (SoundManager.Instance != null) SoundManager.Instance.PlaySFX(SoundManager.SfxID.Confirm);
         // Disables the pressed button and hides back so a second tap cannot start another

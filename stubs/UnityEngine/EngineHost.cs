@@ -17,6 +17,7 @@ namespace UnityEngine
 		private static List<Coroutine> s_coroutines = new List<Coroutine>();
 		private static List<Animator> s_animators = new List<Animator>();
 		private static List<GameObject> s_detachLater = new List<GameObject>();
+		private static List<Object> s_destroyAtFrameEnd = new List<Object>();
 		private static List<KeyValuePair<Object, double>> s_destroyLater = new List<KeyValuePair<Object, double>>();
 		private static Queue<Touch> s_touchQueue = new Queue<Touch>();
 		private static HashSet<KeyCode> s_pendingKeys = new HashSet<KeyCode>();
@@ -45,6 +46,7 @@ namespace UnityEngine
 			s_coroutines = new List<Coroutine>();
 			s_animators = new List<Animator>();
 			s_detachLater = new List<GameObject>();
+			s_destroyAtFrameEnd = new List<Object>();
 			s_destroyLater = new List<KeyValuePair<Object, double>>();
 			s_touchQueue = new Queue<Touch>();
 			s_pendingKeys = new HashSet<KeyCode>();
@@ -135,6 +137,11 @@ namespace UnityEngine
 			s_detachLater.Clear();
 			s_behaviours.RemoveAll(b => b.m_destroyed);
 			s_inFrame = false;
+			foreach (Object obj in s_destroyAtFrameEnd.ToArray())
+			{
+				Object.Destroy(obj);
+			}
+			s_destroyAtFrameEnd.Clear();
 		}
 
 		/// <summary>The touch that Input reports during the next Frame only; each call is one frame.</summary>
@@ -295,6 +302,13 @@ namespace UnityEngine
 
 		internal static void _DestroyNow(Object obj)
 		{
+			// As in Unity, Destroy during a frame takes effect after the frame: until then the object
+			// still compares non-null.
+			if (s_inFrame)
+			{
+				s_destroyAtFrameEnd.Add(obj);
+				return;
+			}
 			GameObject go = obj as GameObject;
 			if (go != null)
 			{

@@ -21,6 +21,42 @@ public class CafeTests
 		run.Do("tap photo root/" + tile, "frames 10", "tap photo root/" + tile, "frames 30");
 	}
 
+	/// <summary>A second start on a save that the given SQL (values as $a, $b, ...) changed after the first start.</summary>
+	private static GameRun Prepared(string sql, params object[] values)
+	{
+		string dir;
+		using (GameRun first = GameRun.PastTutorial())
+		{
+			dir = first.Keep();
+		}
+		using (var db = new Microsoft.Data.Sqlite.SqliteConnection("Data Source=" + System.IO.Path.Combine(dir, "NMS.db")))
+		{
+			db.Open();
+			var cmd = db.CreateCommand();
+			cmd.CommandText = sql;
+			for (int i = 0; i < values.Length; i++)
+			{
+				cmd.Parameters.AddWithValue("$" + (char)('a' + i), values[i]);
+			}
+			cmd.ExecuteNonQuery();
+		}
+		Microsoft.Data.Sqlite.SqliteConnection.ClearAllPools();
+		GameRun run = new GameRun(dir);
+		run.UntilCafe();
+		return run;
+	}
+
+	/// <summary>
+	/// A café left some minutes ago: items 18-22 (the favourites of characters 18-22) stand in areas
+	/// 0-4, the first stand holds the given coffee volume, notifications are on.
+	/// </summary>
+	private static GameRun AwayFor(int minutes, int volume)
+	{
+		return Prepared("UPDATE areas SET I_id=A_id+18 WHERE A_id<5; UPDATE floating SET val=$a WHERE F_id=0; "
+			+ "UPDATE integersandbooleans SET val=1 WHERE IB_id=20; UPDATE strings SET val=$b WHERE S_id=6",
+			volume, System.DateTime.Now.AddMinutes(-minutes).ToString(System.Globalization.CultureInfo.InvariantCulture));
+	}
+
 	[Fact]
 	public void ShopBuysAnItemAndUseNowPlacesItInAnArea()
 	{
@@ -125,6 +161,236 @@ public class CafeTests
 			Assert.Equal(1, GameManager.Instance.GetCafe.CoffeeSet[0].CoffeeIndex);
 			Assert.Equal(1, GameManager.Instance.GetCafe.CoffeeList[1].Count);
 			Assert.Equal(1, DataManager.Instance.GetEquippedCoffeeIndex()[0].CoffeeIndex);
+		}
+	}
+
+	[Fact]
+	public void TimeAwaySeatsTheVisitorsDrainsTheCoffeeAndSchedulesTheCoffeeOutNotice()
+	{
+		using (GameRun run = AwayFor(40, 500))
+		{
+			Cafe cafe = GameManager.Instance.GetCafe;
+			for (int area = 0; area < 5; area++)
+			{
+				Assert.Equal(18 + area, cafe.CurrentAreaArray[area].CharacterIndexInArea);
+			}
+			// Eight five-minute loops at 50 each leave 100, and the notice comes when that runs dry.
+			Assert.Equal(100f, DataManager.Instance.GetCoffeeVolume(0));
+			Assert.Contains("Notifications.sendNotification(", run.Log);
+			Assert.Contains(", 600, ", run.Log);
+		}
+	}
+
+	[Fact]
+	public void AfterHoursAwayTheVisitorsHaveLeftAndPaidIntoTheSalesLog()
+	{
+		using (GameRun run = AwayFor(180, 500))
+		{
+			Cafe cafe = GameManager.Instance.GetCafe;
+			Assert.Equal(0f, DataManager.Instance.GetCoffeeVolume(0));
+			// A dry stand schedules no notice.
+			Assert.DoesNotContain("sendNotification", run.Log);
+			for (int chara = 18; chara < 23; chara++)
+			{
+				Assert.Equal(Character.State.Left, CharacterManager.Instance.CharacterList[chara].CurrentState);
+				Assert.Equal(1, DataManager.Instance.GetVisitCount(chara));
+				Assert.Single(cafe.SalesListArea, area => area.CharacterIndexInArea == chara && area.CoinsInArea + area.GemsInArea > 0);
+			}
+		}
+	}
+
+	/// <summary>Taps a seat the given number of times, far enough apart for the tap timer (0.15 s).</summary>
+	private static void TapSeat(GameRun run, string seat, int times)
+	{
+		for (int i = 0; i < times; i++)
+		{
+			run.Do("tap " + seat + "/collider pos", "frames 6");
+		}
+	}
+
+	[Fact]
+	public void EveryTenthTapOnASeatedCharacterPaysTenCoins()
+	{
+		using (GameRun run = AwayFor(40, 500))
+		{
+			TapSeat(run, "small1", 9);
+			Assert.Equal(1500, Coins());
+			TapSeat(run, "small1", 1);
+			Assert.Equal(1510, Coins());
+			Assert.Equal(10, DatabaseManager.Instance.GetCharCoin(18));
+			// A tap on another character starts the count again.
+			TapSeat(run, "small1", 9);
+			TapSeat(run, "small2", 1);
+			TapSeat(run, "small1", 1);
+			Assert.Equal(1510, Coins());
+		}
+	}
+
+	[Fact]
+	public void ACharacterPaysTenCoinPayoutsThenOneGemThenNothing()
+	{
+		using (GameRun run = AwayFor(40, 500))
+		{
+			DatabaseManager.Instance.SetCharCoin(18, 90);
+			TapSeat(run, "small1", 10);
+			Assert.Equal(1510, Coins());
+			TapSeat(run, "small1", 10);
+			Assert.Equal(1, Gems());
+			TapSeat(run, "small1", 10);
+			Assert.Equal(1510, Coins());
+			Assert.Equal(1, Gems());
+			Assert.Equal(110, DatabaseManager.Instance.GetCharCoin(18));
+		}
+	}
+
+	[Fact]
+	public void HoldingASeatedCharacterForTwoSecondsOpensTheirProfile()
+	{
+		using (GameRun run = AwayFor(40, 500))
+		{
+			Vector2 at = Program.ScreenPoint("small1/collider pos");
+			EngineHost.QueueTouch(at, TouchPhase.Began);
+			for (int i = 0; i < 45; i++) EngineHost.QueueTouch(at, TouchPhase.Stationary);
+			run.Frames(46);
+			Assert.Same(GameScene.Instance, SceneManager.Instance.CurrentScene);
+			for (int i = 0; i < 30; i++) EngineHost.QueueTouch(at, TouchPhase.Stationary);
+			run.Do("frames 30", "frames 60");
+			Assert.IsType<SenpaiScene>(SceneManager.Instance.CurrentScene);
+			Assert.Contains("nameTMP \"Character 18\"", run.Screen());
+			Assert.Equal(1500, Coins());
+		}
+	}
+
+	[Fact]
+	public void SalesListTheVisitorsPaymentsAndCollectPaysThemOnce()
+	{
+		using (GameRun run = AwayFor(180, 500))
+		{
+			int coins = (SecureInt)DataManager.Instance.Get(DataManager.DataID.SalesCoins);
+			int gems = Mathf.Max(0, (SecureInt)DataManager.Instance.Get(DataManager.DataID.SalesGems));
+			run.Do("tap sales button", "frames 60");
+			Assert.IsType<SalesScene>(SceneManager.Instance.CurrentScene);
+			string screen = run.Screen();
+			for (int chara = 18; chara < 23; chara++)
+			{
+				Assert.Contains("nameTMP \"Character " + chara + "\"", screen);
+			}
+			run.Do("tap collectButton", "frames 60");
+			Assert.Same(GameScene.Instance, SceneManager.Instance.CurrentScene);
+			Assert.Equal(1500 + coins, Coins());
+			Assert.Equal(gems, Gems());
+			// The log is emptied: with nothing to collect the café hides its sales button.
+			Assert.Empty(GameManager.Instance.GetCafe.SalesListArea);
+			Assert.DoesNotContain("sales button", run.Screen());
+		}
+	}
+
+	[Fact]
+	public void DoublingTheSalesPlaysAVideoAndPaysTwice()
+	{
+		using (GameRun run = AwayFor(180, 500))
+		{
+			int coins = (SecureInt)DataManager.Instance.Get(DataManager.DataID.SalesCoins);
+			int gems = Mathf.Max(0, (SecureInt)DataManager.Instance.Get(DataManager.DataID.SalesGems));
+			run.Do("tap sales button", "frames 60", "tap doubleButton", "frames 60");
+			Assert.Contains("rewarded video shown", run.Log);
+			Assert.Contains("comboCurrency/coinText \"" + (2 * coins) + "\"", run.Screen());
+			run.Do("tap success/confirm", "frames 60");
+			Assert.Equal(1500 + 2 * coins, Coins());
+			Assert.Equal(2 * gems, Gems());
+			// The doubled amount taken off the stored sales stops at zero.
+			Assert.Equal(0, (int)(SecureInt)DataManager.Instance.Get(DataManager.DataID.SalesCoins));
+		}
+	}
+
+	[Fact]
+	public void EachMenuButtonOpensItsScreenAndBackReturnsToTheCafe()
+	{
+		using (GameRun run = GameRun.PastTutorial())
+		{
+			string[] buttons = { "photo button", "shop button", "inventory button", "theme button", "progress button", "save button", "redeem button", "faq button", "options button", "news button" };
+			System.Type[] screens = { typeof(PictureSaveScene), typeof(ShopScene), typeof(InventoryScene), typeof(ThemeScene), typeof(CollectionScene), typeof(SaveDataScene), typeof(FriendInviteScene), typeof(OptionsScene.FAQScene), typeof(OptionsScene), typeof(AnnouncementsScene) };
+			for (int i = 0; i < buttons.Length; i++)
+			{
+				run.Do("tap menu button", "frames 30", "tap " + buttons[i], "frames 60");
+				Assert.IsType(screens[i], SceneManager.Instance.CurrentScene);
+				run.Do("back", "frames 60");
+				Assert.Same(GameScene.Instance, SceneManager.Instance.CurrentScene);
+			}
+			Assert.DoesNotContain("[Exception]", run.Log);
+		}
+	}
+
+	[Fact]
+	public void BackOnTheCafeAsksBeforeQuitting()
+	{
+		using (GameRun run = GameRun.PastTutorial())
+		{
+			run.Do("back", "frames 30");
+			Assert.IsType<GenericScene>(SceneManager.Instance.CurrentScene);
+			Assert.Contains("popup/title \"EXTRA85\"", run.Screen());
+			run.Do("tap cancel button", "frames 30");
+			Assert.Same(GameScene.Instance, SceneManager.Instance.CurrentScene);
+			Assert.DoesNotContain("Application.Quit", run.Log);
+			run.Do("back", "frames 30", "tap ok button", "frames 30");
+			Assert.Contains("Application.Quit", run.Log);
+		}
+	}
+
+	/// <summary>Items 18-22 owned with 18 placed in area 0, three of coffee 1, theme 1 owned.</summary>
+	private static GameRun WithInventory()
+	{
+		GameRun run = Prepared("UPDATE areas SET I_id=18 WHERE A_id=0; UPDATE items SET countVal=1 WHERE I_id BETWEEN 18 AND 22; "
+			+ "UPDATE coffee SET countVal=3 WHERE Co_id=1; UPDATE themes SET countVal=1 WHERE T_id=1");
+		run.Do("tap menu button", "frames 30", "tap inventory button", "frames 60");
+		Assert.IsType<InventoryScene>(SceneManager.Instance.CurrentScene);
+		return run;
+	}
+
+	[Fact]
+	public void InventoryFiltersEquipsAndUnequipsItemsAfterConfirming()
+	{
+		using (GameRun run = WithInventory())
+		{
+			Cafe cafe = GameManager.Instance.GetCafe;
+			run.Do("tap decor tab", "frames 30", "tap gem filter", "frames 30");
+			// No gem item is owned: the first tile is the one leading to the shop.
+			Assert.Contains("photo root/0/more/text", run.Screen());
+			run.Do("tap coin filter", "frames 30");
+			Assert.Contains("photo root/0/owned/text \"EQUIP6\"", run.Screen());
+			Assert.Contains("photo root/4/name \"Item 22\"", run.Screen());
+			// The placed item asks first; cancel keeps it, unequip takes it out of its area.
+			OpenTile(run, 0);
+			Assert.Contains("popup/label \"UNEQUIP Item 18?\"", run.Screen());
+			run.Do("tap Popup/cancel button", "frames 30");
+			Assert.Same(cafe.ItemList[18], cafe.CurrentAreaArray[0].ItemInArea);
+			run.Do("tap photo root/0", "frames 30", "tap unequip button", "frames 30");
+			Assert.Null(cafe.CurrentAreaArray[0].ItemInArea);
+			// Another item goes through equip mode into the area tapped, then back to the inventory.
+			OpenTile(run, 1);
+			run.Do("frames 30", "tap small2/collider pos", "frames 60");
+			Assert.Same(cafe.ItemList[19], cafe.CurrentAreaArray[1].ItemInArea);
+			Assert.IsType<InventoryScene>(SceneManager.Instance.CurrentScene);
+		}
+	}
+
+	[Fact]
+	public void InventoryEquipsACoffeeIntoAStandAndATheme()
+	{
+		using (GameRun run = WithInventory())
+		{
+			Cafe cafe = GameManager.Instance.GetCafe;
+			run.Do("tap coffee tab", "frames 30");
+			Assert.Contains("photo root/3/count \"x3\"", run.Screen());
+			OpenTile(run, 3);
+			run.Do("frames 30", "tap coffee1", "frames 60");
+			Assert.Equal(1, cafe.CoffeeSet[0].CoffeeIndex);
+			Assert.Equal(2, cafe.CoffeeList[1].Count);
+			run.Do("tap theme tab", "frames 30");
+			OpenTile(run, 1);
+			run.Do("frames 60");
+			Assert.Equal(1, cafe.CafeTheme);
+			Assert.Contains("theme root/1/owned/text \"EQUIP6\"", run.Screen());
 		}
 	}
 }

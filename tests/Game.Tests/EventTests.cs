@@ -1,0 +1,264 @@
+using System.IO;
+using System.Reflection;
+using UnityEngine;
+using Xunit;
+
+/// <summary>The minigames and the seasonal events, reached from the running café.</summary>
+public class EventTests
+{
+	/// <summary>Every event switch off; a test adds the one it needs after it.</summary>
+	private const string ALL_OFF = "IsValentinesAvailable=false\nIsWhiteDayAvailable=false\nIsTanabataEvent=false\nIsPajamaPartyAvailable=false\nIsHalloweenAvailable=false\nIsMiniGameAvailable=false\n"
+		+ "DaysLeftChristmas=0\nDaysLeftWinterChristmas=0\nDaysLeftSportsFest=0\nDaysTilHalloween=0\n";
+	private const string MINIGAME_ONLY = ALL_OFF + "IsMiniGameAvailable=true\n";
+
+	/// <summary>A second start, past the tutorial, on a save folder holding these event settings.</summary>
+	private static GameRun _Cafe(string settings)
+	{
+		string dir;
+		using (GameRun first = new GameRun())
+		{
+			first.Frames(300);
+			DataManager.Instance.Save(DataManager.DataID.HasDoneTutorial, true);
+			dir = first.Keep();
+		}
+		File.WriteAllText(Path.Combine(dir, GameParam.SETTINGS_FILE_NAME), settings);
+		GameRun run = new GameRun(dir);
+		run.UntilCafe();
+		return run;
+	}
+
+	private static int _Int(DatabaseManager.IntBoolID id) { return DatabaseManager.Instance.GetIntegerValue(id); }
+
+	private static T _Field<T>(object obj, string name)
+	{
+		return (T)obj.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(obj);
+	}
+
+	/// <summary>Drags an object from where it is to a screen point.</summary>
+	private static void _DragTo(GameRun run, string name, float x, float y)
+	{
+		Vector2 at = Program.ScreenPoint(name);
+		run.Do(string.Format(System.Globalization.CultureInfo.InvariantCulture, "drag {0} {1} {2}", name, x - at.x, y - at.y));
+	}
+
+	/// <summary>The shipped prefab keeps the result panel hidden until a round ends; the blank placeholder shows it.</summary>
+	private static void _HideResultPanel(Scene game)
+	{
+		_Field<Transform>(game, "m_ticketRoot").gameObject.SetActive(false);
+	}
+
+	[Fact]
+	public void ServingGameFromTheCafeMenuScoresIntoTicketsAndHighScore()
+	{
+		using (GameRun run = _Cafe(MINIGAME_ONLY))
+		{
+			run.Do("tap menu button", "frames 30", "tap specialButton1", "frames 60");
+			Assert.IsType<MiniGameMenu>(SceneManager.Instance.CurrentScene);
+			run.Do("tap frappePoster/playButton", "frames 60", "tap Timer/count_text", "frames 5");
+			FrappeMinigameScene game = Assert.IsType<FrappeMinigameScene>(SceneManager.Instance.CurrentScene);
+			_HideResultPanel(game);
+
+			// The left customer's wish (Coffee 0, Matcha 1, Strawberry 2) decides the drink: r, l, m.
+			int wish = _Field<int>(game, "m_senpaiRequest_l");
+			_DragTo(run, new[] { "drink_r", "drink_l", "drink_m" }[wish], 200, 430);
+			Assert.Equal("1", _Field<TMPro.TextMeshPro>(game, "m_hitCount").text);
+
+			run.Do("wait 40");
+			Assert.Equal(1, _Int(DatabaseManager.IntBoolID.TICKET_COUNT));
+			Assert.Equal(1, _Int(DatabaseManager.IntBoolID.MINI_HIGHSCORE_ONE));
+			Assert.Contains("totalTicketsText \"1\"", run.Screen());
+			Assert.Contains("highScoreText \"SCHOOLFEST9: 1\"", run.Screen());
+		}
+	}
+
+	[Fact]
+	public void PrizeScreenExchangesTicketsForItsPrizesInOrder()
+	{
+		using (GameRun run = _Cafe(MINIGAME_ONLY))
+		{
+			DatabaseManager.Instance.SetIntegerValue(DatabaseManager.IntBoolID.TICKET_COUNT, 50);
+			run.Do("tap menu button", "frames 30", "tap specialButton1", "frames 60", "tap prizesButton", "frames 60");
+			Assert.IsType<PrizeScene>(SceneManager.Instance.CurrentScene);
+			Assert.Contains("0/unlockButton/text \"100\"", run.Screen());
+
+			// The second prize waits for the first one.
+			run.Do("tap frame/right", "frames 30", "tap 1/unlockButton", "frames 30", "tap frame/left", "frames 30");
+			Assert.Contains("Prize Locked", run.Log);
+
+			// 50 tickets do not buy the first prize (100).
+			run.Do("tap 0/unlockButton", "frames 30");
+			Assert.Contains("popup/title \"EXTRA128\"", run.Screen());
+			run.Do("tap ok button", "frames 30");
+			Assert.Equal(50, _Int(DatabaseManager.IntBoolID.TICKET_COUNT));
+			Assert.Equal(0, _Int(DatabaseManager.IntBoolID.MINI_PRIZE_INDEX));
+
+			int coins = (int)(PRIRORA.Security.SecureInt)DataManager.Instance.Get(DataManager.DataID.Coins);
+			DatabaseManager.Instance.SetIntegerValue(DatabaseManager.IntBoolID.TICKET_COUNT, 150);
+			run.Do("tap 0/unlockButton", "frames 30");
+			Assert.Equal(50, _Int(DatabaseManager.IntBoolID.TICKET_COUNT));
+			Assert.Equal(1, _Int(DatabaseManager.IntBoolID.MINI_PRIZE_INDEX));
+			Assert.Equal(coins + 1500, (int)(PRIRORA.Security.SecureInt)DataManager.Instance.Get(DataManager.DataID.Coins));
+			Assert.Contains("ticket/text \"50\"", run.Screen());
+		}
+	}
+
+	/// <summary>The target game has no opener in the code; it is pushed over the café as the menus push their games.</summary>
+	[Fact]
+	public void TargetGameScoresHitsIntoTicketsAndShowsTheFirstPrizeOnANewSave()
+	{
+		using (GameRun run = _Cafe(MINIGAME_ONLY))
+		{
+			SceneManager.Instance.SetCurrentSceneChild<TargetMinigameScene>();
+			run.Do("frames 30");
+			TargetMinigameScene game = Assert.IsType<TargetMinigameScene>(SceneManager.Instance.CurrentScene);
+			_HideResultPanel(game);
+			run.Do("tap Hits/count_text", "frames 5");
+			Transform target = _Field<Transform>(game, "m_target");
+
+			// A shot far from the centre misses and costs 2.5 s; one near it hits.
+			for (int i = 0; i < 600 && target.localPosition.magnitude < 150; i++) run.Frames(1);
+			float before = _Field<float>(game, "m_timer");
+			run.Do("tap buttons/ok");
+			Assert.True(_Field<float>(game, "m_timer") < before - 2.4f);
+			for (int i = 0; i < 900 && _Field<int>(game, "m_hits") < 2; i++)
+			{
+				if (target.localPosition.magnitude < 30 && !_Field<bool>(game, "m_senpaiAnimation")) run.Do("tap buttons/ok");
+				else run.Frames(1);
+			}
+			int hits = _Field<int>(game, "m_hits");
+			Assert.True(hits >= 1);
+
+			run.Do("wait 40");
+			Assert.Equal(hits, _Int(DatabaseManager.IntBoolID.TICKET_COUNT));
+			Assert.Equal(hits, _Int(DatabaseManager.IntBoolID.MINI_HIGHSCORE_TWO));
+			Assert.Contains("Hits/tickets \"100\"", run.Screen());
+			Assert.DoesNotContain("[Exception]", run.Log);
+		}
+	}
+
+	/// <summary>
+	/// The café menu's special button opens the menu or tracker of the event that is on, and the café's
+	/// flag button the event's overlay (flag giving for the sports festival).
+	/// </summary>
+	[Fact]
+	public void EventScreensOpenFromTheCafeByTheSwitchThatIsOn()
+	{
+		using (GameRun run = _Cafe(ALL_OFF + "IsHalloweenAvailable=true\n"))
+		{
+			string settings = Path.Combine(run.SaveDir, GameParam.SETTINGS_FILE_NAME);
+			(string, System.Type, System.Type)[] cases = {
+				("IsHalloweenAvailable=true", typeof(HalloweenTracker), typeof(HalloweenHUD)),
+				("DaysTilHalloween=3", typeof(PreHalloweenMenu), null),
+				("DaysLeftChristmas=7", typeof(PreChristmasMenu), null),
+				("DaysLeftWinterChristmas=7", typeof(WinterChristmasTracker), typeof(WinterChristmasHUD)),
+				("IsWhiteDayAvailable=true", typeof(WhiteDayTracker), typeof(WhiteDayHUD)),
+				("DaysLeftSportsFest=7", null, typeof(FlagGivingHUD)),
+			};
+			foreach (var (on, menu, hud) in cases)
+			{
+				File.WriteAllText(settings, ALL_OFF + on + "\n");
+				GameParam.LoadSettings();
+				if (menu != null)
+				{
+					run.Do("tap menu button", "frames 30", "tap specialButton1", "frames 60");
+					Assert.Equal(menu, SceneManager.Instance.CurrentScene.GetType());
+					SceneManager.Instance.ExitCurrentScene();
+					run.Do("frames 30");
+				}
+				if (hud != null)
+				{
+					GameScene.Instance._OnCafeFlagButtonPress();
+					run.Do("frames 30");
+					Assert.Equal(hud, SceneManager.Instance.CurrentScene.GetType());
+					SceneManager.Instance.ExitCurrentScene();
+					run.Do("frames 30");
+				}
+				Assert.Same(GameScene.Instance, SceneManager.Instance.CurrentScene);
+			}
+			Assert.DoesNotContain("[Exception]", run.Log);
+		}
+	}
+
+	private static int _Gems() { return (int)(PRIRORA.Security.SecureInt)DataManager.Instance.Get(DataManager.DataID.Gems); }
+
+	/// <summary>An exchange popup confirmed: 200 gems buy 500 of the event currency, fewer gems get the notice.</summary>
+	private static void _Exchange(GameRun run, string button, int gems)
+	{
+		DataManager.Instance.DecreaseGems(_Gems());
+		DataManager.Instance.IncreaseGems(gems);
+		run.Do("tap " + button, "frames 30", "tap Generic Root(Clone)/MIDDLE_CENTER/ok button", "frames 30");
+	}
+
+	[Fact]
+	public void PieMenuExchangesGemsForPiesBeforeHalloween()
+	{
+		using (GameRun run = _Cafe(ALL_OFF + "DaysTilHalloween=3\nDaysLeftHalloween=10\n"))
+		{
+			run.Do("tap menu button", "frames 30", "tap specialButton1", "frames 60");
+			Assert.IsType<PreHalloweenMenu>(SceneManager.Instance.CurrentScene);
+			Assert.Contains("cost \"50\"", run.Screen());
+
+			_Exchange(run, "signs/convert", 150);
+			Assert.Contains("popup/title \"EXTRA77\"", run.Screen());
+			Assert.Equal(0, HalloweenData.GetCurrentPumpkinPies());
+			Assert.Equal(150, _Gems());
+			run.Do("tap Generic Root(Clone)/MIDDLE_CENTER/ok button", "frames 30");
+
+			// 500 pies climb the prize ladder past 50 (1000 coins) and 200 (150 gems), not 600.
+			int coins = (int)(PRIRORA.Security.SecureInt)DataManager.Instance.Get(DataManager.DataID.Coins);
+			_Exchange(run, "signs/convert", 250);
+			Assert.Equal(500, HalloweenData.GetCurrentPumpkinPies());
+			Assert.Equal(50 + 150, _Gems());
+			Assert.Equal(coins + 1000, (int)(PRIRORA.Security.SecureInt)DataManager.Instance.Get(DataManager.DataID.Coins));
+			Assert.Contains("unlocked: 1", run.Log);
+			Assert.DoesNotContain("unlocked: 2", run.Log);
+			Assert.IsType<PreHalloweenMenu>(SceneManager.Instance.CurrentScene);
+		}
+	}
+
+	[Fact]
+	public void SantaHatMachineTakesHundredCanesASpinForANewHat()
+	{
+		using (GameRun run = _Cafe(ALL_OFF + "DaysLeftChristmas=7\n"))
+		{
+			run.Do("tap menu button", "frames 30", "tap specialButton1", "frames 60", "tap base/gacha", "frames 60");
+			Assert.IsType<PreChristmasGachaScene>(SceneManager.Instance.CurrentScene);
+
+			ChristmasData.SetCurrentCandyCanes(50);
+			run.Do("tap knob", "frames 30");
+			Assert.Contains("popup/title \"EXTRA288\"", run.Screen());
+			Assert.Equal(50, ChristmasData.GetCurrentCandyCanes());
+			run.Do("tap Generic Root(Clone)/MIDDLE_CENTER/ok button", "frames 30");
+
+			ChristmasData.SetCurrentCandyCanes(250);
+			run.Do("tap knob", "wait 10");
+			Assert.Equal(150, ChristmasData.GetCurrentCandyCanes());
+			Assert.Equal(1, ChristmasData.SantaHatUnlockedCount());
+			Assert.Contains("countText \"1/32\"", run.Screen());
+			Assert.Contains("candy/text \"150\"", run.Screen());
+
+			run.Do("tap nextButton", "frames 60");
+			_Exchange(run, "convertButton", 200);
+			Assert.Equal(650, ChristmasData.GetCurrentCandyCanes());
+			Assert.Equal(0, _Gems());
+			Assert.DoesNotContain("[Exception]", run.Log);
+		}
+	}
+
+	[Fact]
+	public void DebugHw()
+	{
+		using (GameRun run = _Cafe(ALL_OFF + "IsHalloweenAvailable=true\n"))
+		{
+			SceneManager.Instance.SetCurrentSceneChild<HalloweenScene>(18);
+			run.Do("frames 60");
+			string o = run.Screen();
+			run.Do("tap treatBtn", "wait 5", "tap second/unlock button", "frames 30", "tap third/unlock button", "frames 30");
+			o += run.Screen() + _Gems();
+			DataManager.Instance.IncreaseGems(400);
+			run.Do("tap second/unlock button", "frames 30", "tap third/unlock button", "wait 8");
+			o += run.Screen() + _Gems() + " " + _Field<int>(SceneManager.Instance.CurrentScene, "m_treatOutfitTotal");
+			Assert.Fail(o + run.Log);
+		}
+	}
+}
