@@ -563,7 +563,7 @@ public partial class GameScene : Scene
             // VALENTINE BIRTHDAY BTN
             Transform _specialBtn1 = _menuPopup.FindChild("info root/specialButton1");
             // The special guide points its finger at this button, so it shows for the other events' menus too.
-            if (!GameParam.IsValentinesAvailable && !GameParam.IsMiniGameAvailable && !GameParam.IsHalloweenAvailable && GameParam.DaysTilHalloween <= 0 && GameParam.DaysLeftChristmas <= 0 && GameParam.DaysLeftWinterChristmas <= 0)
+            if (!GameParam.IsValentinesAvailable && !GameParam.IsMiniGameAvailable && !GameParam.IsHalloweenAvailable && !GameParam.IsPajamaPartyAvailable && GameParam.DaysTilHalloween <= 0 && GameParam.DaysLeftChristmas <= 0 && GameParam.DaysLeftWinterChristmas <= 0 && GameParam.DaysLeftSportsFest <= 0)
             {
                 UtilityLib.SafeSetActive(_specialBtn1, false);
             }

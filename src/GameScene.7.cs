@@ -432,6 +432,8 @@ public partial class GameScene : Scene
         else if (GameParam.DaysTilHalloween > 0) { _OnChangeScreen<PreHalloweenMenu>(); }
         else if (GameParam.DaysLeftChristmas > 0) { _OnChangeScreen<PreChristmasMenu>(); }
         else if (GameParam.DaysLeftWinterChristmas > 0) { _OnChangeScreen<WinterChristmasTracker>(); }
+        else if (GameParam.IsPajamaPartyAvailable) { _OnMiniGameButtonPress2(); return; }
+        else if (GameParam.DaysLeftSportsFest > 0) { _OnChangeScreen<SportsDayScene>(); }
         else if (GameParam.IsMiniGameAvailable) { _OnChangeScreen<MiniGameMenu>(); }
 
         if(SoundManager.Instance != null) {

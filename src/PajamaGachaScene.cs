@@ -516,6 +516,8 @@ public class PajamaGachaScene : Scene  {
 		currentPillow = Mathf.Clamp(currentPillow - 100, 0, GameParam.MAX_GEMS);
 		PajamaPillowData.SetCurrentPillowCurrency(currentPillow);
 		_UpdateCounts();
+		// Back stays closed until the result's next or use-now button leaves the scene.
+		m_isKnobPressed = true;
 		
 		UtilityLib.SafeSetActive(m_lowerLeftTrans, false);
 		UtilityLib.SafeSetActive(m_convertButtonTrans, false);

@@ -24,6 +24,12 @@ public class CafeTests
 	/// <summary>A second start on a save that the given SQL (values as $a, $b, ...) changed after the first start.</summary>
 	private static GameRun Prepared(string sql, params object[] values)
 	{
+		return Prepared(false, sql, values);
+	}
+
+	/// <summary>The same, started with the internet unreachable when offline is true.</summary>
+	private static GameRun Prepared(bool offline, string sql, params object[] values)
+	{
 		string dir;
 		using (GameRun first = GameRun.PastTutorial())
 		{
@@ -42,6 +48,10 @@ public class CafeTests
 		}
 		Microsoft.Data.Sqlite.SqliteConnection.ClearAllPools();
 		GameRun run = new GameRun(dir);
+		if (offline)
+		{
+			run.Do("offline");
+		}
 		run.UntilCafe();
 		return run;
 	}
@@ -386,11 +396,139 @@ public class CafeTests
 			run.Do("frames 30", "tap coffee1", "frames 60");
 			Assert.Equal(1, cafe.CoffeeSet[0].CoffeeIndex);
 			Assert.Equal(2, cafe.CoffeeList[1].Count);
-			run.Do("tap theme tab", "frames 30");
-			OpenTile(run, 1);
-			run.Do("frames 60");
+			run.Do("tap theme tab", "frames 30", "tap theme root/1", "frames 30", "tap theme root/1", "frames 90");
 			Assert.Equal(1, cafe.CafeTheme);
 			Assert.Contains("theme root/1/owned/text \"EQUIP6\"", run.Screen());
+		}
+	}
+
+	private static GameRun WithGems(int gems)
+	{
+		return Prepared("UPDATE integersandbooleans SET val=$a WHERE IB_id=6", gems);
+	}
+
+	[Fact]
+	public void ThemeScreenUnlocksForTwoHundredGemsThenBuysAndEquipsATheme()
+	{
+		using (GameRun run = WithGems(500))
+		{
+			run.Do("tap menu button", "frames 30", "tap theme button", "frames 60");
+			Assert.Contains("lock popup/buy button/text \"THEME2      200\"", run.Screen());
+			run.Do("tap lock popup/buy button", "frames 90");
+			Assert.True((bool)DataManager.Instance.Get(DataManager.DataID.HasUpgradedCafe));
+			Assert.Equal(300, Gems());
+			run.Do("tap menu button", "frames 30", "tap theme button", "frames 60");
+			run.Do("tap photo root/1", "frames 30", "tap photo root/1", "frames 30");
+			Assert.Contains("Popup/buy button/text \"300\"", run.Screen());
+			run.Do("tap Popup/buy button", "frames 60");
+			Assert.Equal(0, Gems());
+			Assert.Contains("popup/label \"SHOP3 Theme 1\"", run.Screen());
+			run.Do("tap Popup/buy button", "frames 90");
+			Assert.Equal(1, GameManager.Instance.GetCafe.CafeTheme);
+			Assert.Contains("photo root/1/owned/text \"EQUIP6\"", run.Screen());
+			// The next theme (380 gems) with none left: nothing is taken, the theme stays locked.
+			run.Do("tap photo root/2", "frames 30", "tap photo root/2", "frames 30", "tap Popup/buy button", "frames 60");
+			Assert.Equal(0, Gems());
+			Assert.False(DataManager.Instance.IsThemeBought(2));
+			Assert.Equal(1, GameManager.Instance.GetCafe.CafeTheme);
+		}
+	}
+
+	[Fact]
+	public void TheThemeGridStaysLockedWithoutTwoHundredGems()
+	{
+		using (GameRun run = WithGems(199))
+		{
+			run.Do("tap menu button", "frames 30", "tap theme button", "frames 60", "tap lock popup/buy button", "frames 60");
+			Assert.Contains("popup/textTMP \"THEME4\"", run.Screen());
+			Assert.Equal(199, Gems());
+			Assert.False((bool)DataManager.Instance.Get(DataManager.DataID.HasUpgradedCafe));
+		}
+	}
+
+	private static string Wealth()
+	{
+		int coffee = 0;
+		foreach (Coffee c in GameManager.Instance.GetCafe.CoffeeList) coffee += c.Count;
+		return Coins() + "/" + Gems() + "/" + coffee;
+	}
+
+	private static int DailyReceived() { return DatabaseManager.Instance.GetIntegerValue(DatabaseManager.IntBoolID.HAS_RECEIVED_DAILY); }
+
+	[Fact]
+	public void TheDailyCalendarPaysTheDaysPrizeOnceADay()
+	{
+		using (GameRun run = GameRun.PastTutorial())
+		{
+			run.Do("tap menu button", "frames 30", "tap daily button", "frames 60");
+			Assert.IsType<DailyScene>(SceneManager.Instance.CurrentScene);
+			run.Do("tap 0/ok button", "frames 200");
+			Assert.Contains("2/itemInfo \"Coffee 1 x3\"", run.Screen());
+			run.Do("tap ok button", "frames 60");
+			Assert.Equal(3, GameManager.Instance.GetCafe.CoffeeList[1].Count);
+			Assert.Equal(1, DailyReceived());
+			// Claimed today: the button now shows the calendar of days, and pays nothing more.
+			run.Do("tap menu button", "frames 30", "tap daily button", "frames 60");
+			Assert.IsType<DailyMenuScene>(SceneManager.Instance.CurrentScene);
+			Assert.Contains("root1/0/0/0/prizeNumber \"x3\"", run.Screen());
+			Assert.Contains("root1/1/closed/dayNumber \"2\"", run.Screen());
+			Assert.Equal(3, GameManager.Instance.GetCafe.CoffeeList[1].Count);
+		}
+	}
+
+	[Fact]
+	public void TheSecondDayPaysCoinsAndOfflineTheCalendarRefuses()
+	{
+		using (GameRun run = Prepared("UPDATE integersandbooleans SET val=1 WHERE IB_id=10"))
+		{
+			run.Do("tap menu button", "frames 30", "tap daily button", "frames 60", "tap 0/ok button", "frames 200", "tap ok button", "frames 60");
+			Assert.Equal(1650, Coins());
+		}
+		using (GameRun run = Prepared(true, "SELECT 1"))
+		{
+			run.Do("tap menu button", "frames 30", "tap daily button", "frames 60", "tap 0/ok button", "frames 100");
+			Assert.Contains("no internet/errorMessage \"DAILY5\"", run.Screen());
+			Assert.Equal(0, DailyReceived());
+			Assert.Equal(0, GameManager.Instance.GetCafe.CoffeeList[1].Count);
+		}
+	}
+
+	[Fact]
+	public void AfterTheCalendarThePrizeMachineRollsOncePerDay()
+	{
+		using (GameRun run = Prepared("UPDATE integersandbooleans SET val=1 WHERE IB_id=4"))
+		{
+			run.Do("tap menu button", "frames 30", "tap daily button", "frames 90");
+			Assert.IsType<GachaScene>(SceneManager.Instance.CurrentScene);
+			run.Do("tap knob", "frames 300");
+			// The prize is coins, gems or coffee.
+			string won = Wealth();
+			Assert.NotEqual("1500/0/0", won);
+			Assert.Matches("resultPopup/prizeLabel \"[0-9]", run.Screen());
+			run.Do("tap resultPopup/hiddenLabels/ok button", "frames 90");
+			Assert.Equal(1, DailyReceived());
+			// Rolled today: a notice instead of the machine.
+			run.Do("tap menu button", "frames 30", "tap daily button", "frames 60");
+			Assert.Contains("popup/title \"EXTRA87\"", run.Screen());
+			Assert.Equal(won, Wealth());
+		}
+	}
+
+	[Fact]
+	public void ShopExpandsTheCafeForTwoHundredGemsThenSellsTheSecondExtension()
+	{
+		using (GameRun run = WithGems(700))
+		{
+			OpenShop(run);
+			run.Do("tap theme tab", "frames 30", "tap theme root/lock popup/buy button", "frames 90");
+			Assert.True((bool)DataManager.Instance.Get(DataManager.DataID.HasUpgradedCafe));
+			Assert.Equal(500, Gems());
+			OpenShop(run);
+			run.Do("tap theme tab", "frames 30", "tap theme root/0", "frames 20", "tap theme root/0", "frames 30");
+			Assert.Contains("Theme Popup/popup/label2 \"500?\"", run.Screen());
+			run.Do("tap Theme Popup/buy button", "frames 90");
+			Assert.Equal(1, DatabaseManager.Instance.GetIntegerValue(DatabaseManager.IntBoolID.HAS_UPGRADED_CAFE_2));
+			Assert.Equal(0, Gems());
 		}
 	}
 }

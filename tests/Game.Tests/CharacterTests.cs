@@ -389,8 +389,11 @@ public class CharacterTests
 	private static void _InteractionArt()
 	{
 		Transform template = Resources.Load<GameObject>("Prefabs/Interaction Root").transform;
-		template.FindChild("MIDDLE_CENTER/hearts_root").GetChild(11);
-		template.FindChild("MIDDLE_CENTER/heartray_root").GetChild(11);
+		for (int i = 0; i < 12; i++)
+		{
+			template.FindChild("MIDDLE_CENTER/hearts_root").GetChild(i).gameObject.SetActive(false);
+			template.FindChild("MIDDLE_CENTER/heartray_root").GetChild(i).gameObject.SetActive(false);
+		}
 		template.FindChild("MIDDLE_CENTER/costumePopUp").gameObject.SetActive(false);
 		PlayerPrefs.SetInt("hasLoveTutorial", 1);
 	}
@@ -407,16 +410,25 @@ public class CharacterTests
 			run.Do("tap Character_Sensei(Clone)/0", "frames 60");
 			Assert.IsType<InteractionsScene>(SceneManager.Instance.CurrentScene);
 			Assert.Equal(0, DataManager.Instance.GetSenpaiHeartSegments(18));
-			// Only the heart that lights up takes the rubbing; the finger goes over each in turn.
-			for (int pass = 0; pass < 60 && DataManager.Instance.GetSenpaiHeartSegments(18) == 0; pass++)
+			// One heart at a time lights up; the finger rubs whichever is shown.
+			for (int i = 0; i < 60 && DataManager.Instance.GetSenpaiHeartSegments(18) == 0; i++)
 			{
-				for (int h = 0; h < 12; h++) run.Do("drag hearts_root/child" + h + " 3 3");
+				run.Do("drag hearts_root/" + _ShownHeart(run) + " 3 3");
 			}
 			Assert.Equal(1, DataManager.Instance.GetSenpaiHeartSegments(18));
-			// The heart of this visit is done: more rubbing adds nothing.
-			for (int h = 0; h < 12; h++) run.Do("drag hearts_root/child" + h + " 3 3");
-			Assert.Equal(1, DataManager.Instance.GetSenpaiHeartSegments(18));
+			// The heart of this visit is done: no heart is left to rub.
+			Assert.Null(_ShownHeart(run));
 		}
+	}
+
+	private static string _ShownHeart(GameRun run)
+	{
+		foreach (string line in run.Screen().Split('\n'))
+		{
+			int at = line.IndexOf("hearts_root/");
+			if (at >= 0) return line.Substring(at + "hearts_root/".Length).Trim();
+		}
+		return null;
 	}
 
 	[Fact]
@@ -440,6 +452,23 @@ public class CharacterTests
 				"tap UPPER_RIGHT/buttons/buy button", "frames 30", "tap Popup/buy button", "frames 60");
 			Assert.Equal(50, _Gems());
 			Assert.False(DataManager.Instance.HasSenpaiInteractionCafe(18));
+		}
+	}
+
+	[Fact]
+	public void ASenpaiInTheConfessionOutfitAtTopLoveGoesToTheConfession()
+	{
+		using (GameRun run = _CafeWithSeatedSenpai(20))
+		{
+			_InteractionArt();
+			// Character 18 wears its winter confession outfit (costume 863 + 18), its hearts full.
+			DataManager.Instance.SetCostumeCount(881, 1);
+			CharacterManager.Instance.CharacterList[18].CurrentBody = new CharacterCostume(881);
+			DataManager.Instance.SetNewSLMSenpaiHearts(18, 21);
+			WinterChristmasData.SetConfessionHearts(18, 1);
+			run.Do("tap interaction button", "frames 60", "tap Character_Sensei(Clone)/0", "frames 90");
+			Assert.IsType<ConfessionScene>(SceneManager.Instance.CurrentScene);
+			Assert.Contains("buttons/confess/text \"EXTRA317\"", run.Screen());
 		}
 	}
 }

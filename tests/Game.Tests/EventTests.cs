@@ -152,7 +152,7 @@ public class EventTests
 				("DaysLeftChristmas=7", typeof(PreChristmasMenu), null),
 				("DaysLeftWinterChristmas=7", typeof(WinterChristmasTracker), typeof(WinterChristmasHUD)),
 				("IsWhiteDayAvailable=true", typeof(WhiteDayTracker), typeof(WhiteDayHUD)),
-				("DaysLeftSportsFest=7", null, typeof(FlagGivingHUD)),
+				("DaysLeftSportsFest=7", typeof(SportsDayScene), typeof(FlagGivingHUD)),
 			};
 			foreach (var (on, menu, hud) in cases)
 			{
@@ -245,19 +245,95 @@ public class EventTests
 		}
 	}
 
+	/// <summary>HalloweenHUD opens this scene for a seated senpai; none sit in a test café, so it is pushed the same way.</summary>
 	[Fact]
-	public void DebugHw()
+	public void TrickOrTreatOpensThePumpkinForThreeHundredFiftyGems()
 	{
 		using (GameRun run = _Cafe(ALL_OFF + "IsHalloweenAvailable=true\n"))
 		{
 			SceneManager.Instance.SetCurrentSceneChild<HalloweenScene>(18);
-			run.Do("frames 60");
-			string o = run.Screen();
-			run.Do("tap treatBtn", "wait 5", "tap second/unlock button", "frames 30", "tap third/unlock button", "frames 30");
-			o += run.Screen() + _Gems();
+			run.Do("frames 60", "tap treatBtn", "wait 5");
+			Assert.Contains("second/topText \"EXTRA237\"", run.Screen());
+
+			// No gems: the offer closes back to the meter with nothing taken.
+			run.Do("tap second/unlock button", "frames 30", "tap third/unlock button", "frames 30");
+			Assert.DoesNotContain("third/unlock button", run.Screen());
+			Assert.Contains("second/topText", run.Screen());
+			Assert.Equal(0, _Gems());
+
 			DataManager.Instance.IncreaseGems(400);
 			run.Do("tap second/unlock button", "frames 30", "tap third/unlock button", "wait 8");
-			o += run.Screen() + _Gems() + " " + _Field<int>(SceneManager.Instance.CurrentScene, "m_treatOutfitTotal");
+			Assert.Equal(50, _Gems());
+			Assert.Contains("treat/countText \"1/16\"", run.Screen());
+			Assert.Contains("trick/countText \"0/16\"", run.Screen());
+			Assert.DoesNotContain("[Exception]", run.Log);
+		}
+	}
+
+	[Fact]
+	public void PillowMachineTakesHundredPillowsADrawForAnEyeMask()
+	{
+		using (GameRun run = _Cafe(ALL_OFF + "IsPajamaPartyAvailable=true\n"))
+		{
+			run.Do("tap menu button", "frames 30", "tap specialButton1", "frames 60");
+			Assert.IsType<PajamaTracker>(SceneManager.Instance.CurrentScene);
+			run.Do("tap unlockButton", "frames 60");
+			Assert.IsType<PajamaGachaScene>(SceneManager.Instance.CurrentScene);
+
+			PajamaPillowData.SetCurrentPillowCurrency(50);
+			run.Do("tap buyButton", "frames 30");
+			Assert.Contains("popup/title \"EXTRA336\"", run.Screen());
+			Assert.Equal(50, PajamaPillowData.GetCurrentPillowCurrency());
+			run.Do("tap Generic Root(Clone)/MIDDLE_CENTER/ok button", "frames 30");
+
+			// The draw is paid at once; back is refused until its result is shown.
+			PajamaPillowData.SetCurrentPillowCurrency(250);
+			run.Do("tap buyButton", "frames 2", "back", "wait 10");
+			Assert.IsType<PajamaGachaScene>(SceneManager.Instance.CurrentScene);
+			Assert.Equal(150, PajamaPillowData.GetCurrentPillowCurrency());
+			Assert.Equal(1, PajamaPillowData.EyemaskUnlockedCount());
+			Assert.DoesNotContain("[Exception]", run.Log);
+		}
+	}
+
+	[Fact]
+	public void ValentineTrackerSellsAFullBoxForTwoHundredGems()
+	{
+		using (GameRun run = _Cafe(ALL_OFF + "IsValentinesAvailable=true\n"))
+		{
+			run.Do("tap menu button", "frames 30", "tap specialButton1", "frames 60");
+			Assert.IsType<ValentinesTracker>(SceneManager.Instance.CurrentScene);
+			DataManager.Instance.IncreaseGems(150);
+			run.Do("tap LOWER_RIGHT/ok button", "frames 30", "tap innerFrame/0", "frames 30", "tap popup/buyButton", "frames 30");
+			Assert.Contains("popup/body \"EXTRA362\"", run.Screen());
+			Assert.Equal(150, _Gems());
+			Assert.Equal(0, ValentinesData.SenpaiChocolateLevel(0));
+
+			// The first box is character 0's: 200 gems fill it (level 3) and open the chocolate gift.
+			DataManager.Instance.IncreaseGems(100);
+			run.Do("tap UPPER_LEFT/back button", "frames 30", "tap innerFrame/0", "frames 30", "tap popup/buyButton", "wait 5");
+			Assert.Equal(50, _Gems());
+			Assert.Equal(3, ValentinesData.SenpaiChocolateLevel(0));
+			Assert.IsType<ValentinesChocolate>(SceneManager.Instance.CurrentScene);
+			Assert.Contains("noteText \"Valentines Text 0\"", run.Screen());
+		}
+	}
+
+	/// <summary>InteractionHUD opens a wish for a seated character (InteractionHUD.cs:590); it is pushed the same way here.</summary>
+	[Fact]
+	public void WishHungOnTheTreeIsCountedOnTheStarFestivalList()
+	{
+		using (GameRun run = _Cafe(ALL_OFF + "IsTanabataEvent=true\nDaysLeftTanabata=7\n"))
+		{
+			SceneManager.Instance.SetCurrentSceneChild<TanabataScene>(false, false, 18);
+			run.Do("wait 3", "tap buttons/view", "wait 10", "tap buttons/next", "frames 30");
+			Scene wish = (Scene)SceneManager.Instance.CurrentScene;
+			Vector3 tree = Camera.main.WorldToScreenPoint(_Field<Transform>(wish, "m_tree").position);
+			_DragTo(run, "wish_spot", tree.x, tree.y);
+			run.Do("wait 5");
+			string o = run.Screen() + _Field<object>(wish, "m_state") + DataManager.Instance.GetSpecialOutfitState(18, 0);
+			run.Do("tap buttons/ok", "frames 30");
+			o += run.Screen() + DataManager.Instance.GetSpecialOutfitState(18, 0);
 			Assert.Fail(o + run.Log);
 		}
 	}
