@@ -41,4 +41,47 @@ public class StartTests
 			Assert.Contains("coin/text \"1500\"", run.Screen());
 		}
 	}
+
+	[Fact]
+	public void FirstPlayerPlaysTheTutorialToItsSuspendAndTheNextStartFinishesIt()
+	{
+		string dir;
+		using (GameRun first = new GameRun())
+		{
+			first.Frames(300);
+			// The welcome, the tutorial's first page, then the shop: the decor tab, two pages on to
+			// the tea set, and its purchase.
+			Steps(first, "ok button", "ok button", "menu button", "shop button", "ok button",
+				"right arrow", "right arrow", "photo root/8", "photo root/8", "buy button", "ok button", "back button");
+			Assert.Equal(GameParam.TutorialState.WAIT_GO_TO_INVENTORY, GameParam.CurrentTutorialState);
+			// The inventory: the tea set into an area, then the free coffee into a stand.
+			Steps(first, "menu button", "inventory button", "ok button", "decor tab", "photo root/0", "photo root/0",
+				"ok button", "small1/collider pos", "ok button", "ok button", "coffee tab", "photo root/2", "photo root/2", "coffee1");
+			first.Frames(120);
+			Assert.Equal(GameParam.TutorialState.SUSPEND_GAME_TEXT, GameParam.CurrentTutorialState);
+			dir = first.Keep();
+		}
+		using (GameRun second = new GameRun(dir))
+		{
+			second.Frames(300);
+			Assert.Equal(GameParam.TutorialState.FINAL, GameParam.CurrentTutorialState);
+			Steps(second, "ok button", "ok button");
+			Assert.Equal(GameParam.TutorialState.DONE, GameParam.CurrentTutorialState);
+			Assert.True((bool)DataManager.Instance.Get(DataManager.DataID.HasDoneTutorial));
+			Assert.Equal(1400, (int)(PRIRORA.Security.SecureInt)DataManager.Instance.Get(DataManager.DataID.Coins));
+		}
+	}
+
+	/// <summary>Taps each object in turn, waiting for it to show when it is not on screen yet.</summary>
+	private static void Steps(GameRun run, params string[] objects)
+	{
+		foreach (string name in objects)
+		{
+			for (int tries = 0; ; tries++)
+			{
+				try { run.Do("tap " + name, "frames 30"); break; }
+				catch (System.Exception) { if (tries == 4) throw; run.Frames(60); }
+			}
+		}
+	}
 }
