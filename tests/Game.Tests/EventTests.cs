@@ -44,7 +44,13 @@ public class EventTests
 	/// <summary>The shipped prefab keeps the result panel hidden until a round ends; the blank placeholder shows it.</summary>
 	private static void _HideResultPanel(Scene game)
 	{
-		_Field<Transform>(game, "m_ticketRoot").gameObject.SetActive(false);
+		_Hide(game, "m_ticketRoot");
+	}
+
+	/// <summary>Hides parts that the shipped prefab keeps hidden until the code shows them.</summary>
+	private static void _Hide(Scene scene, params string[] fields)
+	{
+		foreach (string field in fields) _Field<Transform>(scene, field).gameObject.SetActive(false);
 	}
 
 	[Fact]
@@ -319,22 +325,90 @@ public class EventTests
 		}
 	}
 
-	/// <summary>InteractionHUD opens a wish for a seated character (InteractionHUD.cs:590); it is pushed the same way here.</summary>
+	/// <summary>Hangs one wish: the screens are opened for a character as InteractionHUD and SenpaiScene open them.</summary>
+	private static void _HangWish(GameRun run, int charIndex)
+	{
+		SceneManager.Instance.SetCurrentSceneChild<TanabataScene>(false, false, charIndex, false);
+		run.Do("frames 5");
+		Scene wish = (Scene)SceneManager.Instance.CurrentScene;
+		_Hide(wish, "m_nextButton", "m_okButton");
+		run.Do("wait 3", "tap buttons/view", "wait 10", "tap buttons/next", "frames 30");
+		Vector3 tree = Camera.main.WorldToScreenPoint(_Field<Transform>(wish, "m_tree").position);
+		_DragTo(run, "wish_spot", tree.x, tree.y);
+		run.Do("wait 5");
+	}
+
 	[Fact]
-	public void WishHungOnTheTreeIsCountedOnTheStarFestivalList()
+	public void WishesHungOnTheTreeUnlockOutfitsAndTheCGAtTwentyEight()
 	{
 		using (GameRun run = _Cafe(ALL_OFF + "IsTanabataEvent=true\nDaysLeftTanabata=7\n"))
 		{
-			SceneManager.Instance.SetCurrentSceneChild<TanabataScene>(false, false, 18);
-			run.Do("wait 3", "tap buttons/view", "wait 10", "tap buttons/next", "frames 30");
-			Scene wish = (Scene)SceneManager.Instance.CurrentScene;
-			Vector3 tree = Camera.main.WorldToScreenPoint(_Field<Transform>(wish, "m_tree").position);
-			_DragTo(run, "wish_spot", tree.x, tree.y);
-			run.Do("wait 5");
-			string o = run.Screen() + _Field<object>(wish, "m_state") + DataManager.Instance.GetSpecialOutfitState(18, 0);
+			_HangWish(run, 18);
+			Assert.Contains("count_text \"1/28\"", run.Screen());
+			Assert.Contains("Unlock \"You unlocked Character 18's\\nStar Festival outfit!\"", run.Screen());
 			run.Do("tap buttons/ok", "frames 30");
-			o += run.Screen() + DataManager.Instance.GetSpecialOutfitState(18, 0);
-			Assert.Fail(o + run.Log);
+			Assert.True(DataManager.Instance.GetSpecialOutfitState(18, 0) > 0);
+			run.Do("tap menu button", "frames 30", "tap tanabataButton", "frames 60");
+			Assert.Contains("wishCountText \"1/28\"", run.Screen());
+			SceneManager.Instance.ExitCurrentScene();
+			run.Do("frames 30");
+
+			// 26 more wishes are saved; the 28th hung opens the festival CG instead of leaving.
+			for (int i = 0; i < 28; i++) if (i != 18 && i != 19) DataManager.Instance.SetSpecialOutfitState(i, 1, 0);
+			_HangWish(run, 19);
+			run.Do("tap buttons/ok", "frames 30");
+			Assert.IsType<PanningCGScene>(SceneManager.Instance.CurrentScene);
+		}
+	}
+
+	[Fact]
+	public void WhiteDayTrackerGivesTheGiftForTwoHundredGems()
+	{
+		using (GameRun run = _Cafe(ALL_OFF + "IsWhiteDayAvailable=true\n"))
+		{
+			run.Do("tap menu button", "frames 30", "tap specialButton2", "frames 60");
+			Assert.IsType<WhiteDayTracker>(SceneManager.Instance.CurrentScene);
+			DataManager.Instance.IncreaseGems(150);
+			run.Do("tap LOWER_RIGHT/ok button", "frames 30", "tap innerFrame/0", "frames 30", "tap popup/buyButton", "frames 30");
+			Assert.Contains("popup/body \"EXTRA362\"", run.Screen());
+			Assert.Equal(150, _Gems());
+
+			DataManager.Instance.IncreaseGems(100);
+			run.Do("tap UPPER_LEFT/back button", "frames 30", "tap innerFrame/0", "frames 30", "tap popup/buyButton", "wait 5");
+			Assert.Equal(50, _Gems());
+			Assert.IsType<WhiteDaySequence>(SceneManager.Instance.CurrentScene);
+			Assert.Contains("nameText \"Character 0\"", run.Screen());
+
+			// Two taps through the gift; the tracker then counts it.
+			run.Do("tap Transition Root/text", "wait 3", "tap Transition Root/text", "wait 3");
+			Assert.IsType<WhiteDayTracker>(SceneManager.Instance.CurrentScene);
+			Assert.True(WhiteDayData.IsGiftReceived(0));
+			Assert.Contains("countText \"1/34\"", run.Screen());
+		}
+	}
+
+	[Fact]
+	public void WinterChristmasQuickUnlockTakesTwoHundredFiftyGems()
+	{
+		using (GameRun run = _Cafe(ALL_OFF + "DaysLeftWinterChristmas=7\n"))
+		{
+			// 100 gems: the quick unlock popup offers no buy button, only back.
+			DataManager.Instance.IncreaseGems(100);
+			GameScene.Instance._OnCafeFlagButtonPress();
+			run.Do("frames 30", "tap specialButton", "frames 30");
+			Assert.Contains("popup/textTMP \"EXTRA304\"", run.Screen());
+			Assert.DoesNotContain("buyButton", run.Screen());
+			SceneManager.Instance.ExitCurrentScene();
+			run.Do("frames 30");
+
+			DataManager.Instance.IncreaseGems(200);
+			GameScene.Instance._OnCafeFlagButtonPress();
+			run.Do("frames 30", "tap specialButton", "frames 30", "tap buyButton", "wait 3");
+			Assert.Equal(50, _Gems());
+			Assert.IsType<WinterChristmasScene>(SceneManager.Instance.CurrentScene);
+			run.Do("tap giftToOpen/bottomText", "wait 5");
+			Assert.Equal(1, WinterChristmasData.UglySweaterUnlockedCount());
+			Assert.Contains("countText \"1/32\"", run.Screen());
 		}
 	}
 }
