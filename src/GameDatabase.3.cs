@@ -161,6 +161,12 @@ public partial class GameDatabase
 			CHAR_NEW_VISIT_CG[c] = new Dictionary<int, SpriteID>();
 			CHAR_ANIM[c] = new Dictionary<int, string>();
 		}
+		// Each character's birthday picture: the birthday pictures stand in the order of the
+		// gallery's birthday list.
+		for (int i = 0; i < CGScene.m_realIndexArray3.Length; ++i)
+		{
+			CHAR_BIRTHDAY_CG[CGScene.m_realIndexArray3[i]].Add(0, SpriteID.Sensei_Senpai_CG_Birthday + i);
+		}
 
 		// The theme screens show every theme; the listed prices stay first.
 		int[] themePrices = new int[GameConst.kThemeMaxNum];

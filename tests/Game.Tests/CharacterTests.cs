@@ -288,6 +288,10 @@ public class CharacterTests
 			run.Do("tap buyPop/root/confirm", "frames 60");
 			Assert.Equal(250, _Gems());
 			Assert.True(DatabaseManager.Instance.GetCanSeeBdayCG(19));
+			// The bought picture plays at once.
+			Assert.IsType<CGEventScene>(SceneManager.Instance.CurrentScene);
+			Assert.Contains("bg/text \"Birthday CG 19\"", run.Screen());
+			Assert.DoesNotContain("[Exception]", run.Log);
 		}
 	}
 
