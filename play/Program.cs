@@ -1,7 +1,7 @@
 // The start: a console host that does what the Unity scene and player do for the game. It builds the
 // main camera, the UI camera and the object that holds Main, then runs frames and feeds the commands
 // read from stdin or from a script file: frames N, wait SECONDS, tap NAME-OR-PATH, drag NAME-OR-PATH DX DY,
-// back, type TEXT, pause, resume, offline, online, screen, quit.
+// hold NAME-OR-PATH SECONDS, back, type TEXT, pause, resume, offline, online, screen, quit.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -79,6 +79,17 @@ public static class Program
 				for (int i = 1; i <= 10; i++) EngineHost.QueueTouch(at + by * (i / 10f), TouchPhase.Moved);
 				EngineHost.QueueTouch(at + by, TouchPhase.Ended);
 				Frames(12);
+				break;
+			}
+		case "hold":
+			{
+				string[] parts = rest.Split(' ');
+				Vector2 at = ScreenPoint(string.Join(" ", parts.Take(parts.Length - 1)));
+				int frames = (int)Math.Ceiling(float.Parse(parts[parts.Length - 1], CultureInfo.InvariantCulture) / FRAME_TIME);
+				EngineHost.QueueTouch(at, TouchPhase.Began);
+				for (int i = 0; i < frames; i++) EngineHost.QueueTouch(at, TouchPhase.Stationary);
+				EngineHost.QueueTouch(at, TouchPhase.Ended);
+				Frames(frames + 2);
 				break;
 			}
 		case "back": EngineHost.PressKey(KeyCode.Escape); Frames(1); break;

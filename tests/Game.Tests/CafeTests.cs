@@ -258,13 +258,9 @@ public class CafeTests
 	{
 		using (GameRun run = AwayFor(40, 500))
 		{
-			Vector2 at = Program.ScreenPoint("small1/collider pos");
-			EngineHost.QueueTouch(at, TouchPhase.Began);
-			for (int i = 0; i < 45; i++) EngineHost.QueueTouch(at, TouchPhase.Stationary);
-			run.Frames(46);
+			run.Do("hold small1/collider pos 1.5");
 			Assert.Same(GameScene.Instance, SceneManager.Instance.CurrentScene);
-			for (int i = 0; i < 30; i++) EngineHost.QueueTouch(at, TouchPhase.Stationary);
-			run.Do("frames 30", "frames 60");
+			run.Do("hold small1/collider pos 2.5", "frames 60");
 			Assert.IsType<SenpaiScene>(SceneManager.Instance.CurrentScene);
 			Assert.Contains("nameTMP \"Character 18\"", run.Screen());
 			Assert.Equal(1500, Coins());
