@@ -3791,9 +3791,8 @@ public class SportsDayScene : Scene
 
     private void _EndShowPrize()
     {
-        // After the prize closes, the screenshot is taken the same way as on the no-prize path in
-        // _OnScreenShotButtonPress.
-        m_prevState = State.PRIZE_LOCK;
+        // After the prize closes, the state saved before the prize comes back and the screenshot is
+        // taken the same way as on the no-prize path in _OnScreenShotButtonPress.
         m_state = m_prevState;
 
         UtilityLib.SafeSetActive(m_prizeTransform, false);

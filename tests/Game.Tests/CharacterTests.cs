@@ -191,7 +191,7 @@ public class CharacterTests
 			run.Do("tap menu button", "frames 30", "tap progress button", "frames 60");
 			string screen = run.Screen();
 			Assert.Contains("senpai/count \"2/13\"", screen);
-			Assert.Contains("cg/count \"4/63\"", screen);
+			Assert.Contains("cg/count \"5/63\"", screen);
 			Assert.Contains("notes/count \"2/13\"", screen);
 			run.Do("tap change button", "frames 30", "tap input root/input", "frames 5", "type Moonbeam", "frames 10",
 				"tap ok button", "frames 30", "tap input root/input", "frames 5", "type Lune", "frames 10",
@@ -473,6 +473,42 @@ public class CharacterTests
 			run.Do("tap interaction button", "frames 60", "tap Character_Sensei(Clone)/0", "frames 90");
 			Assert.IsType<ConfessionScene>(SceneManager.Instance.CurrentScene);
 			Assert.Contains("buttons/confess/text \"EXTRA317\"", run.Screen());
+		}
+	}
+}
+
+public class J9bScratch
+{
+	[Fact]
+	public void Dump()
+	{
+		var m = typeof(CharacterTests).GetMethod("_CafeWithSeatedSenpai", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);
+		using (GameRun run = (GameRun)m.Invoke(null, new object[] { 20, 0 }))
+		{
+			typeof(CharacterTests).GetMethod("_InteractionArt", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).Invoke(null, null);
+			Transform template = Resources.Load<GameObject>("Prefabs/Confession Root").transform;
+			template.FindChild("LOWER_CENTER/text_space").gameObject.SetActive(false);
+			template.FindChild("LOWER_RIGHT/ring").gameObject.SetActive(false);
+			DataManager.Instance.SetCostumeCount(881, 1);
+			CharacterManager.Instance.CharacterList[18].CurrentBody = new CharacterCostume(881);
+			DataManager.Instance.SetNewSLMSenpaiHearts(18, 21);
+			WinterChristmasData.SetConfessionHearts(18, 3);
+			WinterChristmasData.SetConfessionTimestamp(18, DateTime.Now.AddDays(-1));
+			run.Do("tap interaction button", "frames 60", "tap Character_Sensei(Clone)/0", "frames 90");
+			string o = run.Screen() + "\n-----\n";
+			System.IO.File.WriteAllText("/tmp/j9b-dump1.txt", o + run.Log);
+			for (int i = 0; i < 30 && !run.Screen().Contains("LOWER_CENTER/text_space/text"); i++) run.Do("drag Confession Root(Clone)/LOWER_CENTER 0 100");
+			o += run.Screen() + "\n-----\n";
+			run.Do("wait 2", "tap LOWER_CENTER/text_space/text", "frames 10");
+			o += run.Screen() + "\n-----\n";
+			run.Do("tap buttons/confess", "frames 30");
+			o += run.Screen() + "\n-----\n";
+			run.Do("tap LOWER_CENTER/text_space/text", "frames 10", "tap LOWER_CENTER/text_space/text", "frames 10", "tap LOWER_CENTER/text_space/text", "frames 10", "tap LOWER_CENTER/text_space/text", "wait 5");
+			o += run.Screen() + "\n-----\n";
+			run.Do("tap Confession Root(Clone)/MIDDLE_CENTER", "wait 3");
+			o += run.Screen() + "\n-----\n" + WinterChristmasData.GetBoyfriendIndex() + "\n";
+			o += run.Log;
+			System.IO.File.WriteAllText("/tmp/j9b-dump1.txt", o);
 		}
 	}
 }

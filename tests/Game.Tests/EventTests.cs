@@ -411,4 +411,32 @@ public class EventTests
 			Assert.Contains("countText \"1/32\"", run.Screen());
 		}
 	}
+
+	private static void _PickSixAndPlay(GameRun run)
+	{
+		run.Do("tap menu button", "frames 30", "tap specialButton1", "frames 60");
+		for (int i = 1; i <= 6; i++) run.Do("tap selection/base/" + i, "frames 10");
+		run.Do("tap selection/confirm", "frames 30", "tap selection/play", "wait 3");
+	}
+
+	/// <summary>The festival's first game (the pyramid) opens after six picks only with 10 flags given.</summary>
+	[Fact]
+	public void SportsFestivalGameNeedsTenFlagsAfterPickingSix()
+	{
+		using (GameRun run = _Cafe(ALL_OFF + "DaysLeftSportsFest=7\n"))
+		{
+			_PickSixAndPlay(run);
+			Assert.IsType<SportsDayScene>(SceneManager.Instance.CurrentScene);
+			Assert.Contains("page1/lock/insRoot/flagCount/text \"0/10\"", run.Screen());
+			Assert.DoesNotContain("insRoot/title \"EXTRA159\"", run.Screen());
+			SceneManager.Instance.ExitCurrentScene();
+			run.Do("frames 30");
+
+			for (int i = 0; i < 10; i++) DataManager.Instance.SetSpecialOutfitState(i, 1, 3);
+			_PickSixAndPlay(run);
+			Assert.Contains("insRoot/title \"EXTRA159\"", run.Screen());
+			Assert.Contains("PyramidGame/MIDDLE_CENTER/start/5", run.Screen());
+			Assert.DoesNotContain("[Exception]", run.Log);
+		}
+	}
 }
