@@ -527,4 +527,28 @@ public class CafeTests
 			Assert.Equal(0, Gems());
 		}
 	}
+
+	[Fact]
+	public void ShopThemeTabSellsAThemeForItsGemsAndRefusesOneBeyondThem()
+	{
+		using (GameRun run = Prepared("UPDATE integersandbooleans SET val=$a WHERE IB_id=6; UPDATE integersandbooleans SET val=1 WHERE IB_id IN (3,27)", 350))
+		{
+			OpenShop(run);
+			// A swipe there and back: it also clears the swipe start the tab tap left, which the
+			// placeholder tiles (below the swipe band) would otherwise complete into a page turn.
+			run.Do("tap theme tab", "frames 30", "drag theme tab -200 0", "frames 10", "drag theme tab 200 0", "frames 10");
+			Assert.Contains("page number \"1/8\"", run.Screen());
+			// Tile 3 is theme 2 (380 gems): refused, nothing taken.
+			run.Do("tap theme root/3", "frames 20", "tap theme root/3", "frames 30", "tap Theme Popup/buy button", "frames 60");
+			Assert.Contains("Theme Popup/popup/label \"THEME4\"", run.Screen());
+			Assert.Equal(350, Gems());
+			Assert.False(DataManager.Instance.IsThemeBought(2));
+			run.Do("tap Theme Popup/cancel button", "frames 30");
+			// Tile 2 is theme 1 (300 gems).
+			run.Do("tap theme root/2", "frames 20", "tap theme root/2", "frames 30", "tap Theme Popup/buy button", "frames 90");
+			Assert.Contains("Theme Popup/popup/label \"SHOP3 Theme 1\"", run.Screen());
+			Assert.Equal(50, Gems());
+			Assert.True(DataManager.Instance.IsThemeBought(1));
+		}
+	}
 }
