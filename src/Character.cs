@@ -225,9 +225,9 @@ public class Character {
 
             if (dayCount < 0)
             {
-                // Years added = ceil(|dayCount| / 365). For example, -3000 days gives 9 years,
-                // which moves the date back into the future.
-                birthdate = birthdate.AddYears(Mathf.CeilToInt(Mathf.Abs(dayCount) / 365f));
+                // The birthday moves to this year, or to the next once this year's has passed.
+                birthdate = birthdate.AddYears(currentDateZeroTime.Year - birthdate.Year);
+                if (birthdate < currentDateZeroTime) birthdate = birthdate.AddYears(1);
                 dayCount = birthdate.Subtract(currentDateZeroTime).Days;
             }
 

@@ -81,8 +81,13 @@ public partial class Translator
 		m_christmasText1 = _Numbered("Christmas Text 1 ", DataManager.MAN_NUMBER);
 		m_christmasText2 = _Numbered("Christmas Text 2 ", DataManager.MAN_NUMBER);
 		m_christmasText3 = _Numbered("Christmas Text 3 ", DataManager.MAN_NUMBER);
-		// "_" stands for the player's name in a confession.
+		// "_" stands for the player's name in a confession; ConfessionScene pages it on blank
+		// lines and turns three pages.
 		m_confessionText = _Numbered("Confession Text _ ", DataManager.MAN_NUMBER);
+		for (int i = 0; i < m_confessionText.Length; ++i)
+		{
+			m_confessionText[i] += "\n\nConfession Page 2\n\nConfession Page 3";
+		}
 		m_valentines_text = _Numbered("Valentines Text ", DataManager.MAN_NUMBER);
 		m_whitedayText = _Numbered("White Day Text ", DataManager.MAN_NUMBER);
 

@@ -475,40 +475,158 @@ public class CharacterTests
 			Assert.Contains("buttons/confess/text \"EXTRA317\"", run.Screen());
 		}
 	}
-}
 
-public class J9bScratch
-{
-	[Fact]
-	public void Dump()
+	/// <summary>
+	/// The parts of the interaction prefab that its art keeps hidden until the code shows them:
+	/// the line of text under the picture and the love-mode explanation.
+	/// </summary>
+	private static void _LoveModeArt()
 	{
-		var m = typeof(CharacterTests).GetMethod("_CafeWithSeatedSenpai", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);
-		using (GameRun run = (GameRun)m.Invoke(null, new object[] { 20, 0 }))
+		_InteractionArt();
+		Transform template = Resources.Load<GameObject>("Prefabs/Interaction Root").transform;
+		template.FindChild("LOWER_CENTER/text_space").gameObject.SetActive(false);
+		template.FindChild("MIDDLE_CENTER/text_root/SuperLoveModeTMP").gameObject.SetActive(false);
+	}
+
+	/// <summary>Rubs along the bottom of the screen (where the picture's heart bar is) until the line of text shows.</summary>
+	private static void _RubUntilText(GameRun run, string root)
+	{
+		for (int i = 0; i < 30 && !run.Screen().Contains("LOWER_CENTER/text_space/text \""); i++)
+			run.Do("drag " + root + "/LOWER_CENTER 0 100");
+	}
+
+	[Fact]
+	public void AtTheTopLevelLoveModeIsRubbedToItsLineAndExplainedOnce()
+	{
+		using (GameRun run = _CafeWithSeatedSenpai(20))
 		{
-			typeof(CharacterTests).GetMethod("_InteractionArt", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).Invoke(null, null);
+			_LoveModeArt();
+			// Full hearts (21 segments), last played just now.
+			DataManager.Instance.SetSenpaiHeartSegments(18, 21);
+			DataManager.Instance.SetSenpaiInteractionTimeStamp(18);
+			run.Do("tap interaction button", "frames 60", "tap Character_Sensei(Clone)/0", "frames 60");
+			Assert.Contains("UPPER_CENTER/headerLoveMode/level/text \"EXTRA109\"", run.Screen());
+			_RubUntilText(run, "Interaction Root(Clone)");
+			// The closing line goes to the text's TextMesh (the placeholder adds one beside its TextMeshPro).
+			TextMesh line = EngineHost.PeekComponent<TextMesh>(Program.FindObject("LOWER_CENTER/text_space/text"));
+			Assert.Matches("^Big Text [123] 18$", line.text);
+			run.Do("wait 2", "tap LOWER_CENTER/text_space/text", "frames 10");
+			Assert.Contains("text_root/SuperLoveModeTMP \"EXTRA99\"", run.Screen());
+			Assert.Equal(1, PlayerPrefs.GetInt("FirstSLM18"));
+			run.Do("tap SuperLoveModeTMP", "frames 30");
+			Assert.Same(GameScene.Instance, SceneManager.Instance.CurrentScene);
+			Assert.Equal(21, DataManager.Instance.GetSenpaiHeartSegments(18));
+		}
+		using (GameRun run = _CafeWithSeatedSenpai(20))
+		{
+			_LoveModeArt();
+			// Full hearts last played 13 hours ago: love mode is lost, the hearts drop to 18.
+			DataManager.Instance.SetSenpaiHeartSegments(18, 21);
+			DatabaseManager.Instance.SetCharTimeStamp(18, DateTime.Now.AddHours(-13));
+			run.Do("tap interaction button", "frames 60", "tap Character_Sensei(Clone)/0", "frames 60");
+			Assert.IsType<InteractionsScene>(SceneManager.Instance.CurrentScene);
+			Assert.Equal(18, DataManager.Instance.GetSenpaiHeartSegments(18));
+		}
+	}
+
+	[Fact]
+	public void OnTheThirdConfessionHeartConfessingMakesTheSenpaiTheBoyfriend()
+	{
+		using (GameRun run = _CafeWithSeatedSenpai(20))
+		{
+			_InteractionArt();
 			Transform template = Resources.Load<GameObject>("Prefabs/Confession Root").transform;
 			template.FindChild("LOWER_CENTER/text_space").gameObject.SetActive(false);
 			template.FindChild("LOWER_RIGHT/ring").gameObject.SetActive(false);
+			// In the confession outfit, full love, two confession hearts and the last one a day ago.
 			DataManager.Instance.SetCostumeCount(881, 1);
 			CharacterManager.Instance.CharacterList[18].CurrentBody = new CharacterCostume(881);
 			DataManager.Instance.SetNewSLMSenpaiHearts(18, 21);
-			WinterChristmasData.SetConfessionHearts(18, 3);
+			WinterChristmasData.SetConfessionHearts(18, 2);
 			WinterChristmasData.SetConfessionTimestamp(18, DateTime.Now.AddDays(-1));
 			run.Do("tap interaction button", "frames 60", "tap Character_Sensei(Clone)/0", "frames 90");
-			string o = run.Screen() + "\n-----\n";
-			System.IO.File.WriteAllText("/tmp/j9b-dump1.txt", o + run.Log);
-			for (int i = 0; i < 30 && !run.Screen().Contains("LOWER_CENTER/text_space/text"); i++) run.Do("drag Confession Root(Clone)/LOWER_CENTER 0 100");
-			o += run.Screen() + "\n-----\n";
+			Assert.IsType<ConfessionScene>(SceneManager.Instance.CurrentScene);
+			_RubUntilText(run, "Confession Root(Clone)");
+			Assert.Contains("UPPER_CENTER/header/level/text \"3/3\"", run.Screen());
+			Assert.Equal(3, WinterChristmasData.GetConfessionHearts(18));
+			// The third heart asks for the confession.
 			run.Do("wait 2", "tap LOWER_CENTER/text_space/text", "frames 10");
-			o += run.Screen() + "\n-----\n";
+			Assert.Contains("UPPER_CENTER/text_space/text \"EXTRA327\\n\\nEXTRA328\"", run.Screen());
+			Assert.Equal(-1, WinterChristmasData.GetBoyfriendIndex());
 			run.Do("tap buttons/confess", "frames 30");
-			o += run.Screen() + "\n-----\n";
-			run.Do("tap LOWER_CENTER/text_space/text", "frames 10", "tap LOWER_CENTER/text_space/text", "frames 10", "tap LOWER_CENTER/text_space/text", "frames 10", "tap LOWER_CENTER/text_space/text", "wait 5");
-			o += run.Screen() + "\n-----\n";
-			run.Do("tap Confession Root(Clone)/MIDDLE_CENTER", "wait 3");
-			o += run.Screen() + "\n-----\n" + WinterChristmasData.GetBoyfriendIndex() + "\n";
-			o += run.Log;
-			System.IO.File.WriteAllText("/tmp/j9b-dump1.txt", o);
+			Assert.Equal(18, WinterChristmasData.GetBoyfriendIndex());
+			// Its pages, then the ring, the kiss and the closing popup.
+			Assert.Contains("LOWER_CENTER/text_space/text \"Confession Page 2\"", run.Screen());
+			run.Do("tap LOWER_CENTER/text_space/text", "frames 10");
+			Assert.Contains("LOWER_CENTER/text_space/text \"Confession Page 3\"", run.Screen());
+			run.Do("tap LOWER_CENTER/text_space/text", "wait 4", "tap Confession Root(Clone)/MIDDLE_CENTER", "wait 3",
+				"tap PopupSet/ok", "wait 2");
+			Assert.DoesNotContain("PopupSet/ok", run.Screen());
+			Assert.Contains("LOWER_CENTER/buttons/replay", run.Screen());
+			Assert.DoesNotContain("[Exception]", run.Log);
+		}
+	}
+
+	/// <summary>
+	/// Another start on the save in dir, with character 19's birthday (the 12th column of its row
+	/// in the placeholder data) moved to the given number of days from today.
+	/// </summary>
+	private static GameRun _StartWithBirthdayIn(string dir, int days)
+	{
+		GameRun run = new GameRun(dir);
+		string[] data = new GameDatabase().CharacterData;
+		string[] row = data[19].Split('|');
+		row[11] = DateTime.Today.AddDays(days).ToString("MMMM dd", System.Globalization.CultureInfo.InvariantCulture);
+		data[19] = string.Join("|", row);
+		for (int i = 0; i < 900 && !(SceneManager.Instance != null && SceneManager.Instance.CurrentScene is BirthdayScene); i++)
+		{
+			// The start-up popups are closed as they come.
+			if (SceneManager.Instance != null && SceneManager.Instance.CurrentScene is GenericScene)
+				run.Do("frames 30", "tap ok button", "frames 30");
+			run.Frames(1);
+		}
+		return run;
+	}
+
+	[Fact]
+	public void ABirthdayIsAnnouncedOnceAtTheStartAndCelebratedFromTheCafe()
+	{
+		string dir;
+		using (GameRun kept = _CafeWithSenpai(12)) dir = kept.Keep();
+		// Two days ahead: the start counts down, once.
+		using (GameRun run = _StartWithBirthdayIn(dir, 2))
+		{
+			Assert.IsType<BirthdayScene>(SceneManager.Instance.CurrentScene);
+			run.Do("frames 5");
+			Assert.Contains("MIDDLE_CENTER/topText \"EXTRA21\"", run.Screen());
+			Assert.Contains("MIDDLE_CENTER/ribbon/text \"2\"", run.Screen());
+			run.Do("tap MIDDLE_CENTER/ok button", "frames 30");
+			Assert.IsNotType<BirthdayScene>(SceneManager.Instance.CurrentScene);
+			Assert.False(DatabaseManager.Instance.GetCanSeeBdayCG(19));
+			run.Keep();
+		}
+		using (GameRun run = _StartWithBirthdayIn(dir, 2))
+		{
+			Assert.IsNotType<BirthdayScene>(SceneManager.Instance.CurrentScene);
+		}
+		// On the day, with character 19 seated: the start announces it, the café's birthday button celebrates it.
+		using (GameRun kept = _CafeWithSeatedSenpai(20)) dir = kept.Keep();
+		using (GameRun run = _StartWithBirthdayIn(dir, 0))
+		{
+			Assert.IsType<BirthdayScene>(SceneManager.Instance.CurrentScene);
+			run.Do("frames 5");
+			Assert.Contains("MIDDLE_CENTER/topText \"EXTRA19\"", run.Screen());
+			run.Do("tap MIDDLE_CENTER/ok button", "frames 60");
+			// The start-up popups that waited behind it.
+			for (int i = 0; i < 5 && SceneManager.Instance.CurrentScene is GenericScene; i++)
+				run.Do("tap ok button", "frames 30");
+			run.Do("tap bday button", "frames 60");
+			Assert.IsType<BirthdayScene>(SceneManager.Instance.CurrentScene);
+			Assert.Contains("MIDDLE_CENTER/topText \"EXTRA23\"", run.Screen());
+			run.Do("tap MIDDLE_CENTER/ok button", "frames 60");
+			Assert.True(DatabaseManager.Instance.GetCanSeeBdayCG(19));
+			Assert.IsType<CGEventScene>(SceneManager.Instance.CurrentScene);
+			Assert.Contains("bg/text \"Birthday CG 19\"", run.Screen());
 		}
 	}
 }
