@@ -613,7 +613,7 @@ public partial class GameScene : Scene
 
             // WHITE DAY BTN
             Transform _specialBtn2 = _menuPopup.FindChild("info root/specialButton2");
-            if (!GameParam.IsWhiteDayAvailable)
+            if (!GameParam.IsWhiteDayAvailable && !GameParam.IsPajamaPartyAvailable)
             {
                 UtilityLib.SafeSetActive(_specialBtn2, false);
             }
@@ -626,7 +626,8 @@ public partial class GameScene : Scene
                     _pos.x = 0f;
                     _specialBtn2.localPosition = _pos;
 
-                    UIButton _btn = UILib.AddDefaultButton(_specialBtn2, _OnMiniGameButtonPress, true);
+                    // The pajama party's second button opens its minigame, the pillow fight (button one opens its tracker).
+                    UIButton _btn = UILib.AddDefaultButton(_specialBtn2, GameParam.IsWhiteDayAvailable ? (UIButton.ButtonDelegate)_OnMiniGameButtonPress : () => _OnChangeScreen<PillowFightScene>(), true);
                     _btn.SetAnimation(UIButton.HoverAnimTypes.SPRITE_SWAP, null, ResourceLoader.GetResource(SVGAssetID.OblongButtonPress));
                     m_specialBtnTMP = _btn.transform.FindChild("text").GetComponent<TMPro.TextMeshPro>();
                     UtilityLib.ChangeText(m_specialBtnTMP, WhiteDayData.WhiteDayStrings(0));

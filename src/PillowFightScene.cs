@@ -1041,7 +1041,6 @@ public class PillowFightScene : Scene {
                                 m_senpaiTimers[spot] = 0f;
                                 UtilityLib.SafeDestroy(m_senpaiSpots[spot].GetChild(2).gameObject);
                                 m_currentSenpai.Remove(m_assignedSenpai[spot]);
-                                m_currentSenpai.Remove(m_activeSpots[i]);
                             }
                             if (m_pillowRoot[spot] != null)
                             {
@@ -1374,7 +1373,6 @@ public class PillowFightScene : Scene {
                                 m_senpaiTimers[spot] = 0f;
                                 UtilityLib.SafeDestroy(m_senpaiSpots[spot].GetChild(2).gameObject);
                                 m_currentSenpai.Remove(m_assignedSenpai[spot]);
-                                m_currentSenpai.Remove(m_activeSpots[i]);
                             }
                             if (m_pillowRoot[spot] != null)
                             {

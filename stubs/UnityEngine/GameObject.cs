@@ -117,12 +117,15 @@ namespace UnityEngine
 		}
 
 		/// <summary>
-		/// On a placeholder, a component that is asked for and absent is added.
+		/// On a placeholder, a component that is asked for and absent is added, unless the object
+		/// already holds the other kind of text (a text object holds one text component).
 		/// </summary>
 		public Component GetComponent(Type type)
 		{
 			Component c = _Find(type);
-			if (c == null && m_placeholder && !m_destroyed && !type.IsAbstract && typeof(Component).IsAssignableFrom(type))
+			if (c == null && m_placeholder && !m_destroyed && !type.IsAbstract && typeof(Component).IsAssignableFrom(type)
+				&& !(type == typeof(TextMesh) && _Find(typeof(TMPro.TextMeshPro)) != null)
+				&& !(type == typeof(TMPro.TextMeshPro) && _Find(typeof(TextMesh)) != null))
 			{
 				c = AddComponent(type);
 				if (c is BoxCollider2D)

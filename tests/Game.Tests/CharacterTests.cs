@@ -507,9 +507,7 @@ public class CharacterTests
 			run.Do("tap interaction button", "frames 60", "tap Character_Sensei(Clone)/0", "frames 60");
 			Assert.Contains("UPPER_CENTER/headerLoveMode/level/text \"EXTRA109\"", run.Screen());
 			_RubUntilText(run, "Interaction Root(Clone)");
-			// The closing line goes to the text's TextMesh (the placeholder adds one beside its TextMeshPro).
-			TextMesh line = EngineHost.PeekComponent<TextMesh>(Program.FindObject("LOWER_CENTER/text_space/text"));
-			Assert.Matches("^Big Text [123] 18$", line.text);
+			Assert.Matches("text_space/text \"Big Text [123] 18\"", run.Screen());
 			run.Do("wait 2", "tap LOWER_CENTER/text_space/text", "frames 10");
 			Assert.Contains("text_root/SuperLoveModeTMP \"EXTRA99\"", run.Screen());
 			Assert.Equal(1, PlayerPrefs.GetInt("FirstSLM18"));
