@@ -648,6 +648,7 @@ public class ChristmasPrepScene : Scene
 								if (m_lives == 0)
 								{
 									_TriggerGameOver();
+									return;
 								}
 							}
 						}
@@ -690,6 +691,7 @@ public class ChristmasPrepScene : Scene
 						if (m_lives == 0)
 						{
 							_TriggerGameOver();
+							return;
 						}
 					}
 				}

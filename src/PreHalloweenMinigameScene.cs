@@ -361,7 +361,7 @@ public class PreHalloweenMinigameScene : Scene
                             if (okButtonTextText != null)
                             {
                                 m_resultsButtonTMP2 = okButtonTextText.GetComponent<TMPro.TextMeshPro>();
-                                UtilityLib.ChangeText(m_resultsButtonTMP, Translator.Translate(Translator.WordType.EXTRA202));
+                                UtilityLib.ChangeText(m_resultsButtonTMP2, Translator.Translate(Translator.WordType.EXTRA202));
                             }
                             okButton.HoverOffDeleg = () => {
                                 okButtonText.localPosition = offButtonPos;

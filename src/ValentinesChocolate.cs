@@ -1808,7 +1808,7 @@ public class ValentinesChocolate : Scene
                     break;
             }
 
-            Vector2 posDifToBowl = currInputPos - bowlPos;
+            Vector2 posDifToBowl = currInputPos;
 
             // Angle in degrees, from -180 to 180.
             currentAngle = Mathf.Atan2(posDifToBowl.y, posDifToBowl.x) * Mathf.Rad2Deg;
