@@ -84,4 +84,157 @@ public class SeasonTests
 			Assert.DoesNotContain("[Exception]", run.Log);
 		}
 	}
+
+	private const string BEFORE_CHRISTMAS = ALL_OFF + "DaysLeftChristmas=7\n";
+
+	/// <summary>The candy-cane catch: canes caught, then four missed in one frame; the round's score is banked once.</summary>
+	[Fact]
+	public void CandyCaneCatchBanksTheRoundsCanesOnce()
+	{
+		using (GameRun run = _Cafe(BEFORE_CHRISTMAS))
+		{
+			DataManager.Instance.SetToSeen(18);
+			ChristmasData.SetCurrentCandyCanes(40);
+			run.Do("tap menu button", "frames 30", "tap specialButton1", "frames 60", "tap base/board/paper", "frames 60");
+			Scene game = SceneManager.Instance.CurrentScene;
+			Assert.IsType<ChristmasPrepScene>(game);
+			Transform[] items = _Field<Transform[]>(game, "m_itemsList");
+			bool[] good = _Field<bool[]>(game, "m_isGoodList");
+			float x = _Field<Transform>(game, "m_stocking").localPosition.x;
+			// Two canes in the catch band over the stocking, the rest parked.
+			for (int i = 0; i < 12; i++) items[i].localPosition = new Vector3(x, i < 2 ? -350f : -900f, 0f);
+			good[0] = good[1] = true;
+			run.Do("frames 1");
+			// The round may have caught a few of its own first: the score shown is what the round banks.
+			int score = int.Parse(System.Text.RegularExpressions.Regex.Match(run.Screen(), "Hits/count_text \"(\\d+)\"").Groups[1].Value);
+			Assert.True(score >= 2);
+			Assert.Equal("Game", _Field<object>(game, "m_state").ToString());
+			// Four canes pass the miss band in the same frame: three lives go and the round ends once.
+			for (int i = 2; i < 6; i++)
+			{
+				items[i].localPosition = new Vector3(x + 400f, -700f, 0f);
+				good[i] = true;
+			}
+			run.Do("frames 1", "wait 3");
+			Assert.Equal(40 + score, ChristmasData.GetCurrentCandyCanes());
+			Assert.Equal(score, ChristmasData.GetHighScoreCandyCanes());
+			string screen = run.Screen();
+			Assert.Contains("Canes/count_text \"" + (40 + score) + "\"", screen);
+			// Under 100 canes the prize stays locked.
+			Assert.Contains("LOWER_RIGHT/notEnough", screen);
+			Assert.DoesNotContain("LOWER_RIGHT/open", screen);
+			Assert.DoesNotContain("[Exception]", run.Log);
+		}
+	}
+
+	/// <summary>The Santa-hat tracker: the count and meter of the hats owned, a page of 16 faces each, unseen owners darkened.</summary>
+	[Fact]
+	public void ChristmasTrackerCountsTheHatsAndPagesThroughThemSixteenAtATime()
+	{
+		using (GameRun run = _Cafe(BEFORE_CHRISTMAS))
+		{
+			DataManager.Instance.SetToSeen(3);
+			ChristmasData.UnlockSantaHat(3);
+			ChristmasData.UnlockSantaHat(5);
+			ChristmasData.UnlockSantaHat(20);
+			run.Do("tap menu button", "frames 30", "tap specialButton1", "frames 60", "tap base/collection", "frames 60");
+			Scene tracker = SceneManager.Instance.CurrentScene;
+			Assert.IsType<PreChristmasTracker>(tracker);
+			Assert.Contains("tracker/countText \"3/32\"", run.Screen());
+			Assert.Equal(1f - 3f / 32f, _Field<Transform>(tracker, "m_brownMeter").localScale.x);
+			var faces = _Field<System.Collections.Generic.List<SVGImporter.SVGRenderer>>(tracker, "m_portraits");
+			Color dark = new Color(0.19215687f, 0.19215687f, 0.19215687f, 1f);
+			Assert.Equal(Color.white, faces[3].color);
+			Assert.Equal(dark, faces[5].color);
+			Assert.Equal(Color.white, faces[4].color);
+			// Either arrow flips to the other page: hat 20 is slot 4 there.
+			run.Do("tap frameRight", "frames 10");
+			Transform[] pegs = _Field<Transform[]>(tracker, "m_pagePegs");
+			Assert.False(pegs[0].gameObject.activeSelf);
+			Assert.True(pegs[1].gameObject.activeSelf);
+			Assert.Equal(dark, faces[4].color);
+			run.Do("tap frameLeft", "frames 10");
+			Assert.True(pegs[0].gameObject.activeSelf);
+			run.Do("tap UPPER_LEFT/back button", "frames 60");
+			Assert.IsType<PreChristmasMenu>(SceneManager.Instance.CurrentScene);
+			Assert.DoesNotContain("[Exception]", run.Log);
+		}
+	}
+
+	/// <summary>
+	/// A café left 40 minutes ago with these event settings: items 18-22 (the favourites of characters 18-22) stand in
+	/// areas 0-4 and the first stand holds coffee, so characters 18-22 are seated when it comes up.
+	/// </summary>
+	private static GameRun _Seated(string settings)
+	{
+		string dir;
+		using (GameRun first = GameRun.PastTutorial())
+		{
+			dir = first.Keep();
+		}
+		using (var db = new Microsoft.Data.Sqlite.SqliteConnection("Data Source=" + Path.Combine(dir, "NMS.db")))
+		{
+			db.Open();
+			var cmd = db.CreateCommand();
+			cmd.CommandText = "UPDATE areas SET I_id=A_id+18 WHERE A_id<5; UPDATE floating SET val=500 WHERE F_id=0; UPDATE strings SET val=$a WHERE S_id=6";
+			cmd.Parameters.AddWithValue("$a", System.DateTime.Now.AddMinutes(-40).ToString(System.Globalization.CultureInfo.InvariantCulture));
+			cmd.ExecuteNonQuery();
+		}
+		Microsoft.Data.Sqlite.SqliteConnection.ClearAllPools();
+		File.WriteAllText(Path.Combine(dir, GameParam.SETTINGS_FILE_NAME), settings);
+		GameRun run = new GameRun(dir);
+		run.UntilCafe();
+		return run;
+	}
+
+	/// <summary>Sports festival: the café's flag button opens flag giving; a seated character's button gives a flag, once.</summary>
+	[Fact]
+	public void FlagButtonGivesASeatedCharacterTheirSportsFestivalFlagOnce()
+	{
+		using (GameRun run = _Seated(ALL_OFF + "DaysLeftSportsFest=7\n"))
+		{
+			Assert.Equal(18, GameManager.Instance.GetCafe.CurrentAreaArray[0].CharacterIndexInArea);
+			run.Do("tap flagButton", "frames 60");
+			Assert.IsType<FlagGivingHUD>(SceneManager.Instance.CurrentScene);
+			Assert.Contains("flagCountText \"0/30\"", run.Screen());
+			run.Do("tap small1/charSpot/Character_Sensei(Clone)/0", "frames 30");
+			Assert.Contains("flagCountText \"1/30\"", run.Screen());
+			Assert.Equal(1, DataManager.Instance.GetSpecialOutfitState(18, SpecialOutfitType.SportsFest));
+			// The button is spent: a second tap counts nothing more.
+			run.Do("tap small1/charSpot/Character_Sensei(Clone)/0", "frames 30", "tap small2/charSpot/Character_Childhood(Clone)/1", "frames 30");
+			Assert.Contains("flagCountText \"2/30\"", run.Screen());
+			Assert.Equal(1, DataManager.Instance.GetSpecialOutfitState(19, SpecialOutfitType.SportsFest));
+			run.Do("tap flag giving root(Clone)/UPPER_LEFT/back button", "frames 30");
+			Assert.Same(GameScene.Instance, SceneManager.Instance.CurrentScene);
+			Assert.DoesNotContain("[Exception]", run.Log);
+		}
+	}
+
+	/// <summary>The other events' HUDs from the same flag button: a seated character's button opens that event's scene for them.</summary>
+	[Theory]
+	[InlineData("IsWhiteDayAvailable=true\n", typeof(WhiteDayHUD), typeof(ValentinesChocolate), null)]
+	[InlineData("IsHalloweenAvailable=true\n", typeof(HalloweenHUD), typeof(HalloweenScene), null)]
+	[InlineData("DaysLeftWinterChristmas=7\n", typeof(WinterChristmasHUD), typeof(WinterChristmasScene), "popup/exitButton")]
+	public void FlagButtonOpensTheEventHudAndASeatedCharactersScene(string on, System.Type hud, System.Type scene, string close)
+	{
+		using (GameRun run = _Seated(ALL_OFF + on))
+		{
+			run.Do("tap flagButton", "frames 60");
+			Assert.IsType(hud, SceneManager.Instance.CurrentScene);
+			// The blank prefab shows the quick-unlock popup from the start (the shipped one keeps it hidden); its own
+			// back button closes it, and presses are ignored while it is open.
+			if (close != null)
+			{
+				run.Do("tap " + close, "frames 10");
+				// Its scene change waits on the first star's fade; the blank prefab has no stars under baseStars.
+				Scene open = SceneManager.Instance.CurrentScene;
+				GameObject star = new GameObject("star");
+				star.transform.parent = _Field<Transform>(open, "m_starsRoot");
+				open.GetType().GetField("m_starRends", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(open, new[] { star.AddComponent<SpriteRenderer>() });
+			}
+			run.Do("tap small1/charSpot/Character_Sensei(Clone)/0", "frames 90");
+			Assert.IsType(scene, SceneManager.Instance.CurrentScene);
+			Assert.DoesNotContain("[Exception]", run.Log);
+		}
+	}
 }
