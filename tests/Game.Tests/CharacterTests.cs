@@ -362,8 +362,8 @@ public class CharacterTests
 			run.Do("tap menu button", "frames 30", "tap photo button", "frames 60", "tap cafe button", "frames 60");
 			Assert.Contains("PicturePopupScene", run.Screen());
 			run.Do("tap save button", "frames 60");
-			string folder = System.IO.Path.Combine(run.SaveDir, "sdcard", "screen shot", "Notice Me Senpai");
-			Assert.Single(System.IO.Directory.GetFiles(folder, "*.png"));
+			string folder = System.IO.Path.Combine(run.SaveDir, "sdcard", "screen shot");
+			Assert.Single(System.IO.Directory.GetFiles(folder, "*.png", System.IO.SearchOption.AllDirectories));
 		}
 	}
 

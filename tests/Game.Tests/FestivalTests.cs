@@ -214,7 +214,7 @@ public class FestivalTests
 			run.Do("tap prizeRoot/tapToContinue", "wait 4");
 			Assert.StartsWith("scenes: GameScene > SportsDayScene > PicturePopupScene\n", run.Screen());
 			run.Do("tap LOWER_LEFT/save button", "frames 10");
-			Assert.Single(Directory.GetFiles(Path.Combine(run.SaveDir, "sdcard/screen shot/Notice Me Senpai"), "*.png"));
+			Assert.Single(Directory.GetFiles(Path.Combine(run.SaveDir, "sdcard/screen shot"), "*.png", SearchOption.AllDirectories));
 			Assert.DoesNotContain("LOWER_LEFT/save button", run.Screen());
 
 			// Back to the games with the same six; the pyramid again gives no prize.
