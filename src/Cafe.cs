@@ -2564,8 +2564,8 @@ public class Cafe
                         handledCurrency = Coffee.CurrencyType.GEM;
                     }
 
-                    m_coffeeList.Add(new Coffee(i, coffeeName,  coffeeCost, 
-                        coffeeFillTime, handledCurrency));
+                    m_coffeeList.Add(new Coffee(i, coffeeName,  coffeeFillTime, 
+                        coffeeCost, handledCurrency));
                 }
             }
         }
@@ -2610,7 +2610,7 @@ public class Cafe
                           handledCurrency = Item.CurrencyType.GEM;
                       }
 
-                      Item entry = new Item(i, itemName, itemCost, itemSize, handledCurrency, isThreeBit == 1);
+                      Item entry = new Item(i, itemName, itemSize, itemCost, handledCurrency, isThreeBit == 1);
 
                       m_itemList.Add(entry);
                   }

@@ -106,7 +106,7 @@ public partial class GameDatabase {
 
     public static string GetAreaName(int i) {
 
-        return "Spot " + 1;
+        return "Spot " + (i + 1);
     }
 
 	/// <summary>

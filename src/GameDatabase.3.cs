@@ -121,20 +121,18 @@ public partial class GameDatabase
 			m_characterData[c] = c + "|Character " + c + "||160 cm|" + (c % GameConst.kItemTypeNum) + "|" + c + "|20|30|1|100|" + (int)Character.Rarity.Common + "|" + birthday;
 		}
 
-		// Columns as the Item constructor receives them from Cafe: 1 name, 2 size, 3 cost,
-		// 4 currency, 5 table flag.
+		// Columns as Cafe reads them: 1 name, 2 cost, 3 size, 4 currency, 5 table flag.
 		m_itemData = new string[GameConst.kItemMaxNum];
 		for (int i = 0; i < m_itemData.Length; ++i)
 		{
-			m_itemData[i] = "Item " + i + "|1|" + PLACEHOLDER_ITEM_PRICE + "|coin|0";
+			m_itemData[i] = "Item " + i + "|" + PLACEHOLDER_ITEM_PRICE + "|1|coin|0";
 		}
 
-		// Columns as the Coffee constructor receives them from Cafe: 1 name, 2 full volume,
-		// 3 cost, 4 currency.
+		// Columns as Cafe reads them: 1 name, 2 cost, 3 fill time (the full volume), 4 currency.
 		m_coffeeData = new string[GameConst.kItemTypeNum];
 		for (int i = 0; i < m_coffeeData.Length; ++i)
 		{
-			m_coffeeData[i] = "Coffee " + i + "|" + PLACEHOLDER_COFFEE_VOLUME + "|" + PLACEHOLDER_COFFEE_PRICE + "|coin";
+			m_coffeeData[i] = "Coffee " + i + "|" + PLACEHOLDER_COFFEE_PRICE + "|" + PLACEHOLDER_COFFEE_VOLUME + "|coin";
 		}
 
 		// Column j+1 is "1" when the character likes item j: each likes its favourite item.
