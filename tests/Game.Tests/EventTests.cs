@@ -6,33 +6,10 @@ using Xunit;
 /// <summary>The minigames and the seasonal events, reached from the running café.</summary>
 public class EventTests
 {
-	/// <summary>Every event switch off; a test adds the one it needs after it.</summary>
-	private const string ALL_OFF = "IsValentinesAvailable=false\nIsWhiteDayAvailable=false\nIsTanabataEvent=false\nIsPajamaPartyAvailable=false\nIsHalloweenAvailable=false\nIsMiniGameAvailable=false\n"
-		+ "DaysLeftChristmas=0\nDaysLeftWinterChristmas=0\nDaysLeftSportsFest=0\nDaysTilHalloween=0\n";
+	private const string ALL_OFF = GameRun.ALL_EVENTS_OFF;
 	private const string MINIGAME_ONLY = ALL_OFF + "IsMiniGameAvailable=true\n";
 
-	/// <summary>A second start, past the tutorial, on a save folder holding these event settings.</summary>
-	private static GameRun _Cafe(string settings)
-	{
-		string dir;
-		using (GameRun first = new GameRun())
-		{
-			first.Frames(300);
-			DataManager.Instance.Save(DataManager.DataID.HasDoneTutorial, true);
-			dir = first.Keep();
-		}
-		File.WriteAllText(Path.Combine(dir, GameParam.SETTINGS_FILE_NAME), settings);
-		GameRun run = new GameRun(dir);
-		run.UntilCafe();
-		return run;
-	}
-
 	private static int _Int(DatabaseManager.IntBoolID id) { return DatabaseManager.Instance.GetIntegerValue(id); }
-
-	private static T _Field<T>(object obj, string name)
-	{
-		return (T)obj.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(obj);
-	}
 
 	/// <summary>Drags an object from where it is to a screen point.</summary>
 	private static void _DragTo(GameRun run, string name, float x, float y)
@@ -50,13 +27,13 @@ public class EventTests
 	/// <summary>Hides parts that the shipped prefab keeps hidden until the code shows them.</summary>
 	private static void _Hide(Scene scene, params string[] fields)
 	{
-		foreach (string field in fields) _Field<Transform>(scene, field).gameObject.SetActive(false);
+		foreach (string field in fields) GameRun.Field<Transform>(scene, field).gameObject.SetActive(false);
 	}
 
 	[Fact]
 	public void ServingGameFromTheCafeMenuScoresIntoTicketsAndHighScore()
 	{
-		using (GameRun run = _Cafe(MINIGAME_ONLY))
+		using (GameRun run = GameRun.PastTutorial(MINIGAME_ONLY))
 		{
 			run.Do("tap menu button", "frames 30", "tap specialButton1", "frames 60");
 			Assert.IsType<MiniGameMenu>(SceneManager.Instance.CurrentScene);
@@ -65,9 +42,9 @@ public class EventTests
 			_HideResultPanel(game);
 
 			// The left customer's wish (Coffee 0, Matcha 1, Strawberry 2) decides the drink: r, l, m.
-			int wish = _Field<int>(game, "m_senpaiRequest_l");
+			int wish = GameRun.Field<int>(game, "m_senpaiRequest_l");
 			_DragTo(run, new[] { "drink_r", "drink_l", "drink_m" }[wish], 200, 430);
-			Assert.Equal("1", _Field<TMPro.TextMeshPro>(game, "m_hitCount").text);
+			Assert.Equal("1", GameRun.Field<TMPro.TextMeshPro>(game, "m_hitCount").text);
 
 			run.Do("wait 40");
 			Assert.Equal(1, _Int(DatabaseManager.IntBoolID.TICKET_COUNT));
@@ -80,7 +57,7 @@ public class EventTests
 	[Fact]
 	public void PrizeScreenExchangesTicketsForItsPrizesInOrder()
 	{
-		using (GameRun run = _Cafe(MINIGAME_ONLY))
+		using (GameRun run = GameRun.PastTutorial(MINIGAME_ONLY))
 		{
 			DatabaseManager.Instance.SetIntegerValue(DatabaseManager.IntBoolID.TICKET_COUNT, 50);
 			run.Do("tap menu button", "frames 30", "tap specialButton1", "frames 60", "tap prizesButton", "frames 60");
@@ -112,26 +89,26 @@ public class EventTests
 	[Fact]
 	public void TargetGameScoresHitsIntoTicketsAndShowsTheFirstPrizeOnANewSave()
 	{
-		using (GameRun run = _Cafe(MINIGAME_ONLY))
+		using (GameRun run = GameRun.PastTutorial(MINIGAME_ONLY))
 		{
 			SceneManager.Instance.SetCurrentSceneChild<TargetMinigameScene>();
 			run.Do("frames 30");
 			TargetMinigameScene game = Assert.IsType<TargetMinigameScene>(SceneManager.Instance.CurrentScene);
 			_HideResultPanel(game);
 			run.Do("tap Hits/count_text", "frames 5");
-			Transform target = _Field<Transform>(game, "m_target");
+			Transform target = GameRun.Field<Transform>(game, "m_target");
 
 			// A shot far from the centre misses and costs 2.5 s; one near it hits.
 			for (int i = 0; i < 600 && target.localPosition.magnitude < 150; i++) run.Frames(1);
-			float before = _Field<float>(game, "m_timer");
+			float before = GameRun.Field<float>(game, "m_timer");
 			run.Do("tap buttons/ok");
-			Assert.True(_Field<float>(game, "m_timer") < before - 2.4f);
-			for (int i = 0; i < 900 && _Field<int>(game, "m_hits") < 2; i++)
+			Assert.True(GameRun.Field<float>(game, "m_timer") < before - 2.4f);
+			for (int i = 0; i < 900 && GameRun.Field<int>(game, "m_hits") < 2; i++)
 			{
-				if (target.localPosition.magnitude < 30 && !_Field<bool>(game, "m_senpaiAnimation")) run.Do("tap buttons/ok");
+				if (target.localPosition.magnitude < 30 && !GameRun.Field<bool>(game, "m_senpaiAnimation")) run.Do("tap buttons/ok");
 				else run.Frames(1);
 			}
-			int hits = _Field<int>(game, "m_hits");
+			int hits = GameRun.Field<int>(game, "m_hits");
 			Assert.True(hits >= 1);
 
 			run.Do("wait 40");
@@ -149,7 +126,7 @@ public class EventTests
 	[Fact]
 	public void EventScreensOpenFromTheCafeByTheSwitchThatIsOn()
 	{
-		using (GameRun run = _Cafe(ALL_OFF + "IsHalloweenAvailable=true\n"))
+		using (GameRun run = GameRun.PastTutorial(ALL_OFF + "IsHalloweenAvailable=true\n"))
 		{
 			string settings = Path.Combine(run.SaveDir, GameParam.SETTINGS_FILE_NAME);
 			(string, System.Type, System.Type)[] cases = {
@@ -198,7 +175,7 @@ public class EventTests
 	[Fact]
 	public void PieMenuExchangesGemsForPiesBeforeHalloween()
 	{
-		using (GameRun run = _Cafe(ALL_OFF + "DaysTilHalloween=3\nDaysLeftHalloween=10\n"))
+		using (GameRun run = GameRun.PastTutorial(ALL_OFF + "DaysTilHalloween=3\nDaysLeftHalloween=10\n"))
 		{
 			run.Do("tap menu button", "frames 30", "tap specialButton1", "frames 60");
 			Assert.IsType<PreHalloweenMenu>(SceneManager.Instance.CurrentScene);
@@ -225,7 +202,7 @@ public class EventTests
 	[Fact]
 	public void SantaHatMachineTakesHundredCanesASpinForANewHat()
 	{
-		using (GameRun run = _Cafe(ALL_OFF + "DaysLeftChristmas=7\n"))
+		using (GameRun run = GameRun.PastTutorial(ALL_OFF + "DaysLeftChristmas=7\n"))
 		{
 			run.Do("tap menu button", "frames 30", "tap specialButton1", "frames 60", "tap base/gacha", "frames 60");
 			Assert.IsType<PreChristmasGachaScene>(SceneManager.Instance.CurrentScene);
@@ -255,7 +232,7 @@ public class EventTests
 	[Fact]
 	public void TrickOrTreatOpensThePumpkinForThreeHundredFiftyGems()
 	{
-		using (GameRun run = _Cafe(ALL_OFF + "IsHalloweenAvailable=true\n"))
+		using (GameRun run = GameRun.PastTutorial(ALL_OFF + "IsHalloweenAvailable=true\n"))
 		{
 			SceneManager.Instance.SetCurrentSceneChild<HalloweenScene>(18);
 			run.Do("frames 60", "tap treatBtn", "wait 5");
@@ -279,7 +256,7 @@ public class EventTests
 	[Fact]
 	public void PillowMachineTakesHundredPillowsADrawForAnEyeMask()
 	{
-		using (GameRun run = _Cafe(ALL_OFF + "IsPajamaPartyAvailable=true\n"))
+		using (GameRun run = GameRun.PastTutorial(ALL_OFF + "IsPajamaPartyAvailable=true\n"))
 		{
 			run.Do("tap menu button", "frames 30", "tap specialButton1", "frames 60");
 			Assert.IsType<PajamaTracker>(SceneManager.Instance.CurrentScene);
@@ -305,7 +282,7 @@ public class EventTests
 	[Fact]
 	public void ValentineTrackerSellsAFullBoxForTwoHundredGems()
 	{
-		using (GameRun run = _Cafe(ALL_OFF + "IsValentinesAvailable=true\n"))
+		using (GameRun run = GameRun.PastTutorial(ALL_OFF + "IsValentinesAvailable=true\n"))
 		{
 			run.Do("tap menu button", "frames 30", "tap specialButton1", "frames 60");
 			Assert.IsType<ValentinesTracker>(SceneManager.Instance.CurrentScene);
@@ -333,7 +310,7 @@ public class EventTests
 		Scene wish = (Scene)SceneManager.Instance.CurrentScene;
 		_Hide(wish, "m_nextButton", "m_okButton");
 		run.Do("wait 3", "tap buttons/view", "wait 10", "tap buttons/next", "frames 30");
-		Vector3 tree = Camera.main.WorldToScreenPoint(_Field<Transform>(wish, "m_tree").position);
+		Vector3 tree = Camera.main.WorldToScreenPoint(GameRun.Field<Transform>(wish, "m_tree").position);
 		_DragTo(run, "wish_spot", tree.x, tree.y);
 		run.Do("wait 5");
 	}
@@ -341,7 +318,7 @@ public class EventTests
 	[Fact]
 	public void WishesHungOnTheTreeUnlockOutfitsAndTheCGAtTwentyEight()
 	{
-		using (GameRun run = _Cafe(ALL_OFF + "IsTanabataEvent=true\nDaysLeftTanabata=7\n"))
+		using (GameRun run = GameRun.PastTutorial(ALL_OFF + "IsTanabataEvent=true\nDaysLeftTanabata=7\n"))
 		{
 			_HangWish(run, 18);
 			Assert.Contains("count_text \"1/28\"", run.Screen());
@@ -364,7 +341,7 @@ public class EventTests
 	[Fact]
 	public void WhiteDayTrackerGivesTheGiftForTwoHundredGems()
 	{
-		using (GameRun run = _Cafe(ALL_OFF + "IsWhiteDayAvailable=true\n"))
+		using (GameRun run = GameRun.PastTutorial(ALL_OFF + "IsWhiteDayAvailable=true\n"))
 		{
 			run.Do("tap menu button", "frames 30", "tap specialButton2", "frames 60");
 			Assert.IsType<WhiteDayTracker>(SceneManager.Instance.CurrentScene);
@@ -390,7 +367,7 @@ public class EventTests
 	[Fact]
 	public void WinterChristmasQuickUnlockTakesTwoHundredFiftyGems()
 	{
-		using (GameRun run = _Cafe(ALL_OFF + "DaysLeftWinterChristmas=7\n"))
+		using (GameRun run = GameRun.PastTutorial(ALL_OFF + "DaysLeftWinterChristmas=7\n"))
 		{
 			// 100 gems: the quick unlock popup offers no buy button, only back.
 			DataManager.Instance.IncreaseGems(100);
@@ -423,7 +400,7 @@ public class EventTests
 	[Fact]
 	public void SportsFestivalGameNeedsTenFlagsAfterPickingSix()
 	{
-		using (GameRun run = _Cafe(ALL_OFF + "DaysLeftSportsFest=7\n"))
+		using (GameRun run = GameRun.PastTutorial(ALL_OFF + "DaysLeftSportsFest=7\n"))
 		{
 			_PickSixAndPlay(run);
 			Assert.IsType<SportsDayScene>(SceneManager.Instance.CurrentScene);

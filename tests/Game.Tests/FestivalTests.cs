@@ -6,38 +6,15 @@ using Xunit;
 /// <summary>White Day, the star festival, the sports festival and the pajama party, reached from the running café.</summary>
 public class FestivalTests
 {
-	/// <summary>Every event switch off; a test adds the one it needs after it.</summary>
-	private const string ALL_OFF = "IsValentinesAvailable=false\nIsWhiteDayAvailable=false\nIsTanabataEvent=false\nIsPajamaPartyAvailable=false\nIsHalloweenAvailable=false\nIsMiniGameAvailable=false\n"
-		+ "DaysLeftChristmas=0\nDaysLeftWinterChristmas=0\nDaysLeftSportsFest=0\nDaysTilHalloween=0\n";
-
-	/// <summary>A second start, past the tutorial, on a save folder holding these event settings.</summary>
-	private static GameRun _Cafe(string settings)
-	{
-		string dir;
-		using (GameRun first = new GameRun())
-		{
-			first.Frames(300);
-			DataManager.Instance.Save(DataManager.DataID.HasDoneTutorial, true);
-			dir = first.Keep();
-		}
-		File.WriteAllText(Path.Combine(dir, GameParam.SETTINGS_FILE_NAME), settings);
-		GameRun run = new GameRun(dir);
-		run.UntilCafe();
-		return run;
-	}
+	private const string ALL_OFF = GameRun.ALL_EVENTS_OFF;
 
 	private static int _Gems() { return (int)(PRIRORA.Security.SecureInt)DataManager.Instance.Get(DataManager.DataID.Gems); }
-
-	private static T _Field<T>(object obj, string name)
-	{
-		return (T)obj.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(obj);
-	}
 
 	/// <summary>The boyfriend's gift adds the White Day background; the 34th gift opens the CG.</summary>
 	[Fact]
 	public void WhiteDayBoyfriendGiftAddsTheBackgroundAndTheThirtyFourthOpensTheCG()
 	{
-		using (GameRun run = _Cafe(ALL_OFF + "IsWhiteDayAvailable=true\n"))
+		using (GameRun run = GameRun.PastTutorial(ALL_OFF + "IsWhiteDayAvailable=true\n"))
 		{
 			DatabaseManager.Instance.SetIntegerValue(DatabaseManager.IntBoolID.BF_INDEX, 0);
 			for (int i = 1; i < 34; i++) WhiteDayData.SetReceivedGift(i);
@@ -79,13 +56,13 @@ public class FestivalTests
 	/// <summary>Taps the head of a senpai that can be hit now, every 10 frames for the given seconds of the round.</summary>
 	private static void _HitHeads(GameRun run, Scene fight, float seconds)
 	{
-		float[] timers = _Field<float[]>(fight, "m_senpaiTimers");
-		var minX = _Field<System.Collections.Generic.List<float>>(fight, "m_minX");
-		var maxX = _Field<System.Collections.Generic.List<float>>(fight, "m_maxX");
-		var minY = _Field<System.Collections.Generic.List<float>>(fight, "m_minY");
-		var maxY = _Field<System.Collections.Generic.List<float>>(fight, "m_maxY");
-		var spots = _Field<System.Collections.Generic.List<Transform>>(fight, "m_senpaiSpots");
-		int[] assigned = _Field<int[]>(fight, "m_assignedSenpai");
+		float[] timers = GameRun.Field<float[]>(fight, "m_senpaiTimers");
+		var minX = GameRun.Field<System.Collections.Generic.List<float>>(fight, "m_minX");
+		var maxX = GameRun.Field<System.Collections.Generic.List<float>>(fight, "m_maxX");
+		var minY = GameRun.Field<System.Collections.Generic.List<float>>(fight, "m_minY");
+		var maxY = GameRun.Field<System.Collections.Generic.List<float>>(fight, "m_maxY");
+		var spots = GameRun.Field<System.Collections.Generic.List<Transform>>(fight, "m_senpaiSpots");
+		int[] assigned = GameRun.Field<int[]>(fight, "m_assignedSenpai");
 		for (int frame = 0; frame < seconds * 30; frame += 10)
 		{
 			for (int i = 0; i < 9; i++)
@@ -111,7 +88,7 @@ public class FestivalTests
 	[Fact]
 	public void PillowFightScoresHitsIntoPillowsAndOpensTheMachineAtHundred()
 	{
-		using (GameRun run = _Cafe(ALL_OFF + "IsPajamaPartyAvailable=true\n"))
+		using (GameRun run = GameRun.PastTutorial(ALL_OFF + "IsPajamaPartyAvailable=true\n"))
 		{
 			_PillowSpots();
 			PajamaPillowData.SetCurrentPillowCurrency(95);
@@ -128,7 +105,7 @@ public class FestivalTests
 
 			run.Do("tap LOWER_LEFT/replay", "wait 2.5");
 			_HitHeads(run, fight, 36);
-			int score = int.Parse(_Field<TMPro.TextMeshPro>(fight, "m_hitCount").text);
+			int score = int.Parse(GameRun.Field<TMPro.TextMeshPro>(fight, "m_hitCount").text);
 			Assert.True(score > 10, "hits: " + score);
 			Assert.Equal(95 + score, PajamaPillowData.GetCurrentPillowCurrency());
 			Assert.Equal(score, PajamaPillowData.GetHighScorePillowFight());
@@ -154,7 +131,7 @@ public class FestivalTests
 	[Fact]
 	public void PillowMachineGivesTheGrandPrizeAtThirtyThreeThenGems()
 	{
-		using (GameRun run = _Cafe(ALL_OFF + "IsPajamaPartyAvailable=true\n"))
+		using (GameRun run = GameRun.PastTutorial(ALL_OFF + "IsPajamaPartyAvailable=true\n"))
 		{
 			for (int i = 1; i < 33; i++) PajamaPillowData.UnlockEyemask(i);
 			PajamaPillowData.SetCurrentPillowCurrency(200);
@@ -198,7 +175,7 @@ public class FestivalTests
 	[Fact]
 	public void SportsFestivalPyramidGivesItsPrizeOnceThenThePhoto()
 	{
-		using (GameRun run = _Cafe(ALL_OFF + "DaysLeftSportsFest=7\n"))
+		using (GameRun run = GameRun.PastTutorial(ALL_OFF + "DaysLeftSportsFest=7\n"))
 		{
 			for (int i = 0; i < 10; i++) DataManager.Instance.SetSpecialOutfitState(i, 1, 3);
 			run.Do("tap menu button", "frames 30", "tap specialButton1", "frames 60");
@@ -231,7 +208,7 @@ public class FestivalTests
 	[Fact]
 	public void SportsFestivalRelayAndTugOfWarPayTheirOwnPrizes()
 	{
-		using (GameRun run = _Cafe(ALL_OFF + "DaysLeftSportsFest=7\n"))
+		using (GameRun run = GameRun.PastTutorial(ALL_OFF + "DaysLeftSportsFest=7\n"))
 		{
 			for (int i = 0; i < 30; i++) DataManager.Instance.SetSpecialOutfitState(i, 1, 3);
 			run.Do("tap menu button", "frames 30", "tap specialButton1", "frames 60");

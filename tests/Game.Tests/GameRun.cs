@@ -76,8 +76,15 @@ public sealed class GameRun : IDisposable
 		throw new Exception("the café never came up: " + (GameScene.Instance == null ? "no GameScene" : GameScene.Instance.CurrentState.ToString()) + "\n" + Screen() + Log);
 	}
 
-	/// <summary>A second start on a save whose first start marked the tutorial done.</summary>
-	public static GameRun PastTutorial()
+	/// <summary>Every event switch off, for a settings file; a test adds the one it needs after it.</summary>
+	public const string ALL_EVENTS_OFF = "IsValentinesAvailable=false\nIsWhiteDayAvailable=false\nIsTanabataEvent=false\nIsPajamaPartyAvailable=false\nIsHalloweenAvailable=false\nIsMiniGameAvailable=false\n"
+		+ "DaysLeftChristmas=0\nDaysLeftWinterChristmas=0\nDaysLeftSportsFest=0\nDaysTilHalloween=0\n";
+
+	/// <summary>
+	/// A second start on a save whose first start marked the tutorial done; with settings, the save
+	/// folder holds them as its event settings file.
+	/// </summary>
+	public static GameRun PastTutorial(string settings = null)
 	{
 		string dir;
 		using (GameRun first = new GameRun())
@@ -86,9 +93,16 @@ public sealed class GameRun : IDisposable
 			DataManager.Instance.Save(DataManager.DataID.HasDoneTutorial, true);
 			dir = first.Keep();
 		}
+		if (settings != null) File.WriteAllText(Path.Combine(dir, GameParam.SETTINGS_FILE_NAME), settings);
 		GameRun run = new GameRun(dir);
 		run.UntilCafe();
 		return run;
+	}
+
+	/// <summary>A private field of one of the game's objects.</summary>
+	public static T Field<T>(object obj, string name)
+	{
+		return (T)obj.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(obj);
 	}
 
 	private bool m_keep;

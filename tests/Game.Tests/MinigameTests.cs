@@ -8,29 +8,7 @@ using Xunit;
 public class MinigameTests
 {
 	/// <summary>Every event switch off but the minigames.</summary>
-	private const string MINIGAME_ONLY = "IsValentinesAvailable=false\nIsWhiteDayAvailable=false\nIsTanabataEvent=false\nIsPajamaPartyAvailable=false\nIsHalloweenAvailable=false\n"
-		+ "DaysLeftChristmas=0\nDaysLeftWinterChristmas=0\nDaysLeftSportsFest=0\nDaysTilHalloween=0\nIsMiniGameAvailable=true\n";
-
-	/// <summary>A second start, past the tutorial, on a save folder holding these event settings.</summary>
-	private static GameRun _Cafe(string settings)
-	{
-		string dir;
-		using (GameRun first = new GameRun())
-		{
-			first.Frames(300);
-			DataManager.Instance.Save(DataManager.DataID.HasDoneTutorial, true);
-			dir = first.Keep();
-		}
-		File.WriteAllText(Path.Combine(dir, GameParam.SETTINGS_FILE_NAME), settings);
-		GameRun run = new GameRun(dir);
-		run.UntilCafe();
-		return run;
-	}
-
-	private static T _Field<T>(object obj, string name)
-	{
-		return (T)obj.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(obj);
-	}
+	private const string MINIGAME_ONLY = GameRun.ALL_EVENTS_OFF + "IsMiniGameAvailable=true\n";
 
 	/// <summary>Stirs: the finger goes round the bowl's pivot, one touch a frame.</summary>
 	private static void _Stir(GameRun run, Vector2 pivot, float radius, int rounds)
@@ -54,25 +32,25 @@ public class MinigameTests
 		run.Do("frames 5");
 		ValentinesChocolate game = Assert.IsType<ValentinesChocolate>(SceneManager.Instance.CurrentScene);
 		// The shipped prefab keeps the gift note hidden until the hand-over, and its bowl holds seven mixture frames.
-		_Field<Transform>(game, "m_specialTextTrans").gameObject.SetActive(false);
-		_Field<SVGImporter.SVGFrameAnimator>(game, "m_coreMixtureFrames").frames = new SVGImporter.SVGAsset[7];
-		_Field<SVGImporter.SVGFrameAnimator>(game, "m_coreMixtureSubFrames").frames = new SVGImporter.SVGAsset[7];
+		GameRun.Field<Transform>(game, "m_specialTextTrans").gameObject.SetActive(false);
+		GameRun.Field<SVGImporter.SVGFrameAnimator>(game, "m_coreMixtureFrames").frames = new SVGImporter.SVGAsset[7];
+		GameRun.Field<SVGImporter.SVGFrameAnimator>(game, "m_coreMixtureSubFrames").frames = new SVGImporter.SVGAsset[7];
 		run.Do("tap intro/counter", "wait 3");
 
 		string[] chocos = { "milk", "white", "dark" };
-		int choco = (int)_Field<ValentinesChocolate.ChocolateType>(game, "m_chocOrder");
+		int choco = (int)GameRun.Field<ValentinesChocolate.ChocolateType>(game, "m_chocOrder");
 		run.Do("tap buttonsChoco/" + chocos[(choco + 1) % 3], "wait 2");
-		Assert.Equal(0, _Field<int>(game, "m_currentStep"));
+		Assert.Equal(0, GameRun.Field<int>(game, "m_currentStep"));
 		run.Do("tap buttonsChoco/" + chocos[choco], "wait 4");
-		Assert.Equal(1, _Field<int>(game, "m_currentStep"));
+		Assert.Equal(1, GameRun.Field<int>(game, "m_currentStep"));
 		string[] milks = { "moomoo", "cream", "light" };
-		run.Do("tap buttonsMilk/" + milks[(int)_Field<ValentinesChocolate.MilkType>(game, "m_milkOrder") - 3], "wait 5");
-		Assert.Equal(2, _Field<int>(game, "m_currentStep"));
+		run.Do("tap buttonsMilk/" + milks[(int)GameRun.Field<ValentinesChocolate.MilkType>(game, "m_milkOrder") - 3], "wait 5");
+		Assert.Equal(2, GameRun.Field<int>(game, "m_currentStep"));
 
-		Vector3 bowl = _Field<Transform>(game, "m_outerBowl").position + Vector3.up * 100f * Main.Instance.AspectScale.y;
+		Vector3 bowl = GameRun.Field<Transform>(game, "m_outerBowl").position + Vector3.up * 100f * Main.Instance.AspectScale.y;
 		Vector2 pivot = Camera.main.WorldToScreenPoint(bowl);
-		for (int i = 0; i < 8 && _Field<int>(game, "m_currentStep") < 7; i++) _Stir(run, pivot, 150f, 3);
-		Assert.Equal(7, _Field<int>(game, "m_currentStep"));
+		for (int i = 0; i < 8 && GameRun.Field<int>(game, "m_currentStep") < 7; i++) _Stir(run, pivot, 150f, 3);
+		Assert.Equal(7, GameRun.Field<int>(game, "m_currentStep"));
 		run.Do("wait 4");
 		return game;
 	}
@@ -80,7 +58,7 @@ public class MinigameTests
 	[Fact]
 	public void ValentineChocolateIsPickedStirredAndTheThirdIsDecoratedGivenAndPhotographed()
 	{
-		using (GameRun run = _Cafe(""))
+		using (GameRun run = GameRun.PastTutorial(""))
 		{
 			// The first chocolate for a character goes into the box and the game leaves.
 			_MakeChocolate(run, 18);
@@ -92,15 +70,15 @@ public class MinigameTests
 			ValentinesData.SaveSenpaiChocolateLevel(18, 2);
 			ValentinesChocolate game = _MakeChocolate(run, 18);
 			Assert.Equal(3, ValentinesData.SenpaiChocolateLevel(18));
-			Assert.Equal(ValentinesChocolate.Stage.Design, _Field<ValentinesChocolate.Stage>(game, "m_currentStage"));
+			Assert.Equal(ValentinesChocolate.Stage.Design, GameRun.Field<ValentinesChocolate.Stage>(game, "m_currentStage"));
 			run.Do("wait 2");
-			Vector2 from = Program.ScreenPoint("designBoard/0"), to = Camera.main.WorldToScreenPoint(_Field<Transform[]>(game, "m_chocoSlots")[1].position);
+			Vector2 from = Program.ScreenPoint("designBoard/0"), to = Camera.main.WorldToScreenPoint(GameRun.Field<Transform[]>(game, "m_chocoSlots")[1].position);
 			run.Do(string.Format(System.Globalization.CultureInfo.InvariantCulture, "drag designBoard/0 {0} {1}", to.x - from.x, to.y - from.y));
-			Assert.Single(_Field<List<Transform>>(game, "m_stickersPlaced"));
+			Assert.Single(GameRun.Field<List<Transform>>(game, "m_stickersPlaced"));
 			run.Do("tap LOWER_RIGHT/finishButton", "wait 5", "tap LOWER_LEFT/giveBoard", "wait 4");
 			Assert.Contains("specialText/noteText \"Valentines Text 18\"", run.Screen());
 			run.Do("tap specialText/popup/name", "wait 3");
-			Assert.Equal(ValentinesChocolate.Stage.Snapshot, _Field<ValentinesChocolate.Stage>(game, "m_currentStage"));
+			Assert.Equal(ValentinesChocolate.Stage.Snapshot, GameRun.Field<ValentinesChocolate.Stage>(game, "m_currentStage"));
 			run.Do("tap small photo/ok button", "wait 3");
 			Assert.IsNotType<ValentinesChocolate>(SceneManager.Instance.CurrentScene);
 			Assert.True(DataManager.Instance.IsSlotIndexTaken(18, 0));
@@ -111,7 +89,7 @@ public class MinigameTests
 	/// <summary>Serves the left customer the drink it asks for (Coffee/red 0, Matcha/blue 1, Strawberry/yellow 2 -> r, l, m).</summary>
 	private static void _ServeLeft(GameRun run, FrappeMinigameScene game)
 	{
-		string drink = new[] { "drink_r", "drink_l", "drink_m" }[_Field<int>(game, "m_senpaiRequest_l")];
+		string drink = new[] { "drink_r", "drink_l", "drink_m" }[GameRun.Field<int>(game, "m_senpaiRequest_l")];
 		Vector2 at = Program.ScreenPoint(drink);
 		run.Do(string.Format(System.Globalization.CultureInfo.InvariantCulture, "drag {0} {1} {2}", drink, 200 - at.x, 430 - at.y));
 	}
@@ -119,17 +97,17 @@ public class MinigameTests
 	[Fact]
 	public void StageGameFromTheMenuScoresIntoTicketsAndKeepsTheHigherScore()
 	{
-		using (GameRun run = _Cafe(MINIGAME_ONLY))
+		using (GameRun run = GameRun.PastTutorial(MINIGAME_ONLY))
 		{
 			run.Do("tap menu button", "frames 30", "tap specialButton1", "frames 60", "tap stagePoster/playButton", "frames 60");
 			FrappeMinigameScene game = Assert.IsType<FrappeMinigameScene>(SceneManager.Instance.CurrentScene);
-			Assert.Equal(FrappeMinigameScene.GameSkin.Stage, _Field<FrappeMinigameScene.GameSkin>(game, "m_gameSkin"));
+			Assert.Equal(FrappeMinigameScene.GameSkin.Stage, GameRun.Field<FrappeMinigameScene.GameSkin>(game, "m_gameSkin"));
 			Assert.Contains("Stage Minigame Root(Clone)", run.Screen());
 			// The shipped prefab keeps the result panel hidden until a round ends.
-			_Field<Transform>(game, "m_ticketRoot").gameObject.SetActive(false);
+			GameRun.Field<Transform>(game, "m_ticketRoot").gameObject.SetActive(false);
 			run.Do("tap Timer/count_text", "frames 5");
 			_ServeLeft(run, game);
-			Assert.Equal("1", _Field<TMPro.TextMeshPro>(game, "m_hitCount").text);
+			Assert.Equal("1", GameRun.Field<TMPro.TextMeshPro>(game, "m_hitCount").text);
 			run.Do("wait 40");
 			Assert.Equal(1, DatabaseManager.Instance.GetIntegerValue(DatabaseManager.IntBoolID.TICKET_COUNT));
 			Assert.Equal(1, DatabaseManager.Instance.GetIntegerValue(DatabaseManager.IntBoolID.MINI_HIGHSCORE_ONE));

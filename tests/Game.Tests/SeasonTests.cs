@@ -6,30 +6,8 @@ using Xunit;
 /// <summary>The seasonal minigames and trackers: the pie game, the candy-cane catch and the Christmas tracker.</summary>
 public class SeasonTests
 {
-	private const string ALL_OFF = "IsValentinesAvailable=false\nIsWhiteDayAvailable=false\nIsTanabataEvent=false\nIsPajamaPartyAvailable=false\nIsHalloweenAvailable=false\nIsMiniGameAvailable=false\n"
-		+ "DaysLeftChristmas=0\nDaysLeftWinterChristmas=0\nDaysLeftSportsFest=0\nDaysTilHalloween=0\n";
+	private const string ALL_OFF = GameRun.ALL_EVENTS_OFF;
 	private const string BEFORE_HALLOWEEN = ALL_OFF + "DaysTilHalloween=3\nDaysLeftHalloween=10\n";
-
-	/// <summary>A second start, past the tutorial, on a save folder holding these event settings.</summary>
-	private static GameRun _Cafe(string settings)
-	{
-		string dir;
-		using (GameRun first = new GameRun())
-		{
-			first.Frames(300);
-			DataManager.Instance.Save(DataManager.DataID.HasDoneTutorial, true);
-			dir = first.Keep();
-		}
-		File.WriteAllText(Path.Combine(dir, GameParam.SETTINGS_FILE_NAME), settings);
-		GameRun run = new GameRun(dir);
-		run.UntilCafe();
-		return run;
-	}
-
-	private static T _Field<T>(object obj, string name)
-	{
-		return (T)obj.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(obj);
-	}
 
 	private static int _Coins() { return (int)(PRIRORA.Security.SecureInt)DataManager.Instance.Get(DataManager.DataID.Coins); }
 
@@ -45,7 +23,7 @@ public class SeasonTests
 	[Fact]
 	public void PieGameServesPiesIntoTheStoreAndPaysTheLadderPrizeAtItsThreshold()
 	{
-		using (GameRun run = _Cafe(BEFORE_HALLOWEEN))
+		using (GameRun run = GameRun.PastTutorial(BEFORE_HALLOWEEN))
 		{
 			// The café marks a senpai seen on a visit; the pie game's customers are seen senpai.
 			DataManager.Instance.SetToSeen(18);
@@ -54,7 +32,7 @@ public class SeasonTests
 			Scene game = SceneManager.Instance.CurrentScene;
 			Assert.IsType<PreHalloweenMinigameScene>(game);
 			// The shipped prefab keeps the prize panel hidden until the prize is claimed; the blank placeholder shows it.
-			_Field<Transform>(game, "m_prizeScreenRoot").gameObject.SetActive(false);
+			GameRun.Field<Transform>(game, "m_prizeScreenRoot").gameObject.SetActive(false);
 			Assert.Contains("ok button/text/text \"EXTRA202\"", run.Screen());
 			run.Do("tap instructionsRoot/instructionsTitle", "wait 5");
 			for (int i = 0; i < 10; i++) run.Do("tap choppingBoard", "frames 10");
@@ -62,8 +40,8 @@ public class SeasonTests
 			// Dropped off the table, the filling serves nothing.
 			run.Do("drag choppingBoard/normalGoop -300 0", "frames 10");
 			Assert.Contains("meter/icon/text \"0\"", run.Screen());
-			_DragInto(run, "choppingBoard/normalGoop", _Field<Transform>(game, "m_borderLeft"), _Field<Transform>(game, "m_borderRight"),
-				_Field<Transform>(game, "m_borderTop"), _Field<Transform>(game, "m_borderBot"));
+			_DragInto(run, "choppingBoard/normalGoop", GameRun.Field<Transform>(game, "m_borderLeft"), GameRun.Field<Transform>(game, "m_borderRight"),
+				GameRun.Field<Transform>(game, "m_borderTop"), GameRun.Field<Transform>(game, "m_borderBot"));
 			Assert.Contains("meter/icon/text \"1\"", run.Screen());
 
 			int coins = _Coins();
@@ -91,16 +69,16 @@ public class SeasonTests
 	[Fact]
 	public void CandyCaneCatchBanksTheRoundsCanesOnce()
 	{
-		using (GameRun run = _Cafe(BEFORE_CHRISTMAS))
+		using (GameRun run = GameRun.PastTutorial(BEFORE_CHRISTMAS))
 		{
 			DataManager.Instance.SetToSeen(18);
 			ChristmasData.SetCurrentCandyCanes(40);
 			run.Do("tap menu button", "frames 30", "tap specialButton1", "frames 60", "tap base/board/paper", "frames 60");
 			Scene game = SceneManager.Instance.CurrentScene;
 			Assert.IsType<ChristmasPrepScene>(game);
-			Transform[] items = _Field<Transform[]>(game, "m_itemsList");
-			bool[] good = _Field<bool[]>(game, "m_isGoodList");
-			float x = _Field<Transform>(game, "m_stocking").localPosition.x;
+			Transform[] items = GameRun.Field<Transform[]>(game, "m_itemsList");
+			bool[] good = GameRun.Field<bool[]>(game, "m_isGoodList");
+			float x = GameRun.Field<Transform>(game, "m_stocking").localPosition.x;
 			// Two canes in the catch band over the stocking, the rest parked.
 			for (int i = 0; i < 12; i++) items[i].localPosition = new Vector3(x, i < 2 ? -350f : -900f, 0f);
 			good[0] = good[1] = true;
@@ -108,7 +86,7 @@ public class SeasonTests
 			// The round may have caught a few of its own first: the score shown is what the round banks.
 			int score = int.Parse(System.Text.RegularExpressions.Regex.Match(run.Screen(), "Hits/count_text \"(\\d+)\"").Groups[1].Value);
 			Assert.True(score >= 2);
-			Assert.Equal("Game", _Field<object>(game, "m_state").ToString());
+			Assert.Equal("Game", GameRun.Field<object>(game, "m_state").ToString());
 			// Four canes pass the miss band in the same frame: three lives go and the round ends once.
 			for (int i = 2; i < 6; i++)
 			{
@@ -131,7 +109,7 @@ public class SeasonTests
 	[Fact]
 	public void ChristmasTrackerCountsTheHatsAndPagesThroughThemSixteenAtATime()
 	{
-		using (GameRun run = _Cafe(BEFORE_CHRISTMAS))
+		using (GameRun run = GameRun.PastTutorial(BEFORE_CHRISTMAS))
 		{
 			DataManager.Instance.SetToSeen(3);
 			ChristmasData.UnlockSantaHat(3);
@@ -141,15 +119,15 @@ public class SeasonTests
 			Scene tracker = SceneManager.Instance.CurrentScene;
 			Assert.IsType<PreChristmasTracker>(tracker);
 			Assert.Contains("tracker/countText \"3/32\"", run.Screen());
-			Assert.Equal(1f - 3f / 32f, _Field<Transform>(tracker, "m_brownMeter").localScale.x);
-			var faces = _Field<System.Collections.Generic.List<SVGImporter.SVGRenderer>>(tracker, "m_portraits");
+			Assert.Equal(1f - 3f / 32f, GameRun.Field<Transform>(tracker, "m_brownMeter").localScale.x);
+			var faces = GameRun.Field<System.Collections.Generic.List<SVGImporter.SVGRenderer>>(tracker, "m_portraits");
 			Color dark = new Color(0.19215687f, 0.19215687f, 0.19215687f, 1f);
 			Assert.Equal(Color.white, faces[3].color);
 			Assert.Equal(dark, faces[5].color);
 			Assert.Equal(Color.white, faces[4].color);
 			// Either arrow flips to the other page: hat 20 is slot 4 there.
 			run.Do("tap frameRight", "frames 10");
-			Transform[] pegs = _Field<Transform[]>(tracker, "m_pagePegs");
+			Transform[] pegs = GameRun.Field<Transform[]>(tracker, "m_pagePegs");
 			Assert.False(pegs[0].gameObject.activeSelf);
 			Assert.True(pegs[1].gameObject.activeSelf);
 			Assert.Equal(dark, faces[4].color);
@@ -229,7 +207,7 @@ public class SeasonTests
 				// Its scene change waits on the first star's fade; the blank prefab has no stars under baseStars.
 				Scene open = SceneManager.Instance.CurrentScene;
 				GameObject star = new GameObject("star");
-				star.transform.parent = _Field<Transform>(open, "m_starsRoot");
+				star.transform.parent = GameRun.Field<Transform>(open, "m_starsRoot");
 				open.GetType().GetField("m_starRends", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(open, new[] { star.AddComponent<SpriteRenderer>() });
 			}
 			run.Do("tap small1/charSpot/Character_Sensei(Clone)/0", "frames 90");
