@@ -1,6 +1,6 @@
 // Stand-in for the Unity engine's value types and textures: a 2D texture that keeps its pixels in
 // memory (index = y * width + x, row 0 at the bottom) and encodes and decodes real PNG and JPEG
-// bytes. Nothing is uploaded to a graphics card.
+// bytes through the served StbImageWriteSharp and StbImageSharp. Nothing is uploaded to a graphics card.
 using System;
 
 namespace UnityEngine
@@ -138,7 +138,8 @@ namespace UnityEngine
 
 		public byte[] EncodeToPNG()
 		{
-			return PngCodec.Encode(m_pixels, m_width, m_height, m_format != TextureFormat.RGB24);
+			bool alpha = m_format != TextureFormat.RGB24;
+			return _Encode(alpha, (writer, data, components, stream) => writer.WritePng(data, m_width, m_height, components, stream));
 		}
 
 		/// <summary>
@@ -146,7 +147,7 @@ namespace UnityEngine
 		/// </summary>
 		public byte[] EncodeToJPG(int quality)
 		{
-			return JpegCodec.Encode(m_pixels, m_width, m_height, quality);
+			return _Encode(false, (writer, data, components, stream) => writer.WriteJpg(data, m_width, m_height, components, stream, quality));
 		}
 
 		/// <summary>
@@ -155,21 +156,53 @@ namespace UnityEngine
 		/// </summary>
 		public bool LoadImage(byte[] data)
 		{
-			int w, h;
-			Color32[] pixels;
-			if (PngCodec.TryDecode(data, out w, out h, out pixels))
-				m_format = TextureFormat.ARGB32;
-			else if (JpegCodec.TryDecode(data, out w, out h, out pixels))
-				m_format = TextureFormat.RGB24;
-			else
+			StbImageSharp.ImageResult image;
+			try
+			{
+				image = StbImageSharp.ImageResult.FromMemory(data, StbImageSharp.ColorComponents.RedGreenBlueAlpha);
+			}
+			catch (Exception)
 			{
 				_Allocate(2, 2);
 				return false;
 			}
-			m_width = w;
-			m_height = h;
-			m_pixels = pixels;
+			bool isPng = data.Length > 4 && data[0] == 0x89 && data[1] == (byte)'P' && data[2] == (byte)'N' && data[3] == (byte)'G';
+			m_format = isPng ? TextureFormat.ARGB32 : TextureFormat.RGB24;
+			_Allocate(image.Width, image.Height);
+			// Image files run from the top row down; the texture's row 0 is the bottom.
+			for (int y = 0; y < m_height; y++)
+			{
+				for (int x = 0; x < m_width; x++)
+				{
+					int i = ((m_height - 1 - y) * m_width + x) * 4;
+					m_pixels[y * m_width + x] = new Color32(image.Data[i], image.Data[i + 1], image.Data[i + 2], image.Data[i + 3]);
+				}
+			}
 			return true;
+		}
+
+		/// <summary>The pixels from the top row down, as image files hold them, handed to the served image writer.</summary>
+		private byte[] _Encode(bool alpha, Action<StbImageWriteSharp.ImageWriter, byte[], StbImageWriteSharp.ColorComponents, System.IO.Stream> write)
+		{
+			int channels = alpha ? 4 : 3;
+			byte[] data = new byte[m_width * m_height * channels];
+			for (int y = 0; y < m_height; y++)
+			{
+				for (int x = 0; x < m_width; x++)
+				{
+					Color32 c = m_pixels[(m_height - 1 - y) * m_width + x];
+					int i = (y * m_width + x) * channels;
+					data[i] = c.r;
+					data[i + 1] = c.g;
+					data[i + 2] = c.b;
+					if (alpha) data[i + 3] = c.a;
+				}
+			}
+			using (System.IO.MemoryStream stream = new System.IO.MemoryStream())
+			{
+				write(new StbImageWriteSharp.ImageWriter(), data, alpha ? StbImageWriteSharp.ColorComponents.RedGreenBlueAlpha : StbImageWriteSharp.ColorComponents.RedGreenBlue, stream);
+				return stream.ToArray();
+			}
 		}
 	}
 }
