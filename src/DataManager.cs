@@ -2590,7 +2590,7 @@ public class DataManager : Manager
         if (DatabaseManager.Instance != null
             && DateTime.TryParse(DatabaseManager.Instance.GetStringValue(DatabaseManager.StringID.DATE_TIME), out myTime))
         {           
-            GameParam.IsNewDayRewards = (DateTime.Now.Day - myTime.Day != 0);
+            GameParam.IsNewDayRewards = (DateTime.Now.Date != myTime.Date);
         }
         else
         {

@@ -473,6 +473,17 @@ public class CafeTests
 	}
 
 	[Fact]
+	public void AStartAMonthAfterTheLastPlayIsANewDayForTheCalendar()
+	{
+		using (GameRun run = Prepared("UPDATE integersandbooleans SET val=1 WHERE IB_id IN (10, 18); UPDATE strings SET val=$a WHERE S_id=6",
+			System.DateTime.Now.AddMonths(-1).ToString(System.Globalization.CultureInfo.InvariantCulture)))
+		{
+			Assert.True(GameParam.IsNewDayRewards);
+			Assert.Equal(0, DailyReceived());
+		}
+	}
+
+	[Fact]
 	public void TheSecondDayPaysCoinsAndOfflineTheCalendarRefuses()
 	{
 		using (GameRun run = Prepared("UPDATE integersandbooleans SET val=1 WHERE IB_id=10"))
