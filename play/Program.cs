@@ -52,6 +52,7 @@ public static class Program
 		uiCamera.AddComponent<Camera>().isOrthoGraphic = true;
 		uiCamera.AddComponent<UICamera>();
 		new GameObject("Main").AddComponent<global::Main>();
+		PrefabArt.Shape();
 	}
 
 	public static bool Run(string line)

@@ -268,10 +268,12 @@ public partial class GameDatabase
 
 		// The first outfit and headgear of each character are its defaults.
 		bool isDefault = index < 272 && index % 4 == 0;
+		// The third outfit and headgear of each character are its special ones, sold for gems.
+		bool isSpecial = index < 272 && index % 4 == 2;
 
 		if (type == CharacterCostume.Types.BODY)
 		{
-			return new CostumeInfo(s_defaultBodies[charIndex], null, isDefault ? FREE : DEFAULT_COSTUME_PRICE, false, type, charIndex);
+			return new CostumeInfo(s_defaultBodies[charIndex], null, isDefault ? FREE : isSpecial ? SPECIAL_COSTUME_PRICE : DEFAULT_COSTUME_PRICE, isSpecial, type, charIndex);
 		}
 
 		// Characters 8, 11 and 15 have a second face variant (the SPECIAL closet).
@@ -291,7 +293,7 @@ public partial class GameDatabase
 				faces = new SVGAssetID[] { s_defaultFaces[charIndex] };
 				break;
 		}
-		return new CostumeInfo(PrefabID.Size, faces, isDefault ? FREE : DEFAULT_HEADGEAR_PRICE, false, type, charIndex);
+		return new CostumeInfo(PrefabID.Size, faces, isDefault ? FREE : isSpecial ? SPECIAL_HEADGEAR_PRICE : DEFAULT_HEADGEAR_PRICE, isSpecial, type, charIndex);
 	}
 
 	/// <summary>

@@ -433,7 +433,13 @@ public partial class GameScene : Scene
         else if (GameParam.DaysLeftChristmas > 0) { _OnChangeScreen<PreChristmasMenu>(); }
         else if (GameParam.DaysLeftWinterChristmas > 0) { _OnChangeScreen<WinterChristmasTracker>(); }
         else if (GameParam.IsPajamaPartyAvailable) { _OnMiniGameButtonPress2(); return; }
-        else if (GameParam.DaysLeftSportsFest > 0) { _OnChangeScreen<SportsDayScene>(); }
+        else if (GameParam.DaysLeftSportsFest > 0)
+        {
+            // Below the 10 flags that the first game needs, the festival's lock screen shows instead.
+            int flags = 0;
+            for (int i = 0; i < 30; i++) { if (DataManager.Instance.GetSpecialOutfitState(i, 3) > 0) flags++; }
+            if (flags < 10) { _OnChangeScreen<SportsDayBlockScene>(); } else { _OnChangeScreen<SportsDayScene>(); }
+        }
         else if (GameParam.IsMiniGameAvailable) { _OnChangeScreen<MiniGameMenu>(); }
 
         if(SoundManager.Instance != null) {

@@ -392,6 +392,8 @@ public class InteractionsScene : Scene
         b_isTutorial = (bool)param[0];
         b_isReplayTutorial = (bool)param[1];
         m_senpaiIndex = (int)param[2];
+        // The love-mode explanation is stored once per character under "FirstSLM" (see the rubbing input).
+        b_loveModeTutorialDone = PlayerPrefs.HasKey("FirstSLM" + m_senpaiIndex.ToString());
 
 		// When param[3] is true (the default), every exit pops two scenes: this one and the one it
 		// was opened from.

@@ -149,6 +149,26 @@ public class CharacterTests
 	}
 
 	[Fact]
+	public void ClosetSellsASpecialCostumeForGemsAndRefusesItWhenTheGemsAreShort()
+	{
+		using (GameRun run = _CafeWithSenpai(12, 250))
+		{
+			_OpenSenpaiList(run);
+			run.Do("tap List/1", "frames 30", "tap closet button", "frames 30", "tap Closet/root/2", "frames 10");
+			Assert.Contains("Closet/buy button/text \"200\"", run.Screen());
+			run.Do("tap buy button", "frames 30", "tap Popup/buy button", "frames 30");
+			Assert.Equal(50, _Gems());
+			Assert.Equal(1500, _Coins());
+			Assert.Equal(1, DataManager.Instance.GetCostumeCount(154));
+			// The special headgear costs 100 gems: refused with 50, nothing taken.
+			run.Do("tap hat button", "frames 30", "tap Closet/root/2", "frames 10", "tap buy button", "frames 30");
+			Assert.Contains("popup/textTMP \"SHOP2\"", run.Screen());
+			Assert.Equal(50, _Gems());
+			Assert.Equal(0, DataManager.Instance.GetCostumeCount(158));
+		}
+	}
+
+	[Fact]
 	public void CostumePricesAndCurrencies()
 	{
 		using (GameRun run = _CafeWithSenpai(12))
@@ -386,19 +406,9 @@ public class CharacterTests
 		}
 	}
 
-	/// <summary>
-	/// The interaction screen's prefab as the art has it: twelve hearts to rub, twelve rays, and the
-	/// star festival costume popup hidden until the code shows it.
-	/// </summary>
-	private static void _InteractionArt()
+	/// <summary>The love tutorial is done, so the interaction screen goes straight to the hearts.</summary>
+	private static void _LoveTutorialDone()
 	{
-		Transform template = Resources.Load<GameObject>("Prefabs/Interaction Root").transform;
-		for (int i = 0; i < 12; i++)
-		{
-			template.FindChild("MIDDLE_CENTER/hearts_root").GetChild(i).gameObject.SetActive(false);
-			template.FindChild("MIDDLE_CENTER/heartray_root").GetChild(i).gameObject.SetActive(false);
-		}
-		template.FindChild("MIDDLE_CENTER/costumePopUp").gameObject.SetActive(false);
 		PlayerPrefs.SetInt("hasLoveTutorial", 1);
 	}
 
@@ -407,7 +417,7 @@ public class CharacterTests
 	{
 		using (GameRun run = _CafeWithSeatedSenpai(20))
 		{
-			_InteractionArt();
+			_LoveTutorialDone();
 			run.Do("tap interaction button", "frames 60");
 			Assert.IsType<InteractionHUD>(SceneManager.Instance.CurrentScene);
 			// The HUD's button for area 0 hangs under the seated character 18.
@@ -440,7 +450,7 @@ public class CharacterTests
 	{
 		using (GameRun run = _CafeWithSeatedSenpai(20, 100))
 		{
-			_InteractionArt();
+			_LoveTutorialDone();
 			run.Do("tap interaction button", "frames 60", "tap Character_Sensei(Clone)/0", "frames 60",
 				"tap UPPER_RIGHT/buttons/buy button", "frames 30");
 			Assert.Contains("Popup/buy button/text \"80\"", run.Screen());
@@ -451,7 +461,7 @@ public class CharacterTests
 		}
 		using (GameRun run = _CafeWithSeatedSenpai(20, 50))
 		{
-			_InteractionArt();
+			_LoveTutorialDone();
 			run.Do("tap interaction button", "frames 60", "tap Character_Sensei(Clone)/0", "frames 60",
 				"tap UPPER_RIGHT/buttons/buy button", "frames 30", "tap Popup/buy button", "frames 60");
 			Assert.Equal(50, _Gems());
@@ -464,7 +474,7 @@ public class CharacterTests
 	{
 		using (GameRun run = _CafeWithSeatedSenpai(20))
 		{
-			_InteractionArt();
+			_LoveTutorialDone();
 			// Character 18 wears its winter confession outfit (costume 863 + 18), its hearts full.
 			DataManager.Instance.SetCostumeCount(881, 1);
 			CharacterManager.Instance.CharacterList[18].CurrentBody = new CharacterCostume(881);
@@ -474,18 +484,6 @@ public class CharacterTests
 			Assert.IsType<ConfessionScene>(SceneManager.Instance.CurrentScene);
 			Assert.Contains("buttons/confess/text \"EXTRA317\"", run.Screen());
 		}
-	}
-
-	/// <summary>
-	/// The parts of the interaction prefab that its art keeps hidden until the code shows them:
-	/// the line of text under the picture and the love-mode explanation.
-	/// </summary>
-	private static void _LoveModeArt()
-	{
-		_InteractionArt();
-		Transform template = Resources.Load<GameObject>("Prefabs/Interaction Root").transform;
-		template.FindChild("LOWER_CENTER/text_space").gameObject.SetActive(false);
-		template.FindChild("MIDDLE_CENTER/text_root/SuperLoveModeTMP").gameObject.SetActive(false);
 	}
 
 	/// <summary>Rubs along the bottom of the screen (where the picture's heart bar is) until the line of text shows.</summary>
@@ -500,7 +498,7 @@ public class CharacterTests
 	{
 		using (GameRun run = _CafeWithSeatedSenpai(20))
 		{
-			_LoveModeArt();
+			_LoveTutorialDone();
 			// Full hearts (21 segments), last played just now.
 			DataManager.Instance.SetSenpaiHeartSegments(18, 21);
 			DataManager.Instance.SetSenpaiInteractionTimeStamp(18);
@@ -514,10 +512,15 @@ public class CharacterTests
 			run.Do("tap SuperLoveModeTMP", "frames 30");
 			Assert.Same(GameScene.Instance, SceneManager.Instance.CurrentScene);
 			Assert.Equal(21, DataManager.Instance.GetSenpaiHeartSegments(18));
+			// Explained once: the next time, a tap on the line leaves at once.
+			run.Do("tap interaction button", "frames 60", "tap Character_Sensei(Clone)/0", "frames 60");
+			_RubUntilText(run, "Interaction Root(Clone)");
+			run.Do("wait 2", "tap LOWER_CENTER/text_space/text", "frames 30");
+			Assert.Same(GameScene.Instance, SceneManager.Instance.CurrentScene);
 		}
 		using (GameRun run = _CafeWithSeatedSenpai(20))
 		{
-			_LoveModeArt();
+			_LoveTutorialDone();
 			// Full hearts last played 13 hours ago: love mode is lost, the hearts drop to 18.
 			DataManager.Instance.SetSenpaiHeartSegments(18, 21);
 			DatabaseManager.Instance.SetCharTimeStamp(18, DateTime.Now.AddHours(-13));
@@ -532,10 +535,7 @@ public class CharacterTests
 	{
 		using (GameRun run = _CafeWithSeatedSenpai(20))
 		{
-			_InteractionArt();
-			Transform template = Resources.Load<GameObject>("Prefabs/Confession Root").transform;
-			template.FindChild("LOWER_CENTER/text_space").gameObject.SetActive(false);
-			template.FindChild("LOWER_RIGHT/ring").gameObject.SetActive(false);
+			_LoveTutorialDone();
 			// In the confession outfit, full love, two confession hearts and the last one a day ago.
 			DataManager.Instance.SetCostumeCount(881, 1);
 			CharacterManager.Instance.CharacterList[18].CurrentBody = new CharacterCostume(881);

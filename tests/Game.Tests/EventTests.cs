@@ -18,18 +18,6 @@ public class EventTests
 		run.Do(string.Format(System.Globalization.CultureInfo.InvariantCulture, "drag {0} {1} {2}", name, x - at.x, y - at.y));
 	}
 
-	/// <summary>The shipped prefab keeps the result panel hidden until a round ends; the blank placeholder shows it.</summary>
-	private static void _HideResultPanel(Scene game)
-	{
-		_Hide(game, "m_ticketRoot");
-	}
-
-	/// <summary>Hides parts that the shipped prefab keeps hidden until the code shows them.</summary>
-	private static void _Hide(Scene scene, params string[] fields)
-	{
-		foreach (string field in fields) GameRun.Field<Transform>(scene, field).gameObject.SetActive(false);
-	}
-
 	[Fact]
 	public void ServingGameFromTheCafeMenuScoresIntoTicketsAndHighScore()
 	{
@@ -39,7 +27,6 @@ public class EventTests
 			Assert.IsType<MiniGameMenu>(SceneManager.Instance.CurrentScene);
 			run.Do("tap frappePoster/playButton", "frames 60", "tap Timer/count_text", "frames 5");
 			FrappeMinigameScene game = Assert.IsType<FrappeMinigameScene>(SceneManager.Instance.CurrentScene);
-			_HideResultPanel(game);
 
 			// The left customer's wish (Coffee 0, Matcha 1, Strawberry 2) decides the drink: r, l, m.
 			int wish = GameRun.Field<int>(game, "m_senpaiRequest_l");
@@ -94,7 +81,6 @@ public class EventTests
 			SceneManager.Instance.SetCurrentSceneChild<TargetMinigameScene>();
 			run.Do("frames 30");
 			TargetMinigameScene game = Assert.IsType<TargetMinigameScene>(SceneManager.Instance.CurrentScene);
-			_HideResultPanel(game);
 			run.Do("tap Hits/count_text", "frames 5");
 			Transform target = GameRun.Field<Transform>(game, "m_target");
 
@@ -135,7 +121,7 @@ public class EventTests
 				("DaysLeftChristmas=7", typeof(PreChristmasMenu), null),
 				("DaysLeftWinterChristmas=7", typeof(WinterChristmasTracker), typeof(WinterChristmasHUD)),
 				("IsWhiteDayAvailable=true", typeof(WhiteDayTracker), typeof(WhiteDayHUD)),
-				("DaysLeftSportsFest=7", typeof(SportsDayScene), typeof(FlagGivingHUD)),
+				("DaysLeftSportsFest=7", typeof(SportsDayBlockScene), typeof(FlagGivingHUD)),
 			};
 			foreach (var (on, menu, hud) in cases)
 			{
@@ -298,6 +284,8 @@ public class EventTests
 			Assert.Equal(50, _Gems());
 			Assert.Equal(3, ValentinesData.SenpaiChocolateLevel(0));
 			Assert.IsType<ValentinesChocolate>(SceneManager.Instance.CurrentScene);
+			// Its note shows once the box is decorated and handed over.
+			run.Do("tap LOWER_RIGHT/finishButton", "wait 5", "tap LOWER_LEFT/giveBoard", "wait 4");
 			Assert.Contains("noteText \"Valentines Text 0\"", run.Screen());
 		}
 	}
@@ -308,7 +296,6 @@ public class EventTests
 		SceneManager.Instance.SetCurrentSceneChild<TanabataScene>(false, false, charIndex, false);
 		run.Do("frames 5");
 		Scene wish = (Scene)SceneManager.Instance.CurrentScene;
-		_Hide(wish, "m_nextButton", "m_okButton");
 		run.Do("wait 3", "tap buttons/view", "wait 10", "tap buttons/next", "frames 30");
 		Vector3 tree = Camera.main.WorldToScreenPoint(GameRun.Field<Transform>(wish, "m_tree").position);
 		_DragTo(run, "wish_spot", tree.x, tree.y);
@@ -396,20 +383,20 @@ public class EventTests
 		run.Do("tap selection/confirm", "frames 30", "tap selection/play", "wait 3");
 	}
 
-	/// <summary>The festival's first game (the pyramid) opens after six picks only with 10 flags given.</summary>
+	/// <summary>Below the 10 flags of its first game, the festival's lock screen shows instead; with 10 the pyramid opens after six picks.</summary>
 	[Fact]
-	public void SportsFestivalGameNeedsTenFlagsAfterPickingSix()
+	public void SportsFestivalIsLockedBelowTenFlagsThenItsGameOpensAfterPickingSix()
 	{
 		using (GameRun run = GameRun.PastTutorial(ALL_OFF + "DaysLeftSportsFest=7\n"))
 		{
-			_PickSixAndPlay(run);
-			Assert.IsType<SportsDayScene>(SceneManager.Instance.CurrentScene);
-			Assert.Contains("page1/lock/insRoot/flagCount/text \"0/10\"", run.Screen());
-			Assert.DoesNotContain("insRoot/title \"EXTRA159\"", run.Screen());
-			SceneManager.Instance.ExitCurrentScene();
-			run.Do("frames 30");
+			for (int i = 1; i < 10; i++) DataManager.Instance.SetSpecialOutfitState(i, 1, 3);
+			run.Do("tap menu button", "frames 30", "tap specialButton1", "frames 60");
+			Assert.IsType<SportsDayBlockScene>(SceneManager.Instance.CurrentScene);
+			Assert.Contains("flagCountBoard/flagCountText \"9/30\"", run.Screen());
+			run.Do("tap MIDDLE_CENTER/play", "frames 30");
+			Assert.Same(GameScene.Instance, SceneManager.Instance.CurrentScene);
 
-			for (int i = 0; i < 10; i++) DataManager.Instance.SetSpecialOutfitState(i, 1, 3);
+			DataManager.Instance.SetSpecialOutfitState(0, 1, 3);
 			_PickSixAndPlay(run);
 			Assert.Contains("insRoot/title \"EXTRA159\"", run.Screen());
 			Assert.Contains("PyramidGame/MIDDLE_CENTER/start/5", run.Screen());

@@ -37,22 +37,6 @@ public class FestivalTests
 		}
 	}
 
-	/// <summary>
-	/// The shipped prefab gives each spot its pillow and warning children first, so a spawned senpai is child 2,
-	/// and parks the 12 thrown pillows below the screen (y -900), where the game takes a free one from.
-	/// </summary>
-	private static void _PillowSpots()
-	{
-		Transform root = Resources.Load<GameObject>("Prefabs/Pillow Fight Root").transform;
-		string[] spots = { "bed/0", "bed/1", "bed/2", "bed/3", "desk/4", "duck/5", "animals/6", "animals/7", "animals/8" };
-		foreach (string spot in spots)
-		{
-			root.FindChild("classroom/cafe/" + spot + "/pillow");
-			root.FindChild("classroom/cafe/" + spot + "/warning");
-		}
-		for (int i = 0; i < 12; i++) root.FindChild("MIDDLE_CENTER/itemRoot").GetChild(i).localPosition = new Vector3(0f, -900f, 0f);
-	}
-
 	/// <summary>Taps the head of a senpai that can be hit now, every 10 frames for the given seconds of the round.</summary>
 	private static void _HitHeads(GameRun run, Scene fight, float seconds)
 	{
@@ -90,7 +74,6 @@ public class FestivalTests
 	{
 		using (GameRun run = GameRun.PastTutorial(ALL_OFF + "IsPajamaPartyAvailable=true\n"))
 		{
-			_PillowSpots();
 			PajamaPillowData.SetCurrentPillowCurrency(95);
 			run.Do("tap menu button", "frames 30", "tap specialButton2", "frames 60");
 			Scene fight = (Scene)SceneManager.Instance.CurrentScene;

@@ -31,10 +31,6 @@ public class MinigameTests
 		SceneManager.Instance.SetCurrentSceneChild<ValentinesChocolate>(charIndex);
 		run.Do("frames 5");
 		ValentinesChocolate game = Assert.IsType<ValentinesChocolate>(SceneManager.Instance.CurrentScene);
-		// The shipped prefab keeps the gift note hidden until the hand-over, and its bowl holds seven mixture frames.
-		GameRun.Field<Transform>(game, "m_specialTextTrans").gameObject.SetActive(false);
-		GameRun.Field<SVGImporter.SVGFrameAnimator>(game, "m_coreMixtureFrames").frames = new SVGImporter.SVGAsset[7];
-		GameRun.Field<SVGImporter.SVGFrameAnimator>(game, "m_coreMixtureSubFrames").frames = new SVGImporter.SVGAsset[7];
 		run.Do("tap intro/counter", "wait 3");
 
 		string[] chocos = { "milk", "white", "dark" };
@@ -103,8 +99,6 @@ public class MinigameTests
 			FrappeMinigameScene game = Assert.IsType<FrappeMinigameScene>(SceneManager.Instance.CurrentScene);
 			Assert.Equal(FrappeMinigameScene.GameSkin.Stage, GameRun.Field<FrappeMinigameScene.GameSkin>(game, "m_gameSkin"));
 			Assert.Contains("Stage Minigame Root(Clone)", run.Screen());
-			// The shipped prefab keeps the result panel hidden until a round ends.
-			GameRun.Field<Transform>(game, "m_ticketRoot").gameObject.SetActive(false);
 			run.Do("tap Timer/count_text", "frames 5");
 			_ServeLeft(run, game);
 			Assert.Equal("1", GameRun.Field<TMPro.TextMeshPro>(game, "m_hitCount").text);

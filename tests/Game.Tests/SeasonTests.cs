@@ -190,26 +190,15 @@ public class SeasonTests
 
 	/// <summary>The other events' HUDs from the same flag button: a seated character's button opens that event's scene for them.</summary>
 	[Theory]
-	[InlineData("IsWhiteDayAvailable=true\n", typeof(WhiteDayHUD), typeof(ValentinesChocolate), null)]
-	[InlineData("IsHalloweenAvailable=true\n", typeof(HalloweenHUD), typeof(HalloweenScene), null)]
-	[InlineData("DaysLeftWinterChristmas=7\n", typeof(WinterChristmasHUD), typeof(WinterChristmasScene), "popup/exitButton")]
-	public void FlagButtonOpensTheEventHudAndASeatedCharactersScene(string on, System.Type hud, System.Type scene, string close)
+	[InlineData("IsWhiteDayAvailable=true\n", typeof(WhiteDayHUD), typeof(ValentinesChocolate))]
+	[InlineData("IsHalloweenAvailable=true\n", typeof(HalloweenHUD), typeof(HalloweenScene))]
+	[InlineData("DaysLeftWinterChristmas=7\n", typeof(WinterChristmasHUD), typeof(WinterChristmasScene))]
+	public void FlagButtonOpensTheEventHudAndASeatedCharactersScene(string on, System.Type hud, System.Type scene)
 	{
 		using (GameRun run = _Seated(ALL_OFF + on))
 		{
 			run.Do("tap flagButton", "frames 60");
 			Assert.IsType(hud, SceneManager.Instance.CurrentScene);
-			// The blank prefab shows the quick-unlock popup from the start (the shipped one keeps it hidden); its own
-			// back button closes it, and presses are ignored while it is open.
-			if (close != null)
-			{
-				run.Do("tap " + close, "frames 10");
-				// Its scene change waits on the first star's fade; the blank prefab has no stars under baseStars.
-				Scene open = SceneManager.Instance.CurrentScene;
-				GameObject star = new GameObject("star");
-				star.transform.parent = GameRun.Field<Transform>(open, "m_starsRoot");
-				open.GetType().GetField("m_starRends", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(open, new[] { star.AddComponent<SpriteRenderer>() });
-			}
 			run.Do("tap small1/charSpot/Character_Sensei(Clone)/0", "frames 90");
 			Assert.IsType(scene, SceneManager.Instance.CurrentScene);
 			Assert.DoesNotContain("[Exception]", run.Log);
