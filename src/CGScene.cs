@@ -99,7 +99,6 @@ public class CGScene : Scene
                                                 0, 1, 0, 0, 1, 0, 
                                                 0, 1, 0, 0, 1, 0,
                                                 0, 1, 0, 0, 1, 0,
-                                                0, 1, 0, 0, 1, 0,
                                                 0, 1, 0, 1, 0, 1, 
                                                 2, 0, 1, 2, 0, 1, 
                                                 2, 0, 0, 1, 2, 0, 
@@ -132,8 +131,8 @@ public class CGScene : Scene
                                              33, 33, 33 };
 
     /// <summary>
-    /// This table is reduced along with the others, but nothing shown in this class reads it after
-    /// that.
+    /// One entry per second-visit CG. It stays whole: CGEventScene counts its entries below a
+    /// character to find that character's story CG sprite.
     /// </summary>
     public static int[] m_realIndexArray2 = { 23, 24, 25, 
                                               3, 9, 19, 
@@ -416,7 +415,6 @@ public class CGScene : Scene
         // condition, so they stay parallel.
         m_basisIndexArray = newBasis.ToArray();
         m_realIndexArray = newInd1.ToArray();
-        m_realIndexArray2 = newInd2.ToArray();
         m_realIndexArray3 = newInd3.ToArray();
         // Set last, so any later call returns early and the arrays are not filtered a second time.
         s_hasReduced = true;

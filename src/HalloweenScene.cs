@@ -1680,6 +1680,7 @@ public class HalloweenScene : Scene
                     m_descriptionText.text = Translator.Translate(Translator.WordType.EXTRA265).Replace("(action)", Translator.Translate(Translator.WordType.EXTRA235));
 
                     HalloweenData.UnlockCostume(randomIndex, true);
+                    DataManager.Instance.UnlockBigCG(3);
                     if (b_instantUnlock)
                     {
                         b_instantUnlock = false;
@@ -1711,7 +1712,6 @@ public class HalloweenScene : Scene
                     m_descriptionText = m_fourthStage.transform.FindChild("bottomText").GetComponent<TMPro.TextMeshPro>();
                     m_descriptionText.text = Translator.Translate(Translator.WordType.EXTRA263);
                     HalloweenData.UnlockCostume(randomIndex, true);
-                    DataManager.Instance.UnlockBigCG(3); 
 
                     if (b_instantUnlock)
                     {

@@ -263,6 +263,35 @@ public class CharacterTests
 	}
 
 	[Fact]
+	public void AStoryCGFromTheGalleryShowsItsOwnPicture()
+	{
+		using (GameRun run = _CafeWithSenpai(20))
+		{
+			_OpenCGGallery(run);
+			run.Do("tap root/0", "frames 60");
+			// Character 18's first story CG (sprite 275), not sprite 252 of character 9.
+			Assert.Equal("sensei_cg_mid", GameRun.Field<SpriteRenderer>(SceneManager.Instance.CurrentScene, "m_cgSprite").sprite.name);
+		}
+	}
+
+	[Fact]
+	public void ASenpaiAtTheTopLevelPlaysHisFirstStoryCGFromTheGallery()
+	{
+		using (GameRun run = _CafeWithSenpai(20, 0, first =>
+		{
+			DataManager.Instance.SetVisitCount(23, 20);
+			DataManager.Instance.SetToSeen(23);
+		}))
+		{
+			_OpenCGGallery(run);
+			// Page 2, cell 5 is character 23's only story CG.
+			run.Do("tap right arrow", "frames 10", "tap root/5", "frames 60");
+			Assert.IsType<CGEventScene>(SceneManager.Instance.CurrentScene);
+			Assert.Contains("bg/text \"CG 30\"", run.Screen());
+		}
+	}
+
+	[Fact]
 	public void CGGallerySellsASpecialCGForGemsAndRefusesWhenShort()
 	{
 		using (GameRun run = _CafeWithSenpai(20, 500))

@@ -63,6 +63,37 @@ public class SeasonTests
 		}
 	}
 
+	private const string HALLOWEEN = ALL_OFF + "IsHalloweenAvailable=true\n";
+
+	/// <summary>A trick pumpkin opened for 350 gems, pushed for a character as HalloweenHUD does; returns the screen after it opens.</summary>
+	private static string _OpenTrickForGems(GameRun run, int charIndex)
+	{
+		DataManager.Instance.IncreaseGems(350);
+		SceneManager.Instance.SetCurrentSceneChild<HalloweenScene>(charIndex);
+		run.Do("frames 60", "tap trickBtn", "wait 5", "tap second/unlock button", "frames 30", "tap third/unlock button", "wait 8");
+		return run.Screen();
+	}
+
+	/// <summary>The trick CG (big CG 3) opens with the sixteenth trick costume, not before.</summary>
+	[Fact]
+	public void TrickCgUnlocksWithTheSixteenthTrickCostume()
+	{
+		using (GameRun run = GameRun.PastTutorial(HALLOWEEN))
+		{
+			// The shipped prefab has three ghosts (HalloweenScene.cs:1260-1277); the blank placeholder is given them.
+			Transform ghosts = Resources.Load<GameObject>("Prefabs/HalloweenRoot").transform.FindChild("MIDDLE_CENTER/second/trickRoot/ghosts");
+			for (int i = 0; i < 3; i++) ghosts.FindChild(i.ToString()).gameObject.AddComponent<SVGImporter.SVGRenderer>();
+			int[] trick = { 23, 24, 17, 30, 9, 16, 15, 31, 26, 13, 21, 10, 25, 7 };
+			foreach (int c in trick) HalloweenData.UnlockCostume(c, true);
+			Assert.Contains("trick/countText \"15/16\"", _OpenTrickForGems(run, 18));
+			Assert.False(DataManager.Instance.HasUnlockedBigCG(3));
+			run.Do("back", "frames 30");
+			Assert.Contains("trick/countText \"16/16\"", _OpenTrickForGems(run, 19));
+			Assert.True(DataManager.Instance.HasUnlockedBigCG(3));
+			Assert.DoesNotContain("[Exception]", run.Log);
+		}
+	}
+
 	private const string BEFORE_CHRISTMAS = ALL_OFF + "DaysLeftChristmas=7\n";
 
 	/// <summary>The candy-cane catch: canes caught, then four missed in one frame; the round's score is banked once.</summary>
