@@ -1,7 +1,7 @@
 // The start: a console host that does what the Unity scene and player do for the game. It builds the
 // main camera, the UI camera and the object that holds Main, then runs frames and feeds the commands
 // read from stdin or from a script file: frames N, wait SECONDS, tap NAME-OR-PATH, drag NAME-OR-PATH DX DY,
-// hold NAME-OR-PATH SECONDS, back, type TEXT, pause, resume, offline, online, screen, quit.
+// hold NAME-OR-PATH SECONDS, circle NAME-OR-PATH RADIUS TURNS, back, type TEXT, pause, resume, offline, online, screen, quit.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -91,6 +91,23 @@ public static class Program
 				for (int i = 0; i < frames; i++) EngineHost.QueueTouch(at, TouchPhase.Stationary);
 				EngineHost.QueueTouch(at, TouchPhase.Ended);
 				Frames(frames + 2);
+				break;
+			}
+		case "circle":
+			{
+				// A touch moved round that object's point, sixteen steps a turn (a stir).
+				string[] parts = rest.Split(' ');
+				Vector2 centre = ScreenPoint(string.Join(" ", parts.Take(parts.Length - 2)));
+				float radius = float.Parse(parts[parts.Length - 2], CultureInfo.InvariantCulture);
+				int steps = int.Parse(parts[parts.Length - 1]) * 16;
+				EngineHost.QueueTouch(centre + new Vector2(radius, 0), TouchPhase.Began);
+				for (int i = 1; i <= steps; i++)
+				{
+					double angle = i * Math.PI / 8;
+					EngineHost.QueueTouch(centre + new Vector2((float)Math.Cos(angle), (float)Math.Sin(angle)) * radius, TouchPhase.Moved);
+				}
+				EngineHost.QueueTouch(centre + new Vector2(radius, 0), TouchPhase.Ended);
+				Frames(steps + 4);
 				break;
 			}
 		case "back": EngineHost.PressKey(KeyCode.Escape); Frames(1); break;

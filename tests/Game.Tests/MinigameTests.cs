@@ -10,20 +10,6 @@ public class MinigameTests
 	/// <summary>Every event switch off but the minigames.</summary>
 	private const string MINIGAME_ONLY = GameRun.ALL_EVENTS_OFF + "IsMiniGameAvailable=true\n";
 
-	/// <summary>Stirs: the finger goes round the bowl's pivot, one touch a frame.</summary>
-	private static void _Stir(GameRun run, Vector2 pivot, float radius, int rounds)
-	{
-		Vector2 at = pivot + new Vector2(radius, 0);
-		EngineHost.QueueTouch(at, TouchPhase.Began);
-		for (int i = 1; i <= rounds * 16; i++)
-		{
-			double a = i * System.Math.PI * 2 / 16;
-			EngineHost.QueueTouch(pivot + new Vector2((float)System.Math.Cos(a), (float)System.Math.Sin(a)) * radius, TouchPhase.Moved);
-		}
-		EngineHost.QueueTouch(at, TouchPhase.Ended);
-		run.Frames(rounds * 16 + 4);
-	}
-
 	/// <summary>One chocolate made as ValentinesHUD opens the game for a character: the intro tap, a wrong pick, the
 	/// ordered chocolate and milk, then stirring until the bowl is done.</summary>
 	private static ValentinesChocolate _MakeChocolate(GameRun run, int charIndex)
@@ -43,9 +29,8 @@ public class MinigameTests
 		run.Do("tap buttonsMilk/" + milks[(int)GameRun.Field<ValentinesChocolate.MilkType>(game, "m_milkOrder") - 3], "wait 5");
 		Assert.Equal(2, GameRun.Field<int>(game, "m_currentStep"));
 
-		Vector3 bowl = GameRun.Field<Transform>(game, "m_outerBowl").position + Vector3.up * 100f * Main.Instance.AspectScale.y;
-		Vector2 pivot = Camera.main.WorldToScreenPoint(bowl);
-		for (int i = 0; i < 8 && GameRun.Field<int>(game, "m_currentStep") < 7; i++) _Stir(run, pivot, 150f, 3);
+		// Stirring: the finger goes round the stir pivot, 100 above the bowl's origin.
+		for (int i = 0; i < 8 && GameRun.Field<int>(game, "m_currentStep") < 7; i++) run.Do("circle coreGame/bowl_outer 120 3");
 		Assert.Equal(7, GameRun.Field<int>(game, "m_currentStep"));
 		run.Do("wait 4");
 		return game;
