@@ -15,6 +15,7 @@ public static class PrefabArt
 		_TanabataRoot();
 		_ValentinesRoot();
 		_WinterChristmasHUD();
+		_PumpkinGameRoot();
 		_EndGridRow();
 	}
 
@@ -125,5 +126,20 @@ public static class PrefabArt
 		Transform template = _Template("Prefabs/WinterChristmasHUD");
 		_Hide(template, "MIDDLE_CENTER/popup");
 		template.FindChild("baseStars/star").gameObject.AddComponent<SpriteRenderer>();
+	}
+
+	/// <summary>
+	/// The prize panel is hidden until the prize is claimed (PreHalloweenMinigameScene.cs:449/1609), and the
+	/// four border markers stand round the table, where a filling can be dropped (:874).
+	/// </summary>
+	private static void _PumpkinGameRoot()
+	{
+		Transform template = _Template("Prefabs/PumpkinGameRoot");
+		_Hide(template, "MIDDLE_CENTER/results/prize");
+		Transform table = template.FindChild("LOWER_CENTER/table");
+		table.FindChild("borderLeft").localPosition = new Vector3(-300f, 0f, 0f);
+		table.FindChild("borderRight").localPosition = new Vector3(300f, 0f, 0f);
+		table.FindChild("borderTop").localPosition = new Vector3(0f, 150f, 0f);
+		table.FindChild("borderBot").localPosition = new Vector3(0f, -150f, 0f);
 	}
 }

@@ -31,8 +31,6 @@ public class SeasonTests
 			run.Do("tap menu button", "frames 30", "tap specialButton1", "frames 60", "tap signs/game", "frames 60");
 			Scene game = SceneManager.Instance.CurrentScene;
 			Assert.IsType<PreHalloweenMinigameScene>(game);
-			// The shipped prefab keeps the prize panel hidden until the prize is claimed; the blank placeholder shows it.
-			GameRun.Field<Transform>(game, "m_prizeScreenRoot").gameObject.SetActive(false);
 			Assert.Contains("ok button/text/text \"EXTRA202\"", run.Screen());
 			run.Do("tap instructionsRoot/instructionsTitle", "wait 5");
 			for (int i = 0; i < 10; i++) run.Do("tap choppingBoard", "frames 10");
