@@ -365,7 +365,6 @@ public class CGScene : Scene
 
         List<int> newBasis = new List<int>();
         List<int> newInd1 = new List<int>();
-        List<int> newInd2 = new List<int>();
         List<int> newInd3 = new List<int>();
         List<int> correctList = new List<int>();
         List<int> bdayCorrect = new List<int>();
@@ -388,13 +387,6 @@ public class CGScene : Scene
             }
             iN += 1;
         }
-        for (int i = 0; i < m_realIndexArray2.Length; i++)
-        {
-            if (uList.Contains(m_realIndexArray2[i]))
-            {
-                newInd2.Add(m_realIndexArray2[i]);
-            }
-        }
         for (int i = 0; i < m_realIndexArray3.Length; i++)
         {
             if (uList.Contains(m_realIndexArray3[i]))
@@ -410,7 +402,7 @@ public class CGScene : Scene
         m_realIndexSpriteCorrector = correctList.ToArray();
         m_bdaySpriteCorrector = bdayCorrect.ToArray();
 
-        // The arrays are swapped only after all three loops finish, because the loops read the
+        // The arrays are swapped only after both loops finish, because the loops read the
         // unreduced arrays. m_basisIndexArray and m_realIndexArray are filtered by the same
         // condition, so they stay parallel.
         m_basisIndexArray = newBasis.ToArray();
