@@ -314,9 +314,37 @@ public class OptionsTests
 			run.Do("offline");
 			_OpenFromMenu(run, "news button");
 			Assert.IsType<AnnouncementsScene>(SceneManager.Instance.CurrentScene);
-			Assert.Contains("News Root \"No news\"", run.Screen());
+			Assert.Contains("MIDDLE_CENTER/info \"EXTRA13\"", run.Screen());
 			run.Do("back", "frames 30");
 			Assert.Same(GameScene.Instance, SceneManager.Instance.CurrentScene);
+		}
+	}
+
+	[Fact]
+	public void ANewDaysPostTurnsTheMailNewUntilATapOnItOpensItsAddress()
+	{
+		string dir;
+		using (GameRun first = GameRun.PastTutorial()) dir = first.Keep();
+		File.WriteAllText(Path.Combine(dir, TumblrBlog.NEWS_FILE), "http://blog.example/post/1\nTerrace seats");
+		using (var db = new Microsoft.Data.Sqlite.SqliteConnection("Data Source=" + Path.Combine(dir, "NMS.db")))
+		{
+			db.Open();
+			var cmd = db.CreateCommand();
+			cmd.CommandText = "UPDATE strings SET val=$a WHERE S_id=6";
+			cmd.Parameters.AddWithValue("$a", System.DateTime.Now.AddDays(-1).ToString());
+			cmd.ExecuteNonQuery();
+		}
+		Microsoft.Data.Sqlite.SqliteConnection.ClearAllPools();
+		using (GameRun run = new GameRun(dir))
+		{
+			run.UntilCafe();
+			SVGImporter.SVGRenderer mail = GameRun.Field<SVGImporter.SVGRenderer>(GameScene.Instance, "m_mailRenderer");
+			Assert.Equal("mail_new", mail.vectorGraphics.name);
+			_OpenFromMenu(run, "news button");
+			Assert.Contains("MIDDLE_CENTER/post/text \"Terrace seats\"", run.Screen());
+			run.Do("tap MIDDLE_CENTER/post", "frames 5", "back", "frames 30");
+			Assert.Contains("OpenURL: http://blog.example/post/1", run.Log);
+			Assert.Equal("mail", mail.vectorGraphics.name);
 		}
 	}
 
