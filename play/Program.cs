@@ -1,5 +1,5 @@
-// The start: a console host that does what the Unity scene and player do for the game. It builds the
-// main camera, the UI camera and the object that holds Main, then runs frames and feeds the commands
+// The start: a console host that does what the Unity scenes and player do for the game. It builds level 0
+// (Application.LoadLevel builds a level again), then runs frames and feeds the commands
 // read from stdin or from a script file: frames N, wait SECONDS, tap NAME-OR-PATH, drag NAME-OR-PATH DX DY,
 // hold NAME-OR-PATH SECONDS, circle NAME-OR-PATH RADIUS TURNS, back, type TEXT, pause, resume, offline, online, screen, quit.
 using System;
@@ -39,8 +39,20 @@ public static class Program
 		return 0;
 	}
 
-	/// <summary>What Unity's scene holds: the main camera, the UI camera and the object with Main.</summary>
+	/// <summary>The start: the blank art shaped once, then level 0.</summary>
 	public static void CreateScene()
+	{
+		EngineHost.LevelLoader = LoadLevel;
+		PrefabArt.Shape();
+		LoadLevel(0);
+	}
+
+	/// <summary>
+	/// What Unity's level holds: the main camera and the UI camera; level 0, the start-up scene, while the
+	/// expansion file is missing also the download screen (OBBMainManager, and the game's scene stack
+	/// showing OBBManager), else it goes straight on to level 1, the game: the object with Main.
+	/// </summary>
+	public static void LoadLevel(int level)
 	{
 		GameObject mainCamera = new GameObject("Main Camera");
 		mainCamera.tag = "MainCamera";
@@ -51,8 +63,14 @@ public static class Program
 		uiCamera.transform.position = new Vector3(0, 0, -10);
 		uiCamera.AddComponent<Camera>().isOrthoGraphic = true;
 		uiCamera.AddComponent<UICamera>();
+		if (level == 0 && !GooglePlayDownloader.IsExpansionFilePresent)
+		{
+			OBBMainManager obb = new GameObject("OBB Main").AddComponent<OBBMainManager>();
+			obb.m_downloadObjectRoot = ((GameObject)GameObject.Instantiate(Resources.Load<GameObject>("Prefabs/Download Root"))).transform;
+			new GameObject("Startup").AddComponent<StartupScenes>();
+			return;
+		}
 		new GameObject("Main").AddComponent<global::Main>();
-		PrefabArt.Shape();
 	}
 
 	public static bool Run(string line)
@@ -174,5 +192,21 @@ public static class Program
 			sb.AppendLine();
 		}
 		return sb.ToString();
+	}
+}
+
+/// <summary>Level 0's scene stack: the game's SceneManager showing OBBManager, updated each frame as Main updates its managers.</summary>
+public class StartupScenes : MonoBehaviour
+{
+	private readonly Manager m_managers = new Manager();
+
+	private void Awake()
+	{
+		UtilityLib.CreateManager<SceneManager>(m_managers).ReplaceCurrentScene<OBBManager>();
+	}
+
+	private void Update()
+	{
+		m_managers.Update(Time.deltaTime);
 	}
 }

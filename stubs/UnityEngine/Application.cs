@@ -72,10 +72,11 @@ namespace UnityEngine
 			EngineHost.QuitRequested = true;
 		}
 
-		// Legacy Unity-4 scene loading: there are no engine scenes here.
+		// Legacy Unity-4 scene loading: the host builds the level at the end of the frame (EngineHost.LevelLoader).
 		public static void LoadLevel(int index)
 		{
 			Debug.Log("LoadLevel: " + index);
+			EngineHost.s_levelToLoad = index;
 		}
 
 		// Legacy Unity-4 name.

@@ -27,8 +27,11 @@ namespace UnityEngine
 
 		internal static long s_frame;
 		internal static double s_time;
+		internal static int s_levelToLoad = -1;
 
 		public static bool QuitRequested { get; set; }
+		/// <summary>The host's builder of level n, called when Application.LoadLevel has asked for it.</summary>
+		public static Action<int> LevelLoader { get; set; }
 		public static bool InternetReachable { get; set; } = true;
 
 		#region Host calls
@@ -54,6 +57,7 @@ namespace UnityEngine
 			s_inFrame = false;
 			s_frame = 0;
 			s_time = 0;
+			s_levelToLoad = -1;
 			Time._Reset();
 			Input._Reset();
 			TouchScreenKeyboard._Reset();
@@ -142,6 +146,17 @@ namespace UnityEngine
 				Object.Destroy(obj);
 			}
 			s_destroyAtFrameEnd.Clear();
+			if (s_levelToLoad >= 0)
+			{
+				// As in Unity, the level load destroys every root object (the game marks none DontDestroyOnLoad).
+				int level = s_levelToLoad;
+				s_levelToLoad = -1;
+				foreach (GameObject go in SceneObjects().FindAll(o => o.transform.parent == null))
+				{
+					Object.Destroy(go);
+				}
+				LevelLoader(level);
+			}
 		}
 
 		/// <summary>The touch that Input reports during the next Frame only; each call is one frame.</summary>

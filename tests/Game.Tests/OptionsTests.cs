@@ -220,7 +220,6 @@ public class OptionsTests
 	[Fact]
 	public void DriveBackupIsRestoredAndARestoreWithNothingBackedUpFails()
 	{
-		string dir;
 		using (GameRun run = GameRun.PastTutorial())
 		{
 			string name = DataManager.Instance.Get(DataManager.DataID.PlayerName).ToString();
@@ -235,14 +234,10 @@ public class OptionsTests
 			_OpenFromMenu(run, "save button");
 			run.Do("tap recover/actionButton", "frames 10", "tap 3/ok button", "frames 120");
 			Assert.Contains("2/text \"EXTRA37\"", run.Screen());
-			run.Do("tap 2/ok button", "frames 5");
-			Assert.Contains("LoadLevel: 0", run.Log);
-			dir = run.Keep();
-			Assert.NotEqual("Changed", name);
-		}
-		using (GameRun run = new GameRun(dir))
-		{
+			// OK restarts the game (level 0) on the restored data in the same run.
+			run.Do("tap 2/ok button");
 			run.UntilCafe();
+			Assert.NotEqual("Changed", name);
 			Assert.NotEqual("Changed", DataManager.Instance.Get(DataManager.DataID.PlayerName).ToString());
 		}
 	}
@@ -367,23 +362,18 @@ public class OptionsTests
 	}
 
 	[Fact]
-	public void ExpansionScreenFetchesTheFileAndStartsTheGame()
+	public void ExpansionScreenShowsFromTheStartAndItsOkFetchesTheFileAndStartsTheGame()
 	{
-		using (GameRun run = GameRun.PastTutorial())
+		string dir = Path.Combine(Path.GetTempPath(), "game-test-" + System.Guid.NewGuid().ToString("N"));
+		Directory.CreateDirectory(dir);
+		File.WriteAllText(Path.Combine(dir, GooglePlayDownloader.ABSENT_MARKER), "");
+		using (GameRun run = new GameRun(dir))
 		{
-			File.WriteAllText(Path.Combine(run.SaveDir, GooglePlayDownloader.ABSENT_MARKER), "");
-			// What the expansion-file engine scene holds: OBBMainManager with the download screen.
-			OBBMainManager main = new GameObject("OBB Main").AddComponent<OBBMainManager>();
-			main.m_downloadObjectRoot = ((GameObject)Object.Instantiate(Resources.Load<GameObject>("Prefabs/Download Root"))).transform;
-			SceneManager.Instance.SetCurrentSceneChild<OBBManager>(true);
-			run.Do("frames 70");
+			run.Do("frames 5");
 			Assert.IsType<OBBManager>(SceneManager.Instance.CurrentScene);
-			run.Do("tap MIDDLE_CENTER/ok button", "frames 5");
+			run.Do("tap MIDDLE_CENTER/ok button", "wait 10");
 			Assert.Contains("GooglePlayDownloader: expansion file missing and no store to fetch it from", run.Log);
-			Assert.Contains("LoadLevel: 1", run.Log);
-			File.Delete(Path.Combine(run.SaveDir, GooglePlayDownloader.ABSENT_MARKER));
-			run.Do("tap MIDDLE_CENTER/ok button", "frames 5");
-			Assert.Contains("GooglePlayDownloader: expansion file present, nothing to fetch", run.Log);
+			Assert.Contains("scenes: GameScene", run.Screen());
 		}
 	}
 }
