@@ -99,7 +99,7 @@ namespace UnityEngine
 	/// <summary>A bundle of placeholder assets (the engine's bundle format is not read here).</summary>
 	public sealed class AssetBundle : Object
 	{
-		private AssetBundle()
+		internal AssetBundle()
 		{
 		}
 
@@ -130,9 +130,11 @@ namespace UnityEngine
 	{
 		private byte[] m_bytes = new byte[0];
 		private string m_error;
+		private AssetBundle m_assetBundle = new AssetBundle();
 
 		public WWW(string url)
 		{
+			m_assetBundle.name = url.Substring(url.LastIndexOf('/') + 1);
 			if (url.StartsWith("http://", StringComparison.OrdinalIgnoreCase) || url.StartsWith("https://", StringComparison.OrdinalIgnoreCase))
 			{
 				m_error = "network unreachable";
@@ -180,8 +182,8 @@ namespace UnityEngine
 			}
 		}
 
-		/// <summary>Null: no engine asset bundle can be read from the bytes here.</summary>
-		public AssetBundle assetBundle { get { return null; } }
+		/// <summary>A blank placeholder bundle named after the file (no engine asset bundle ships or is read here).</summary>
+		public AssetBundle assetBundle { get { return m_assetBundle; } }
 
 		public void Dispose()
 		{

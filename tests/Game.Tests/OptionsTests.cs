@@ -338,7 +338,7 @@ public class OptionsTests
 	}
 
 	[Fact]
-	public void BundleLoadersFindNoBundleLeaveThePlaceholdersAndTheScreenStillOpens()
+	public void BundleLoadersFindNoBundleGivePlaceholderSpritesAndTheScreenStillOpens()
 	{
 		using (GameRun run = GameRun.PastTutorial())
 		{
@@ -352,12 +352,14 @@ public class OptionsTests
 			run.Do("wait 5");
 			Assert.NotNull(senpai);
 			Assert.Equal(2, CLAssetBundleCreator.GetLoadedIndex);
-			foreach (SpriteRenderer r in cg) Assert.Null(r.sprite);
+			// A missing bundle is a blank placeholder: each CG gets its placeholder sprite, with no exception.
+			foreach (SpriteRenderer r in cg) Assert.NotNull(r.sprite);
+			Assert.DoesNotContain("[Exception]", run.Log);
 			// The interaction loader opens the screen it was asked for after its load.
 			Main.Instance.StartCoroutine(InteractionAssetBundleCreator.LoadBundle<OptionsScene.FAQScene>(3));
 			run.Do("wait 3");
 			Assert.IsType<OptionsScene.FAQScene>(SceneManager.Instance.CurrentScene);
-			Assert.Null(InteractionAssetBundleCreator.GetSprite(SpriteID.TanabataCG1));
+			Assert.NotNull(InteractionAssetBundleCreator.GetSprite(SpriteID.ART_Interaction_CG));
 		}
 	}
 
