@@ -1,7 +1,8 @@
 // Stand-in for the Facebook SDK's FB class: no Facebook server is reachable, so sign-in always
 // succeeds for a local user; a posted photo and sent invites are written into outbox/ under the
-// save folder (facebook-post-<n>.png, invites-<n>.txt); the invitable friends are read from
-// fb_friends.txt in the save folder (one name a line; no friends when the file is absent).
+// save folder (facebook-post-<n>.jpg or .png by the image's format, invites-<n>.txt); the
+// invitable friends are read from fb_friends.txt in the save folder (one name a line; no friends
+// when the file is absent).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -74,8 +75,8 @@ public static class FB
 	}
 
 	/// <summary>
-	/// Posts a PNG photo with a caption to the user's wall: written as outbox/facebook-post-<n>.png
-	/// (and the caption beside it as facebook-post-<n>.txt when given).
+	/// Posts a photo with a caption to the user's wall: written as outbox/facebook-post-<n>.jpg or
+	/// .png by its format (and the caption beside it as facebook-post-<n>.txt when given).
 	/// </summary>
 	public static void PostPhoto(byte[] png, string caption, FacebookDelegate callback)
 	{
@@ -89,7 +90,7 @@ public static class FB
 			_Reply(callback, null, "no image");
 			return;
 		}
-		string path = Outbox.Write("facebook-post", "png", png);
+		string path = Outbox.WriteImage("facebook-post", png);
 		if (!string.IsNullOrEmpty(caption))
 		{
 			File.WriteAllText(Path.ChangeExtension(path, "txt"), caption);

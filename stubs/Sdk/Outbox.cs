@@ -15,22 +15,27 @@ namespace SdkStandIn
 		}
 
 		/// <summary>
-		/// Writes bytes as outbox/<prefix>-<n>.<ext>, n being the first free number from 1.
-		/// Returns the path written.
+		/// Writes bytes as outbox/<prefix>-<n>.<ext>, n being the first number from 1 that no file
+		/// of that prefix holds. Returns the path written.
 		/// </summary>
 		public static string Write(string prefix, string ext, byte[] data)
 		{
 			Directory.CreateDirectory(Folder);
 			int n = 1;
-			string path = Path.Combine(Folder, prefix + "-" + n + "." + ext);
-			while (File.Exists(path))
+			while (Directory.GetFiles(Folder, prefix + "-" + n + ".*").Length > 0)
 			{
 				n++;
-				path = Path.Combine(Folder, prefix + "-" + n + "." + ext);
 			}
+			string path = Path.Combine(Folder, prefix + "-" + n + "." + ext);
 			File.WriteAllBytes(path, data ?? new byte[0]);
 			Debug.Log("Outbox: " + path);
 			return path;
+		}
+
+		/// <summary>Writes an image's bytes named by their format: .jpg for JPEG, else .png.</summary>
+		public static string WriteImage(string prefix, byte[] data)
+		{
+			return Write(prefix, data != null && data.Length > 1 && data[0] == 0xFF && data[1] == 0xD8 ? "jpg" : "png", data);
 		}
 
 		public static string WriteText(string prefix, string text)

@@ -1,7 +1,7 @@
 // Stand-in for the Twitter plug-in (namespace Twitter): its callback enums, and an API that
 // cannot reach Twitter, so the PIN sign-in succeeds for a local user with any PIN once a request
 // token was issued; uploaded media and posted tweets are written into outbox/ under the save
-// folder (media-<n>.png, tweet-<n>.txt).
+// folder (media-<n>.jpg or .png by the image's format, tweet-<n>.txt).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -79,8 +79,8 @@ namespace Twitter
 		}
 
 		/// <summary>
-		/// Uploads an image: written as outbox/media-<n>.png. Returns the JSON reply (with
-		/// media_id and media_id_string), or null without an access token or image.
+		/// Uploads an image: written as outbox/media-<n>.jpg or .png by its format. Returns the JSON
+		/// reply (with media_id and media_id_string), or null without an access token or image.
 		/// </summary>
 		public static string UploadMedia(string consumerKey, string consumerSecret, AccessTokenResponse user, byte[] media)
 		{
@@ -88,8 +88,8 @@ namespace Twitter
 			{
 				return null;
 			}
-			// The media id is the outbox number, so tweet-<k>.txt names the media-<n>.png it carries.
-			string path = Outbox.Write("media", "png", media);
+			// The media id is the outbox number, so tweet-<k>.txt names the media-<n> file it carries.
+			string path = Outbox.WriteImage("media", media);
 			string name = Path.GetFileNameWithoutExtension(path);
 			long id = long.Parse(name.Substring(name.LastIndexOf('-') + 1));
 			Dictionary<string, object> reply = new Dictionary<string, object>();
@@ -112,7 +112,7 @@ namespace Twitter
 			string content = text;
 			if (!string.IsNullOrEmpty(mediaId))
 			{
-				content += "\nmedia: media-" + mediaId + ".png";
+				content += "\nmedia: " + Path.GetFileName(Directory.GetFiles(Outbox.Folder, "media-" + mediaId + ".*")[0]);
 			}
 			string path = Outbox.WriteText("tweet", content);
 			Dictionary<string, object> reply = new Dictionary<string, object>();
