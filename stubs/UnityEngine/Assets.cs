@@ -63,6 +63,7 @@ namespace UnityEngine
 			return asset;
 		}
 
+		/// <summary>The asset that lies at the path (the host's art, or what a typed load gave); where none lies yet, a prefab.</summary>
 		public static Object Load(string path)
 		{
 			return _Placeholder(path, typeof(Object));

@@ -3,8 +3,8 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Options, codes and friends, popups, cloud save, news, notifications, languages, asset bundles
-/// and the expansion-file screen, run through the café menu's buttons.
+/// Options, codes and friends, popups, cloud save, news, notifications, languages, asset bundles,
+/// untyped asset loads and the expansion-file screen, run through the café menu's buttons.
 /// </summary>
 public class OptionsTests
 {
@@ -360,6 +360,20 @@ public class OptionsTests
 			run.Do("wait 3");
 			Assert.IsType<OptionsScene.FAQScene>(SceneManager.Instance.CurrentScene);
 			Assert.NotNull(InteractionAssetBundleCreator.GetSprite(SpriteID.ART_Interaction_CG));
+		}
+	}
+
+	[Fact]
+	public void ChocolateGameShowsTheOrderedChocolateThatItLoadsWithoutAType()
+	{
+		using (GameRun run = GameRun.PastTutorial())
+		{
+			SceneManager.Instance.SetCurrentSceneChild<ValentinesChocolate>(18);
+			run.Do("frames 5");
+			ValentinesChocolate game = Assert.IsType<ValentinesChocolate>(SceneManager.Instance.CurrentScene);
+			string[] chocos = { "milk", "white", "dark" };
+			string ordered = "choco_heart_" + chocos[(int)GameRun.Field<ValentinesChocolate.ChocolateType>(game, "m_chocOrder")];
+			Assert.Equal(ordered, GameRun.Field<SVGImporter.SVGRenderer[]>(game, "m_introChocoHearts")[0].vectorGraphics.name);
 		}
 	}
 
