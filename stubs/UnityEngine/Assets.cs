@@ -63,6 +63,7 @@ namespace UnityEngine
 			return asset;
 		}
 
+		/// <summary>The asset that lies at the path (the host's art, or what a typed load gave); where none lies yet, a prefab.</summary>
 		public static Object Load(string path)
 		{
 			return _Placeholder(path, typeof(Object));
@@ -99,7 +100,7 @@ namespace UnityEngine
 	/// <summary>A bundle of placeholder assets (the engine's bundle format is not read here).</summary>
 	public sealed class AssetBundle : Object
 	{
-		private AssetBundle()
+		internal AssetBundle()
 		{
 		}
 
@@ -130,9 +131,11 @@ namespace UnityEngine
 	{
 		private byte[] m_bytes = new byte[0];
 		private string m_error;
+		private AssetBundle m_assetBundle = new AssetBundle();
 
 		public WWW(string url)
 		{
+			m_assetBundle.name = url.Substring(url.LastIndexOf('/') + 1);
 			if (url.StartsWith("http://", StringComparison.OrdinalIgnoreCase) || url.StartsWith("https://", StringComparison.OrdinalIgnoreCase))
 			{
 				m_error = "network unreachable";
@@ -180,8 +183,8 @@ namespace UnityEngine
 			}
 		}
 
-		/// <summary>Null: no engine asset bundle can be read from the bytes here.</summary>
-		public AssetBundle assetBundle { get { return null; } }
+		/// <summary>A blank placeholder bundle named after the file (no engine asset bundle ships or is read here).</summary>
+		public AssetBundle assetBundle { get { return m_assetBundle; } }
 
 		public void Dispose()
 		{

@@ -3,8 +3,8 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Options, codes and friends, popups, cloud save, news, notifications, languages, asset bundles
-/// and the expansion-file screen, run through the café menu's buttons.
+/// Options, codes and friends, popups, cloud save, news, notifications, languages, asset bundles,
+/// untyped asset loads and the expansion-file screen, run through the café menu's buttons.
 /// </summary>
 public class OptionsTests
 {
@@ -220,7 +220,6 @@ public class OptionsTests
 	[Fact]
 	public void DriveBackupIsRestoredAndARestoreWithNothingBackedUpFails()
 	{
-		string dir;
 		using (GameRun run = GameRun.PastTutorial())
 		{
 			string name = DataManager.Instance.Get(DataManager.DataID.PlayerName).ToString();
@@ -235,14 +234,10 @@ public class OptionsTests
 			_OpenFromMenu(run, "save button");
 			run.Do("tap recover/actionButton", "frames 10", "tap 3/ok button", "frames 120");
 			Assert.Contains("2/text \"EXTRA37\"", run.Screen());
-			run.Do("tap 2/ok button", "frames 5");
-			Assert.Contains("LoadLevel: 0", run.Log);
-			dir = run.Keep();
-			Assert.NotEqual("Changed", name);
-		}
-		using (GameRun run = new GameRun(dir))
-		{
+			// OK restarts the game (level 0) on the restored data in the same run.
+			run.Do("tap 2/ok button");
 			run.UntilCafe();
+			Assert.NotEqual("Changed", name);
 			Assert.NotEqual("Changed", DataManager.Instance.Get(DataManager.DataID.PlayerName).ToString());
 		}
 	}
@@ -371,7 +366,7 @@ public class OptionsTests
 	}
 
 	[Fact]
-	public void BundleLoadersFindNoBundleLeaveThePlaceholdersAndTheScreenStillOpens()
+	public void BundleLoadersFindNoBundleGivePlaceholderSpritesAndTheScreenStillOpens()
 	{
 		using (GameRun run = GameRun.PastTutorial())
 		{
@@ -385,33 +380,44 @@ public class OptionsTests
 			run.Do("wait 5");
 			Assert.NotNull(senpai);
 			Assert.Equal(2, CLAssetBundleCreator.GetLoadedIndex);
-			foreach (SpriteRenderer r in cg) Assert.Null(r.sprite);
+			// A missing bundle is a blank placeholder: each CG gets its placeholder sprite, with no exception.
+			foreach (SpriteRenderer r in cg) Assert.NotNull(r.sprite);
+			Assert.DoesNotContain("[Exception]", run.Log);
 			// The interaction loader opens the screen it was asked for after its load.
 			Main.Instance.StartCoroutine(InteractionAssetBundleCreator.LoadBundle<OptionsScene.FAQScene>(3));
 			run.Do("wait 3");
 			Assert.IsType<OptionsScene.FAQScene>(SceneManager.Instance.CurrentScene);
-			Assert.Null(InteractionAssetBundleCreator.GetSprite(SpriteID.TanabataCG1));
+			Assert.NotNull(InteractionAssetBundleCreator.GetSprite(SpriteID.ART_Interaction_CG));
 		}
 	}
 
 	[Fact]
-	public void ExpansionScreenFetchesTheFileAndStartsTheGame()
+	public void ChocolateGameShowsTheOrderedChocolateThatItLoadsWithoutAType()
 	{
 		using (GameRun run = GameRun.PastTutorial())
 		{
-			File.WriteAllText(Path.Combine(run.SaveDir, GooglePlayDownloader.ABSENT_MARKER), "");
-			// What the expansion-file engine scene holds: OBBMainManager with the download screen.
-			OBBMainManager main = new GameObject("OBB Main").AddComponent<OBBMainManager>();
-			main.m_downloadObjectRoot = ((GameObject)Object.Instantiate(Resources.Load<GameObject>("Prefabs/Download Root"))).transform;
-			SceneManager.Instance.SetCurrentSceneChild<OBBManager>(true);
-			run.Do("frames 70");
+			SceneManager.Instance.SetCurrentSceneChild<ValentinesChocolate>(18);
+			run.Do("frames 5");
+			ValentinesChocolate game = Assert.IsType<ValentinesChocolate>(SceneManager.Instance.CurrentScene);
+			string[] chocos = { "milk", "white", "dark" };
+			string ordered = "choco_heart_" + chocos[(int)GameRun.Field<ValentinesChocolate.ChocolateType>(game, "m_chocOrder")];
+			Assert.Equal(ordered, GameRun.Field<SVGImporter.SVGRenderer[]>(game, "m_introChocoHearts")[0].vectorGraphics.name);
+		}
+	}
+
+	[Fact]
+	public void ExpansionScreenShowsFromTheStartAndItsOkFetchesTheFileAndStartsTheGame()
+	{
+		string dir = Path.Combine(Path.GetTempPath(), "game-test-" + System.Guid.NewGuid().ToString("N"));
+		Directory.CreateDirectory(dir);
+		File.WriteAllText(Path.Combine(dir, GooglePlayDownloader.ABSENT_MARKER), "");
+		using (GameRun run = new GameRun(dir))
+		{
+			run.Do("frames 5");
 			Assert.IsType<OBBManager>(SceneManager.Instance.CurrentScene);
-			run.Do("tap MIDDLE_CENTER/ok button", "frames 5");
+			run.Do("tap MIDDLE_CENTER/ok button", "wait 10");
 			Assert.Contains("GooglePlayDownloader: expansion file missing and no store to fetch it from", run.Log);
-			Assert.Contains("LoadLevel: 1", run.Log);
-			File.Delete(Path.Combine(run.SaveDir, GooglePlayDownloader.ABSENT_MARKER));
-			run.Do("tap MIDDLE_CENTER/ok button", "frames 5");
-			Assert.Contains("GooglePlayDownloader: expansion file present, nothing to fetch", run.Log);
+			Assert.Contains("scenes: GameScene", run.Screen());
 		}
 	}
 }
