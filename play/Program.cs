@@ -188,7 +188,7 @@ public static class Program
 		return UICamera.Instance.camera.WorldToScreenPoint(centre);
 	}
 
-	/// <summary>Each active object that holds a collider or a text, with its path and its text.</summary>
+	/// <summary>Each active object that holds a collider or a text, with its path, the SVG picture it shows and its text.</summary>
 	public static string Screen()
 	{
 		StringBuilder sb = new StringBuilder();
@@ -208,6 +208,8 @@ public static class Program
 			else if (mesh != null) text = mesh.text;
 			else if (EngineHost.PeekComponent<BoxCollider2D>(obj) == null) continue;
 			sb.Append("  ").Append(PathOf(obj.transform));
+			SVGImporter.SVGRenderer svg = EngineHost.PeekComponent<SVGImporter.SVGRenderer>(obj);
+			if (svg != null && svg.vectorGraphics != null) sb.Append(" [").Append(svg.vectorGraphics.name).Append(']');
 			if (!string.IsNullOrEmpty(text)) sb.Append(" \"").Append(text.Replace("\n", "\\n")).Append('"');
 			sb.AppendLine();
 		}
