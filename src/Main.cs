@@ -129,6 +129,7 @@ public class Main : MonoBehaviour
 				{
 					hasSaved = true;
 					hasLoaded = false;
+					DataManager.Instance.SetTimeStamp (false);
 				}
 
 				if(SoundManager.Instance != null)
@@ -232,6 +233,7 @@ public class Main : MonoBehaviour
 					hasSaved = true;
 
 					hasLoaded = false;
+					DataManager.Instance.SetTimeStamp (false);
 
 					GameParam.TriggerForAdAnim = true;
 				}

@@ -43,6 +43,18 @@ public class StartTests
 	}
 
 	[Fact]
+	public void LeavingTheAppSavesTheTimeItLeft()
+	{
+		using (GameRun run = GameRun.PastTutorial())
+		{
+			// A session begun ten minutes ago.
+			DatabaseManager.Instance.SetStringValue(DatabaseManager.StringID.DATE_TIME, System.DateTime.Now.AddMinutes(-10).ToString());
+			run.Do("pause");
+			Assert.True(DataManager.Instance.GetTimeDifference().TotalMinutes < 1);
+		}
+	}
+
+	[Fact]
 	public void FirstPlayerPlaysTheTutorialToItsSuspendAndTheNextStartFinishesIt()
 	{
 		string dir;
