@@ -174,10 +174,12 @@ public class Cafe
             }
 
             // A SalesCoins value of -1 marks totals that were never built. The stored area log is
-            // then summed into the sales counters once.
+            // then summed into the sales counters once, from 0.
             if ((SecureInt)DataManager.Instance.Get(DataManager.DataID.SalesCoins) == -1)
             {
               Debug.Log("ONLY ONCE");
+              DataManager.Instance.Save(DataManager.DataID.SalesCoins, 0);
+              DataManager.Instance.Save(DataManager.DataID.SalesGems, 0);
               foreach (Area areaData in DataManager.Instance.LoadAreaLog())
               {
                 if ((areaData.CoinsInArea != 0 && areaData.ItemInArea != null) ||

@@ -292,6 +292,16 @@ public class CafeTests
 	}
 
 	[Fact]
+	public void TheFirstSalesTotalIsTheSumOfThePayments()
+	{
+		using (GameRun run = AwayFor(180, 500))
+		{
+			run.Do("tap sales button", "frames 60");
+			Assert.Contains("singleText \"250\"", run.Screen());
+		}
+	}
+
+	[Fact]
 	public void DoublingTheSalesPlaysAVideoAndPaysTwice()
 	{
 		using (GameRun run = AwayFor(180, 500))
