@@ -1920,6 +1920,10 @@ public class ShopScene : Scene
 
                 m_startSwipePos = 0f;
             }
+            else if (touch0.phase == TouchPhase.Ended)
+            {
+                m_startSwipePos = 0f;
+            }
         }
     }
 

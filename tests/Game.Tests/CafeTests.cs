@@ -73,7 +73,7 @@ public class CafeTests
 		using (GameRun run = GameRun.PastTutorial())
 		{
 			OpenShop(run);
-			run.Do("tap decor tab", "frames 30", "tap left arrow", "frames 30");
+			run.Do("tap decor tab", "frames 30", "tap left arrow", "frames 30", "tap left arrow", "frames 30");
 			OpenTile(run, 0);
 			Assert.Contains("label \"BUY Item 78?\"", run.Screen());
 			run.Do("tap buy button", "frames 60");
@@ -298,6 +298,17 @@ public class CafeTests
 		{
 			run.Do("tap sales button", "frames 60");
 			Assert.Contains("singleText \"250\"", run.Screen());
+		}
+	}
+
+	[Fact]
+	public void AShopTabThenAnArrowTurnsOnePage()
+	{
+		using (GameRun run = GameRun.PastTutorial())
+		{
+			OpenShop(run);
+			run.Do("tap decor tab", "frames 30", "tap right arrow", "frames 30");
+			Assert.Contains("page number \"2/20\"", run.Screen());
 		}
 	}
 
@@ -555,8 +566,7 @@ public class CafeTests
 		using (GameRun run = Prepared("UPDATE integersandbooleans SET val=$a WHERE IB_id=6; UPDATE integersandbooleans SET val=1 WHERE IB_id IN (3,27)", 350))
 		{
 			OpenShop(run);
-			// A swipe there and back: it also clears the swipe start the tab tap left, which the
-			// placeholder tiles (below the swipe band) would otherwise complete into a page turn.
+			// A swipe there and back on the tab band leaves the first page.
 			run.Do("tap theme tab", "frames 30", "drag theme tab -200 0", "frames 10", "drag theme tab 200 0", "frames 10");
 			Assert.Contains("page number \"1/8\"", run.Screen());
 			// Tile 3 is theme 2 (380 gems): refused, nothing taken.
