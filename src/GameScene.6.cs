@@ -809,6 +809,7 @@ public partial class GameScene : Scene
             else if (GameParam.IsWhiteDayAvailable) SceneManager.Instance.SetCurrentSceneChild<WhiteDayHUD>(m_senpaiObjects);
             else if (GameParam.IsHalloweenAvailable) SceneManager.Instance.SetCurrentSceneChild<HalloweenHUD>(m_senpaiObjects);
             else if (GameParam.DaysLeftWinterChristmas > 0) SceneManager.Instance.SetCurrentSceneChild<WinterChristmasHUD>(m_senpaiObjects);
+            else if (GameParam.IsTanabataEvent) _OnCafeTanabataButtonPress();
             else SceneManager.Instance.SetCurrentSceneChild<FlagGivingHUD>(m_senpaiObjects);
         }
     }

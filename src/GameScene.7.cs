@@ -348,7 +348,7 @@ public partial class GameScene : Scene
                 newPos.x = 69;
             }
             m_flagGivingObj.transform.localPosition = newPos;
-            m_flagGivingObj.SetActive(hasValentines && (GameParam.IsValentinesAvailable || GameParam.IsWhiteDayAvailable || GameParam.IsHalloweenAvailable || GameParam.DaysLeftWinterChristmas > 0 || GameParam.DaysLeftSportsFest > 0));
+            m_flagGivingObj.SetActive(hasValentines && (GameParam.IsValentinesAvailable || GameParam.IsWhiteDayAvailable || GameParam.IsHalloweenAvailable || GameParam.DaysLeftWinterChristmas > 0 || GameParam.DaysLeftSportsFest > 0 || GameParam.IsTanabataEvent));
 
             if(m_flagGivingObj.activeInHierarchy && hasSpecialSenpai)
             {

@@ -73,7 +73,7 @@ public partial class GameScene : Scene {
             m_flagGivingObj.transform.localPosition = v;
             // The flag shows only when at least one area holds a character and the Valentine event
             // is on.
-            m_flagGivingObj.SetActive(hasAtLeastOne && (GameParam.IsValentinesAvailable || GameParam.IsWhiteDayAvailable || GameParam.IsHalloweenAvailable || GameParam.DaysLeftWinterChristmas > 0 || GameParam.DaysLeftSportsFest > 0));
+            m_flagGivingObj.SetActive(hasAtLeastOne && (GameParam.IsValentinesAvailable || GameParam.IsWhiteDayAvailable || GameParam.IsHalloweenAvailable || GameParam.DaysLeftWinterChristmas > 0 || GameParam.DaysLeftSportsFest > 0 || GameParam.IsTanabataEvent));
 
             //animation stuff,  
             if (m_flagGivingObj.activeInHierarchy && needHug)

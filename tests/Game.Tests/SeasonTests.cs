@@ -222,6 +222,7 @@ public class SeasonTests
 	[InlineData("IsWhiteDayAvailable=true\n", typeof(WhiteDayHUD), typeof(ValentinesChocolate))]
 	[InlineData("IsHalloweenAvailable=true\n", typeof(HalloweenHUD), typeof(HalloweenScene))]
 	[InlineData("DaysLeftWinterChristmas=7\n", typeof(WinterChristmasHUD), typeof(WinterChristmasScene))]
+	[InlineData("IsTanabataEvent=true\n", typeof(InteractionHUD), typeof(TanabataScene))]
 	public void FlagButtonOpensTheEventHudAndASeatedCharactersScene(string on, System.Type hud, System.Type scene)
 	{
 		using (GameRun run = _Seated(ALL_OFF + on))
