@@ -480,7 +480,7 @@ public class FriendInviteScene : Scene {
 		// and the start until it spans PANELS_TO_CREATE indices. When one side hits its limit, the
 		// other side grows instead.
 		int start = middleIndex;
-		int end = middleIndex + 1;
+		int end = Math.Min(middleIndex + 1, m_fbFriendNum - 1);
 		
 		for (int i = 0;i < PANELS_TO_CREATE - 2;i++) {
 			if (i % 2 == 0) {
