@@ -121,18 +121,20 @@ public partial class GameDatabase
 			m_characterData[c] = c + "|Character " + c + "||160 cm|" + (c % GameConst.kItemTypeNum) + "|" + c + "|20|30|1|100|" + (int)Character.Rarity.Common + "|" + birthday;
 		}
 
-		// Columns as Cafe reads them: 1 name, 2 cost, 3 size, 4 currency, 5 table flag.
+		// Columns as Cafe reads them: 1 name, 2 cost, 3 size, 4 currency, 5 table flag. Items 27 and
+		// 43 (near the top of the shop's gem list) are priced in gems.
 		m_itemData = new string[GameConst.kItemMaxNum];
 		for (int i = 0; i < m_itemData.Length; ++i)
 		{
-			m_itemData[i] = "Item " + i + "|" + PLACEHOLDER_ITEM_PRICE + "|1|coin|0";
+			m_itemData[i] = "Item " + i + "|" + PLACEHOLDER_ITEM_PRICE + "|1|" + (i == 27 || i == 43 ? "gem" : "coin") + "|0";
 		}
 
 		// Columns as Cafe reads them: 1 name, 2 cost, 3 fill time (the full volume), 4 currency.
+		// The last two coffees are priced in gems.
 		m_coffeeData = new string[GameConst.kItemTypeNum];
 		for (int i = 0; i < m_coffeeData.Length; ++i)
 		{
-			m_coffeeData[i] = "Coffee " + i + "|" + PLACEHOLDER_COFFEE_PRICE + "|" + PLACEHOLDER_COFFEE_VOLUME + "|coin";
+			m_coffeeData[i] = "Coffee " + i + "|" + PLACEHOLDER_COFFEE_PRICE + "|" + PLACEHOLDER_COFFEE_VOLUME + "|" + (i >= 5 ? "gem" : "coin");
 		}
 
 		// Column j+1 is "1" when the character likes item j: each likes its favourite item.
