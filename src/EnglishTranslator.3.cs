@@ -9,12 +9,12 @@ public partial class EnglishTranslator
 {
 	static EnglishTranslator()
 	{
-		// Each word's text is its own name.
+		// Each word's text is its own name, then the blanks its callers fill.
 		int wordCount = Enum.GetValues(typeof(WordType)).Length;
 		s_englishStrings = new string[wordCount];
 		for (int i = 0; i < wordCount; ++i)
 		{
-			s_englishStrings[i] = ((WordType)i).ToString();
+			s_englishStrings[i] = Translator._WordText(((WordType)i).ToString());
 		}
 
 		s_englishCoffeeItemStrings = Translator._Numbered("Coffee ", GameConst.kItemTypeNum);

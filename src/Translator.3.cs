@@ -32,14 +32,34 @@ public partial class Translator
 	/// </summary>
 	internal const int COSTUME_COUNT = 1271;
 
+	/// <summary>
+	/// The words whose text the code fills (Replace("(number)", ...) and the like): each is its
+	/// name, then the blanks its callers fill.
+	/// </summary>
+	private static readonly string[] WORDS_WITH_BLANKS =
+	{
+		"EXTRA19 (name)", "EXTRA21 (number) (name)", "EXTRA23 (name)", "EXTRA24 (name)", "EXTRA41 (number)", "EXTRA43 (number)",
+		"EXTRA57 (hours) (minutes)", "EXTRA58 (number1) (number2)", "EXTRA61 (number1) (number2) (number3)", "EXTRA67 (costume name)",
+		"EXTRA110 (number)", "EXTRA114 (name)", "EXTRA121 (pid)", "EXTRA143 (Date)", "EXTRA170 (number)", "EXTRA185 (CG NAME) (XX)",
+		"EXTRA204 (prizename)", "EXTRA220 (number1) (number2)", "EXTRA222 (number1)", "EXTRA230 (number)", "EXTRA233 (name)",
+		"EXTRA237 (name)", "EXTRA238 (number) (action)", "EXTRA239 (name)", "EXTRA240 (number) (action)", "EXTRA241 (action)",
+		"EXTRA242 (action)", "EXTRA259 (action)", "EXTRA260 (action)", "EXTRA261 (action)", "EXTRA262 (action)", "EXTRA264 (action)",
+		"EXTRA265 (action)", "EXTRA269 (number)", "EXTRA270 (number)", "EXTRA282 (number)", "EXTRA283 (name)", "EXTRA287 (number1) (number2)",
+		"EXTRA290 (number)", "EXTRA291 (number)", "EXTRA293 (number)", "EXTRA308 (number)", "EXTRA310 (number)", "EXTRA311 (name)",
+		"EXTRA324 (name)", "EXTRA325 (name)", "EXTRA326 (name)", "EXTRA328 (name)", "EXTRA330 (name)", "EXTRA332 (number)",
+		"EXTRA338 (name)", "EXTRA340 (number1) (number2)", "EXTRA342 (number1)", "EXTRA347 (number)", "EXTRA348 (name)",
+		"EXTRA349 (name)", "EXTRA351 (number)", "EXTRA356 (name)", "EXTRA361 (name)", "EXTRA370 (name)", "EXTRA371 (name)",
+		"EXTRA372 (name)", "EXTRA375 (name)"
+	};
+
 	static Translator()
 	{
-		// Each word's text is its own name.
+		// Each word's text is its own name, then the blanks its callers fill.
 		int wordCount = Enum.GetValues(typeof(WordType)).Length;
 		s_englishStrings = new string[wordCount];
 		for (int i = 0; i < wordCount; ++i)
 		{
-			s_englishStrings[i] = ((WordType)i).ToString();
+			s_englishStrings[i] = _WordText(((WordType)i).ToString());
 		}
 
 		s_englishCoffeeItemStrings = _Numbered("Coffee ", GameConst.kItemTypeNum);
@@ -93,6 +113,18 @@ public partial class Translator
 
 		NOTIF_TITLES = new string[] { "Coffee ready" };
 		NOTIF_TEXTS = new string[] { "Coffee is ready to add" };
+	}
+
+	/// <summary>
+	/// Returns a word's text: its name, followed by its blanks when it has any.
+	/// </summary>
+	internal static string _WordText(string name)
+	{
+		foreach (string text in WORDS_WITH_BLANKS)
+		{
+			if (text.StartsWith(name + " ")) return text;
+		}
+		return name;
 	}
 
 	/// <summary>

@@ -578,7 +578,7 @@ public class CharacterTests
 			Assert.Equal(3, WinterChristmasData.GetConfessionHearts(18));
 			// The third heart asks for the confession.
 			run.Do("wait 2", "tap LOWER_CENTER/text_space/text", "frames 10");
-			Assert.Contains("UPPER_CENTER/text_space/text \"EXTRA327\\n\\nEXTRA328\"", run.Screen());
+			Assert.Contains("UPPER_CENTER/text_space/text \"EXTRA327\\n\\nEXTRA328 Character 18\"", run.Screen());
 			Assert.Equal(-1, WinterChristmasData.GetBoyfriendIndex());
 			run.Do("tap buttons/confess", "frames 30");
 			Assert.Equal(18, WinterChristmasData.GetBoyfriendIndex());
@@ -625,7 +625,7 @@ public class CharacterTests
 		{
 			Assert.IsType<BirthdayScene>(SceneManager.Instance.CurrentScene);
 			run.Do("frames 5");
-			Assert.Contains("MIDDLE_CENTER/topText \"EXTRA21\"", run.Screen());
+			Assert.Contains("MIDDLE_CENTER/topText \"EXTRA21 2 Character 19\"", run.Screen());
 			Assert.Contains("MIDDLE_CENTER/ribbon/text \"2\"", run.Screen());
 			run.Do("tap MIDDLE_CENTER/ok button", "frames 30");
 			Assert.IsNotType<BirthdayScene>(SceneManager.Instance.CurrentScene);
@@ -642,14 +642,14 @@ public class CharacterTests
 		{
 			Assert.IsType<BirthdayScene>(SceneManager.Instance.CurrentScene);
 			run.Do("frames 5");
-			Assert.Contains("MIDDLE_CENTER/topText \"EXTRA19\"", run.Screen());
+			Assert.Contains("MIDDLE_CENTER/topText \"EXTRA19 Character 19\"", run.Screen());
 			run.Do("tap MIDDLE_CENTER/ok button", "frames 60");
 			// The start-up popups that waited behind it.
 			for (int i = 0; i < 5 && SceneManager.Instance.CurrentScene is GenericScene; i++)
 				run.Do("tap ok button", "frames 30");
 			run.Do("tap bday button", "frames 60");
 			Assert.IsType<BirthdayScene>(SceneManager.Instance.CurrentScene);
-			Assert.Contains("MIDDLE_CENTER/topText \"EXTRA23\"", run.Screen());
+			Assert.Contains("MIDDLE_CENTER/topText \"EXTRA23 Character 19\"", run.Screen());
 			run.Do("tap MIDDLE_CENTER/ok button", "frames 60");
 			Assert.True(DatabaseManager.Instance.GetCanSeeBdayCG(19));
 			Assert.IsType<CGEventScene>(SceneManager.Instance.CurrentScene);

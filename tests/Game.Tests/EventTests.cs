@@ -222,7 +222,7 @@ public class EventTests
 		{
 			SceneManager.Instance.SetCurrentSceneChild<HalloweenScene>(18);
 			run.Do("frames 60", "tap treatBtn", "wait 5");
-			Assert.Contains("second/topText \"EXTRA237\"", run.Screen());
+			Assert.Contains("second/topText \"EXTRA237 Character 18\"", run.Screen());
 
 			// No gems: the offer closes back to the meter with nothing taken.
 			run.Do("tap second/unlock button", "frames 30", "tap third/unlock button", "frames 30");

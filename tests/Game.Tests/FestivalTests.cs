@@ -23,11 +23,11 @@ public class FestivalTests
 			Assert.Contains("countText \"33/34\"", run.Screen());
 			run.Do("tap LOWER_RIGHT/ok button", "frames 30", "tap innerFrame/0", "frames 30", "tap popup/buyButton", "wait 5");
 			Assert.Equal(50, _Gems());
-			Assert.Contains("specialText/noteText \"EXTRA371\"", run.Screen());
+			Assert.Contains("specialText/noteText \"EXTRA371 Character 0\"", run.Screen());
 
 			// Gift, then the boyfriend's second gift (the background slides in), then use it or not.
 			run.Do("tap Transition Root/text", "wait 3", "tap Transition Root/text", "wait 3");
-			Assert.Contains("specialText/noteText \"EXTRA372\"", run.Screen());
+			Assert.Contains("specialText/noteText \"EXTRA372 Character 0\"", run.Screen());
 			run.Do("tap Transition Root/text", "wait 7", "tap Transition Root/text", "wait 2");
 			Assert.True(WhiteDayData.IsWhiteDayBGUnlocked());
 			Assert.True(WhiteDayData.IsWhiteDayCGUnlocked());
@@ -127,7 +127,7 @@ public class FestivalTests
 			Assert.True(PajamaPillowData.IsEyemaskUnlocked(0));
 			run.Do("tap hiddenLabels/nextButton", "wait 3");
 			Assert.True(PajamaPillowData.IsPajamaPartyPrizeUnlocked());
-			Assert.Contains("\"EXTRA204\\nEXTRA205\"", run.Screen());
+			Assert.Contains("\"EXTRA204 Item 133\\nEXTRA205\"", run.Screen());
 
 			// Next: the grand prize is not shown again; a draw now pays gems.
 			run.Do("tap hiddenLabels/nextButton", "wait 3");
