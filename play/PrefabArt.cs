@@ -16,6 +16,13 @@ public static class PrefabArt
 		_ValentinesRoot();
 		_WinterChristmasHUD();
 		_PumpkinGameRoot();
+		_SalesRoot();
+		_AdRoot();
+		_GenericRoot();
+		_CGCollectionRoot();
+		_PreHalloweenMenuRoot();
+		_SportsDayRoot();
+		_HalloweenRoot();
 		_EndGridRow();
 	}
 
@@ -43,8 +50,9 @@ public static class PrefabArt
 
 	/// <summary>
 	/// Twelve hearts and twelve rays, hidden (InteractionsScene.cs:869/1042 pick among 12 hearts and show
-	/// one); the star festival costume popup (:1134), the line of text (:3264) and the love-mode
-	/// explanation (:3245) are hidden until the code shows them.
+	/// one); the star festival costume popup (:1134), the line of text (:3264), the love-mode
+	/// explanation (:3245), the cake's buy popup with the gems and coins (:3939/3962), the cake (:3996/4115)
+	/// and the tutorial's end popup (:2558) are hidden until the code shows them.
 	/// </summary>
 	private static void _InteractionRoot()
 	{
@@ -57,6 +65,11 @@ public static class PrefabArt
 		_Hide(template, "MIDDLE_CENTER/costumePopUp");
 		_Hide(template, "LOWER_CENTER/text_space");
 		_Hide(template, "MIDDLE_CENTER/text_root/SuperLoveModeTMP");
+		_Hide(template, "MIDDLE_CENTER/Popup");
+		_Hide(template, "MIDDLE_CENTER/Complete");
+		_Hide(template, "MIDDLE_CENTER/cake");
+		_Hide(template, "LOWER_LEFT/gem");
+		_Hide(template, "LOWER_LEFT/coin");
 	}
 
 	/// <summary>The line of text (ConfessionScene.cs:1257) and the ring (:925/1031) are hidden until the code shows them.</summary>
@@ -141,5 +154,54 @@ public static class PrefabArt
 		table.FindChild("borderRight").localPosition = new Vector3(300f, 0f, 0f);
 		table.FindChild("borderTop").localPosition = new Vector3(0f, 150f, 0f);
 		table.FindChild("borderBot").localPosition = new Vector3(0f, -150f, 0f);
+	}
+
+	/// <summary>The video offer's result popup is hidden until the video is back or missing (SalesScene.cs:135, shown at :907/923).</summary>
+	private static void _SalesRoot()
+	{
+		_Hide(_Template("Prefabs/Sales Root"), "MIDDLE_CENTER/adPop");
+	}
+
+	/// <summary>The reward part is hidden until the video has been watched (AdPopUpScene.cs:239, shown at :355).</summary>
+	private static void _AdRoot()
+	{
+		_Hide(_Template("Prefabs/AdRoot"), "MIDDLE_CENTER/Popup/frame/winPart");
+	}
+
+	/// <summary>The don't-show-again mark is off until a tap flips it (GenericScene.cs:1235/1282/1431).</summary>
+	private static void _GenericRoot()
+	{
+		_Hide(_Template("Prefabs/Generic Root"), "MIDDLE_CENTER/checkBoxRoot/checkMark");
+	}
+
+	/// <summary>The unlock popup is hidden until a lock is tapped (CGScene.cs:461; a tap is ignored while it shows, :1167).</summary>
+	private static void _CGCollectionRoot()
+	{
+		_Hide(_Template("Prefabs/CG Collection Root"), "MIDDLE_CENTER/buyPop");
+	}
+
+	/// <summary>The prize panel is hidden until a prize is won (PreHalloweenMenu.cs:476, shown at :1026).</summary>
+	private static void _PreHalloweenMenuRoot()
+	{
+		_Hide(_Template("Prefabs/PreHalloweenMenuRoot"), "MIDDLE_CENTER/prize");
+	}
+
+	/// <summary>The old game buttons are wired (SportsDayScene.cs:975-982) and only ever hidden by the code (:3166/3265/3357).</summary>
+	private static void _SportsDayRoot()
+	{
+		Transform template = _Template("Prefabs/Sports Day Root");
+		_Hide(template, "MIDDLE_CENTER/buttons/tug");
+		_Hide(template, "MIDDLE_CENTER/buttons/pyramid");
+		_Hide(template, "MIDDLE_CENTER/buttons/running");
+	}
+
+	/// <summary>The trick side's three ghosts, each a picture (HalloweenScene.cs:586 collects them, :1260-1277 fade 0-2).</summary>
+	private static void _HalloweenRoot()
+	{
+		Transform ghosts = _Template("Prefabs/HalloweenRoot").FindChild("MIDDLE_CENTER/second/trickRoot/ghosts");
+		for (int i = 0; i < 3; i++)
+		{
+			ghosts.GetChild(i).gameObject.AddComponent<SVGRenderer>();
+		}
 	}
 }

@@ -73,7 +73,9 @@ public class CafeTests
 		using (GameRun run = GameRun.PastTutorial())
 		{
 			OpenShop(run);
-			run.Do("tap decor tab", "frames 30", "tap left arrow", "frames 30");
+			// Two pages back, by a swipe and the arrow; the swipe also clears the swipe start the tab tap left, which
+			// the placeholder arrow (below the swipe band) would otherwise complete into a page turn.
+			run.Do("tap decor tab", "frames 30", "drag decor tab 200 0", "frames 30", "tap left arrow", "frames 30");
 			OpenTile(run, 0);
 			Assert.Contains("label \"BUY Item 78?\"", run.Screen());
 			run.Do("tap buy button", "frames 60");

@@ -244,8 +244,6 @@ public class CharacterTests
 	{
 		run.Do("tap menu button", "frames 30", "tap progress button", "frames 60", "tap cg/info button", "frames 60");
 		Assert.IsType<CGScene>(SceneManager.Instance.CurrentScene);
-		// The placeholder prefab leaves the purchase popup open; the game's cancel closes it.
-		run.Do("tap buyPop/root/cancel", "frames 5");
 	}
 
 	[Fact]

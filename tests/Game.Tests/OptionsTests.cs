@@ -204,8 +204,7 @@ public class OptionsTests
 		{
 			run.Frames(30);
 			Assert.Contains("popupSaveData/title \"EXTRA367!\"", run.Screen());
-			// The placeholder check mark starts shown, so two taps tick it.
-			run.Do("tap checkBox", "frames 5", "tap checkBox", "frames 5", "tap ok button", "frames 30");
+			run.Do("tap checkBox", "frames 5", "tap ok button", "frames 30");
 			Assert.Equal(1, PlayerPrefs.GetInt(GameParam.ValentinesReminderKey));
 			run.Keep();
 		}

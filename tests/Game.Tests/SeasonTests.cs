@@ -78,9 +78,6 @@ public class SeasonTests
 	{
 		using (GameRun run = GameRun.PastTutorial(HALLOWEEN))
 		{
-			// The shipped prefab has three ghosts (HalloweenScene.cs:1260-1277); the blank placeholder is given them.
-			Transform ghosts = Resources.Load<GameObject>("Prefabs/HalloweenRoot").transform.FindChild("MIDDLE_CENTER/second/trickRoot/ghosts");
-			for (int i = 0; i < 3; i++) ghosts.FindChild(i.ToString()).gameObject.AddComponent<SVGImporter.SVGRenderer>();
 			int[] trick = { 23, 24, 17, 30, 9, 16, 15, 31, 26, 13, 21, 10, 25, 7 };
 			foreach (int c in trick) HalloweenData.UnlockCostume(c, true);
 			Assert.Contains("trick/countText \"15/16\"", _OpenTrickForGems(run, 18));
