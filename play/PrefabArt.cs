@@ -1,6 +1,7 @@
 // The host's stand-in for the parts of the shipped prefabs that the code counts, or keeps hidden until
 // it shows them. They are given to the blank placeholder templates before the game instantiates them;
 // everything else stays a blank placeholder.
+using PRIRORA.Resource;
 using SVGImporter;
 using UnityEngine;
 
@@ -82,20 +83,32 @@ public static class PrefabArt
 
 	/// <summary>
 	/// Each spot holds its pillow and warning first, so a spawned senpai is child 2 (PillowFightScene.cs:409/1422),
-	/// and the 12 thrown pillows are parked at y -900, where a free one is taken from (:1592).
+	/// and the 12 thrown pillows are parked at y -900, where a free one is taken from (:1592). A tap is tested
+	/// against the head bounds read once at set-up (:409-415, tested at :743/842), so each spot stands at its
+	/// ending point (:153-170), where its senpai is hit, and every senpai's first outfit (:627; costume row 8c,
+	/// GameDatabase.3.cs:192) holds its head at the same place.
 	/// </summary>
 	private static void _PillowFightRoot()
 	{
 		Transform template = _Template("Prefabs/Pillow Fight Root");
 		string[] spots = { "bed/0", "bed/1", "bed/2", "bed/3", "desk/4", "duck/5", "animals/6", "animals/7", "animals/8" };
-		foreach (string spot in spots)
+		Vector3[] endings = { new Vector3(-250f, 260f, 0f), new Vector3(-115f, 260f, 0f), new Vector3(20f, 260f, 0f), new Vector3(-334f, 47f, 0f),
+			new Vector3(33f, -85f, 0f), new Vector3(25f, 60f, 0f), new Vector3(-150f, -50f, 0f), new Vector3(20f, 200f, 0f), new Vector3(140f, -50f, 0f) };
+		for (int i = 0; i < spots.Length; i++)
 		{
-			template.FindChild("classroom/cafe/" + spot + "/pillow");
-			template.FindChild("classroom/cafe/" + spot + "/warning");
+			template.FindChild("classroom/cafe/" + spots[i] + "/pillow");
+			template.FindChild("classroom/cafe/" + spots[i] + "/warning");
+			template.FindChild("classroom/cafe/" + spots[i]).localPosition = endings[i];
 		}
 		for (int i = 0; i < 12; i++)
 		{
 			template.FindChild("MIDDLE_CENTER/itemRoot").GetChild(i).localPosition = new Vector3(0f, -900f, 0f);
+		}
+		for (int c = 0; c < DataManager.MAN_NUMBER; c++)
+		{
+			Transform head = _Template(CharacterResourceManager.s_prefabPathDictionary[GameDatabase.CostumeMasterList[c * 8].BodyPrefabID]).FindChild("torso/head");
+			head.parent.localPosition = Vector3.zero;
+			head.localPosition = Vector3.zero;
 		}
 	}
 

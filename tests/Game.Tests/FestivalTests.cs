@@ -37,26 +37,20 @@ public class FestivalTests
 		}
 	}
 
-	/// <summary>Taps the head of a senpai that can be hit now, every 10 frames for the given seconds of the round.</summary>
+	/// <summary>Taps the shown head of the senpai that throws first of those that can be hit now, then runs 10 frames, for the given seconds of the round.</summary>
 	private static void _HitHeads(GameRun run, Scene fight, float seconds)
 	{
 		float[] timers = GameRun.Field<float[]>(fight, "m_senpaiTimers");
-		var minX = GameRun.Field<System.Collections.Generic.List<float>>(fight, "m_minX");
-		var maxX = GameRun.Field<System.Collections.Generic.List<float>>(fight, "m_maxX");
-		var minY = GameRun.Field<System.Collections.Generic.List<float>>(fight, "m_minY");
-		var maxY = GameRun.Field<System.Collections.Generic.List<float>>(fight, "m_maxY");
 		var spots = GameRun.Field<System.Collections.Generic.List<Transform>>(fight, "m_senpaiSpots");
 		int[] assigned = GameRun.Field<int[]>(fight, "m_assignedSenpai");
 		for (int frame = 0; frame < seconds * 30; frame += 10)
 		{
+			int first = -1;
 			for (int i = 0; i < 9; i++)
 			{
-				if (timers[i] <= 0f) continue;
-				Vector2 at = Camera.main.WorldToScreenPoint(new Vector3((minX[i] + maxX[i]) / 2, (minY[i] + maxY[i]) / 2, 0));
-				EngineHost.QueueTouch(at, TouchPhase.Began);
-				EngineHost.QueueTouch(at, TouchPhase.Ended);
-				break;
+				if (timers[i] > 0f && (first < 0 || timers[i] < timers[first])) first = i;
 			}
+			if (first >= 0) run.Do("tap " + spots[first].name + "/" + spots[first].GetChild(2).name + "/torso/head");
 			run.Do("frames 10");
 			// A senpai shows at one spot at a time.
 			var onScreen = new System.Collections.Generic.List<int>();
