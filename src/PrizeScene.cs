@@ -462,6 +462,8 @@ public class PrizeScene : Scene
                     m_startSwipePos = 0.0f;
                 }
             }
+            if (_touch.phase == TouchPhase.Ended)
+                m_startSwipePos = 0.0f;
         }
     }
 

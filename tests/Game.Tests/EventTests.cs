@@ -51,9 +51,8 @@ public class EventTests
 			Assert.IsType<PrizeScene>(SceneManager.Instance.CurrentScene);
 			Assert.Contains("0/unlockButton/text \"100\"", run.Screen());
 
-			// The second prize waits for the first one. Back by a swipe: the placeholder arrow (below the swipe
-			// band) would complete the swipe that the unlock tap began into a page turn forward.
-			run.Do("tap frame/right", "frames 30", "tap 1/unlockButton", "frames 30", "drag 1/unlockButton 200 0", "frames 30");
+			// The second prize waits for the first one; the arrow after that tap turns one page back.
+			run.Do("tap frame/right", "frames 30", "tap 1/unlockButton", "frames 30", "tap frame/left", "frames 30");
 			Assert.Contains("Prize Locked", run.Log);
 
 			// 50 tickets do not buy the first prize (100).
