@@ -1238,7 +1238,7 @@ public class PillowFightScene : Scene {
                                                     m_pillowRoot[m_lockedSenpai].localScale = new Vector3(amountToAdjust, amountToAdjust, 1);
                                                     m_pillowRoot[m_lockedSenpai].position = pos1;
 
-                                                    if(m_attackTimer > 0.5f)
+                                                    if(m_attackTimer >= 0.5f)
                                                     {
                                                         m_lockedSenpai = TARGET_SCORE;
                                                         m_senpaiStates[spot] = SenpaiState.Ending;
@@ -1276,7 +1276,7 @@ public class PillowFightScene : Scene {
                                                 m_pillowRoot[m_lockedSenpai].localScale = new Vector3(amountToAdjust, amountToAdjust, 1);
                                                 m_pillowRoot[m_lockedSenpai].position = pos1;
 
-                                                if(m_attackTimer > 0.5f)
+                                                if(m_attackTimer >= 0.5f)
                                                 {
                                                     m_lockedSenpai = TARGET_SCORE;
                                                     SoundManager.Instance.PlaySFX(SoundManager.SfxID.PillowHit);

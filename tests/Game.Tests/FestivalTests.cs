@@ -80,8 +80,9 @@ public class FestivalTests
 			Assert.DoesNotContain("LOWER_RIGHT/open", run.Screen());
 			Assert.Equal(95, PajamaPillowData.GetCurrentPillowCurrency());
 
-			run.Do("tap LOWER_LEFT/replay", "wait 2.5");
-			_HitHeads(run, fight, 36);
+			// A throw that lands first (the player's hit window is missed) doesn't end the hits.
+			run.Do("tap LOWER_LEFT/replay", "wait 8");
+			_HitHeads(run, fight, 30);
 			int score = int.Parse(GameRun.Field<TMPro.TextMeshPro>(fight, "m_hitCount").text);
 			Assert.True(score > 10, "hits: " + score);
 			Assert.Equal(95 + score, PajamaPillowData.GetCurrentPillowCurrency());
