@@ -1,6 +1,6 @@
 // The host's stand-in for the parts of the shipped prefabs that the code counts, or keeps hidden until
-// it shows them. They are given to the blank placeholder templates before the game instantiates them;
-// everything else stays a blank placeholder.
+// it shows them, and for the art at the paths that the code loads without a type. They are given to the
+// blank placeholder templates before the game instantiates them; everything else stays a blank placeholder.
 using PRIRORA.Resource;
 using SVGImporter;
 using UnityEngine;
@@ -24,7 +24,27 @@ public static class PrefabArt
 		_PreHalloweenMenuRoot();
 		_SportsDayRoot();
 		_HalloweenRoot();
+		_UntypedLoads();
 		_EndGridRow();
+	}
+
+	/// <summary>
+	/// The blank art that is no prefab at the paths the code loads without a type (Resources.Load(path)
+	/// answers what lies at the path, else a prefab): SVG sources (ValentinesChocolate.cs:240-242,
+	/// ValentinesTracker.cs:86-88, InteractionsScene.cs:933) and materials (GameScene.9.cs:224-232).
+	/// </summary>
+	private static void _UntypedLoads()
+	{
+		foreach (string choco in new[] { "milk", "white", "dark" })
+		{
+			Resources.Load<SVGAsset>("Source/Valentines/ValentinesGame/choco_heart_" + choco);
+			Resources.Load<SVGAsset>("Source/Valentines/ValentinesTracker/choco_mini_" + choco);
+		}
+		Resources.Load<SVGAsset>("Source/UI/General/btn_wooden_square_pressed");
+		foreach (string material in new[] { "Snow", "RosePetal", "Petal" })
+		{
+			Resources.Load<Material>("Source/UI/General/" + material);
+		}
 	}
 
 	/// <summary>

@@ -44,27 +44,7 @@ public static class Program
 	{
 		EngineHost.LevelLoader = LoadLevel;
 		PrefabArt.Shape();
-		_PlaceArt();
 		LoadLevel(0);
-	}
-
-	/// <summary>
-	/// The blank art that is no prefab at the paths the code loads without a type (Resources.Load(path)
-	/// answers what lies at the path, else a prefab): SVG sources (ValentinesChocolate.cs:240-242,
-	/// ValentinesTracker.cs:86-88, InteractionsScene.cs:933) and materials (GameScene.9.cs:224-232).
-	/// </summary>
-	private static void _PlaceArt()
-	{
-		foreach (string choco in new[] { "milk", "white", "dark" })
-		{
-			Resources.Load<SVGImporter.SVGAsset>("Source/Valentines/ValentinesGame/choco_heart_" + choco);
-			Resources.Load<SVGImporter.SVGAsset>("Source/Valentines/ValentinesTracker/choco_mini_" + choco);
-		}
-		Resources.Load<SVGImporter.SVGAsset>("Source/UI/General/btn_wooden_square_pressed");
-		foreach (string material in new[] { "Snow", "RosePetal", "Petal" })
-		{
-			Resources.Load<Material>("Source/UI/General/" + material);
-		}
 	}
 
 	/// <summary>
