@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using Xunit;
@@ -28,13 +29,13 @@ public sealed class GameRun : IDisposable
 	}
 
 	/// <summary>
-	/// Each start of the program is a new process: the game's static fields go back to their
-	/// defaults and their initialisers run again (the runtime runs a type initialiser once, so its
+	/// Each start of the program is a new process: the static fields of the game and of the SDK
+	/// stand-ins (the engine's are reset by EngineHost) go back to their defaults and their initialisers run again (the runtime runs a type initialiser once, so its
 	/// body is called directly).
 	/// </summary>
 	private static unsafe void _ResetStatics()
 	{
-		foreach (Type type in typeof(Main).Assembly.GetTypes())
+		foreach (Type type in typeof(Main).Assembly.GetTypes().Concat(typeof(FB).Assembly.GetTypes().Where(t => t.Namespace != "UnityEngine")))
 		{
 			if (type.ContainsGenericParameters) continue;
 			foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))

@@ -136,8 +136,6 @@ public class OptionsTests
 	{
 		using (GameRun run = GameRun.PastTutorial())
 		{
-			// The stand-in's sign-in outlives a run in this process: the player signs in here.
-			FB.Logout();
 			File.WriteAllLines(Path.Combine(run.SaveDir, FB.FRIENDS_FILE), new string[] { "Ann Lee", "Bob Ray", "Cid Moe" });
 			_OpenFromMenu(run, "redeem button");
 			run.Do("tap checkBox", "frames 5", "tap 1/fb button", "frames 60");
