@@ -589,10 +589,6 @@ public class PreHalloweenMenu : Scene
 
     protected override void _UnpauseScene()
     {
-        // Passing false animates any change, from the last shown value to the new one, such as
-        // gems spent on a conversion.
-        UpdateCounts( false );
-
         // second convert?
         if(m_isSecondConvert)
         {
@@ -628,6 +624,10 @@ public class PreHalloweenMenu : Scene
         // Storing the new count here makes the next unpause compare against it, so a return with
         // no change grants nothing.
         m_previousPieCount = newPieCount;
+
+        // Passing false animates any change, from the last shown value to the new one, such as
+        // gems spent on a conversion; after the prizes, so their coins and gems show too.
+        UpdateCounts( false );
 
         // reset the list
         // first get the name & upper tmp ready (don't change lockted/unlocked state)

@@ -182,6 +182,10 @@ public class EventTests
 			Assert.Contains("unlocked: 1", run.Log);
 			Assert.DoesNotContain("unlocked: 2", run.Log);
 			Assert.IsType<PreHalloweenMenu>(SceneManager.Instance.CurrentScene);
+			// Once the prize popups close, the counters show what the prizes paid.
+			run.Do("tap prize/ok button", "frames 60", "tap prize/ok button", "wait 2");
+			Assert.Contains("LOWER_LEFT/gem/text \"200\"", run.Screen());
+			Assert.Contains("LOWER_LEFT/coin/text \"" + (coins + 1000) + "\"", run.Screen());
 		}
 	}
 
