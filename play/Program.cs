@@ -1,7 +1,8 @@
 // The start: a console host that does what the Unity scenes and player do for the game. It builds level 0
 // (Application.LoadLevel builds a level again), then runs frames and feeds the commands
-// read from stdin or from a script file: frames N, wait SECONDS, tap NAME-OR-PATH, drag NAME-OR-PATH DX DY,
-// hold NAME-OR-PATH SECONDS, circle NAME-OR-PATH RADIUS TURNS, back, type TEXT, pause, resume, offline, online, screen, quit.
+// read from stdin or from a script file: frames N, wait SECONDS, tap NAME-OR-PATH, drag NAME-OR-PATH DX DY, drag NAME-OR-PATH
+// to NAME-OR-PATH SECONDS, hold NAME-OR-PATH SECONDS, circle NAME-OR-PATH RADIUS TURNS, back, type TEXT, pause, resume, offline,
+// online, screen, quit.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -91,13 +92,18 @@ public static class Program
 			}
 		case "drag":
 			{
+				// Moved by DX DY, or (NAME to TARGET SECONDS) onto the target's point, slowing as a finger does, and held still there that long.
 				string[] parts = rest.Split(' ');
-				Vector2 at = ScreenPoint(string.Join(" ", parts.Take(parts.Length - 2)));
-				Vector2 by = new Vector2(float.Parse(parts[parts.Length - 2], CultureInfo.InvariantCulture), float.Parse(parts[parts.Length - 1], CultureInfo.InvariantCulture));
+				int to = rest.LastIndexOf(" to ");
+				Vector2 at = ScreenPoint(to >= 0 ? rest.Substring(0, to) : string.Join(" ", parts.Take(parts.Length - 2)));
+				Vector2 by = to >= 0 ? ScreenPoint(rest.Substring(to + 4, rest.LastIndexOf(' ') - to - 4)) - at
+					: new Vector2(float.Parse(parts[parts.Length - 2], CultureInfo.InvariantCulture), float.Parse(parts[parts.Length - 1], CultureInfo.InvariantCulture));
+				int frames = to >= 0 ? (int)Math.Ceiling(float.Parse(parts[parts.Length - 1], CultureInfo.InvariantCulture) / FRAME_TIME) : 0;
 				EngineHost.QueueTouch(at, TouchPhase.Began);
-				for (int i = 1; i <= 10; i++) EngineHost.QueueTouch(at + by * (i / 10f), TouchPhase.Moved);
+				for (int i = 1; i <= 10; i++) EngineHost.QueueTouch(at + by * (to >= 0 ? i * (20 - i) / 100f : i / 10f), TouchPhase.Moved);
+				for (int i = 0; i < frames; i++) EngineHost.QueueTouch(at + by, TouchPhase.Stationary);
 				EngineHost.QueueTouch(at + by, TouchPhase.Ended);
-				Frames(12);
+				Frames(frames + 12);
 				break;
 			}
 		case "hold":
@@ -168,7 +174,7 @@ public static class Program
 		return UICamera.Instance.camera.WorldToScreenPoint(centre);
 	}
 
-	/// <summary>Each active object that holds a collider or a text, with its path, the SVG picture it shows and its text.</summary>
+	/// <summary>Each active object that holds a collider, a text or an SVG picture, with its path, the picture it shows and its text.</summary>
 	public static string Screen()
 	{
 		StringBuilder sb = new StringBuilder();
@@ -184,11 +190,11 @@ public static class Program
 			string text = null;
 			TMPro.TextMeshPro tmp = EngineHost.PeekComponent<TMPro.TextMeshPro>(obj);
 			TextMesh mesh = EngineHost.PeekComponent<TextMesh>(obj);
+			SVGImporter.SVGRenderer svg = EngineHost.PeekComponent<SVGImporter.SVGRenderer>(obj);
 			if (tmp != null) text = tmp.text;
 			else if (mesh != null) text = mesh.text;
-			else if (EngineHost.PeekComponent<BoxCollider2D>(obj) == null) continue;
+			else if (EngineHost.PeekComponent<BoxCollider2D>(obj) == null && (svg == null || svg.vectorGraphics == null)) continue;
 			sb.Append("  ").Append(PathOf(obj.transform));
-			SVGImporter.SVGRenderer svg = EngineHost.PeekComponent<SVGImporter.SVGRenderer>(obj);
 			if (svg != null && svg.vectorGraphics != null) sb.Append(" [").Append(svg.vectorGraphics.name).Append(']');
 			if (!string.IsNullOrEmpty(text)) sb.Append(" \"").Append(text.Replace("\n", "\\n")).Append('"');
 			sb.AppendLine();

@@ -582,4 +582,26 @@ public class CafeTests
 			Assert.True(DataManager.Instance.IsThemeBought(1));
 		}
 	}
+
+	[Fact]
+	public void ACafeCakeHeldOnTheHeadIsEatenAndOneLetGoShortIsNot()
+	{
+		// Character 18 seated (met 20 times), 300 gems, the closet tutorial done.
+		using (GameRun run = Prepared("UPDATE integersandbooleans SET val=300 WHERE IB_id=6; UPDATE integersandbooleans SET val=1 WHERE IB_id=15; "
+			+ "UPDATE characters SET nameIndex=0, visitCountVal=20 WHERE C_id=18; UPDATE areas SET I_id=18 WHERE A_id=0; UPDATE floating SET val=100 WHERE F_id=0; "
+			+ "UPDATE strings SET val=$a WHERE S_id=6", System.DateTime.Now.AddMinutes(-40).ToString(System.Globalization.CultureInfo.InvariantCulture)))
+		{
+			PlayerPrefs.SetInt("hasLoveTutorial", 1);
+			run.Do("tap interaction button", "frames 60", "tap Character_Sensei(Clone)/0", "frames 60",
+				"tap UPPER_RIGHT/buttons/buy button", "frames 30", "tap Popup/buy button", "frames 60");
+			Assert.Equal(220, Gems());
+			// Held below the head, the cake goes back uneaten.
+			run.Do("drag cake/cake to LOWER_CENTER 2");
+			Assert.Equal(0, DataManager.Instance.GetSenpaiHeartSegments(18));
+			// Held on the head's glow for 2 s (eating takes 1.5 s): a level of hearts more.
+			run.Do("drag cake/cake to senpai_spot/glow 2");
+			Assert.Equal(3, DataManager.Instance.GetSenpaiHeartSegments(18));
+			Assert.Contains("header/level/text \"EXTRA58 2 8\"", run.Screen());
+		}
+	}
 }
