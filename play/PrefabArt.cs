@@ -15,9 +15,14 @@ public static class PrefabArt
 		_TicketRoots();
 		_TanabataRoot();
 		_ValentinesRoot();
+		_GiftTrackerRoots();
 		_WinterChristmasHUD();
+		_WinterChristmasRoot();
+		_ChristmasPrepRoot();
 		_PumpkinGameRoot();
 		_SalesRoot();
+		_PrizesRoot();
+		_PajamaGachaRoot();
 		_AdRoot();
 		_GenericRoot();
 		_CGCollectionRoot();
@@ -72,8 +77,8 @@ public static class PrefabArt
 	/// <summary>
 	/// Twelve hearts and twelve rays, hidden (InteractionsScene.cs:869/1042 pick among 12 hearts and show
 	/// one); the star festival costume popup (:1134), the line of text (:3264), the love-mode
-	/// explanation (:3245), the cake's buy popup with the gems and coins (:3939/3962), the cake (:3996/4115)
-	/// and the tutorial's end popup (:2558) are hidden until the code shows them.
+	/// explanation (:3245), the cake's buy popup with the gems and coins (:3939/3962), the cake (:3996/4115),
+	/// the tutorial's end popup (:2558) and its OK (:2155/2204/3251, wired at :927) are hidden until the code shows them.
 	/// </summary>
 	private static void _InteractionRoot()
 	{
@@ -91,14 +96,30 @@ public static class PrefabArt
 		_Hide(template, "MIDDLE_CENTER/cake");
 		_Hide(template, "LOWER_LEFT/gem");
 		_Hide(template, "LOWER_LEFT/coin");
+		_Hide(template, "MIDDLE_CENTER/buttons/ok");
+		_Hide(template, "MIDDLE_CENTER/buttons/ok_pressed");
 	}
 
-	/// <summary>The line of text (ConfessionScene.cs:1257) and the ring (:925/1031) are hidden until the code shows them.</summary>
+	/// <summary>
+	/// The line of text (ConfessionScene.cs:1257) and the ring (:925/1031) are hidden until the code shows them; so are
+	/// the confess and cancel buttons, the confess panel, the warning and the confession header, shown at 3/3 hearts
+	/// (:846-875), as a confess tap confesses whenever they show (:1539-1566); the result set and its OK (:821/842),
+	/// the popup (:997) and the replay, shown for the partner only (:272-275).
+	/// </summary>
 	private static void _ConfessionRoot()
 	{
 		Transform template = _Template("Prefabs/Confession Root");
 		_Hide(template, "LOWER_CENTER/text_space");
 		_Hide(template, "LOWER_RIGHT/ring");
+		foreach (string part in new[] { "confess", "cancel", "ok", "replay" })
+		{
+			_Hide(template, "LOWER_CENTER/buttons/" + part);
+		}
+		_Hide(template, "UPPER_CENTER/text_space");
+		_Hide(template, "UPPER_CENTER/confession");
+		_Hide(template, "MIDDLE_CENTER/WarningSet");
+		_Hide(template, "MIDDLE_CENTER/ResultSet");
+		_Hide(template, "MIDDLE_CENTER/PopupSet");
 	}
 
 	/// <summary>
@@ -164,6 +185,47 @@ public static class PrefabArt
 	}
 
 	/// <summary>
+	/// The popup with its buy button and the gem counter are hidden until a box is chosen (ValentinesTracker.cs:717-721,
+	/// WhiteDayTracker.cs:580-583); the White Day prize until all 34 gifts are in (WhiteDayTracker.cs:120/356).
+	/// </summary>
+	private static void _GiftTrackerRoots()
+	{
+		foreach (string path in new[] { "Prefabs/Feb Major/ValentinesTracker", "Prefabs/March Major/WhiteDayTracker" })
+		{
+			Transform template = _Template(path);
+			_Hide(template, "MIDDLE_CENTER/popup");
+			_Hide(template, "LOWER_LEFT");
+		}
+		_Hide(_Template("Prefabs/March Major/WhiteDayTracker"), "UPPER_CENTER/barFrame/prize");
+	}
+
+	/// <summary>
+	/// The gift is hidden until its cookies are given (WinterChristmasScene.cs:251/454; a touch while it shows opens
+	/// it, :469), its open button until the meter is full (:721) and the prize result until it opens (:813).
+	/// </summary>
+	private static void _WinterChristmasRoot()
+	{
+		Transform template = _Template("Prefabs/WinterChristmasRoot");
+		_Hide(template, "MIDDLE_CENTER/giftToOpen");
+		_Hide(template, "MIDDLE_CENTER/senpaiReceive/open button");
+		_Hide(template, "MIDDLE_CENTER/showPrize");
+	}
+
+	/// <summary>
+	/// The 12 falling items are parked at y -900, where a free one is taken from (ChristmasPrepScene.cs:814; caught and
+	/// missed ones are parked there, :513/689), and the stocking stands at its play spot, where a replay puts it (:1069).
+	/// </summary>
+	private static void _ChristmasPrepRoot()
+	{
+		Transform template = _Template("Prefabs/Christmas Prep Root");
+		for (int i = 0; i < 12; i++)
+		{
+			template.FindChild("MIDDLE_CENTER/itemRoot").GetChild(i).localPosition = new Vector3(0f, -900f, 0f);
+		}
+		template.FindChild("MIDDLE_CENTER/stocking").localPosition = new Vector3(0f, -500f, 0f);
+	}
+
+	/// <summary>
 	/// The quick-unlock popup is hidden until its button opens it (WinterChristmasHUD.cs:357/688), and one star
 	/// under baseStars (:72-75), whose fade starts the scene change (:727).
 	/// </summary>
@@ -189,10 +251,29 @@ public static class PrefabArt
 		table.FindChild("borderBot").localPosition = new Vector3(0f, -150f, 0f);
 	}
 
-	/// <summary>The video offer's result popup is hidden until the video is back or missing (SalesScene.cs:135, shown at :907/923).</summary>
+	/// <summary>
+	/// The video offer's result popup is hidden until the video is back or missing (SalesScene.cs:135, shown at :907/923);
+	/// the buy button is only labelled (:126), never wired or shown.
+	/// </summary>
 	private static void _SalesRoot()
 	{
-		_Hide(_Template("Prefabs/Sales Root"), "MIDDLE_CENTER/adPop");
+		Transform template = _Template("Prefabs/Sales Root");
+		_Hide(template, "MIDDLE_CENTER/adPop");
+		_Hide(template, "MIDDLE_CENTER/buy button");
+	}
+
+	/// <summary>The exchange popup is only labelled (PrizeScene.cs:169-213), never wired or shown.</summary>
+	private static void _PrizesRoot()
+	{
+		_Hide(_Template("Prefabs/Prizes Root"), "MIDDLE_CENTER/prizespop");
+	}
+
+	/// <summary>The result's buttons and ribbon are hidden until a draw shows them (PajamaGachaScene.cs:435-436/649).</summary>
+	private static void _PajamaGachaRoot()
+	{
+		Transform template = _Template("Prefabs/PajamaGachaRoot");
+		_Hide(template, "MIDDLE_CENTER/resultPopup/hiddenLabels");
+		_Hide(template, "MIDDLE_CENTER/resultPopup/ribbon");
 	}
 
 	/// <summary>The reward part is hidden until the video has been watched (AdPopUpScene.cs:239, shown at :355).</summary>
@@ -219,22 +300,44 @@ public static class PrefabArt
 		_Hide(_Template("Prefabs/PreHalloweenMenuRoot"), "MIDDLE_CENTER/prize");
 	}
 
-	/// <summary>The old game buttons are wired (SportsDayScene.cs:975-982) and only ever hidden by the code (:3166/3265/3357).</summary>
+	/// <summary>
+	/// The old game buttons are wired (SportsDayScene.cs:975-982) and only ever hidden by the code (:3166/3265/3357);
+	/// the three games with their own buttons and the instructions are hidden until a game starts (:3255-3256,
+	/// :3348-3349, :3434-3435), the prize until it is won (:3750) and the photo's saved label until a save (:330).
+	/// </summary>
 	private static void _SportsDayRoot()
 	{
 		Transform template = _Template("Prefabs/Sports Day Root");
 		_Hide(template, "MIDDLE_CENTER/buttons/tug");
 		_Hide(template, "MIDDLE_CENTER/buttons/pyramid");
 		_Hide(template, "MIDDLE_CENTER/buttons/running");
+		_Hide(template, "TugOfWarGame");
+		_Hide(template, "PyramidGame");
+		_Hide(template, "RunningGame");
+		_Hide(template, "instructions");
+		_Hide(template, "prizeShow");
+		_Hide(template, "Popup/MIDDLE_CENTER/saved");
 	}
 
-	/// <summary>The trick side's three ghosts, each a picture (HalloweenScene.cs:586 collects them, :1260-1277 fade 0-2).</summary>
+	/// <summary>
+	/// The trick side's three ghosts, each a picture (HalloweenScene.cs:586 collects them, :1260-1277 fade 0-2). The stages
+	/// after the first are hidden until the code shows them: the full-set notice (:1008/1026), the meter (:1038), the
+	/// pumpkin with its gem button and the counters (:1377/1408/1412/1472; a touch while it shows without the button
+	/// opens it, :794) and the result (:1567).
+	/// </summary>
 	private static void _HalloweenRoot()
 	{
-		Transform ghosts = _Template("Prefabs/HalloweenRoot").FindChild("MIDDLE_CENTER/second/trickRoot/ghosts");
+		Transform template = _Template("Prefabs/HalloweenRoot");
+		Transform ghosts = template.FindChild("MIDDLE_CENTER/second/trickRoot/ghosts");
 		for (int i = 0; i < 3; i++)
 		{
 			ghosts.GetChild(i).gameObject.AddComponent<SVGRenderer>();
 		}
+		foreach (string part in new[] { "noticePop", "second", "third/unlock button", "third", "fourth" })
+		{
+			_Hide(template, "MIDDLE_CENTER/" + part);
+		}
+		_Hide(template, "LOWER_LEFT/gem");
+		_Hide(template, "LOWER_LEFT/coin");
 	}
 }

@@ -509,7 +509,10 @@ public class CharacterTests
 			WinterChristmasData.SetConfessionHearts(18, 1);
 			run.Do("tap interaction button", "frames 60", "tap Character_Sensei(Clone)/0", "frames 90");
 			Assert.IsType<ConfessionScene>(SceneManager.Instance.CurrentScene);
-			Assert.Contains("buttons/confess/text \"EXTRA317\"", run.Screen());
+			// At 1/3 hearts there is nothing to confess with yet.
+			string screen = run.Screen();
+			Assert.Contains("UPPER_CENTER/header/level/text \"1/3\"", screen);
+			Assert.DoesNotContain("buttons/confess", screen);
 		}
 	}
 

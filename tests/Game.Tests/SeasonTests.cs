@@ -105,8 +105,8 @@ public class SeasonTests
 			Transform[] items = GameRun.Field<Transform[]>(game, "m_itemsList");
 			bool[] good = GameRun.Field<bool[]>(game, "m_isGoodList");
 			float x = GameRun.Field<Transform>(game, "m_stocking").localPosition.x;
-			// Two canes in the catch band over the stocking, the rest parked.
-			for (int i = 0; i < 12; i++) items[i].localPosition = new Vector3(x, i < 2 ? -350f : -900f, 0f);
+			// Two canes in the catch band over the stocking.
+			for (int i = 0; i < 2; i++) items[i].localPosition = new Vector3(x, -350f, 0f);
 			good[0] = good[1] = true;
 			run.Do("frames 1");
 			// The round may have caught a few of its own first: the score shown is what the round banks.
@@ -127,6 +127,49 @@ public class SeasonTests
 			// Under 100 canes the prize stays locked.
 			Assert.Contains("LOWER_RIGHT/notEnough", screen);
 			Assert.DoesNotContain("LOWER_RIGHT/open", screen);
+			Assert.DoesNotContain("[Exception]", run.Log);
+		}
+	}
+
+	/// <summary>
+	/// A first round of the candy-cane catch, played by dragging the stocking under the lowest falling cane: the canes
+	/// fall one by one from the top and are caught; from five on the stocking stays, the misses end the round and it banks them.
+	/// </summary>
+	[Fact]
+	public void CandyCaneRoundBanksTheCanesCaughtUnderTheStocking()
+	{
+		using (GameRun run = GameRun.PastTutorial(BEFORE_CHRISTMAS))
+		{
+			DataManager.Instance.SetToSeen(18);
+			// The round's draws fixed, as the café fixes them from the time away (Cafe.cs:629).
+			Random.seed = 1;
+			run.Do("tap menu button", "frames 30", "tap specialButton1", "frames 60", "tap base/board/paper", "frames 60");
+			Scene game = SceneManager.Instance.CurrentScene;
+			Assert.IsType<ChristmasPrepScene>(game);
+			Transform[] items = GameRun.Field<Transform[]>(game, "m_itemsList");
+			bool[] good = GameRun.Field<bool[]>(game, "m_isGoodList");
+			Transform stocking = GameRun.Field<Transform>(game, "m_stocking");
+			for (int n = 0; n < 100 && GameRun.Field<float>(game, "m_score") < 5; n++)
+			{
+				int next = -1;
+				for (int i = 0; i < 12; i++)
+				{
+					if (good[i] && items[i].localPosition.y > -325f && (next < 0 || items[i].localPosition.y < items[next].localPosition.y)) next = i;
+				}
+				if (next >= 0)
+				{
+					// The catch band spans 110 left to 80 right of the stocking (ChristmasPrepScene.cs:507-509).
+					Vector3 under = stocking.parent.TransformPoint(new Vector3(items[next].localPosition.x + 15f, stocking.localPosition.y, 0f));
+					run.Do(string.Format(System.Globalization.CultureInfo.InvariantCulture, "drag MIDDLE_CENTER/stocking {0} 0",
+						Camera.main.WorldToScreenPoint(under).x - Camera.main.WorldToScreenPoint(stocking.position).x));
+				}
+				run.Do("frames 5");
+			}
+			run.Do("wait 30");
+			Assert.Equal("Result", GameRun.Field<object>(game, "m_state").ToString());
+			int score = ChristmasData.GetCurrentCandyCanes();
+			Assert.True(score >= 5, "banked " + score);
+			Assert.Contains("CanesSub/count_text \"" + score + "\"", run.Screen());
 			Assert.DoesNotContain("[Exception]", run.Log);
 		}
 	}
