@@ -13,6 +13,7 @@ public static class PrefabArt
 		_ConfessionRoot();
 		_PillowFightRoot();
 		_TicketRoots();
+		_ServingRequests();
 		_TanabataRoot();
 		_ValentinesRoot();
 		_GiftTrackerRoots();
@@ -159,6 +160,20 @@ public static class PrefabArt
 		_Hide(_Template("Prefabs/Frappe Minigame Root"), "MIDDLE_CENTER/ticketRoot");
 		_Hide(_Template("Prefabs/Stage Minigame Root"), "MIDDLE_CENTER/ticketRoot");
 		_Hide(_Template("Prefabs/Target Minigame Root"), "MIDDLE_CENTER/ticketRoot");
+	}
+
+	/// <summary>
+	/// The three customers' requests stand over the columns where a drink dropped counts for them: a drop counts
+	/// between 43% and 65% of the height, the columns split at 34% and 66% of the width (FrappeMinigameScene.cs:1174-1200).
+	/// </summary>
+	private static void _ServingRequests()
+	{
+		foreach (string root in new[] { "Prefabs/Frappe Minigame Root", "Prefabs/Stage Minigame Root" })
+		{
+			_Template(root).FindChild("MIDDLE_CENTER/request_l").localPosition = new Vector3(-430f, 100f, 0f);
+			_Template(root).FindChild("MIDDLE_CENTER/request_m").localPosition = new Vector3(0f, 100f, 0f);
+			_Template(root).FindChild("MIDDLE_CENTER/request_r").localPosition = new Vector3(430f, 100f, 0f);
+		}
 	}
 
 	/// <summary>Next waits hidden until the note is read (TanabataScene.cs:625/707), OK until the wish is hung (:881).</summary>
