@@ -81,7 +81,6 @@ public class SceneManager : Manager
 		Scene parent = m_currentScene;
 		if (parent != null)
 		{
-			if (parent == m_parentToUnpause) m_parentToUnpause = null;
 			parent.Pause();
 			parent.AddChild(scene);
 		}
@@ -184,7 +183,6 @@ public class SceneManager : Manager
 		}
 
 		m_currentScene = parent;
-		if (scene == m_parentToUnpause) m_parentToUnpause = null;
 
 		return parent;
 	}
