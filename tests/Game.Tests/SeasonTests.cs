@@ -91,17 +91,22 @@ public class SeasonTests
 
 	private const string BEFORE_CHRISTMAS = ALL_OFF + "DaysLeftChristmas=7\n";
 
+	/// <summary>The candy-cane catch opened from the menu, a senpai seen first: the catch's senpai is a seen one.</summary>
+	private static ChristmasPrepScene _OpenCandyCaneCatch(GameRun run)
+	{
+		DataManager.Instance.SetToSeen(18);
+		run.Do("tap menu button", "frames 30", "tap specialButton1", "frames 60", "tap base/board/paper", "frames 60");
+		return Assert.IsType<ChristmasPrepScene>(SceneManager.Instance.CurrentScene);
+	}
+
 	/// <summary>The candy-cane catch: canes caught, then four missed in one frame; the round's score is banked once.</summary>
 	[Fact]
 	public void CandyCaneCatchBanksTheRoundsCanesOnce()
 	{
 		using (GameRun run = GameRun.PastTutorial(BEFORE_CHRISTMAS))
 		{
-			DataManager.Instance.SetToSeen(18);
 			ChristmasData.SetCurrentCandyCanes(40);
-			run.Do("tap menu button", "frames 30", "tap specialButton1", "frames 60", "tap base/board/paper", "frames 60");
-			Scene game = SceneManager.Instance.CurrentScene;
-			Assert.IsType<ChristmasPrepScene>(game);
+			Scene game = _OpenCandyCaneCatch(run);
 			Transform[] items = GameRun.Field<Transform[]>(game, "m_itemsList");
 			bool[] good = GameRun.Field<bool[]>(game, "m_isGoodList");
 			float x = GameRun.Field<Transform>(game, "m_stocking").localPosition.x;
@@ -140,12 +145,9 @@ public class SeasonTests
 	{
 		using (GameRun run = GameRun.PastTutorial(BEFORE_CHRISTMAS))
 		{
-			DataManager.Instance.SetToSeen(18);
 			// The round's draws fixed, as the café fixes them from the time away (Cafe.cs:629).
 			Random.seed = 1;
-			run.Do("tap menu button", "frames 30", "tap specialButton1", "frames 60", "tap base/board/paper", "frames 60");
-			Scene game = SceneManager.Instance.CurrentScene;
-			Assert.IsType<ChristmasPrepScene>(game);
+			Scene game = _OpenCandyCaneCatch(run);
 			Transform[] items = GameRun.Field<Transform[]>(game, "m_itemsList");
 			bool[] good = GameRun.Field<bool[]>(game, "m_isGoodList");
 			Transform stocking = GameRun.Field<Transform>(game, "m_stocking");
