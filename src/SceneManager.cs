@@ -3,9 +3,7 @@ using UnityEngine;
 /// <summary>
 /// Keeps the stack of scenes. The bottom scene is held here; every other scene is a Manager child
 /// of the scene below it. Only the current (top) scene is updated each frame; the scenes below it
-/// stay paused until it exits. Push, exit and replace take effect at once; a parent is unpaused at
-/// the end of the step that exited its child, or once a fade begun then has run its callback, unless a
-/// scene was pushed over it by then.
+/// stay paused until it exits. Push, exit and replace take effect at once.
 /// </summary>
 public class SceneManager : Manager
 {
@@ -13,7 +11,6 @@ public class SceneManager : Manager
 
 	private Scene m_rootScene = null;
 	private Scene m_currentScene = null;
-	private Scene m_parentToUnpause = null;
 	private bool m_hasInitialized = false;
 
 	public SceneManager()
@@ -51,13 +48,11 @@ public class SceneManager : Manager
 	/// </summary>
 	protected override void _Update(float dt)
 	{
-		_UnpauseExitedParent();
 		Scene scene = m_currentScene;
 		if (scene == null) return;
 
 		scene.UpdateScene(dt);
 
-		_UnpauseExitedParent();
 		scene = m_currentScene;
 		if (scene == null) return;
 
@@ -96,8 +91,7 @@ public class SceneManager : Manager
 	}
 
 	/// <summary>
-	/// Disposes the current scene and makes the scene below it current again; it is unpaused later
-	/// (see _UnpauseExitedParent), so a caller that exits and then pushes the next scene leaves it paused.
+	/// Disposes the current scene and makes the scene below it current again, unpausing it.
 	/// </summary>
 	public void ExitCurrentScene()
 	{
@@ -111,21 +105,6 @@ public class SceneManager : Manager
 		// A scene pushed while the exiting one disposed itself stays on top, with the parent
 		// paused under it.
 		if (parent != null && m_currentScene == parent)
-		{
-			m_parentToUnpause = parent;
-		}
-	}
-
-	/// <summary>
-	/// Unpauses the scene left current by an exit, when nothing was pushed over it. A caller that exits
-	/// and then fades to black pushes the next scene in the fade's callback; the parent waits for it.
-	/// </summary>
-	private void _UnpauseExitedParent()
-	{
-		Scene parent = m_parentToUnpause;
-		if (parent == null || TransitionAnimationManager.HasPendingCallback) return;
-		m_parentToUnpause = null;
-		if (parent == m_currentScene)
 		{
 			parent.Unpause();
 		}

@@ -588,15 +588,6 @@ public class TransitionAnimationManager : Manager
 		}
 	}
 
-	/// <summary>True while a transition's callback has yet to run.</summary>
-	public static bool HasPendingCallback
-	{
-		get
-		{
-			return m_animDeleg != null;
-		}
-	}
-
 	/// <summary>
 	/// Jumps straight to opaque black without animating. It records BLACK_FADE_IN so that a later
 	/// CloseLoadingScreen fades it out.

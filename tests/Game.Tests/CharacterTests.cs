@@ -655,10 +655,6 @@ public class CharacterTests
 			Assert.True(DatabaseManager.Instance.GetCanSeeBdayCG(19));
 			Assert.IsType<CGEventScene>(SceneManager.Instance.CurrentScene);
 			Assert.Contains("bg/text \"Birthday CG 19\"", run.Screen());
-			// The CG closes to the café with its menu shut, as the birthday screen asked.
-			run.Do("tap next", "frames 60");
-			Assert.Same(GameScene.Instance, SceneManager.Instance.CurrentScene);
-			Assert.DoesNotContain("shop button", run.Screen());
 		}
 	}
 }

@@ -259,13 +259,16 @@ public class SeasonTests
 		}
 	}
 
-	/// <summary>The other events' HUDs from the same flag button: a seated character's button opens that event's scene for them.</summary>
+	/// <summary>
+	/// The other events' HUDs from the same flag button: a seated character's button opens that event's scene for them;
+	/// where the scene's OK goes back to the HUD, the café's next character opens it again.
+	/// </summary>
 	[Theory]
-	[InlineData("IsWhiteDayAvailable=true\n", typeof(WhiteDayHUD), typeof(ValentinesChocolate))]
-	[InlineData("IsHalloweenAvailable=true\n", typeof(HalloweenHUD), typeof(HalloweenScene))]
-	[InlineData("DaysLeftWinterChristmas=7\n", typeof(WinterChristmasHUD), typeof(WinterChristmasScene))]
-	[InlineData("IsTanabataEvent=true\n", typeof(InteractionHUD), typeof(TanabataScene))]
-	public void FlagButtonOpensTheEventHudAndASeatedCharactersScene(string on, System.Type hud, System.Type scene)
+	[InlineData("IsWhiteDayAvailable=true\n", typeof(WhiteDayHUD), typeof(ValentinesChocolate), null)]
+	[InlineData("IsHalloweenAvailable=true\n", typeof(HalloweenHUD), typeof(HalloweenScene), new[] { "tap treatBtn", "frames 90", "tap second/ok button" })]
+	[InlineData("DaysLeftWinterChristmas=7\n", typeof(WinterChristmasHUD), typeof(WinterChristmasScene), new[] { "tap senpaiReceive/ok button" })]
+	[InlineData("IsTanabataEvent=true\n", typeof(InteractionHUD), typeof(TanabataScene), null)]
+	public void FlagButtonOpensTheEventHudAndASeatedCharactersScene(string on, System.Type hud, System.Type scene, string[] ok)
 	{
 		using (GameRun run = _Seated(ALL_OFF + on))
 		{
@@ -273,6 +276,14 @@ public class SeasonTests
 			Assert.IsType(hud, SceneManager.Instance.CurrentScene);
 			run.Do("tap small1/charSpot/Character_Sensei(Clone)/0", "frames 90");
 			Assert.IsType(scene, SceneManager.Instance.CurrentScene);
+			if (ok != null)
+			{
+				run.Do(ok);
+				run.Do("frames 60");
+				Assert.IsType(hud, SceneManager.Instance.CurrentScene);
+				run.Do("tap small2/charSpot/Character_Childhood(Clone)/1", "frames 90");
+				Assert.IsType(scene, SceneManager.Instance.CurrentScene);
+			}
 			Assert.DoesNotContain("[Exception]", run.Log);
 		}
 	}
