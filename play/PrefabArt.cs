@@ -185,13 +185,19 @@ public static class PrefabArt
 	}
 
 	/// <summary>
-	/// The gift note is hidden until the hand-over (ValentinesChocolate.cs:865/1239); each bowl's mixture
-	/// holds seven frames, one a stirring step (:1834/1864).
+	/// The gift note is hidden until the hand-over (ValentinesChocolate.cs:865/1239), the photo with its OK until it is
+	/// taken (:2078); the clear and finish buttons and the sticker board wait at scale 0 until decorating starts
+	/// (:979-981); each bowl's mixture holds seven frames, one a stirring step (:1834/1864).
 	/// </summary>
 	private static void _ValentinesRoot()
 	{
 		Transform template = _Template("Prefabs/Feb Major/ValentinesRoot");
 		_Hide(template, "MIDDLE_CENTER/specialText");
+		_Hide(template, "MIDDLE_CENTER/delivery/small photo");
+		foreach (string designPart in new[] { "UPPER_RIGHT/clearButton", "LOWER_RIGHT/finishButton", "LOWER_LEFT/designBoard" })
+		{
+			template.FindChild(designPart).localScale = Vector3.zero;
+		}
 		foreach (string choco in new string[] { "milk/", "white/", "dark/" })
 		{
 			template.FindChild("MIDDLE_CENTER/coreGame/bowl_outer/" + choco + "coreMixture").gameObject.AddComponent<SVGFrameAnimator>().frames = new SVGAsset[7];

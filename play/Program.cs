@@ -157,11 +157,18 @@ public static class Program
 		return t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name;
 	}
 
-	/// <summary>The active object whose name or path ends with the given name, the ones with a collider first.</summary>
+	/// <summary>Active and not shrunk to nothing: a touch can't reach a collider of no size, nor an eye see it.</summary>
+	private static bool _Shown(GameObject obj)
+	{
+		Vector3 scale = obj.transform.lossyScale;
+		return obj.activeInHierarchy && scale.x != 0f && scale.y != 0f;
+	}
+
+	/// <summary>The shown object whose name or path ends with the given name, the ones with a collider first.</summary>
 	public static GameObject FindObject(string nameOrPath)
 	{
-		var found = EngineHost.SceneObjects().Where(o => o.activeInHierarchy && (o.name == nameOrPath || PathOf(o.transform).EndsWith("/" + nameOrPath))).ToList();
-		if (found.Count == 0) throw new Exception("no active object " + nameOrPath);
+		var found = EngineHost.SceneObjects().Where(o => _Shown(o) && (o.name == nameOrPath || PathOf(o.transform).EndsWith("/" + nameOrPath))).ToList();
+		if (found.Count == 0) throw new Exception("no shown object " + nameOrPath);
 		return found.FirstOrDefault(o => EngineHost.PeekComponent<BoxCollider2D>(o) != null) ?? found[0];
 	}
 
@@ -174,7 +181,7 @@ public static class Program
 		return UICamera.Instance.camera.WorldToScreenPoint(centre);
 	}
 
-	/// <summary>Each active object that holds a collider, a text or an SVG picture, with its path, the picture it shows and its text.</summary>
+	/// <summary>Each shown object that holds a collider, a text or an SVG picture, with its path, the picture it shows and its text.</summary>
 	public static string Screen()
 	{
 		StringBuilder sb = new StringBuilder();
@@ -186,7 +193,7 @@ public static class Program
 		sb.AppendLine("scenes: " + scenes);
 		foreach (GameObject obj in EngineHost.SceneObjects())
 		{
-			if (!obj.activeInHierarchy) continue;
+			if (!_Shown(obj)) continue;
 			string text = null;
 			TMPro.TextMeshPro tmp = EngineHost.PeekComponent<TMPro.TextMeshPro>(obj);
 			TextMesh mesh = EngineHost.PeekComponent<TextMesh>(obj);

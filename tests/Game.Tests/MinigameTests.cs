@@ -17,6 +17,8 @@ public class MinigameTests
 		SceneManager.Instance.SetCurrentSceneChild<ValentinesChocolate>(charIndex);
 		run.Do("frames 5");
 		ValentinesChocolate game = Assert.IsType<ValentinesChocolate>(SceneManager.Instance.CurrentScene);
+		// The finish button waits at scale 0 until decorating starts: no touch reaches it at the intro.
+		Assert.Throws<System.Exception>(() => run.Do("tap LOWER_RIGHT/finishButton"));
 		run.Do("tap intro/counter", "wait 3");
 
 		string[] chocos = { "milk", "white", "dark" };
