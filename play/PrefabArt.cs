@@ -222,7 +222,8 @@ public static class PrefabArt
 
 	/// <summary>
 	/// The gift is hidden until its cookies are given (WinterChristmasScene.cs:251/454; a touch while it shows opens
-	/// it, :469), its open button until the meter is full (:721) and the prize result until it opens (:813).
+	/// it, :469), its open button until the meter is full (:721) and the prize result until it opens (:813), with its CG
+	/// button until the last sweater (:848).
 	/// </summary>
 	private static void _WinterChristmasRoot()
 	{
@@ -230,6 +231,7 @@ public static class PrefabArt
 		_Hide(template, "MIDDLE_CENTER/giftToOpen");
 		_Hide(template, "MIDDLE_CENTER/senpaiReceive/open button");
 		_Hide(template, "MIDDLE_CENTER/showPrize");
+		_Hide(template, "MIDDLE_CENTER/showPrize/cg button");
 	}
 
 	/// <summary>
@@ -344,7 +346,8 @@ public static class PrefabArt
 	/// The trick side's three ghosts, each a picture (HalloweenScene.cs:586 collects them, :1260-1277 fade 0-2). The stages
 	/// after the first are hidden until the code shows them: the full-set notice (:1008/1026), the meter (:1038), the
 	/// pumpkin with its gem button and the counters (:1377/1408/1412/1472; a touch while it shows without the button
-	/// opens it, :794) and the result (:1567).
+	/// opens it, :794) and the result (:1567), whose gem and coin payouts for a costume had before show only when paid
+	/// (:1940/1953) and its CG button only with the sixteenth costume (:1623/1662).
 	/// </summary>
 	private static void _HalloweenRoot()
 	{
@@ -354,7 +357,7 @@ public static class PrefabArt
 		{
 			ghosts.GetChild(i).gameObject.AddComponent<SVGRenderer>();
 		}
-		foreach (string part in new[] { "noticePop", "second", "third/unlock button", "third", "fourth" })
+		foreach (string part in new[] { "noticePop", "second", "third/unlock button", "third", "fourth/gemSet", "fourth/coinSet", "fourth/cg button", "fourth" })
 		{
 			_Hide(template, "MIDDLE_CENTER/" + part);
 		}
