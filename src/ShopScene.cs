@@ -3850,7 +3850,7 @@ public class ShopScene : Scene
 
     /// <summary>
     /// Switches to the given tab or redraws the current one. willChangePage true clears the
-    /// selection and moves to the tab's first page. During the tutorial only the decor tab press is
+    /// selection and moves to the tab's first page, whose number it shows. During the tutorial only the decor tab press is
     /// accepted. At other tutorial steps, any call that would change the page is ignored.
     /// </summary>
     private void _PopulateImages(TabTypes newTab, bool willChangePage = true)
@@ -4005,6 +4005,9 @@ public class ShopScene : Scene
             default:
                 break;
         }
+
+        if (willChangePage)
+            _UpdatePageNumber(m_currentPageIndex + 1);
     }
 
     /// <summary>

@@ -309,6 +309,9 @@ public class CafeTests
 			OpenShop(run);
 			run.Do("tap decor tab", "frames 30", "tap right arrow", "frames 30");
 			Assert.Contains("page number \"2/20\"", run.Screen());
+			// A filter goes to the first page of its own list, and the number counts that list's pages.
+			run.Do("tap gem filter", "frames 30");
+			Assert.Contains("page number \"2/11\"", run.Screen());
 		}
 	}
 
