@@ -386,6 +386,7 @@ public class AdPopUpScene : Scene
     {
         // Resets the ad state on refusal so that a later offer starts from the initial status.
         AdManager.Instance.ResetVideoAdStatus();
+        SoundManager.Instance.GameAudioListener.enabled = true;
         _OnExitScene();
     }
     void _OnWatchButtonPress()
