@@ -473,9 +473,6 @@ public class AlbumScene : Scene
         Texture2D texture;
         for (int i = 0; i < m_imageObjs.Length; i++)
         {
-            // A 0x0 texture is enough, because LoadImage resizes it to the decoded image.
-            texture = new Texture2D(0, 0, TextureFormat.RGB24, false);
-
             byte[] photo = DataManager.Instance.GetPhoto(m_charIndex, m_currentPageIndex * MAX_PHOTOS_PER_PAGE + i);
             if (photo == null)
             {
@@ -483,6 +480,8 @@ public class AlbumScene : Scene
             }
             else
             {
+                // A 0x0 texture is enough, because LoadImage resizes it to the decoded image.
+                texture = new Texture2D(0, 0, TextureFormat.RGB24, false);
                 texture.LoadImage(photo);
                 texture.Apply();
                 m_imageObjs[i].SetSprite(texture);
@@ -1060,6 +1059,11 @@ public class AlbumScene : Scene
         {
             if (m_sRend != null)
             {
+                if (m_sRend.sprite != null && m_sRend.sprite != m_defaultSprite)
+                {
+                    UnityEngine.Object.Destroy(m_sRend.sprite.texture);
+                    UnityEngine.Object.Destroy(m_sRend.sprite);
+                }
                 if (t != null)
                 {
                     // The scale makes any photo fill the slot at the size set by
