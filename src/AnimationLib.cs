@@ -118,15 +118,15 @@ public static class AnimationLib {
         // The highlight is a Loop with no onUpdate; it lasts until the caller ends it, and onEnd
         // then drops the lifted orders and destroys the cover.
         AnimationBehavior animBh = new AnimationBehavior(AnimationBehavior.Type.Loop);
-        // Restoring only undoes renderers now above the threshold, so one at exactly 20000 after
-        // lifting (originally 0) stays at 20000. Reentrant use on the same objects is not tracked:
+        // Restoring undoes renderers now at or above the threshold, so one at exactly 20000 after
+        // lifting (originally 0) returns to 0. Reentrant use on the same objects is not tracked:
         // a second call skips already-lifted renderers, and the first onEnd lowers them all.
         animBh.onEnd = () =>  {
             if (svgs != null)
             {
                 foreach (SVGImporter.SVGRenderer rend in svgs)
                 {
-                    if (rend.sortingOrder > SORTING_ORDER)
+                    if (rend.sortingOrder >= SORTING_ORDER)
                     {
                         rend.sortingOrder -= SORTING_ORDER;
                     }
@@ -137,7 +137,7 @@ public static class AnimationLib {
             {
                 foreach (SpriteRenderer rend in sprites)
                 {
-                    if (rend.sortingOrder > SORTING_ORDER)
+                    if (rend.sortingOrder >= SORTING_ORDER)
                     {
                         rend.sortingOrder -= SORTING_ORDER;
                     }
@@ -148,7 +148,7 @@ public static class AnimationLib {
             {
                 foreach (TextMesh tMesh in tMeshes)
                 {
-                    if (tMesh.renderer.sortingOrder > SORTING_ORDER)
+                    if (tMesh.renderer.sortingOrder >= SORTING_ORDER)
                     {
                         tMesh.renderer.sortingOrder -= SORTING_ORDER;
                     }
@@ -159,7 +159,7 @@ public static class AnimationLib {
             {
                 foreach (TMPro.TextMeshPro tMesh in tmPros)
                 {
-                    if (tMesh.renderer.sortingOrder > SORTING_ORDER)
+                    if (tMesh.renderer.sortingOrder >= SORTING_ORDER)
                     {
                         tMesh.renderer.sortingOrder -= SORTING_ORDER;
                     }
@@ -527,8 +527,8 @@ public static class AnimationLib {
             // sequence falls behind and the leftover time carries over.
             if (timer >= timeToChange) {
                 spriteIndex++;
-                // This overload wraps to the first sprite; the overload without a scene holds on
-                // the last one instead.
+                // This overload wraps to the first sprite even when not looping; the overload
+                // without a scene wraps only when looping.
                 if (spriteIndex == sprites.Length) {
                     spriteIndex = 0;
                 }
@@ -564,10 +564,10 @@ public static class AnimationLib {
             timer += dt;
             if (timer >= timeToChange) {
                 spriteIndex++;
-                // Stepping back keeps the last sprite showing when the end is reached, so a Loop
-                // here freezes on the final frame.
+                // A Loop wraps to the first sprite; otherwise stepping back keeps the last sprite
+                // showing when the end is reached.
                 if (spriteIndex == sprites.Length) {
-                    spriteIndex--;
+                    spriteIndex = isLooping ? 0 : spriteIndex - 1;
                 }
                 rend.sprite = sprites[spriteIndex];
                 timer -= timeToChange;
@@ -1143,9 +1143,9 @@ public static class AnimationLib {
         float initialAlpha = tMesh.color.a;
 
         float timer = 0;
-        // Always a Loop; the duration parameter is not used, so this flicker stops only when ended
-        // from outside.
-        AnimationBehavior ab = new AnimationBehavior(AnimationBehavior.Type.Loop); 
+        // A Once lasting the given duration; onEnd then restores the starting alpha.
+        AnimationBehavior ab = new AnimationBehavior(AnimationBehavior.Type.Once); 
+        ab.duration = duration;
         ab.onUpdate = (dt) => {
             timer += dt*speed;
             if (tMesh != null)
