@@ -226,13 +226,22 @@ public class BGassetBundleCreator
         #if UNITY_ANDROID && !UNITY_EDITOR
         bundlePath = "jar:file://" + Application.dataPath + "!/assets/" + bundleName;
 	    #endif
-        s_cgBundle = new WWW(bundlePath);
+        var bundle = new WWW(bundlePath);
+        s_cgBundle = bundle;
         
-        yield return s_cgBundle;
+        yield return bundle;
+        if (s_cgBundle != bundle)
+        {
+            yield break;
+        }
         
         if (!s_cgBundle.isDone)
         {
             yield return new WaitForSeconds(3.0f);
+            if (s_cgBundle != bundle)
+            {
+                yield break;
+            }
             
             if (!s_cgBundle.isDone)
             {
