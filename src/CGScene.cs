@@ -934,8 +934,8 @@ public class CGScene : Scene
             {
                 isLocked = false;
             }
-            else if (currC.IsCGUnlocked(0) && realIndex > 0 &&
-                     m_realIndexArray[realIndex - 1] != m_realIndexArray[realIndex])
+            else if (currC.IsCGUnlocked(0) && (realIndex == 0 ||
+                     m_realIndexArray[realIndex - 1] != m_realIndexArray[realIndex]))
             {
                 isLocked = false;
             }
@@ -1377,8 +1377,8 @@ public class CGScene : Scene
                 {
                     isLocked = false;
                 }
-                else if (currC.IsCGUnlocked(0) && realIndex > 0 &&
-                         m_realIndexArray[realIndex - 1] != m_realIndexArray[realIndex])
+                else if (currC.IsCGUnlocked(0) && (realIndex == 0 ||
+                         m_realIndexArray[realIndex - 1] != m_realIndexArray[realIndex]))
                 {
                     isLocked = false;
                 }
