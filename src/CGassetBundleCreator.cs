@@ -79,7 +79,7 @@ public class CGassetBundleCreator
 		{
 			// The index is recorded only on success, so a failed load is tried again on the next
 			// call.
-			s_currentLoadedIndex = indexToLoad;
+			s_currentLoadedIndex = string.IsNullOrEmpty(s_cgBundle.error) ? indexToLoad : -1;
 			
 			// Set the current prefab with the new bundle
 			Dictionary<SpriteID,string> spriteDictionary = SPRITE_PATHS;

@@ -38,8 +38,8 @@ public class CLAssetBundleCreator
 			_UnloadBundle();
 
 			// Open new Bundle
-			s_cgBundle = new WWW(bundlePath);
-			yield return s_cgBundle;
+			WWW bundle = s_cgBundle = new WWW(bundlePath);
+			yield return bundle;
 			if(s_cgBundle.isDone == false)
 			{
 				// If not finish click again later
@@ -52,7 +52,7 @@ public class CLAssetBundleCreator
 				yield return new WaitForSeconds(1.0f);
 			}
 			
-			if(s_cgBundle.isDone == true)
+			if(s_cgBundle == bundle && s_cgBundle.isDone == true && string.IsNullOrEmpty(s_cgBundle.error))
 			{
 				s_currentLoadedIndex = indexToLoad;
 			}

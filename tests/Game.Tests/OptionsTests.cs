@@ -391,7 +391,7 @@ public class OptionsTests
 			GameObject senpai = ResourceLoader.GetResource(PrefabID.Character_Nerd_Outfit19);
 			run.Do("wait 5");
 			Assert.NotNull(senpai);
-			Assert.Equal(2, CLAssetBundleCreator.GetLoadedIndex);
+			Assert.Equal(-1, CLAssetBundleCreator.GetLoadedIndex);
 			// A missing bundle is a blank placeholder: each CG gets its placeholder sprite, with no exception.
 			foreach (SpriteRenderer r in cg) Assert.NotNull(r.sprite);
 			Assert.DoesNotContain("[Exception]", run.Log);
@@ -399,7 +399,7 @@ public class OptionsTests
 			Main.Instance.StartCoroutine(InteractionAssetBundleCreator.LoadBundle<OptionsScene.FAQScene>(3));
 			run.Do("wait 3");
 			Assert.IsType<OptionsScene.FAQScene>(SceneManager.Instance.CurrentScene);
-			Assert.NotNull(InteractionAssetBundleCreator.GetSprite(SpriteID.ART_Interaction_CG));
+			Assert.Null(InteractionAssetBundleCreator.GetSprite(SpriteID.ART_Interaction_CG));
 		}
 	}
 
