@@ -35,6 +35,8 @@ public class Cafe
     private int loopCountsWithoutCoffeeC;
 
     private GameDatabase m_database;
+
+    private int m_removeTargetArea = -1;
     #endregion
 
     #region Properties
@@ -606,6 +608,19 @@ public class Cafe
         }
     }
 
+    /// <summary>
+    /// True when the character is inside but seated in another room than roomIndex, or paired
+    /// with an item that roomIndex's room does not hold.
+    /// </summary>
+    private bool _IsInsideOtherRoom(Character person, int roomIndex, Dictionary<Character, int> charAreaPair, List<Item> roomItems)
+    {
+        if (person.CurrentState != Character.State.Inside) return false;
+        if (person.AreaIndex < 0) return charAreaPair.ContainsKey(person) && !roomItems.Exists(item => item.ItemIndex == charAreaPair[person]);
+        int areaIndex = person.AreaIndex;
+        int room = (areaIndex <= 4 || areaIndex == 10 || areaIndex == 12) ? 0 : ((areaIndex <= 9 || areaIndex == 11 || areaIndex == 13) ? 1 : 2);
+        return room != roomIndex;
+    }
+
     private void _ProcessCharacterChance()
     {
         // A negative clock difference skips the whole simulation, including the save of the area
@@ -738,6 +753,11 @@ public class Cafe
             //----------------------Loop Process---------------------------//
             foreach (Character entry in CharacterManager.Instance.CharacterShortListA)
             {
+                if (_IsInsideOtherRoom(entry, 0, charAreaPair, itemsInRoomA))
+                {
+                    continue;
+                }
+
                 // Range(0, 100) with int arguments yields 0 to 99, so the roll is 0.00 to 0.99. A
                 // returned chance of 1.0 therefore always passes.
                 randomChance = UnityEngine.Random.Range(0, 100) / 100.0f;
@@ -1045,7 +1065,8 @@ public class Cafe
                 {
                     // Characters already paired in an earlier room this loop are skipped, so they
                     // cannot be placed twice.
-                    if (charAreaPair.ContainsKey(entry) && entry.CurrentState == Character.State.ToVisit)
+                    if ((charAreaPair.ContainsKey(entry) && entry.CurrentState == Character.State.ToVisit) ||
+                        _IsInsideOtherRoom(entry, 1, charAreaPair, itemsInRoomB))
                     {
                         continue;
                     }
@@ -1324,7 +1345,8 @@ public class Cafe
                     insideCounter = 0;
                     foreach (Character entry in CharacterManager.Instance.CharacterShortListC)
                     {
-                        if (charAreaPair.ContainsKey(entry) && entry.CurrentState == Character.State.ToVisit)
+                        if ((charAreaPair.ContainsKey(entry) && entry.CurrentState == Character.State.ToVisit) ||
+                            _IsInsideOtherRoom(entry, 2, charAreaPair, itemsInRoomC))
                         {
                             continue;
                         }
@@ -2079,10 +2101,9 @@ public class Cafe
             if (DataManager.Instance.GetNewSLMSenpaiHearts(currentCharacter.CharacterIndex) == (AREA_OBJECT_COUNT + 3) &&
                !WinterChristmasData.IsSenpaiConsecutiveInteractionPlayer48HR(currentCharacter.CharacterIndex))
             {
-                // This return ends the pass over all remaining characters, not only the current
-                // one.
+                // This skips only the current character; the pass continues with the rest.
                 if(WinterChristmasData.GetBoyfriendIndex() == currentCharacter.CharacterIndex)
-                    return;
+                    continue;
 
                 // Each check removes one confession heart, from 3 down to 0. At 0, the hearts drop
                 // to 18 instead.
@@ -2314,7 +2335,8 @@ public class Cafe
         {
             // The comparison is by reference, so two areas holding the same Item object are
             // cleared one call at a time.
-            if (area != null && area.ItemInArea == item)
+            if (area != null && area.ItemInArea == item &&
+                (m_removeTargetArea < 0 || area == m_areaArray[m_removeTargetArea]))
             {
                 if (area.CharacterIndexInArea > -1)
                 {
@@ -2390,7 +2412,9 @@ public class Cafe
 
         if (m_areaArray[areaIndex].ItemInArea != null)
         {
+            m_removeTargetArea = areaIndex;
             RemoveItemInArea(m_areaArray[areaIndex].ItemInArea);
+            m_removeTargetArea = -1;
         }
 
         //Remove overlapping big items
