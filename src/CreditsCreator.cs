@@ -222,11 +222,11 @@ public class CreditsCreator : MonoBehaviour
             m_textList.Add(t);
         }
 
-        m_source = 0f;
+        m_source = this.transform.position.y;
         m_timer = 0f;
-        // Scroll target is the distance that brings the last group up to the top of the screen; it
+        // Scroll target is the creator y that brings the last group up to the top of the screen; it
         // requires at least one named group, since m_lastGroup is otherwise null.
-        m_destination = -(m_lastGroup.transform.position.y - UILib.ScreenToWorldPos(new Vector2(0f, Screen.height)).y);
+        m_destination = m_source - (m_lastGroup.transform.position.y - UILib.ScreenToWorldPos(new Vector2(0f, Screen.height)).y);
     }
 
     private GameObject _InitializeGroup(Group newGroup)
@@ -294,7 +294,7 @@ public class CreditsCreator : MonoBehaviour
                 {
                     // The run ends once the last group passes the top edge in screen pixels; after
                     // that every call returns true.
-                    if(_GetUIScreenPosition(m_lastGroup.position).y >= Screen.height)
+                    if(_GetUIScreenPosition(m_lastGroup.position).y >= Screen.height || m_timer >= 1f)
                     {
                         m_currentType = CreditsAnimation.DONE;
                     }
