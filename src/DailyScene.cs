@@ -21,6 +21,7 @@ public class DailyScene : Scene {
 	private bool m_isLast					= false;
 	private AddReward m_deleg				= null;	
 	private UIButton m_okButton				= null;
+	private bool m_isLoadingShown			= false;
 
 	// _-_-_-_-_-_-_-_ First _-_-_-_-_-_-_-_
 
@@ -838,9 +839,10 @@ public class DailyScene : Scene {
 		}
 
 		// The loading overlay covers the connection check; _UpdateScene closes it once the check
-		// ends, but only while the error panel is showing.
+		// ends.
 		if ( GameParam.IsCheckingInternet ) {
 			TransitionAnimationManager.CreateLoadingScreen( null, false, "Loading" );
+			m_isLoadingShown = true;
 		}
 	
 		if ( TransitionAnimationManager.PreviousAnimation == TransitionAnimationManager.TransitionTypes.BLACK_HOLD ) {
@@ -870,6 +872,10 @@ public class DailyScene : Scene {
 	}
 
 	protected override void _UpdateScene( float dt ) {
+		if ( m_isLoadingShown && !GameParam.IsCheckingInternet ) {
+			m_isLoadingShown = false;
+			TransitionAnimationManager.CloseLoadingScreen();
+		}
 		// Runs only while the error panel is up and the connection check has finished. If a
 		// connection is found, the panel closes; for a completed series the grid opens
 		// automatically, and otherwise the player must press OK again.
