@@ -2363,12 +2363,15 @@ public class DatabaseManager : Manager
       }
       finally
       {
-        sqlreader.Close();
-        sqlreader = null;
-        sqlcommand.Dispose();
-        sqlcommand = null;
-        conn.Close(); 
-        conn = null;
+        if(sqlreader != null)
+        {
+          sqlreader.Close();
+          sqlreader = null;
+          sqlcommand.Dispose();
+          sqlcommand = null;
+          conn.Close(); 
+          conn = null;
+        }
       }
       
       return rows;
@@ -2424,10 +2427,13 @@ public class DatabaseManager : Manager
           }
           finally
           {
-            sqlreader.Close();
-            sqlreader = null;
-            sqlcommand.Dispose();
-            sqlcommand = null;
+            if(sqlreader != null)
+            {
+              sqlreader.Close();
+              sqlreader = null;
+              sqlcommand.Dispose();
+              sqlcommand = null;
+            }
           }
         }
         else
@@ -2546,12 +2552,15 @@ public class DatabaseManager : Manager
         }
         finally
         {
-          sqlreader2.Close();
-          sqlreader2 = null;
-          sqlcommand2.Dispose();
-          sqlcommand2 = null;
-          conn.Close(); 
-          conn = null;
+          if(sqlreader2 != null)
+          {
+            sqlreader2.Close();
+            sqlreader2 = null;
+            sqlcommand2.Dispose();
+            sqlcommand2 = null;
+            conn.Close(); 
+            conn = null;
+          }
         }
       }
       catch(SqliteException e)
