@@ -204,7 +204,7 @@ public class FlagGivingHUD : Scene
             int charIndex = GameManager.Instance.GetCafe.CurrentAreaArray[i].CharacterIndexInArea;
            
 
-            if (m_senpaiObjs[i] != null)
+            if (m_senpaiObjs != null && m_senpaiObjs[i] != null)
             {
                 var character = CharacterManager.Instance.CharacterList[charIndex];
 
@@ -213,8 +213,8 @@ public class FlagGivingHUD : Scene
                 var pProp = m_senpaiObjs[i].transform.FindChild("prop");
                 if(pProp != null)
                 {
-                    // Props are hidden while the screen is open. m_propRend keeps only the last
-                    // character's renderers, so _DisposeScene re-enables just that set.
+                    // Props are hidden while the screen is open. _DisposeScene re-enables the props
+                    // of every character.
                     m_propRend = pProp.GetComponentsInChildren<SVGRenderer>(true);
                     if (m_propRend != null)
                     {
@@ -291,11 +291,22 @@ public class FlagGivingHUD : Scene
     }
 
     /// <summary>
-    /// Undoes what _InitializeScene changed on the shared character objects: the layer and the
-    /// hidden props. The screen's own objects are not destroyed here.
+    /// Undoes what _InitializeScene changed on the shared character objects: the buttons moved
+    /// under them, the layer and the hidden props. The screen's own objects are not destroyed here.
     /// </summary>
     protected override void _DisposeScene()
     {
+        if (m_buttonObjs != null)
+        {
+            for (int i = 0; i < m_buttonObjs.Length; i++)
+            {
+                if (m_buttonObjs[i] != null)
+                {
+                    m_buttonObjs[i].parent = m_rootObj.transform;
+                }
+            }
+        }
+
         if (m_senpaiObjs != null)
         {
             foreach (GameObject sO in m_senpaiObjs)
@@ -308,6 +319,24 @@ public class FlagGivingHUD : Scene
                         foreach (Transform t in tForms)
                         {
                             t.gameObject.layer = LayerMask.NameToLayer("Default");
+                        }
+                    }
+
+                    var pProp = sO.transform.FindChild("prop");
+                    if (pProp != null)
+                    {
+                        foreach (SVGRenderer r in pProp.GetComponentsInChildren<SVGRenderer>(true))
+                        {
+                            r.enabled = true;
+                        }
+                    }
+
+                    var pProp2 = sO.transform.FindChild("Inflatable mini pool");
+                    if (pProp2 != null)
+                    {
+                        foreach (SVGRenderer r in pProp2.GetComponentsInChildren<SVGRenderer>(true))
+                        {
+                            r.enabled = true;
                         }
                     }
                 }
