@@ -265,7 +265,8 @@ public class FriendInviteScene : Scene {
 		m_invitedCount = DatabaseManager.Instance.GetIntegerValue(DatabaseManager.IntBoolID.FB_INVITE_COUNT);
 		string friendList = DatabaseManager.Instance.GetStringValue (DatabaseManager.StringID.FRIEND_CODES);
 		// Each stored friend code is counted as 8 characters, so 24 characters add 3 invites.
-		m_invitedCount += friendList.Length / 8;
+		m_friendCodeCount = friendList.Length / 8;
+		m_invitedCount += m_friendCodeCount;
 
 		// Set Up Progress Bar
 		if (m_barTrans != null) {
@@ -686,8 +687,8 @@ public class FriendInviteScene : Scene {
 		AnimationLib.LerpLocalScaleGameObject (m_starRoot, Vector3.one, .5f);
 
 		// Only the FB invite count is saved back. The friend-code share added at list setup is
-		// included in m_invitedCount.
-		DatabaseManager.Instance.SetIntegerValue(DatabaseManager.IntBoolID.FB_INVITE_COUNT, m_invitedCount);
+		// taken out of m_invitedCount first.
+		DatabaseManager.Instance.SetIntegerValue(DatabaseManager.IntBoolID.FB_INVITE_COUNT, m_invitedCount - m_friendCodeCount);
 	}
 
 	private void _OnInfoButtonPress() {
@@ -948,6 +949,7 @@ public class FriendInviteScene : Scene {
 	private bool m_isUpdated;
 	private bool m_isError;
 	private int m_invitedCount;
+	private int m_friendCodeCount;
 
 	private AnimationBehavior m_winAnimation;
 
