@@ -258,7 +258,10 @@ public partial class GameScene : Scene {
             }
 
             // Add areas
-            this._InitializeAreaReferences(m_bgThemeProper.transform);
+            if (m_bgThemeProper != null)
+            {
+                this._InitializeAreaReferences(m_bgThemeProper.transform);
+            }
         }
 
         SetWifiObjectEnable();
