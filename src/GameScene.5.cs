@@ -168,11 +168,11 @@ public partial class GameScene : Scene
 
                         //find furniture bit
                         m_areaItemTransforms[i] = m_areaTransforms[i].FindChild("item");
-                        // Each of these lookups runs FindChild twice. The water array is indexed
+                        // The splash lookup runs FindChild twice. The water array is indexed
                         // without a null check further down, so every area with a table must have
                         // water.
                         if(m_areaSplashes != null && m_areaTransforms[i].FindChild("splashOnsen") != null) { m_areaSplashes[i] = m_areaTransforms[i].FindChild("splashOnsen").gameObject; }
-                        if(m_areaWaters != null && m_areaTransforms[i].FindChild("waterSmall") != null) { m_areaWaters[i] = m_areaTransforms[i].FindChild("waterSmall").gameObject; if(m_areaWaters[i] == null) { m_areaWaters[i] = m_areaTransforms[i].FindChild("waterB`ig").gameObject; } }
+                        if(m_areaWaters != null) { Transform waterTr = m_areaTransforms[i].FindChild("waterSmall"); if(waterTr == null) { waterTr = m_areaTransforms[i].FindChild("waterBig"); } if(waterTr != null) { m_areaWaters[i] = waterTr.gameObject; } }
                         if(m_areaItemTransforms[i] != null) { m_areaItemRenderers[i] = m_areaItemTransforms[i].GetComponent<SpriteRenderer>(); }
 
 
@@ -279,7 +279,7 @@ public partial class GameScene : Scene
                         //find furniture bit
                         m_areaItemTransforms[i] = m_areaTransforms[i].FindChild("item");
                         if (m_areaSplashes != null && m_areaTransforms[i].FindChild("splashOnsen") != null) { m_areaSplashes[i] = m_areaTransforms[i].FindChild("splashOnsen").gameObject; }
-                        if (m_areaWaters != null && m_areaTransforms[i].FindChild("waterSmall") != null) { m_areaWaters[i] = m_areaTransforms[i].FindChild("waterSmall").gameObject; if (m_areaWaters[i] == null) { m_areaWaters[i] = m_areaTransforms[i].FindChild("waterBig").gameObject; } }
+                        if (m_areaWaters != null) { Transform waterTr = m_areaTransforms[i].FindChild("waterSmall"); if (waterTr == null) { waterTr = m_areaTransforms[i].FindChild("waterBig"); } if (waterTr != null) { m_areaWaters[i] = waterTr.gameObject; } }
                         if (m_areaItemTransforms[i] != null) { m_areaItemRenderers[i] = m_areaItemTransforms[i].GetComponent<SpriteRenderer>(); }
 
                         //find character spots
@@ -433,9 +433,9 @@ public partial class GameScene : Scene
                     case 14:
                     case 15:
                     case 16:
-                        // This looks up the collider two areas back (i-2), not on area i itself,
-                        // before building area i's own tap collider.
-                        boxCol = m_areaTransforms[i - 2].GetComponent<BoxCollider2D>();
+                        // This removes any collider on area i itself before building area i's own
+                        // tap collider.
+                        boxCol = m_areaTransforms[i].GetComponent<BoxCollider2D>();
                         if (boxCol != null)
                         {
                             GameObject.Destroy(boxCol);
