@@ -77,6 +77,11 @@ public partial class GameScene : Scene
 
             if (m_boatList != null)
             {
+                if (m_boatMove != null)
+                {
+                    for (int i = 0; i < m_boatMove.Count; i++)
+                        m_boatMove[i].Delete();
+                }
                 m_boatMove = new List<AnimationBehavior>();
                 for (int i = 0; i < m_boatList.Length; i++)
                 {
