@@ -443,7 +443,7 @@ public class GameScenePrefabAdjustments {
 							itemTransforms[ areaIndex-2 ].gameObject.SetActive(false);
 							
 							//  move bell on table to be clear of bell being used state
-							charSpots[ areaIndex-2].transform.localPosition = new Vector3(30,100, 0);
+							charSpots[ areaIndex ].transform.localPosition = new Vector3(30,100, 0);
 						}
 					}
 					//MAT - Adjustments for MAT table guest spot offset
@@ -476,7 +476,7 @@ public class GameScenePrefabAdjustments {
 								if(areaIndex-2 < 18)
 								{
 									itemTransforms[ areaIndex-2 ].gameObject.SetActive(false);
-									charSpots[ areaIndex-2].transform.localPosition = new Vector3(30,20, 0);
+									charSpots[ areaIndex ].transform.localPosition = new Vector3(30,20, 0);
 								}
 							}
 						}
@@ -492,7 +492,7 @@ public class GameScenePrefabAdjustments {
 							{
 								//  move bell on table to be clear of bell being used state
 								itemTransforms[ areaIndex-2 ].gameObject.SetActive(false);
-								charSpots[ areaIndex-2].transform.localPosition = new Vector3(30, 150, 0);
+								charSpots[ areaIndex ].transform.localPosition = new Vector3(30, 150, 0);
 							}
 						}
 					}
@@ -509,7 +509,7 @@ public class GameScenePrefabAdjustments {
 						{
 							//  move bell on table to be clear of bell being used state
 							itemTransforms[ areaIndex-2 ].gameObject.SetActive(false);
-							charSpots[ areaIndex-2].transform.localPosition = new Vector3(30, 20, 0);
+							charSpots[ areaIndex ].transform.localPosition = new Vector3(30, 20, 0);
 						}
 					}
 				}
@@ -2410,9 +2410,9 @@ public class GameScenePrefabAdjustments {
 						
 						if(backForeignObjectRenderer != null)
 						{
-							// The back part uses the area order for adjustIndex without the
-							// expansion shift, unlike the parent lookup just above.
-							backForeignObjectRenderer.sortingOrder = GameScene.m_areaSortingOrder[ adjustIndex ] - 6;
+							// The back part uses the area order for adjustIndex with the
+							// expansion shift, like the parent lookup just above.
+							backForeignObjectRenderer.sortingOrder = GameScene.m_areaSortingOrder[ adjustIndex-expansionAdjust ] - 6;
 						}
 					}
 					
@@ -2510,7 +2510,7 @@ public class GameScenePrefabAdjustments {
 						
 						if(backForeignObjectRenderer != null)
 						{
-							backForeignObjectRenderer.sortingOrder = GameScene.m_areaSortingOrder[ adjustIndex ] - 6;
+							backForeignObjectRenderer.sortingOrder = GameScene.m_areaSortingOrder[ adjustIndex-expansionAdjust ] - 6;
 						}
 					}
 					
@@ -4092,9 +4092,8 @@ public class GameScenePrefabAdjustments {
 						prop.transform.parent = charObj.transform.FindChild( "torso/rightShoulder/rightArm/rightHand" );
 						prop.transform.localPosition = new Vector3(45, -15, 0);
 						prop.transform.localRotation = Quaternion.Euler(new Vector3(0.0f,0.0f,90.0f));
-						// The second localPosition assignment replaces the 45, -15 offset with
-						// 0.3, 0.3, 1.
-						prop.transform.localPosition = new Vector3(0.3f,0.3f,1);
+						// The broom keeps the 45, -15 offset and is scaled to 0.3, 0.3, 1.
+						prop.transform.localScale = new Vector3(0.3f,0.3f,1);
 					}
 					else
 					{
@@ -4110,7 +4109,7 @@ public class GameScenePrefabAdjustments {
 				prop.transform.parent = charObj.transform.FindChild( "torso/rightShoulder/rightArm/rightHand" );
 				prop.transform.localPosition = new Vector3(45, -15, 0);
 				prop.transform.localRotation = Quaternion.Euler(new Vector3(0.0f,0.0f,90.0f));
-				prop.transform.localPosition = new Vector3(0.3f,0.3f,1);
+				prop.transform.localScale = new Vector3(0.3f,0.3f,1);
 			}
 			else
 			{
