@@ -501,7 +501,13 @@ public class GoogleDriveManager : Manager
 			}
 		}
 		
-		byte[] saveFile = System.IO.File.ReadAllBytes(m_dataPath);
+		byte[] saveFile = null;
+		try {
+			saveFile = System.IO.File.ReadAllBytes(m_dataPath);
+		}
+		catch (Exception e) {
+			Debug.LogError(e);
+		}
 		if (saveFile != null) {
 			int progressCounter = -1;
 			try {
@@ -572,10 +578,15 @@ public class GoogleDriveManager : Manager
 		m_initTimer = 0f;
 		m_isPluginRunning = true;
 		
+		GoogleCallBack call = m_currentCall;
 		IEnumerator listFiles = m_googleDrive.ListFiles(m_googleDrive.AppData);
 		List<GoogleDrive.File> files = new List<GoogleDrive.File>();
 		if (listFiles != null && !(listFiles.Current is Exception)) {
 			yield return Main.Instance.StartCoroutine(listFiles);
+			// A timeout in _Update has already answered this call, so this run stops here.
+			if (!object.ReferenceEquals(m_currentCall, call)) {
+				yield break;
+			}
 			files = GoogleDrive.GetResult<List<GoogleDrive.File>>(listFiles);
 		}
 		
@@ -963,8 +974,10 @@ public class GoogleDriveManager : Manager
 				}
 			}
 			
+			TransitionAnimationManager.CloseLoadingScreen();
 			yield break;
 		}
+		TransitionAnimationManager.CloseLoadingScreen();
 	}
 	
 	private IEnumerator WriteToiCloud(string fileName)
