@@ -216,13 +216,14 @@ public class HalloweenHUD : Scene
 			int charIndex = GameManager.Instance.GetCafe.CurrentAreaArray[i].CharacterIndexInArea;
 
 			//Disable unactive renderers for rendering performance. 
-			if(m_senpaiObjs[i] != null)
+			if(m_senpaiObjs != null && m_senpaiObjs[i] != null)
 			{	
 				Transform prop = m_senpaiObjs[i].transform.FindChild("prop");
 				if(prop != null)
 				{
-					// Only the renderers from the last area that has a "prop" child remain in this
-					// field, so only those are re-enabled on dispose.
+					// The renderers of every area that has a "prop" child are collected in this
+					// field, so all of them are re-enabled on dispose.
+					SVGImporter.SVGRenderer[] prevRend = m_propRend;
 					m_propRend = prop.GetComponentsInChildren<SVGImporter.SVGRenderer>(true);
 					if(m_propRend != null)
 					{
@@ -235,11 +236,13 @@ public class HalloweenHUD : Scene
 							m_propRend[j].enabled = false;
 						}
 					}
+					m_propRend = _AppendRenderers(prevRend, m_propRend);
 				}
 
 				Transform prop2 = m_senpaiObjs[i].transform.FindChild("Inflatable mini pool");
 				if(prop2 != null)
 				{
+					SVGImporter.SVGRenderer[] prevRend2 = m_propRend2;
 					m_propRend2 = prop2.GetComponentsInChildren<SVGImporter.SVGRenderer>(true);
 					if(m_propRend2 != null)
 					{
@@ -250,6 +253,7 @@ public class HalloweenHUD : Scene
 							m_propRend2[j].enabled = false;
 						}
 					}
+					m_propRend2 = _AppendRenderers(prevRend2, m_propRend2);
 				}
 
 				// The button is reparented under its character so it follows it, placed 230 units
@@ -332,11 +336,22 @@ public class HalloweenHUD : Scene
 	}
 
 	/// <summary>
-	/// Undoes the UI layer change and the disabled prop renderers so the senpai objects render
-	/// normally on the map again.
+	/// Takes the buttons off the senpai objects and undoes the UI layer change and the disabled
+	/// prop renderers so the senpai objects render normally on the map again.
 	/// </summary>
 	protected override void _DisposeScene()
 	{
+		if(m_buttonObjs != null)
+		{
+			for(int i = 0; i < m_buttonObjs.Length; i++)
+			{
+				if(m_buttonObjs[i] != null)
+				{
+					Object.Destroy(m_buttonObjs[i].gameObject);
+				}
+			}
+		}
+
 		//Return the senpai objects to the default layer.
 		if(m_senpaiObjs != null)
 		{
@@ -432,5 +447,15 @@ public class HalloweenHUD : Scene
 		SceneManager.Instance.ExitCurrentScene();
 		SceneManager.Instance.SetCurrentSceneChild<HalloweenScene>(charIndex);
 		UtilityLib.SafeSetActive(GameScene.Instance.Root,false);
+	}
+
+	private static SVGImporter.SVGRenderer[] _AppendRenderers(SVGImporter.SVGRenderer[] a, SVGImporter.SVGRenderer[] b)
+	{
+		if(a == null) return b;
+		if(b == null) return a;
+		SVGImporter.SVGRenderer[] result = new SVGImporter.SVGRenderer[a.Length + b.Length];
+		a.CopyTo(result, 0);
+		b.CopyTo(result, a.Length);
+		return result;
 	}
 }
