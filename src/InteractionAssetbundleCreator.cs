@@ -74,10 +74,10 @@ public class InteractionAssetBundleCreator
             if (!s_cgBundle.isDone)
                 yield return new WaitForSeconds(1f);
 
-            // If the request is still not done, the index stays at -1 and the previous dictionary
-            // stays in place. The scene switch below happens anyway, so GetSprite may return null
-            // or destroyed sprites.
-            if (s_cgBundle.isDone)
+            // If the request is still not done or has failed, the index stays at -1 and the previous
+            // dictionary stays in place. The scene switch below happens anyway, so GetSprite may
+            // return null or destroyed sprites.
+            if (s_cgBundle.isDone && string.IsNullOrEmpty(s_cgBundle.error))
             {
                 // The index is recorded before any sprite has finished loading. A second call with
                 // the same index during this window takes the cached path.
@@ -85,19 +85,19 @@ public class InteractionAssetBundleCreator
                 s_loadedSprites = new Dictionary<SpriteID, Sprite>();
 
                 SpriteID[] sList = _GetSprites(senpaiIndex);
+                List<Coroutine> saves = new List<Coroutine>();
 
                 foreach (SpriteID sID in sList)
                 {
                     // SpriteID.Size marks an unused slot. For example, indices 28 to 33 fill only
                     // four of the five slots, and an unknown index fills none.
                     if (sID != SpriteID.Size)
-                        Main.Instance.StartCoroutine(_SaveSprite(sID));
+                        saves.Add(Main.Instance.StartCoroutine(_SaveSprite(sID)));
                 }
 
-                // This fixed one-second pause is the only wait for the sprite coroutines. Any
-                // sprite still loading after it is missing, and GetSprite returns null for it
-                // until its coroutine adds it.
-                yield return new WaitForSeconds(1f);
+                // Waits for every sprite coroutine to finish before the scene switch.
+                foreach (Coroutine save in saves)
+                    yield return save;
             }
         }
 
