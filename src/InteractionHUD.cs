@@ -127,7 +127,7 @@ public class InteractionHUD : Scene
 		blush.transform.localScale = Vector3.one * 0.2f;
 		blush.transform.localRotation = Quaternion.Euler(Vector3.zero);
 		
-		sparkles.transform.parent = charObj.transform;
+		sparkles.transform.parent = blush.transform;
 		// Unlike AddBlush, these sparkles start hidden and are never animated here.
 		sparkles.gameObject.SetActive(false);
 		
@@ -160,9 +160,8 @@ public class InteractionHUD : Scene
 			}
 		}	
 		
-		// Only the sparkles object is stored, so RemoveBlushForCoin destroys the sparkles while
-		// the faded blush itself remains under the head.
-		m_blushListCoin.Add(identifier, sparkles.gameObject);
+		// The blush is stored with its sparkles as a child, so RemoveBlushForCoin destroys both.
+		m_blushListCoin.Add(identifier, blush);
 	}
 
 	public static void RemoveBlushForCoin(string identifier)
@@ -177,6 +176,16 @@ public class InteractionHUD : Scene
 				Object.Destroy(blushObj);
 			}
 		}
+	}
+
+	private static SVGImporter.SVGRenderer[] _AppendRenderers(SVGImporter.SVGRenderer[] first, SVGImporter.SVGRenderer[] second)
+	{
+		if (first == null)
+			return second;
+		SVGImporter.SVGRenderer[] result = new SVGImporter.SVGRenderer[first.Length + second.Length];
+		first.CopyTo(result, 0);
+		second.CopyTo(result, first.Length);
+		return result;
 	}
 
     protected override void _InitializeScene(params object[] param)
@@ -339,9 +348,9 @@ public class InteractionHUD : Scene
 				Transform getProp = m_senpaiObjs[a].transform.FindChild("prop");
 				if (getProp != null)
 				{
-					// m_propRend is overwritten for every character that has a prop. _DisposeScene
-					// re-enables only the last character's props, so earlier ones stay disabled.
-					m_propRend = getProp.GetComponentsInChildren<SVGImporter.SVGRenderer>(true);
+					// m_propRend collects the props of every character that has one, so
+					// _DisposeScene re-enables all of them.
+					m_propRend = _AppendRenderers(m_propRend, getProp.GetComponentsInChildren<SVGImporter.SVGRenderer>(true));
 					Debug.Log (m_propRend.Length);
 					if (m_propRend != null)
 					{
@@ -355,7 +364,7 @@ public class InteractionHUD : Scene
 				getProp = m_senpaiObjs[a].transform.FindChild("Inflatable mini pool");
 				if (getProp != null)
 				{
-					m_propRend2 = getProp.GetComponentsInChildren<SVGImporter.SVGRenderer>(true);
+					m_propRend2 = _AppendRenderers(m_propRend2, getProp.GetComponentsInChildren<SVGImporter.SVGRenderer>(true));
 					Debug.Log (m_propRend2.Length);
 					if (m_propRend2 != null)
 					{
