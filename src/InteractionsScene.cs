@@ -2704,8 +2704,8 @@ public class InteractionsScene : Scene
                 {
                     if (b_isConfessionOutfit)
                     {
-                        DataManager.Instance.SetSenpaiLastVisitNum(m_senpaiIndex, m_newVisitNum); // can only play cafe until the next move
-                        DataManager.Instance.SetSenpaiHeartSegments(m_senpaiIndex, 21);
+                        DataManager.Instance.SetNewSLMSenpaiLastVisitNum(m_senpaiIndex, m_newVisitNum); // can only play cafe until the next move
+                        DataManager.Instance.SetNewSLMSenpaiHearts(m_senpaiIndex, 21);
 
                         SceneManager.Instance.ExitCurrentScene();
 						if(m_isFromGameScene)
