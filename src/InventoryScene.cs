@@ -1296,9 +1296,13 @@ public class InventoryScene : Scene
         {
             return;
         }
-        GameManager.Instance.GetCafe.RemoveItemInArea(
-            GameManager.Instance.GetCafe.ItemList[m_toUnEquipIndex]
-        );
+        Item item = GameManager.Instance.GetCafe.ItemList[m_toUnEquipIndex];
+        GameManager.Instance.GetCafe.RemoveItemInArea(item);
+        // A table fills two areas, and each call clears one.
+        if (item.ItemSize == 2)
+        {
+            GameManager.Instance.GetCafe.RemoveItemInArea(item);
+        }
         if (SoundManager.Instance != null)
         {
             SoundManager.Instance.PlaySFX(SoundManager.SfxID.Cancel);
@@ -1408,7 +1412,7 @@ public class InventoryScene : Scene
         {
             ++newPageIndex;
         }
-        m_currentPageIndex = Mathf.Clamp(newPageIndex, 0, MAX_PAGES - 1);
+        m_currentPageIndex = Mathf.Clamp(newPageIndex, 0, m_currTab == ShopScene.TabTypes.ITEMS ? MAX_PAGES : MAX_PAGES - 1);
         _CheckForAnimationChange(m_currentPageIndex);
         _UpdateScreen();
     }
@@ -2288,7 +2292,7 @@ public class InventoryScene : Scene
                 sRend2.sprite = item.GetSprite;
                 sRend2.transform.localScale = Vector3.one * ShopScene.m_itemScales[item.ItemIndex + 7] * 0.75f;
             }
-            m_deleg += deleg;
+            m_deleg = deleg;
 
             m_root.gameObject.SetActive(true);
             Transform bgTrans = m_root.FindChild("bg");
