@@ -31,6 +31,7 @@ public class Manager
 	{
 		if (parent == null) return;
 
+		RemoveParent ();
 		parent.AddChild (this);
 	}
 
@@ -80,6 +81,7 @@ public class Manager
 		for (int i = 0; i < children_count; ++i)
 		{
 			if (m_children == null) break;
+			if (i >= m_children.Count) break;
 			//This will handle cases where a child is disposed when a child's update is still in progress
 			if ( m_children[i] == null ) continue;
 			m_children[i].Update(dt);
@@ -120,10 +122,12 @@ public class Manager
 		{
 			for (int i = 0; i < m_children.Count; i++)
 			{
+				m_children [i].m_parent = null;
 				m_children [i].Dispose ();
 			}
 		}
 		
+		RemoveParent ();
 		m_parent = null;
 		m_children = null;
 	}
