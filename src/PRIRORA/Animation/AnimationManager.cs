@@ -42,7 +42,9 @@ namespace PRIRORA.Animation
 					if (m_animationList == null)
 					{
 						Debug.Log("cannot be null. try to wait a frame being changing scenes from: " + m_sceneParentName);
+						return;
 					}
+					if (a >= m_animationList.Count || m_animationList[a] == null) {continue;}
 
 					// Nulling the slot instead of calling RemoveAt keeps the list length and the
 					// loop index valid during iteration.
