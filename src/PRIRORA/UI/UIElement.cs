@@ -128,8 +128,8 @@ namespace PRIRORA.UI
                 return;
             }
             //Apply scale
-            float colliderXScale = m_transform.lossyScale.x;
-            float colliderYScale = m_transform.lossyScale.y;
+            float colliderXScale = Mathf.Abs(m_transform.lossyScale.x);
+            float colliderYScale = Mathf.Abs(m_transform.lossyScale.y);
             m_colliderCenter.x = newCenter.x * (colliderXScale);
             m_colliderCenter.y = newCenter.y * (colliderYScale);
             m_colliderSize.x = newSize.x * 0.5f * (colliderXScale);
@@ -146,8 +146,8 @@ namespace PRIRORA.UI
                 return;
             }
             //Apply scale
-            float colliderXScale = m_transform.lossyScale.x;
-            float colliderYScale = m_transform.lossyScale.y;
+            float colliderXScale = Mathf.Abs(m_transform.lossyScale.x);
+            float colliderYScale = Mathf.Abs(m_transform.lossyScale.y);
             m_colliderCenter.x = m_oldCenter.x * (colliderXScale);
             m_colliderCenter.y = m_oldCenter.y * (colliderYScale);
             m_colliderSize.x = m_oldSize.x * 0.5f * (colliderXScale);
@@ -205,10 +205,9 @@ namespace PRIRORA.UI
                 {
                     //Just use the center.
                     m_colliderCenter = Vector2.zero;
-                    // sprite.bounds already lies in world space, so multiplying by the scale again
-                    // counts the scale twice.
-                    m_colliderSize.x = (sprite.bounds.size.x * 0.5f) * colliderXScale;
-                    m_colliderSize.y = (sprite.bounds.size.y * 0.5f) * colliderYScale;
+                    // sprite.bounds already lies in world space, so no scale is applied.
+                    m_colliderSize.x = (sprite.bounds.size.x * 0.5f);
+                    m_colliderSize.y = (sprite.bounds.size.y * 0.5f);
                 }
                 else
                 {
