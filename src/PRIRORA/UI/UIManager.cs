@@ -291,7 +291,7 @@ namespace PRIRORA.UI
 
 		/// <summary>
 		/// Returns the hit button whose center is closest to the touch, or null when any hit
-		/// element covers the point; this check runs for each hit button.
+		/// element that is not a button covers the point; this check runs for each hit button.
 		/// </summary>
 		public UIButton GetButton(Vector2 position)
 		{
@@ -310,7 +310,7 @@ namespace PRIRORA.UI
 				{
 					foreach(var element in m_activeUIElements)
 					{
-						if(element != null && element.IsHit(UIpos) && element.IsGameObjectActiveInHeirarchy)
+						if(element != null && !(element is UIButton) && element.IsHit(UIpos) && element.IsGameObjectActiveInHeirarchy)
 						{
 							return null;
 						}
