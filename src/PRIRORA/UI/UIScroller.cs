@@ -317,7 +317,7 @@ namespace PRIRORA.UI
 				{
 					perc = 1f-perc;
 				}
-				return perc;
+				return float.IsNaN(perc) ? 0f : perc;
 			}
 			set {
 				// Jumps directly to the position and cancels any fling.
