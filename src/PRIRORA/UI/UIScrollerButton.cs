@@ -165,14 +165,14 @@ namespace PRIRORA.UI
 				Vector3 newP = transform.position;
 				newP.x = perc*m_maxPos - m_modPos;
 				
-				// Keeps the handle inside 0..m_maxPos.
-				if(newP.x < 0)
+				// Keeps the handle inside minPos..maxPos.
+				if(newP.x < -m_modPos)
 				{
-					newP.x = 0;
+					newP.x = -m_modPos;
 				}
-				else if(newP.x > m_maxPos)
+				else if(newP.x > m_maxPos - m_modPos)
 				{
-					newP.x = m_maxPos;
+					newP.x = m_maxPos - m_modPos;
 				}
 				
 				if(m_segments>0)
