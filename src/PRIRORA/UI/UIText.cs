@@ -115,7 +115,7 @@ namespace PRIRORA.UI
 			switch(m_currAnim)
 			{
 				case AnimType.TYPE_WRITER:
-					if(this.IsAnimationDone)
+					if(this.IsAnimationDone || m_currCharIndex >= m_targetText.Length)
 					{
 						return;
 					}
