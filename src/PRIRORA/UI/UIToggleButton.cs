@@ -12,6 +12,7 @@ namespace PRIRORA.UI
 		private Sprite m_offSprite       = null;
 		private Sprite m_pressedOnSprite = null;
 		private Sprite m_pressedOffSprite= null;
+		private bool m_hasPressedSprites = false;
 		protected bool m_isToggled       = false;
 		public UIToggleButton (Transform trans, Sprite onSprite, Sprite offSprite, bool isTurnedOn,
 		                       ButtonDelegate onValueChange)
@@ -33,6 +34,7 @@ namespace PRIRORA.UI
 		{
 			m_pressedOnSprite = onPress;
 			m_pressedOffSprite= offPress;
+			m_hasPressedSprites = true;
 			if(m_isToggled)
 			{
 				m_renderer.sprite = m_onSprite;
@@ -80,13 +82,15 @@ namespace PRIRORA.UI
 			{
 				m_renderer.sprite = m_onSprite;
 				m_defaultSprite = m_onSprite;
-				m_pressedSprite = m_pressedOnSprite;
+				if(m_hasPressedSprites)
+					m_pressedSprite = m_pressedOnSprite;
 			}
 			else
 			{
 				m_renderer.sprite = m_offSprite;
 				m_defaultSprite = m_offSprite;
-				m_pressedSprite = m_pressedOffSprite;
+				if(m_hasPressedSprites)
+					m_pressedSprite = m_pressedOffSprite;
 			}
 		}
 		#endregion
