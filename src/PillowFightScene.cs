@@ -1572,6 +1572,7 @@ public class PillowFightScene : Scene {
                 }
 
                 b_isSenpaiShowing[number] = false;
+                m_senpaiStates[number] = SenpaiState.Ready;
             };
     }
 
