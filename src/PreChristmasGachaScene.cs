@@ -429,7 +429,7 @@ public class PreChristmasGachaScene : Scene
                     m_TMPList.Add(m_useTMP);
                     UtilityLib.ChangeText(m_useTMP, Translator.Translate(Translator.WordType.EXTRA280));
 
-                    Transform textOtherTrans = useButtonTrans.FindChild("text");
+                    Transform textOtherTrans = textTrans.FindChild("text");
                     m_useTMP2 = textOtherTrans.GetComponent<TextMeshPro>();
                     m_TMPList.Add(m_useTMP2);
                     UtilityLib.ChangeText(m_useTMP2, Translator.Translate(Translator.WordType.EXTRA280));
