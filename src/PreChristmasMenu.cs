@@ -277,7 +277,7 @@ public class PreChristmasMenu : Scene
     {
         // Returning from a child scene hides the game root again and refreshes the counts, so
         // spending in the child animates here.
-        GameScene.Instance.Root.SetActive(false);
+        if (GameScene.Instance != null) GameScene.Instance.Root.SetActive(false);
         Root.SetActive(true);
         // isFirst defaults to true, so this sets the text at once with no count animation.
         UpdateCounts();
