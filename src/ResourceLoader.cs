@@ -40,9 +40,10 @@ public class ResourceLoader : Manager
 		// A pack that is already loaded is queued again only when forceInit is set. Otherwise the
 		// call does nothing, and manager stays null, so Initialize is skipped.
 		if (!s_resourceManagerDictionary.ContainsKey (pack)) {
-			manager = _GetManagerFromPack (pack);
-			// Contains compares manager references. Because each call creates a fresh manager,
-			// this check does not stop two managers for the same pack from being queued.
+			// A pack that already has a manager queued is not queued a second time.
+			if (!s_resourceManagerLoadingList.Exists (m => m != null && m.GetResourcePack () == pack)) {
+				manager = _GetManagerFromPack (pack);
+			}
 			if(manager != null && !s_resourceManagerLoadingList.Contains(manager)) {
 				s_resourceManagerLoadingList.Add (manager);
 			}
@@ -380,9 +381,11 @@ public class ResourceLoader : Manager
 			} else {
 				// If the pack is not loaded, a temporary manager is created and then discarded. It
 				// is neither initialized nor queued. For ResourcePack.Size and Egg,
-				// _GetManagerFromPack returns null, so the next line would throw.
+				// _GetManagerFromPack returns null, and obj stays null.
 				rm = _GetManagerFromPack(rp);
-				obj = rm.GetResource (id);
+				if (rm != null) {
+					obj = rm.GetResource (id);
+				}
 			}
         }
 
@@ -433,7 +436,9 @@ public class ResourceLoader : Manager
 				spr = rm.GetResource (id);
 			} else {
 				rm = _GetManagerFromPack(rp);
-				spr = rm.GetResource (id);
+				if (rm != null) {
+					spr = rm.GetResource (id);
+				}
 			}
         }
 
@@ -502,7 +507,9 @@ public class ResourceLoader : Manager
 				ass = rm.GetResource (id);
 			} else {
 				rm = _GetManagerFromPack(rp);
-				ass = rm.GetResource (id);
+				if (rm != null) {
+					ass = rm.GetResource (id);
+				}
 			}
         }
 
