@@ -931,8 +931,8 @@ public class SalesScene : Scene
     {
         if (AdManager.Instance != null)
         {
-            // Game audio is muted before the ad plays. Only _OnFocusScene turns it back on, so on
-            // the no-ad path it stays off until focus returns.
+            // Game audio is muted before the ad plays. _OnFocusScene turns it back on after a
+            // video, and the no-ad path turns it back on straight away.
             SoundManager.Instance.GameAudioListener.enabled = false;
 
             if (AdManager.Instance.IsRewardedVideoAvailable())
@@ -947,6 +947,7 @@ public class SalesScene : Scene
                 // Asks for a new video so a later attempt may find one, then tells the player none
                 // is available right now.
                 AdManager.Instance.FetchRewardedVideo();
+                SoundManager.Instance.GameAudioListener.enabled = true;
                 _ShowNoAdResult();
             }
         }
