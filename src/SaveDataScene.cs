@@ -83,7 +83,10 @@ public class SaveDataScene : Scene
 
         // The callback is registered before the first status refresh, so a later login or logout
         // updates the account button and the auto-save control.
-        GoogleDriveManager.Instance.SetAuthCallback(_UpdateLoginStatus);
+        if (GoogleDriveManager.Instance != null)
+        {
+            GoogleDriveManager.Instance.SetAuthCallback(_UpdateLoginStatus);
+        }
 
         // A failure to write PlayerPrefs is only logged, so the screen still opens.
         try
@@ -204,7 +207,10 @@ public class SaveDataScene : Scene
 
         // This runs after the account and auto-save widgets are looked up. The method dereferences
         // them without null checks, so those children must exist in the prefab.
-        _UpdateLoginStatus(true, string.Empty);
+        if (GoogleDriveManager.Instance != null)
+        {
+            _UpdateLoginStatus(true, string.Empty);
+        }
 
         Transform infoButtonTrans = m_rootObj.transform.FindChild("0/UPPER_RIGHT/infoButton");
         UtilityLib.SafeSetActive(infoButtonTrans, false);
