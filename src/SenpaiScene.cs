@@ -2699,6 +2699,7 @@ public class SenpaiScene : Scene
 		Color unableToAccessColor = new Color(1f, 1f, 1f, 0.3f);
 		for(int i = 0; i < 4; ++i)
 		{
+			SceneManager.Instance.CurrentScene.UIManager.RemoveButton(m_newCGButtons[i]);
 			// Slot i on page p shows entry i+4*p. Slots past the end of the array are hidden, so
 			// the last page may show fewer than four.
 			if(i+4*m_newCGPageNumber >= m_CGStructArray.Length)
@@ -3686,9 +3687,8 @@ public class SenpaiScene : Scene
 					{
 						m_closetStar.gameObject.SetActive(true);
 						m_closetStar.transform.localPosition = m_closetItemList[i].transform.localPosition;
-						// The selected index is set to the raw equipped index, not the slot. On
-						// pages past the first it can exceed 5, and the pressed check below then
-						// matches no slot.
+						// The selected index is set to the equipped index, which is the slot when
+						// there is only one page.
 						m_currClosetSelIndex = m_closetEquipIndex;
 					}
 					else
@@ -3705,7 +3705,7 @@ public class SenpaiScene : Scene
 
 							m_closetStar.gameObject.SetActive(true);
 							m_closetStar.transform.localPosition = m_closetItemList[i+starLoc].transform.localPosition;
-							m_currClosetSelIndex = m_closetEquipIndex;
+							m_currClosetSelIndex = i;
 						}
 					}
 				}
