@@ -1879,6 +1879,8 @@ public class ShopScene : Scene
 
         if (touch0.phase == TouchPhase.Began)
         {
+            m_startSwipePos = 0f;
+
             // Touches that begin in the top or bottom bands are ignored so that taps on the
             // header, tabs and bottom bar do not start a swipe. With ads on, the accepted band is
             // 20% to 70% of the screen height; without ads it is 25% to 75%.
