@@ -35,6 +35,7 @@ public class TanabataListScene : Scene
     private SVGRenderer[] m_senpaiHeads;
     private Transform[] m_wishTags;
     private UIButton[] m_wishTagButton;
+    private UIButton[] m_senpaiBranchButtons = new UIButton[34];
     private UIButton m_fwdButton;
     private UIButton m_bckButton;
     private UIButton m_treeViewButton;
@@ -86,9 +87,9 @@ public class TanabataListScene : Scene
 
     private void _OnForwardButtonPress()
     {
-        // Pages run from 0 to 3. Each arrow is hidden when its end is reached, and the opposite
+        // Pages run from 0 to 4. Each arrow is hidden when its end is reached, and the opposite
         // arrow is shown again once a move away from it succeeds.
-        if(m_pageCount < 3)
+        if(m_pageCount < 4)
         {
             SoundManager.Instance.PlaySFX(SoundManager.SfxID.Confirm);
             m_pageCount++;
@@ -97,7 +98,7 @@ public class TanabataListScene : Scene
             UtilityLib.SafeSetActive(m_bckButton.transform, true);
 
             //Deactivate forward button.
-            if (m_pageCount == 3)
+            if (m_pageCount == 4)
             {
                 UtilityLib.SafeSetActive(m_fwdButton.transform, false);
             }
@@ -257,7 +258,7 @@ public class TanabataListScene : Scene
             SceneManager.Instance.CurrentScene.UIManager.RemoveButton(m_wishTagButton[i]);
 
             // Maps an on-screen slot to a character index. For example, page 2, slot 5 gives 5 +
-            // 16 = 21. On the last page (3), only slots 0 and 1 map to real characters (32 and
+            // 16 = 21. On the last page (4), only slots 0 and 1 map to real characters (32 and
             // 33); slots 2 to 7 give 34 to 39 and are hidden.
             int targetSenpaiIndex = i + 8 * m_pageCount;
 
@@ -350,6 +351,8 @@ public class TanabataListScene : Scene
                 // per-iteration copy. Otherwise every branch would open the scene for index 34.
                 int tempInt = i;
 
+                SceneManager.Instance.CurrentScene.UIManager.RemoveButton(m_senpaiBranchButtons[i]);
+
                 UIButton senpaiBranchButton = UILib.AddDefaultButton(senpaiBranch, new UIButton.ButtonDelegate(() =>
                 {
                     // Taps are ignored for the first second after zooming in. This stops the
@@ -363,6 +366,7 @@ public class TanabataListScene : Scene
 
                 //Set sprite swap animation for that wish tag button.
                 senpaiBranchButton.SetAnimation(PRIRORA.UI.UIButton.HoverAnimTypes.NONE, null, null, null);
+                m_senpaiBranchButtons[i] = senpaiBranchButton;
 
             }
         }
