@@ -1032,7 +1032,7 @@ public class TargetMinigameScene : Scene
     /// </summary>
     void _OnPressShoot()
     {
-        if(m_state != State.Game)
+        if(m_state != State.Game || m_senpaiAnimation)
         {
             return;
         }
