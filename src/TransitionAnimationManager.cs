@@ -61,6 +61,7 @@ public class TransitionAnimationManager : Manager
 	private static TransitionTypes m_prevTransitionType;
 	private static OnFinishTransitionAnim m_animDeleg;
 	private static int s_tries;
+	private static bool s_closePending;
 
 	/// <summary>
 	/// When true, HasFinishedAnimation closes the loading screen itself when it reports true.
@@ -344,6 +345,10 @@ public class TransitionAnimationManager : Manager
 		{
 			m_errorText.text = error + text;
 		}
+		if (m_faderRoot != null)
+		{
+			m_faderRoot.transform.localScale = Vector3.one;
+		}
 
 		if (m_faderRends != null)
 		{
@@ -439,7 +444,11 @@ public class TransitionAnimationManager : Manager
 		// that this check is skipped.
 		if (CharPrefabABC.IsLoading && s_tries == 0)
 		{
-			Main.Instance.StartCoroutine(CloseAfterSeconds());
+			if (!s_closePending)
+			{
+				s_closePending = true;
+				Main.Instance.StartCoroutine(CloseAfterSeconds());
+			}
 			return;
 		}
 
@@ -466,16 +475,18 @@ public class TransitionAnimationManager : Manager
 		}
 
 
-		if (m_animDeleg != null)
-		{
-			m_animDeleg();
-			m_animDeleg = null;
-		}
+		OnFinishTransitionAnim deleg = m_animDeleg;
+		m_animDeleg = null;
 
 		// A black fade-in left up before loading is faded back out.
 		if (PreviousAnimation == TransitionTypes.BLACK_FADE_IN)
 		{
 			StartTransition(TransitionTypes.BLACK_FADE_OUT);
+		}
+
+		if (deleg != null)
+		{
+			deleg();
 		}
 
 		CharPrefabABC.ResetCounter();
@@ -502,6 +513,7 @@ public class TransitionAnimationManager : Manager
 			{
 				CharPrefabABC.ResetCounter();
 				s_tries = -1;
+				s_closePending = false;
 				CloseLoadingScreen();
 			}
 		}
@@ -509,6 +521,7 @@ public class TransitionAnimationManager : Manager
 		{
 			CharPrefabABC.ResetCounter();
 			s_tries = 0;
+			s_closePending = false;
 			CloseLoadingScreen();
 		}
 	}
@@ -540,6 +553,7 @@ public class TransitionAnimationManager : Manager
 				{
 					StartTransition(TransitionTypes.BLACK_FADE_OUT, s_transdeleg);
 				}
+				s_tries = 0;
 			}
 		}
 		else
@@ -608,6 +622,11 @@ public class TransitionAnimationManager : Manager
 			}
 		}
 
+		if (m_faderRoot != null)
+		{
+			m_faderRoot.transform.localScale = Vector3.one;
+		}
+
 		for (int a = 0; a < m_faderRends.Length; a++)
 		{
 			SpriteRenderer sRend = m_faderRends[a];
@@ -630,7 +649,8 @@ public class TransitionAnimationManager : Manager
 		// A black fade-out requested while characters load is deferred. Only a request made while
 		// no retry chain runs stores its callback; later requests just return.
 		if (CharPrefabABC.IsLoading
-		    && type == TransitionTypes.BLACK_FADE_OUT)
+		    && type == TransitionTypes.BLACK_FADE_OUT
+		    && s_tries != -1)
 		{
 			if (s_tries == 0)
 			{
@@ -657,6 +677,11 @@ public class TransitionAnimationManager : Manager
 			{
 				anim.Finish(true);
 			}
+		}
+
+		if (m_faderRoot != null && type != TransitionTypes.BOX_IN && type != TransitionTypes.BOX_OUT)
+		{
+			m_faderRoot.transform.localScale = Vector3.one;
 		}
 
 		switch (type)
@@ -821,10 +846,11 @@ public class TransitionAnimationManager : Manager
 				m_faderAnims[a] = null;
 			}
 		}
-		if (m_animDeleg != null)
-		{
-			m_animDeleg();
-		}
+		OnFinishTransitionAnim deleg = m_animDeleg;
 		m_animDeleg = null;
+		if (deleg != null)
+		{
+			deleg();
+		}
 	}
 }
