@@ -179,10 +179,10 @@ public static class UILib
 
 		// Only the right and top edges are clamped to the screen; the left and bottom are passed
 		// on as they are.
-		float max = ScreenWidth - rect.min.x;
+		float max = ScreenWidth - 2*rect.min.x;
 		if(rect.width > max)
 			rect.width = max;
-		max = ScreenHeight - rect.min.y;
+		max = ScreenHeight - 2*rect.min.y;
 		if(rect.height > max)
 			rect.height = max;
 
