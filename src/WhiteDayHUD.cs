@@ -165,11 +165,14 @@ public class WhiteDayHUD : Scene
           Transform prop = m_senpaiObjs[index].transform.FindChild("prop");
           if (prop!=null) 
           {
-            // Only the last character with a "prop" child is kept here, so _DisposeScene
-            // re-enables renderers for that character alone.
-            m_propRend = prop.GetComponentsInChildren<SVGRenderer>(true);
+            // Renderers from every character with a "prop" child are collected here, so
+            // _DisposeScene re-enables them all.
+            SVGRenderer[] found = prop.GetComponentsInChildren<SVGRenderer>(true);
+            int start = m_propRend == null ? 0 : m_propRend.Length;
+            Array.Resize(ref m_propRend, start + found.Length);
+            Array.Copy(found, 0, m_propRend, start, found.Length);
             if (m_propRend != null) {
-              for (int i = 0; i < m_propRend.Length; i++) {
+              for (int i = start; i < m_propRend.Length; i++) {
                 // Toggling the object off and on before disabling the renderer leaves the prop in
                 // the hierarchy but hidden for this overlay; _DisposeScene re-enables these
                 // renderers.
@@ -182,9 +185,12 @@ public class WhiteDayHUD : Scene
           Transform prop2 = m_senpaiObjs[index].transform.FindChild("Inflatable mini pool");
           if (prop2 != null) 
           {
-            m_propRend2 = prop2.GetComponentsInChildren<SVGRenderer>(true);
+            SVGRenderer[] found2 = prop2.GetComponentsInChildren<SVGRenderer>(true);
+            int start2 = m_propRend2 == null ? 0 : m_propRend2.Length;
+            Array.Resize(ref m_propRend2, start2 + found2.Length);
+            Array.Copy(found2, 0, m_propRend2, start2, found2.Length);
             if (m_propRend2 != null) {
-              for (int i = 0; i < m_propRend2.Length; i++) {
+              for (int i = start2; i < m_propRend2.Length; i++) {
                 m_propRend2[i].gameObject.SetActive(false);
                 m_propRend2[i].gameObject.SetActive(true);
                 m_propRend2[i].enabled = false;
@@ -282,6 +288,16 @@ public class WhiteDayHUD : Scene
 
   protected override void _DisposeScene()
   {
+    if(m_buttonObjs != null) {
+      for(int i = 0; i < m_buttonObjs.Length; i++)
+      {
+        if(m_buttonObjs[i] != null)
+        {
+          UnityEngine.Object.Destroy(m_buttonObjs[i].gameObject);
+        }
+      }
+    }
+
     if(m_senpaiObjs != null)
     {
       foreach(GameObject senpai in m_senpaiObjs)
