@@ -364,7 +364,7 @@ public class WhiteDaySequence : Scene
         }
 
         // The fade back in runs only if the previous transition faded to black.
-        if (TransitionAnimationManager.PreviousAnimation == TransitionAnimationManager.TransitionTypes.BLACK_FADE_OUT)
+        if (TransitionAnimationManager.PreviousAnimation == TransitionAnimationManager.TransitionTypes.BLACK_FADE_IN)
         {
             TransitionAnimationManager.StartTransition(TransitionAnimationManager.TransitionTypes.BLACK_FADE_OUT);
         }
