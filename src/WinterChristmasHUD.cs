@@ -15,6 +15,7 @@ public class WinterChristmasHUD : Scene
 	private SVGRenderer[] m_propRend = null;
 
 	private SVGRenderer[] m_propRend2 = null;
+	private List<SVGRenderer> m_hiddenProps = new List<SVGRenderer>();
 
 	
 	
@@ -202,7 +203,7 @@ public class WinterChristmasHUD : Scene
             // Button children in the prefab are named "0", "1", … matching the area order.
             m_buttonObjs[i] = m_rootObj.transform.FindChild(i.ToString());
             int charIndex = GameManager.Instance.GetCafe.CurrentAreaArray[i].CharacterIndexInArea;
-            if (m_senpaiObjs[i] != null)
+            if (m_senpaiObjs != null && m_senpaiObjs[i] != null)
             {
                 Animator objAnimator = m_senpaiObjs[i].GetComponent<Animator>();
                 if (objAnimator != null)
@@ -229,10 +230,10 @@ public class WinterChristmasHUD : Scene
                     m_propRend = prop.GetComponentsInChildren<SVGRenderer>(true);
                     if(m_propRend != null)
                     {
+                        m_hiddenProps.AddRange(m_propRend);
                         // Each prop renderer is hidden while its GameObject stays active. The
-                        // renderer is re-enabled in _DisposeScene, but only for the arrays held in
-                        // m_propRend and m_propRend2. Each character with that child overwrites
-                        // them.
+                        // renderer is re-enabled in _DisposeScene for every character's props,
+                        // which are collected in m_hiddenProps.
                         for(int j = 0; j < m_propRend.Length; j++)
                         {
                             // The object is deactivated and reactivated before the renderer is
@@ -249,6 +250,7 @@ public class WinterChristmasHUD : Scene
                     m_propRend2 = prop2.GetComponentsInChildren<SVGRenderer>(true);
                     if (m_propRend2 != null)
                     {
+                        m_hiddenProps.AddRange(m_propRend2);
                         for (int j = 0; j < m_propRend2.Length; j++)
                         {
                             m_propRend2[j].gameObject.SetActive(false);
@@ -599,6 +601,26 @@ public class WinterChristmasHUD : Scene
                 }
             }
         }
+
+        if (m_buttonObjs != null)
+        {
+            for (int i = 0; i < m_buttonObjs.Length; i++)
+            {
+                if (m_buttonObjs[i] != null)
+                {
+                    Object.Destroy(m_buttonObjs[i].gameObject);
+                }
+            }
+        }
+
+        for (int i = 0; i < m_hiddenProps.Count; i++)
+        {
+            if (m_hiddenProps[i] != null)
+            {
+                m_hiddenProps[i].enabled = true;
+            }
+        }
+        m_hiddenProps.Clear();
 
         if (m_propRend != null)
 		{
