@@ -473,7 +473,7 @@ public class WinterChristmasScene : Scene
 		}
 		protected override void _UnpauseScene()
 		{
-			UtilityLib.SafeSetActive(GameScene.Instance.Root, false);
+			if(GameScene.Instance != null) UtilityLib.SafeSetActive(GameScene.Instance.Root, false);
 			UtilityLib.SafeSetActive(this.Root, true);
 			if(TransitionAnimationManager.PreviousAnimation == TransitionAnimationManager.TransitionTypes.NONE) TransitionAnimationManager.StartTransition(TransitionAnimationManager.TransitionTypes.BLACK_FADE_OUT);
 			// After returning from the holiday scene with all outfits owned this screen closes;
@@ -485,7 +485,7 @@ public class WinterChristmasScene : Scene
 			else
 			{
 				SceneManager.Instance.ExitCurrentScene();
-				GameScene.Instance._OnCafeFlagButtonPress();
+				if(GameScene.Instance != null) GameScene.Instance._OnCafeFlagButtonPress();
 			}
 		}
 		protected override void _DisposeScene()
@@ -764,8 +764,8 @@ public class WinterChristmasScene : Scene
 				// The prize is rolled only once the shine has fully faded in, so the result is
 				// hidden behind it.
 				shineFadeIn.onEnd = delegate {
-				// A quick unlock always grants an outfit, even when all 32 are owned.
-				if(m_quickUnlock) _ShowGiftResult(true);
+				// A quick unlock grants an outfit whenever one was still locked at scene start.
+				if(m_quickUnlock) _ShowGiftResult(m_lockedOufits.Count > 0);
 				else _ShowGiftResult(_WillUnlockNewOutfit());
 				
 			};
@@ -933,7 +933,7 @@ public class WinterChristmasScene : Scene
 					Animator animator = m_charObj.GetComponent<Animator>();
 					if(animator != null)
 					{
-						animator.Play(CharacterManager.m_characterIdleAnimation[m_charIndex]);
+						animator.Play(CharacterManager.m_characterIdleAnimation[newOutfitIndex]);
 						animator.speed = 0;
 					}
 
