@@ -182,7 +182,9 @@ public class WinterChristmasTracker : Scene {
   protected override void _UnpauseScene() {
     // The game scene root is hidden again on every unpause, since another scene may have shown it
     // while this one was paused.
-    UtilityLib.SafeSetActive(GameScene.Instance.Root, false);
+    if(GameScene.Instance != null) {
+      UtilityLib.SafeSetActive(GameScene.Instance.Root, false);
+    }
     this.Root.SetActive(true);
     UtilityLib.SafeSetActive(m_upperCenter, true);
     UtilityLib.SafeSetActive(m_upperLeft, true);
