@@ -3,6 +3,7 @@ using UnityEngine;
 public class ValentinesHUD : Scene {
     private SVGImporter.SVGRenderer[] m_propRend;
     private SVGImporter.SVGRenderer[] m_propRend2;
+    private System.Collections.Generic.List<SVGImporter.SVGRenderer> m_hiddenProps = new System.Collections.Generic.List<SVGImporter.SVGRenderer>();
     private SVGImporter.SVGAsset m_counterAltColor;
     private SVGImporter.SVGRenderer m_counterColorRend;
 
@@ -117,15 +118,14 @@ public class ValentinesHUD : Scene {
             }
         }
 
-        // Assumes CurrentAreaArray has at most 21 entries and that m_senpaiObjs is set whenever it
-        // is indexed here.
+        // Assumes CurrentAreaArray has at most 21 entries.
         for (int i = 0; i < GameManager.Instance.GetCafe.CurrentAreaArray.Length; ++i) {
             // A loop-local copy so each button callback captures its own area index.
             int index = i;
             m_buttonObjs[i] = m_rootObj.transform.FindChild(i.ToString());
 
             int charIndex = GameManager.Instance.GetCafe.CurrentAreaArray[i].CharacterIndexInArea;
-            if (m_senpaiObjs[i] != null) {
+            if (m_senpaiObjs != null && m_senpaiObjs[i] != null) {
                 Animator anim = m_senpaiObjs[i].GetComponent<Animator>();
                 if (anim != null) {
                     // Characters playing the maid state get their parent shifted 100 units on x.
@@ -139,9 +139,9 @@ public class ValentinesHUD : Scene {
                 if (tempTrans != null) {
                     m_propRend = tempTrans.GetComponentsInChildren<SVGImporter.SVGRenderer>(true);
                     if (m_propRend != null) {
+                        m_hiddenProps.AddRange(m_propRend);
                         // Each prop renderer is cycled off and on, then hidden; _DisposeScene
-                        // enables them again, but only for the last character processed, since the
-                        // field is overwritten on each pass.
+                        // enables every character's props again from m_hiddenProps.
                         for (int j = 0; j < m_propRend.Length; ++j) {
                             m_propRend[j].gameObject.SetActive(false);
                             m_propRend[j].gameObject.SetActive(true);
@@ -154,6 +154,7 @@ public class ValentinesHUD : Scene {
                 if (tempTrans != null) {
                     m_propRend2 = tempTrans.GetComponentsInChildren<SVGImporter.SVGRenderer>(true);
                     if (m_propRend2 != null) {
+                        m_hiddenProps.AddRange(m_propRend2);
                         for (int j = 0; j < m_propRend2.Length; ++j) {
                             m_propRend2[j].gameObject.SetActive(false);
                             m_propRend2[j].gameObject.SetActive(true);
@@ -232,6 +233,14 @@ public class ValentinesHUD : Scene {
 
     //////////////////////////////////////////////////////////////////////
     protected override void _DisposeScene() {
+        if (m_buttonObjs != null) {
+            for (int i = 0; i < m_buttonObjs.Length; ++i) {
+                if (m_buttonObjs[i] != null) {
+                    UnityEngine.Object.Destroy(m_buttonObjs[i].gameObject);
+                }
+            }
+        }
+
         if (m_senpaiObjs != null) {
             foreach (UnityEngine.GameObject g in m_senpaiObjs) {
                 if (g != null) {
@@ -256,6 +265,13 @@ public class ValentinesHUD : Scene {
                 m_propRend2[i].enabled = true;
             }
         }
+
+        foreach (SVGImporter.SVGRenderer hidden in m_hiddenProps) {
+            if (hidden != null) {
+                hidden.enabled = true;
+            }
+        }
+        m_hiddenProps.Clear();
     }
 
     //////////////////////////////////////////////////////////////////////
