@@ -22,6 +22,7 @@ public class GachaScene : Scene
 
     //okay buttons
     UIButton m_okButton;
+    bool m_isLoadingShown = false;
 
     //animated in the frame
     List<Transform> m_ballsInMachine;
@@ -426,6 +427,7 @@ public class GachaScene : Scene
         if( GameParam.IsCheckingInternet )
         {
             TransitionAnimationManager.CreateLoadingScreen( null, false, "Loading" );
+            m_isLoadingShown = true;
         }
 
         //now do our loading screen stuff
@@ -458,6 +460,12 @@ public class GachaScene : Scene
 
     protected override void _UpdateScene( float dt )
     {
+        if ( m_isLoadingShown && !GameParam.IsCheckingInternet )
+        {
+            m_isLoadingShown = false;
+            TransitionAnimationManager.CloseLoadingScreen();
+        }
+
         //see if error needs to be shut off
         if ( !GameParam.IsCheckingInternet && m_errorObj != null && m_okButton != null && m_errorObj.activeSelf )
         {
