@@ -318,6 +318,13 @@ public class EventTests
 			Assert.True(DataManager.Instance.GetSpecialOutfitState(18, 0) > 0);
 			run.Do("tap menu button", "frames 30", "tap tanabataButton", "frames 60");
 			Assert.Contains("wishCountText \"1/28\"", run.Screen());
+			// The list's fifth page holds the last two characters, 32 and 33.
+			run.Do("tap listViewButton", "frames 10");
+			for (int i = 0; i < 4; i++) run.Do("tap listBoard/forwardArrow", "frames 10");
+			string list = run.Screen();
+			Assert.Contains("buttonsToMap/0/senpaiHead [break_head]", list);
+			Assert.Contains("buttonsToMap/1/senpaiHead", list);
+			Assert.DoesNotContain("buttonsToMap/2/senpaiHead", list);
 			SceneManager.Instance.ExitCurrentScene();
 			run.Do("frames 30");
 

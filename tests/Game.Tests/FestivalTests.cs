@@ -43,6 +43,7 @@ public class FestivalTests
 		float[] timers = GameRun.Field<float[]>(fight, "m_senpaiTimers");
 		var spots = GameRun.Field<System.Collections.Generic.List<Transform>>(fight, "m_senpaiSpots");
 		int[] assigned = GameRun.Field<int[]>(fight, "m_assignedSenpai");
+		var states = GameRun.Field<PillowFightScene.SenpaiState[]>(fight, "m_senpaiStates");
 		for (int frame = 0; frame < seconds * 30; frame += 10)
 		{
 			int first = -1;
@@ -50,8 +51,11 @@ public class FestivalTests
 			{
 				if (timers[i] > 0f && (first < 0 || timers[i] < timers[first])) first = i;
 			}
+			int hits = GameRun.Field<int>(fight, "m_score");
 			if (first >= 0) run.Do("tap " + spots[first].name + "/" + spots[first].GetChild(2).name + "/torso/head");
 			run.Do("frames 10");
+			// The hit spot, hidden, is ready again: its next senpai warns before throwing.
+			if (GameRun.Field<int>(fight, "m_score") > hits) Assert.Equal(PillowFightScene.SenpaiState.Ready, states[first]);
 			// A senpai shows at one spot at a time.
 			var onScreen = new System.Collections.Generic.List<int>();
 			for (int k = 0; k < 9; k++) if (spots[k].childCount > 2) onScreen.Add(assigned[k]);

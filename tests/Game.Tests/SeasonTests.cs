@@ -236,6 +236,24 @@ public class SeasonTests
 		return run;
 	}
 
+	/// <summary>A `prop` picture on the first two seated characters, as their art has; the event HUDs hide it while open.</summary>
+	private static SVGImporter.SVGRenderer[] _GiveProps()
+	{
+		GameObject[] seated = GameRun.Field<GameObject[]>(GameScene.Instance, "m_senpaiObjects");
+		return new[] { seated[0].transform.FindChild("prop").gameObject.AddComponent<SVGImporter.SVGRenderer>(),
+			seated[1].transform.FindChild("prop").gameObject.AddComponent<SVGImporter.SVGRenderer>() };
+	}
+
+	/// <summary>After the HUD closes: both characters' props show again and its buttons no longer sit on the characters.</summary>
+	private static void _AssertHudLeftTheCharacters(GameRun run, SVGImporter.SVGRenderer[] props)
+	{
+		Assert.True(props[0].enabled, "first character's prop hidden");
+		Assert.True(props[1].enabled, "second character's prop hidden");
+		string screen = run.Screen();
+		Assert.DoesNotContain("Character_Sensei(Clone)/0", screen);
+		Assert.DoesNotContain("Character_Childhood(Clone)/1", screen);
+	}
+
 	/// <summary>Sports festival: the café's flag button opens flag giving; a seated character's button gives a flag, once.</summary>
 	[Fact]
 	public void FlagButtonGivesASeatedCharacterTheirSportsFestivalFlagOnce()
@@ -243,6 +261,7 @@ public class SeasonTests
 		using (GameRun run = _Seated(ALL_OFF + "DaysLeftSportsFest=7\n"))
 		{
 			Assert.Equal(18, GameManager.Instance.GetCafe.CurrentAreaArray[0].CharacterIndexInArea);
+			SVGImporter.SVGRenderer[] props = _GiveProps();
 			run.Do("tap flagButton", "frames 60");
 			Assert.IsType<FlagGivingHUD>(SceneManager.Instance.CurrentScene);
 			Assert.Contains("flagCountText \"0/30\"", run.Screen());
@@ -255,15 +274,18 @@ public class SeasonTests
 			Assert.Equal(1, DataManager.Instance.GetSpecialOutfitState(19, SpecialOutfitType.SportsFest));
 			run.Do("tap flag giving root(Clone)/UPPER_LEFT/back button", "frames 30");
 			Assert.Same(GameScene.Instance, SceneManager.Instance.CurrentScene);
+			_AssertHudLeftTheCharacters(run, props);
 			Assert.DoesNotContain("[Exception]", run.Log);
 		}
 	}
 
 	/// <summary>
 	/// The other events' HUDs from the same flag button: a seated character's button opens that event's scene for them;
-	/// where the scene's OK goes back to the HUD, the café's next character opens it again.
+	/// where the scene's OK goes back to the HUD, the café's next character opens it again. Closed first by back, the
+	/// HUD leaves the characters as it found them.
 	/// </summary>
 	[Theory]
+	[InlineData("IsValentinesAvailable=true\n", typeof(ValentinesHUD), typeof(ValentinesChocolate), null)]
 	[InlineData("IsWhiteDayAvailable=true\n", typeof(WhiteDayHUD), typeof(ValentinesChocolate), null)]
 	[InlineData("IsHalloweenAvailable=true\n", typeof(HalloweenHUD), typeof(HalloweenScene), new[] { "tap treatBtn", "frames 90", "tap second/ok button" })]
 	[InlineData("DaysLeftWinterChristmas=7\n", typeof(WinterChristmasHUD), typeof(WinterChristmasScene), new[] { "tap senpaiReceive/ok button" })]
@@ -272,6 +294,12 @@ public class SeasonTests
 	{
 		using (GameRun run = _Seated(ALL_OFF + on))
 		{
+			SVGImporter.SVGRenderer[] props = _GiveProps();
+			run.Do("tap flagButton", "frames 60");
+			Assert.IsType(hud, SceneManager.Instance.CurrentScene);
+			run.Do("back", "frames 60");
+			Assert.Same(GameScene.Instance, SceneManager.Instance.CurrentScene);
+			_AssertHudLeftTheCharacters(run, props);
 			run.Do("tap flagButton", "frames 60");
 			Assert.IsType(hud, SceneManager.Instance.CurrentScene);
 			run.Do("tap small1/charSpot/Character_Sensei(Clone)/0", "frames 90");
