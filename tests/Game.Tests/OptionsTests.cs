@@ -124,10 +124,14 @@ public class OptionsTests
 			// The first invite pays 5 gems.
 			Assert.Contains("gem count \"5\"", run.Screen());
 			Assert.Equal(5, (int)(PRIRORA.Security.SecureInt)DataManager.Instance.Get(DataManager.DataID.Gems));
+			// Two stored friend codes count on the bar, but only FB invites are saved.
+			DatabaseManager.Instance.SetStringValue(DatabaseManager.StringID.FRIEND_CODES, "AAAA1111BBBB2222");
 			// Reopened (the box ticked: no info popup): the invited two are left out.
 			run.Do("tap 2/ok button", "frames 60");
 			Assert.Contains("panel/nameTMP \"Cid Moe\"", run.Screen());
 			Assert.DoesNotContain("\"Ann Lee\"", run.Screen());
+			run.Do("tap panel/button", "frames 5", "tap invite button", "frames 60");
+			Assert.Equal(3, DatabaseManager.Instance.GetIntegerValue(DatabaseManager.IntBoolID.FB_INVITE_COUNT));
 		}
 	}
 
