@@ -236,6 +236,9 @@ public class CharacterTests
 			string outbox = System.IO.Path.Combine(run.SaveDir, "outbox");
 			Assert.True(System.IO.File.Exists(System.IO.Path.Combine(outbox, "media-1.png")));
 			Assert.Contains("media: media-1.png", System.IO.File.ReadAllText(System.IO.Path.Combine(outbox, "tweet-1.txt")));
+			// The shared screenshot is the whole screen wide (PNG width: header bytes 16-19, big-endian).
+			byte[] png = System.IO.File.ReadAllBytes(System.IO.Path.Combine(outbox, "media-1.png"));
+			Assert.Equal(Screen.width, (png[16] << 24) | (png[17] << 16) | (png[18] << 8) | png[19]);
 			Assert.Equal("local_user", DataManager.Instance.Get(DataManager.DataID.TwitScreenName).ToString());
 		}
 	}
@@ -257,6 +260,14 @@ public class CharacterTests
 			Assert.Contains("bg/text \"CG 21\"", run.Screen());
 			run.Do("tap next", "frames 30");
 			Assert.IsType<CGScene>(SceneManager.Instance.CurrentScene);
+		}
+		// Below the top level, the first CG (unlocked at 13 visits) opens too.
+		using (GameRun run = _CafeWithSenpai(13))
+		{
+			_OpenCGGallery(run);
+			run.Do("tap root/0", "frames 60");
+			Assert.IsType<CGEventScene>(SceneManager.Instance.CurrentScene);
+			Assert.Contains("bg/text \"CG 21\"", run.Screen());
 		}
 	}
 
@@ -514,6 +525,23 @@ public class CharacterTests
 			Assert.Contains("UPPER_CENTER/header/level/text \"1/3\"", screen);
 			Assert.DoesNotContain("buttons/confess", screen);
 		}
+		using (GameRun run = _CafeWithSeatedSenpai(20))
+		{
+			_LoveTutorialDone();
+			// One segment short of top love: rubbing it in leads to the confession.
+			DataManager.Instance.SetCostumeCount(881, 1);
+			CharacterManager.Instance.CharacterList[18].CurrentBody = new CharacterCostume(881);
+			DataManager.Instance.SetNewSLMSenpaiHearts(18, 20);
+			run.Do("tap interaction button", "frames 60", "tap Character_Sensei(Clone)/0", "frames 60");
+			for (int i = 0; i < 60 && _ShownHeart(run) != null; i++)
+				run.Do("drag hearts_root/" + _ShownHeart(run) + " 3 3");
+			run.Do("wait 5");
+			Assert.IsType<ConfessionScene>(SceneManager.Instance.CurrentScene);
+			Assert.Equal(21, DataManager.Instance.GetNewSLMSenpaiHearts(18));
+			// The regular outfit's hearts and visit are left as they were.
+			Assert.Equal(0, DataManager.Instance.GetSenpaiHeartSegments(18));
+			Assert.Equal(0, DataManager.Instance.GetSenpaiLastVisitNum(18));
+		}
 	}
 
 	/// <summary>Rubs along the bottom of the screen (where the picture's heart bar is) until the line of text shows.</summary>
@@ -592,6 +620,28 @@ public class CharacterTests
 			Assert.DoesNotContain("PopupSet/ok", run.Screen());
 			Assert.Contains("LOWER_CENTER/buttons/replay", run.Screen());
 			Assert.DoesNotContain("[Exception]", run.Log);
+		}
+	}
+
+	[Fact]
+	public void ConfessionHeartsFadeAfterTwoDaysWithoutPlayAlsoBesideTheBoyfriend()
+	{
+		// Character 18 is the boyfriend; 19 has top love and all three confession hearts; neither
+		// was played for three days.
+		using (GameRun run = _CafeWithSenpai(20, 0, first =>
+		{
+			WinterChristmasData.SetBoyfriendIndex(18);
+			foreach (int chara in new int[] { 18, 19 })
+			{
+				DataManager.Instance.SetNewSLMSenpaiHearts(chara, 21);
+				WinterChristmasData.SetConfessionTimestamp(chara, DateTime.Now.AddDays(-3));
+			}
+			WinterChristmasData.SetConfessionHearts(19, 3);
+		}))
+		{
+			// The start takes one confession heart from 19; the boyfriend keeps his love.
+			Assert.Equal(2, WinterChristmasData.GetConfessionHearts(19));
+			Assert.Equal(21, DataManager.Instance.GetNewSLMSenpaiHearts(18));
 		}
 	}
 
