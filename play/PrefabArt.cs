@@ -37,7 +37,8 @@ public static class PrefabArt
 	/// <summary>
 	/// The blank art that is no prefab at the paths the code loads without a type (Resources.Load(path)
 	/// answers what lies at the path, else a prefab): SVG sources (ValentinesChocolate.cs:240-242,
-	/// ValentinesTracker.cs:86-88, InteractionsScene.cs:933) and materials (GameScene.9.cs:224-232).
+	/// ValentinesTracker.cs:86-88, InteractionsScene.cs:933) and materials
+	/// (GameScene.AreaButtonsAndEquipCoffee.cs:224-232).
 	/// </summary>
 	private static void _UntypedLoads()
 	{
@@ -128,7 +129,7 @@ public static class PrefabArt
 	/// and the 12 thrown pillows are parked at y -900, where a free one is taken from (:1592). A tap is tested
 	/// against the head bounds read once at set-up (:409-415, tested at :743/842), so each spot stands at its
 	/// ending point (:153-170), where its senpai is hit, and every senpai's first outfit (:627; costume row 8c,
-	/// GameDatabase.3.cs:192) holds its head at the same place.
+	/// GameDatabase.PlaceholderContent.cs:192) holds its head at the same place.
 	/// </summary>
 	private static void _PillowFightRoot()
 	{
