@@ -67,10 +67,10 @@ public class DailyMenuScene : Scene
 		UtilityLib.SafeSetActive(this.m_rootObj.transform.FindChild("MIDDLE_CENTER/2"), false);
 		UtilityLib.SafeSetActive(this.m_rootObj.transform.FindChild("MIDDLE_CENTER/3"), false);
 		UtilityLib.SafeSetActive(this.m_rootObj.transform.FindChild("MIDDLE_CENTER/no internet"), false);
-		Transform transform = this.m_rootObj.transform.FindChild("MIDDLE_CENTER/frame/ribbon/screenTitle");
-		if (transform != null)
+		Transform screenTitleTrans = this.m_rootObj.transform.FindChild("MIDDLE_CENTER/frame/ribbon/screenTitle");
+		if (screenTitleTrans != null)
 		{
-			this.m_screenTitleTMP = transform.GetComponent<TextMeshPro>();
+			this.m_screenTitleTMP = screenTitleTrans.GetComponent<TextMeshPro>();
 			// These languages put the two title words in the opposite order.
 			if (Translator.APP_LANGUAGE == GameParam.Language.SPANISH || Translator.APP_LANGUAGE == GameParam.Language.FRENCH || Translator.APP_LANGUAGE == GameParam.Language.INDONESIAN)
 			{
@@ -82,124 +82,124 @@ public class DailyMenuScene : Scene
 			}
 			this.m_TMPList.Add(this.m_screenTitleTMP);
 		}
-		Transform transform2 = this.m_rootObj.transform.FindChild("UPPER_LEFT/back button");
-		if (transform2 != null)
+		Transform backButtonTrans = this.m_rootObj.transform.FindChild("UPPER_LEFT/back button");
+		if (backButtonTrans != null)
 		{
-			PRIRORA.UI.UIButton priroRaButton = UILib.AddDefaultButton(transform2, new PRIRORA.UI.UIButton.ButtonDelegate(this._OnExitScene), true);
-			priroRaButton.SetAnimation(PRIRORA.UI.UIButton.HoverAnimTypes.SPRITE_SWAP, null, ResourceLoader.GetResource(SVGAssetID.BackButtonPress), null);
+			PRIRORA.UI.UIButton backButton = UILib.AddDefaultButton(backButtonTrans, new PRIRORA.UI.UIButton.ButtonDelegate(this._OnExitScene), true);
+			backButton.SetAnimation(PRIRORA.UI.UIButton.HoverAnimTypes.SPRITE_SWAP, null, ResourceLoader.GetResource(SVGAssetID.BackButtonPress), null);
 		}
-		Transform transform3 = this.m_rootObj.transform.FindChild("MIDDLE_CENTER/1/menu");
-		if (transform3 != null)
+		Transform menuTrans = this.m_rootObj.transform.FindChild("MIDDLE_CENTER/1/menu");
+		if (menuTrans != null)
 		{
-			Transform transform4 = transform3.FindChild("left arrow");
-			if (transform4 != null)
+			Transform leftArrowTrans = menuTrans.FindChild("left arrow");
+			if (leftArrowTrans != null)
 			{
-				PRIRORA.UI.UIButton priroRaButton2 = UILib.AddDefaultButton(transform4, new PRIRORA.UI.UIButton.ButtonDelegate(this._OnPrevButtonPress), true);
-				priroRaButton2.SetAnimation(PRIRORA.UI.UIButton.HoverAnimTypes.SPRITE_SWAP, null, ResourceLoader.GetResource(SVGAssetID.ArrowButtonPress), null);
+				PRIRORA.UI.UIButton leftArrowButton = UILib.AddDefaultButton(leftArrowTrans, new PRIRORA.UI.UIButton.ButtonDelegate(this._OnPrevButtonPress), true);
+				leftArrowButton.SetAnimation(PRIRORA.UI.UIButton.HoverAnimTypes.SPRITE_SWAP, null, ResourceLoader.GetResource(SVGAssetID.ArrowButtonPress), null);
 			}
-			Transform transform5 = transform3.FindChild("right arrow");
-			if (transform5 != null)
+			Transform rightArrowTrans = menuTrans.FindChild("right arrow");
+			if (rightArrowTrans != null)
 			{
-				PRIRORA.UI.UIButton priroRaButton3 = UILib.AddDefaultButton(transform5, new PRIRORA.UI.UIButton.ButtonDelegate(this._OnNextButtonPress), true);
-				priroRaButton3.SetAnimation(PRIRORA.UI.UIButton.HoverAnimTypes.SPRITE_SWAP, null, ResourceLoader.GetResource(SVGAssetID.ArrowButtonPress), null);
+				PRIRORA.UI.UIButton rightArrowButton = UILib.AddDefaultButton(rightArrowTrans, new PRIRORA.UI.UIButton.ButtonDelegate(this._OnNextButtonPress), true);
+				rightArrowButton.SetAnimation(PRIRORA.UI.UIButton.HoverAnimTypes.SPRITE_SWAP, null, ResourceLoader.GetResource(SVGAssetID.ArrowButtonPress), null);
 			}
 			// Assumes the "page number" child exists once the menu is found.
-			this.m_pageTextMesh = transform3.FindChild("page number").GetComponent<TextMeshPro>();
+			this.m_pageTextMesh = menuTrans.FindChild("page number").GetComponent<TextMeshPro>();
 			this.m_TMPList.Add(this.m_pageTextMesh);
 		}
 		// Days reached counts the current day, so a player on their first day (zero days played)
 		// sees day 1 open; a tile with index i is open when i is below this value.
-		int num = DataManager.Instance.GetDaysPlaying() + 1;
-		Transform transform6 = this.m_rootObj.transform.FindChild("MIDDLE_CENTER/1/root1");
-		Transform transform7 = this.m_rootObj.transform.FindChild("MIDDLE_CENTER/1/root2");
-		if (transform6 == null || transform7 == null)
+		int daysReached = DataManager.Instance.GetDaysPlaying() + 1;
+		Transform pageOneRoot = this.m_rootObj.transform.FindChild("MIDDLE_CENTER/1/root1");
+		Transform pageTwoRoot = this.m_rootObj.transform.FindChild("MIDDLE_CENTER/1/root2");
+		if (pageOneRoot == null || pageTwoRoot == null)
 		{
 			return;
 		}
-		this.m_rootOneObj = transform6.gameObject;
-		this.m_rootTwoObj = transform7.gameObject;
+		this.m_rootOneObj = pageOneRoot.gameObject;
+		this.m_rootTwoObj = pageTwoRoot.gameObject;
 		// Tiles 0 to 8 sit on the first page and 9 to 14 on the second; these ranges must stay
 		// within the 15-entry label and prize arrays.
 		for (int i = 0; i < 9; i++)
 		{
-			Transform transform8 = transform6.FindChild(i.ToString());
-			if (transform8 != null)
+			Transform tileTrans = pageOneRoot.FindChild(i.ToString());
+			if (tileTrans != null)
 			{
-				Transform transform9 = transform8.FindChild("0/dayLabel");
-				if (transform9 != null)
+				Transform dayLabelTrans = tileTrans.FindChild("0/dayLabel");
+				if (dayLabelTrans != null)
 				{
-					this.m_dayLabels[i] = transform9.GetComponent<TextMeshPro>();
+					this.m_dayLabels[i] = dayLabelTrans.GetComponent<TextMeshPro>();
 					UtilityLib.ChangeText(this.m_dayLabels[i], Translator.Translate(Translator.WordType.EXTRA43).Replace("(number)", (i + 1).ToString()));
 					this.m_TMPList.Add(this.m_dayLabels[i]);
 				}
-				Transform transform10 = transform8.FindChild("0/0/prizeNumber");
-				if (transform10 != null)
+				Transform prizeNumberTrans = tileTrans.FindChild("0/0/prizeNumber");
+				if (prizeNumberTrans != null)
 				{
-					this.m_prizeLabels[i] = transform10.GetComponent<TextMeshPro>();
+					this.m_prizeLabels[i] = prizeNumberTrans.GetComponent<TextMeshPro>();
 					UtilityLib.ChangeText(this.m_prizeLabels[i], this.m_prizeLabelTexts[i]);
 					this.m_TMPList.Add(this.m_prizeLabels[i]);
 				}
 				// Open tiles hide the closed cover and keep the prize; closed tiles hide the prize
 				// group "0" and show only the day number.
-				if (num > i)
+				if (daysReached > i)
 				{
-					UtilityLib.SafeSetActive(transform8.FindChild("closed"), false);
+					UtilityLib.SafeSetActive(tileTrans.FindChild("closed"), false);
 				}
 				else
 				{
-					UtilityLib.SafeSetActive(transform8.FindChild("0"), false);
-					UtilityLib.ChangeText(transform8.FindChild("closed/dayNumber"), (i + 1).ToString());
+					UtilityLib.SafeSetActive(tileTrans.FindChild("0"), false);
+					UtilityLib.ChangeText(tileTrans.FindChild("closed/dayNumber"), (i + 1).ToString());
 					// The day word is reused with its number placeholder blanked, because the
 					// number is shown in its own text field.
-					UtilityLib.ChangeText(transform8.FindChild("closed/dayText"), Translator.Translate(Translator.WordType.EXTRA43).Replace("(number)", string.Empty));
+					UtilityLib.ChangeText(tileTrans.FindChild("closed/dayText"), Translator.Translate(Translator.WordType.EXTRA43).Replace("(number)", string.Empty));
 				}
 			}
 		}
 		for (int j = 9; j < 15; j++)
 		{
-			Transform transform11 = transform7.FindChild(j.ToString());
-			if (transform11 != null)
+			Transform tileTrans = pageTwoRoot.FindChild(j.ToString());
+			if (tileTrans != null)
 			{
-				Transform transform12 = transform11.FindChild("0/dayLabel");
-				if (transform12 != null)
+				Transform dayLabelTrans = tileTrans.FindChild("0/dayLabel");
+				if (dayLabelTrans != null)
 				{
-					this.m_dayLabels[j] = transform12.GetComponent<TextMeshPro>();
+					this.m_dayLabels[j] = dayLabelTrans.GetComponent<TextMeshPro>();
 					UtilityLib.ChangeText(this.m_dayLabels[j], Translator.Translate(Translator.WordType.EXTRA43).Replace("(number)", (j + 1).ToString()));
 					this.m_TMPList.Add(this.m_dayLabels[j]);
 				}
-				Transform transform13 = transform11.FindChild("0/0/prizeNumber");
-				if (transform13 != null)
+				Transform prizeNumberTrans = tileTrans.FindChild("0/0/prizeNumber");
+				if (prizeNumberTrans != null)
 				{
-					this.m_prizeLabels[j] = transform13.GetComponent<TextMeshPro>();
+					this.m_prizeLabels[j] = prizeNumberTrans.GetComponent<TextMeshPro>();
 					UtilityLib.ChangeText(this.m_prizeLabels[j], this.m_prizeLabelTexts[j]);
 					this.m_TMPList.Add(this.m_prizeLabels[j]);
 				}
-				if (num > j)
+				if (daysReached > j)
 				{
-					UtilityLib.SafeSetActive(transform11.FindChild("closed"), false);
+					UtilityLib.SafeSetActive(tileTrans.FindChild("closed"), false);
 				}
 				else
 				{
-					UtilityLib.SafeSetActive(transform11.FindChild("0"), false);
-					UtilityLib.ChangeText(transform11.FindChild("closed/dayNumber"), (j + 1).ToString());
-					UtilityLib.ChangeText(transform11.FindChild("closed/dayText"), Translator.Translate(Translator.WordType.EXTRA43).Replace("(number)", string.Empty));
+					UtilityLib.SafeSetActive(tileTrans.FindChild("0"), false);
+					UtilityLib.ChangeText(tileTrans.FindChild("closed/dayNumber"), (j + 1).ToString());
+					UtilityLib.ChangeText(tileTrans.FindChild("closed/dayText"), Translator.Translate(Translator.WordType.EXTRA43).Replace("(number)", string.Empty));
 				}
 			}
 		}
 		// The sixteenth-day bonus tile stays visible until all daily rewards are collected; it is
 		// still filled in below even when hidden.
-		UtilityLib.SafeSetActive(transform7.FindChild("15"), !DataManager.Instance.HasCompletedDailyRewards);
-		Transform transform14 = transform7.FindChild("15");
-		if (transform14 != null)
+		UtilityLib.SafeSetActive(pageTwoRoot.FindChild("15"), !DataManager.Instance.HasCompletedDailyRewards);
+		Transform bonusTileTrans = pageTwoRoot.FindChild("15");
+		if (bonusTileTrans != null)
 		{
-			Transform transform15 = transform14.FindChild("ribbon/label");
+			Transform bonusLabelTrans = bonusTileTrans.FindChild("ribbon/label");
 			// Assumes the bonus tile always has "ribbon/label" and "info" children; without them
 			// GetComponent is called on null.
-			this.m_day16Label = transform15.GetComponent<TextMeshPro>();
+			this.m_day16Label = bonusLabelTrans.GetComponent<TextMeshPro>();
 			UtilityLib.ChangeText(this.m_day16Label, Translator.Translate(Translator.WordType.EXTRA43).Replace("(number)", 16.ToString()) + ": " + Translator.Translate(Translator.WordType.EXTRA44));
 			this.m_TMPList.Add(this.m_day16Label);
-			Transform transform16 = transform14.FindChild("info");
-			this.m_day16Info = transform16.GetComponent<TextMeshPro>();
+			Transform bonusInfoTrans = bonusTileTrans.FindChild("info");
+			this.m_day16Info = bonusInfoTrans.GetComponent<TextMeshPro>();
 			UtilityLib.ChangeText(this.m_day16Info, Translator.Translate(Translator.WordType.EXTRA45));
 			this.m_TMPList.Add(this.m_day16Info);
 		}
@@ -300,12 +300,12 @@ public class DailyMenuScene : Scene
 		}
 		else if (touch.phase != TouchPhase.Canceled && this.m_startSwipePos != 0f)
 		{
-			float num = touch.position.x - this.m_startSwipePos;
-			if (Mathf.Abs(num) > (float)UnityEngine.Screen.width * 0.1f)
+			float swipeDelta = touch.position.x - this.m_startSwipePos;
+			if (Mathf.Abs(swipeDelta) > (float)UnityEngine.Screen.width * 0.1f)
 			{
 				// A rightward drag (positive delta) goes back a page, matching the usual carousel
 				// direction.
-				if (num > 0f)
+				if (swipeDelta > 0f)
 				{
 					this._OnPrevButtonPress();
 				}
