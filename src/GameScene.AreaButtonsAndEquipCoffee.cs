@@ -254,7 +254,7 @@ public partial class GameScene : Scene
 			if (this.m_coinTapTimer <= 0f)
 			{
 				SoundManager.SfxID sfxID = SoundManager.SfxID.Swipe;
-				int num = DatabaseManager.Instance.GetCharCoin(charIndex);
+				int coinTotal = DatabaseManager.Instance.GetCharCoin(charIndex);
 				// Repeated taps on the same character build m_currentCoinTapCount. Tapping another
 				// character restarts the count at 1 for that character.
 				if (charIndex == this.m_currentCoinTapIndex)
@@ -300,10 +300,10 @@ public partial class GameScene : Scene
 						// gives 1 gem, and from 110 on it gives nothing. With a total starting at
 						// 0, that is ten coin payouts (0..90), then one gem at 100, then no more
 						// rewards.
-						if (num < 110)
+						if (coinTotal < 110)
 						{
 							Transform toUse = null;
-							if (num < 100)
+							if (coinTotal < 100)
 							{
 								sfxID = SoundManager.SfxID.TGCoinAward;
 								DataManager.Instance.IncreaseCoins(10);
@@ -320,15 +320,15 @@ public partial class GameScene : Scene
 							// Refreshes the shown counts before the character's total is raised
 							// and stored, so the HUD already matches the coins or gems just added.
 							this._UpdateCounts(false);
-							num += 10;
-							DatabaseManager.Instance.SetCharCoin(charIndex, num);
+							coinTotal += 10;
+							DatabaseManager.Instance.SetCharCoin(charIndex, coinTotal);
 							UtilityLib.SafeSetActive(this.m_heartInside, false);
 							UtilityLib.SafeSetActive(this.m_annoyInside, false);
 							SVGImporter.SVGRenderer rend = toUse.GetComponent<SVGImporter.SVGRenderer>();
 							if (rend != null)
 							{
-								PRIRORA.Animation.AnimationBehavior animationBehavior = AnimationLib.LerpAlphaColorChange(rend, 1f, 1f, 0.5f, false);
-								animationBehavior.onEnd = delegate()
+								PRIRORA.Animation.AnimationBehavior iconFade = AnimationLib.LerpAlphaColorChange(rend, 1f, 1f, 0.5f, false);
+								iconFade.onEnd = delegate()
 								{
 									AnimationLib.LerpAlphaColorChange(rend, 1f, 0f, 0.5f, false);
 								};
@@ -337,8 +337,8 @@ public partial class GameScene : Scene
 							// is put back at the origin and hidden, ready for the next payout.
 							Vector3 localPosition = toUse.localPosition;
 							localPosition.y += 60f;
-							PRIRORA.Animation.AnimationBehavior animationBehavior2 = AnimationLib.LerpLocalPosGameObject(toUse.gameObject, localPosition, 1f);
-							animationBehavior2.onEnd = delegate()
+							PRIRORA.Animation.AnimationBehavior iconRise = AnimationLib.LerpLocalPosGameObject(toUse.gameObject, localPosition, 1f);
+							iconRise.onEnd = delegate()
 							{
 								toUse.localPosition = Vector3.zero;
 								UtilityLib.SafeSetActive(toUse, false);
@@ -381,11 +381,11 @@ public partial class GameScene : Scene
 				// The heart is first placed under the head, 120 units above it, to take that
 				// position. It is then moved under the character's root and its world rotation set
 				// to zero, so it stays upright even when the head is tilted.
-				Transform transform = this.m_charTransformsIndexed[charIndex].FindChild("torso/head");
+				Transform headTrans = this.m_charTransformsIndexed[charIndex].FindChild("torso/head");
 				if (this.m_coinHeartRoot != null)
 				{
 					UtilityLib.SafeSetActive(this.m_coinHeartRoot, true);
-					this.m_coinHeartRoot.transform.parent = transform;
+					this.m_coinHeartRoot.transform.parent = headTrans;
 					this.m_coinHeartRoot.transform.localRotation = Quaternion.Euler(Vector3.zero);
 					this.m_coinHeartRoot.transform.localPosition = Vector3.up * 120f;
 					this.m_coinHeartRoot.transform.parent = this.m_charTransformsIndexed[charIndex];
@@ -429,10 +429,10 @@ public partial class GameScene : Scene
 			this.m_wifiObject.SetActive(true);
 			if (GameParam.IsInternetAvailable)
 			{
-				Animator component = this.m_wifiObject.GetComponent<Animator>();
-				if (component != null)
+				Animator wifiAnimator = this.m_wifiObject.GetComponent<Animator>();
+				if (wifiAnimator != null)
 				{
-					component.Play("wifiOn");
+					wifiAnimator.Play("wifiOn");
 				}
 			}
 		}
@@ -502,81 +502,81 @@ public partial class GameScene : Scene
 			this.m_currIndex = this.m_toChange.CoffeeIndex;
 			this.m_root.gameObject.SetActive(true);
 			UtilityLib.SetLossyScale(this.m_root.FindChild("bg"), new Vector3((float)Screen.width, (float)Screen.height, 1f));
-			Transform transform = this.m_root.FindChild("popup/text");
-			if (transform != null)
+			Transform titleTrans = this.m_root.FindChild("popup/text");
+			if (titleTrans != null)
 			{
-				this.m_titleMesh = transform.GetComponent<TMPro.TextMeshPro>();
+				this.m_titleMesh = titleTrans.GetComponent<TMPro.TextMeshPro>();
 				UtilityLib.ChangeText(this.m_titleMesh, Translator.Translate(Translator.WordType.EQUIP1));
 			}
-			Transform transform2 = this.m_root.FindChild("popup/label");
-			if (transform2 != null)
+			Transform labelTrans = this.m_root.FindChild("popup/label");
+			if (labelTrans != null)
 			{
-				this.m_labelMesh = transform2.GetComponent<TMPro.TextMeshPro>();
+				this.m_labelMesh = labelTrans.GetComponent<TMPro.TextMeshPro>();
 			}
-			Transform transform3 = this.m_root.FindChild("popup/count");
-			if (transform3 != null)
+			Transform countTrans = this.m_root.FindChild("popup/count");
+			if (countTrans != null)
 			{
-				this.m_countMesh = transform3.GetComponent<TMPro.TextMeshPro>();
+				this.m_countMesh = countTrans.GetComponent<TMPro.TextMeshPro>();
 			}
 			this.m_volumeTrans = this.m_root.FindChild("loading/loading bar");
-			Transform transform4 = this.m_root.FindChild("spriteObj");
-			if (transform4 != null)
+			Transform spriteObjTrans = this.m_root.FindChild("spriteObj");
+			if (spriteObjTrans != null)
 			{
-				this.m_rend = transform4.GetComponent<SpriteRenderer>();
+				this.m_rend = spriteObjTrans.GetComponent<SpriteRenderer>();
 			}
-			Transform transform5 = this.m_root.FindChild("left arrow");
-			if (transform5 != null)
+			Transform leftArrowTrans = this.m_root.FindChild("left arrow");
+			if (leftArrowTrans != null)
 			{
-				PRIRORA.UI.UIButton uIButton = UILib.AddDefaultButton(transform5, new PRIRORA.UI.UIButton.ButtonDelegate(this._OnPrevButtonPress), true);
-				uIButton.SetAnimation(PRIRORA.UI.UIButton.HoverAnimTypes.SPRITE_SWAP, null, ResourceLoader.GetResource(SVGAssetID.ArrowButtonPress), null);
+				PRIRORA.UI.UIButton leftArrowButton = UILib.AddDefaultButton(leftArrowTrans, new PRIRORA.UI.UIButton.ButtonDelegate(this._OnPrevButtonPress), true);
+				leftArrowButton.SetAnimation(PRIRORA.UI.UIButton.HoverAnimTypes.SPRITE_SWAP, null, ResourceLoader.GetResource(SVGAssetID.ArrowButtonPress), null);
 			}
-			Transform transform6 = this.m_root.FindChild("right arrow");
-			if (transform6 != null)
+			Transform rightArrowTrans = this.m_root.FindChild("right arrow");
+			if (rightArrowTrans != null)
 			{
-				PRIRORA.UI.UIButton uIButton2 = UILib.AddDefaultButton(transform6, new PRIRORA.UI.UIButton.ButtonDelegate(this._OnNextButtonPress), true);
-				uIButton2.SetAnimation(PRIRORA.UI.UIButton.HoverAnimTypes.SPRITE_SWAP, null, ResourceLoader.GetResource(SVGAssetID.ArrowButtonPress), null);
+				PRIRORA.UI.UIButton rightArrowButton = UILib.AddDefaultButton(rightArrowTrans, new PRIRORA.UI.UIButton.ButtonDelegate(this._OnNextButtonPress), true);
+				rightArrowButton.SetAnimation(PRIRORA.UI.UIButton.HoverAnimTypes.SPRITE_SWAP, null, ResourceLoader.GetResource(SVGAssetID.ArrowButtonPress), null);
 			}
-			Transform transform7 = this.m_root.FindChild("cancel button");
-			if (transform7 != null)
+			Transform cancelButtonTrans = this.m_root.FindChild("cancel button");
+			if (cancelButtonTrans != null)
 			{
-				PRIRORA.UI.UIButton uIButton3 = UILib.AddDefaultButton(transform7, new PRIRORA.UI.UIButton.ButtonDelegate(this.OnDeviceBackButtonPress), true);
-				uIButton3.SetAnimation(PRIRORA.UI.UIButton.HoverAnimTypes.SPRITE_SWAP, null, ResourceLoader.GetResource(SVGAssetID.RedButtonPress), null);
-				Transform textTrans = transform7.FindChild("text");
-				this.m_cancelBtn = textTrans.GetComponent<TMPro.TextMeshPro>();
+				PRIRORA.UI.UIButton cancelButton = UILib.AddDefaultButton(cancelButtonTrans, new PRIRORA.UI.UIButton.ButtonDelegate(this.OnDeviceBackButtonPress), true);
+				cancelButton.SetAnimation(PRIRORA.UI.UIButton.HoverAnimTypes.SPRITE_SWAP, null, ResourceLoader.GetResource(SVGAssetID.RedButtonPress), null);
+				Transform cancelTextTrans = cancelButtonTrans.FindChild("text");
+				this.m_cancelBtn = cancelTextTrans.GetComponent<TMPro.TextMeshPro>();
 				UtilityLib.ChangeText(this.m_cancelBtn, Translator.Translate(Translator.WordType.CANCEL));
-				Transform transform8 = transform7.FindChild("text/text");
-				this.m_cancelBtn2 = transform8.GetComponent<TMPro.TextMeshPro>();
+				Transform cancelInnerTextTrans = cancelButtonTrans.FindChild("text/text");
+				this.m_cancelBtn2 = cancelInnerTextTrans.GetComponent<TMPro.TextMeshPro>();
 				UtilityLib.ChangeText(this.m_cancelBtn2, Translator.Translate(Translator.WordType.CANCEL));
-				MeshRenderer textMesh = textTrans.GetComponent<MeshRenderer>();
-				uIButton3.HoverOffDeleg = delegate
+				MeshRenderer cancelTextRenderer = cancelTextTrans.GetComponent<MeshRenderer>();
+				cancelButton.HoverOffDeleg = delegate
 				{
-					textTrans.localPosition = new Vector3(0f, 5f, 0f);
-					textMesh.enabled = true;
+					cancelTextTrans.localPosition = new Vector3(0f, 5f, 0f);
+					cancelTextRenderer.enabled = true;
 				};
-				uIButton3.HoverOverDeleg = delegate
+				cancelButton.HoverOverDeleg = delegate
 				{
-					textTrans.localPosition = new Vector3(0f, -3.48f, 0f);
-					textMesh.enabled = false;
+					cancelTextTrans.localPosition = new Vector3(0f, -3.48f, 0f);
+					cancelTextRenderer.enabled = false;
 				};
 			}
-			Transform transform9 = this.m_root.FindChild("equip button");
-			if (transform9 != null)
+			Transform equipButtonTrans = this.m_root.FindChild("equip button");
+			if (equipButtonTrans != null)
 			{
-				this.m_equipButton = UILib.AddDefaultButton(transform9, new PRIRORA.UI.UIButton.ButtonDelegate(this._OnEquipButtonPress), true);
+				this.m_equipButton = UILib.AddDefaultButton(equipButtonTrans, new PRIRORA.UI.UIButton.ButtonDelegate(this._OnEquipButtonPress), true);
 				this.m_equipButton.SetAnimation(PRIRORA.UI.UIButton.HoverAnimTypes.SPRITE_SWAP, null, ResourceLoader.GetResource(SVGAssetID.BlueButtonPress), null);
-				Transform textTrans2 = transform9.FindChild("text");
-				MeshRenderer textMesh2 = textTrans2.GetComponent<MeshRenderer>();
-				this.m_equipMesh1 = textTrans2.GetComponent<TMPro.TextMeshPro>();
-				this.m_equipMesh2 = textTrans2.GetChild(0).GetComponent<TMPro.TextMeshPro>();
+				Transform equipTextTrans = equipButtonTrans.FindChild("text");
+				MeshRenderer equipTextRenderer = equipTextTrans.GetComponent<MeshRenderer>();
+				this.m_equipMesh1 = equipTextTrans.GetComponent<TMPro.TextMeshPro>();
+				this.m_equipMesh2 = equipTextTrans.GetChild(0).GetComponent<TMPro.TextMeshPro>();
 				this.m_equipButton.HoverOffDeleg = delegate
 				{
-					textTrans2.localPosition = new Vector3(0f, 5f, 0f);
-					textMesh2.enabled = true;
+					equipTextTrans.localPosition = new Vector3(0f, 5f, 0f);
+					equipTextRenderer.enabled = true;
 				};
 				this.m_equipButton.HoverOverDeleg = delegate
 				{
-					textTrans2.localPosition = new Vector3(0f, -3.48f, 0f);
-					textMesh2.enabled = false;
+					equipTextTrans.localPosition = new Vector3(0f, -3.48f, 0f);
+					equipTextRenderer.enabled = false;
 				};
 			}
 			this._UpdateScreen();
@@ -645,10 +645,10 @@ public partial class GameScene : Scene
 			{
 				this.m_labelMesh.text = Translator.Translate(Translator.WordType.EQUIP2) + " " + this.m_showing.CoffeeName + "?";
 				this.m_volumeTrans.parent.gameObject.SetActive(true);
-				// The bar covers the part not yet used. With 30 of 120 volume left, num is 0.25
-				// and the bar width is 500 × 0.75 = 375.
-				float num = Mathf.Clamp(this.m_toChange.GetVolume(this.m_equipIndex) / this.m_toChange.FullVolume, 0f, 1f);
-				this.m_volumeTrans.localScale = new Vector3(500f * (1f - num), 39.34f, 1f);
+				// The bar covers the part not yet used. With 30 of 120 volume left, volumeLeftRatio is
+				// 0.25 and the bar width is 500 × 0.75 = 375.
+				float volumeLeftRatio = Mathf.Clamp(this.m_toChange.GetVolume(this.m_equipIndex) / this.m_toChange.FullVolume, 0f, 1f);
+				this.m_volumeTrans.localScale = new Vector3(500f * (1f - volumeLeftRatio), 39.34f, 1f);
 				if (this.m_canEquip)
 				{
 					this.m_equipMesh1.text = Translator.Translate(Translator.WordType.EQUIP2);
@@ -695,10 +695,10 @@ public partial class GameScene : Scene
 				{
 					if (this.m_startSwipePos != 0f)
 					{
-						float num = touch.position.x - this.m_startSwipePos;
-						if (Mathf.Abs(num) > (float)Screen.width * 0.1f)
+						float swipeDelta = touch.position.x - this.m_startSwipePos;
+						if (Mathf.Abs(swipeDelta) > (float)Screen.width * 0.1f)
 						{
-							if (num > 0f)
+							if (swipeDelta > 0f)
 							{
 								this._OnPrevButtonPress();
 							}
