@@ -1073,60 +1073,58 @@ public class OptionsScene : Scene
 								UtilityLib.ChangeText( t8.FindChild( "text2" ),
 									 Translator.Translate( Translator.WordType.FAQ2_21 ) );
 							}
-							// The variable names here do not match the child names. This one reads
-							// child "9".
-							Transform t10 = m_tutObjs[i].transform.FindChild( "9" );
+							Transform t9 = m_tutObjs[i].transform.FindChild( "9" );
+							if( t9 != null )
+							{
+								UtilityLib.ChangeText( t9.FindChild( "title" ),
+									 Translator.Translate( Translator.WordType.FAQ3 ) );
+								UtilityLib.ChangeText( t9.FindChild( "text1" ),
+									 Translator.Translate( Translator.WordType.FAQ3_1 ) );
+								UtilityLib.ChangeText( t9.FindChild( "text2" ),
+									 Translator.Translate( Translator.WordType.SENPAILIST7 ) );
+								UtilityLib.ChangeText( t9.FindChild( "text3" ),
+									 Translator.Translate( Translator.WordType.SENPAILIST1 ) );
+								UtilityLib.ChangeText( t9.FindChild( "text4" ),
+									 Translator.Translate( Translator.WordType.FAQ3_2 ) );
+							}
+							Transform t10 = m_tutObjs[i].transform.FindChild( "10" );
 							if( t10 != null )
 							{
 								UtilityLib.ChangeText( t10.FindChild( "title" ),
 									 Translator.Translate( Translator.WordType.FAQ3 ) );
 								UtilityLib.ChangeText( t10.FindChild( "text1" ),
-									 Translator.Translate( Translator.WordType.FAQ3_1 ) );
-								UtilityLib.ChangeText( t10.FindChild( "text2" ),
-									 Translator.Translate( Translator.WordType.SENPAILIST7 ) );
-								UtilityLib.ChangeText( t10.FindChild( "text3" ),
-									 Translator.Translate( Translator.WordType.SENPAILIST1 ) );
-								UtilityLib.ChangeText( t10.FindChild( "text4" ),
-									 Translator.Translate( Translator.WordType.FAQ3_2 ) );
+									 Translator.Translate( Translator.WordType.FAQ3_3 ) );
 							}
-							Transform t11 = m_tutObjs[i].transform.FindChild( "10" );
+							Transform t11 = m_tutObjs[i].transform.FindChild( "11" );
 							if( t11 != null )
 							{
 								UtilityLib.ChangeText( t11.FindChild( "title" ),
-									 Translator.Translate( Translator.WordType.FAQ3 ) );
+									 Translator.Translate( Translator.WordType.FAQ4 ) );
 								UtilityLib.ChangeText( t11.FindChild( "text1" ),
-									 Translator.Translate( Translator.WordType.FAQ3_3 ) );
+									 Translator.Translate( Translator.WordType.FAQ4_1 ) );
 							}
-							Transform t12 = m_tutObjs[i].transform.FindChild( "11" );
+							Transform t12 = m_tutObjs[i].transform.FindChild( "12" );
 							if( t12 != null )
 							{
 								UtilityLib.ChangeText( t12.FindChild( "title" ),
 									 Translator.Translate( Translator.WordType.FAQ4 ) );
 								UtilityLib.ChangeText( t12.FindChild( "text1" ),
-									 Translator.Translate( Translator.WordType.FAQ4_1 ) );
+									 Translator.Translate( Translator.WordType.FAQ4_2 ) );
 							}
-							Transform t13 = m_tutObjs[i].transform.FindChild( "12" );
+							Transform t13 = m_tutObjs[i].transform.FindChild( "13" );
 							if( t13 != null )
 							{
 								UtilityLib.ChangeText( t13.FindChild( "title" ),
-									 Translator.Translate( Translator.WordType.FAQ4 ) );
+									 Translator.Translate( Translator.WordType.FAQ5 ) );
 								UtilityLib.ChangeText( t13.FindChild( "text1" ),
-									 Translator.Translate( Translator.WordType.FAQ4_2 ) );
+									 Translator.Translate( Translator.WordType.FAQ5_1 ) );
 							}
-							Transform t14 = m_tutObjs[i].transform.FindChild( "13" );
+							Transform t14 = m_tutObjs[i].transform.FindChild( "14" );
 							if( t14 != null )
 							{
 								UtilityLib.ChangeText( t14.FindChild( "title" ),
 									 Translator.Translate( Translator.WordType.FAQ5 ) );
 								UtilityLib.ChangeText( t14.FindChild( "text1" ),
-									 Translator.Translate( Translator.WordType.FAQ5_1 ) );
-							}
-							Transform t14b = m_tutObjs[i].transform.FindChild( "14" );
-							if( t14b != null )
-							{
-								UtilityLib.ChangeText( t14b.FindChild( "title" ),
-									 Translator.Translate( Translator.WordType.FAQ5 ) );
-								UtilityLib.ChangeText( t14b.FindChild( "text1" ),
 									 Translator.Translate( Translator.WordType.FAQ5_2 ) );
 							}
 							Transform t15 = m_tutObjs[i].transform.FindChild( "15" );
