@@ -77,12 +77,12 @@ public class CharPrefabABC
 
 	private static bool _IsPrefabInRange(PrefabID pID)
 	{
-		int TEST = (int) pID;
-		if(TEST >= (int)START_ID && TEST <= (int)END_ID)
+		int idValue = (int) pID;
+		if(idValue >= (int)START_ID && idValue <= (int)END_ID)
 		{
 			return true;
 		}
-		if(TEST >= (int)START_ID2 && TEST <= (int)END_ID2)
+		if(idValue >= (int)START_ID2 && idValue <= (int)END_ID2)
 		{
 			return true;
 		}
@@ -95,38 +95,38 @@ public class CharPrefabABC
 	/// </summary>
 	private static int _GetSenpaiIndex(PrefabID pID)
 	{
-		int TEST = (int) pID;
+		int idValue = (int) pID;
 		int factor = 0;
-		if(TEST >= 677)
+		if(idValue >= 677)
 		{
 			factor = 677;
 
-			if(_GetOutfitIndex(TEST) == 22)
+			if(_GetOutfitIndex(idValue) == 22)
 			{
-				TEST -= 34;
+				idValue -= 34;
 			}
 
 		}
-		else if(TEST >= (int) START_ID)
+		else if(idValue >= (int) START_ID)
 		{
 			factor = (int) START_ID;
 
-			if(_GetOutfitIndex(TEST) == 20)
+			if(_GetOutfitIndex(idValue) == 20)
 			{
-				TEST -= 34;
+				idValue -= 34;
 			}
 
 		}
-		else if(TEST >= (int) START_ID3)
+		else if(idValue >= (int) START_ID3)
 		{
 			factor = (int) START_ID3;
 
-			if(_GetOutfitIndex(TEST) == 16)
+			if(_GetOutfitIndex(idValue) == 16)
 			{
-				TEST -= 32;
+				idValue -= 32;
 			}
 		}
-		return TEST - factor;
+		return idValue - factor;
 	}
 
 	private static int _GetOutfitIndex(PrefabID pID)
