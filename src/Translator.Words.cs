@@ -863,7 +863,7 @@ public partial class Translator
     {
         // This is the position of the character's first name. For example, charIndex 3 gives 3*7+2
         // = 23, so its names are entries 23 to 26.
-        int tbdIndex = charIndex * 7 + 2;
+        int nameStart = charIndex * 7 + 2;
 
         // Keeps the name offset between 0 and 3 so the lookup stays inside that character's four
         // name entries. An index of 9 reads the fourth name, and -1 reads the first.
@@ -871,8 +871,8 @@ public partial class Translator
 
         // Only the first name slot is compared with the table length. A character past the end of
         // the table gets the placeholder "name".
-        if (tbdIndex < s_charInfoTexts.Length)
-            return s_charInfoTexts[tbdIndex + nameIndex];
+        if (nameStart < s_charInfoTexts.Length)
+            return s_charInfoTexts[nameStart + nameIndex];
         else
             return "name";
     }
@@ -896,23 +896,23 @@ public partial class Translator
     {
         // This is the start of the record. For example, charIndex 2 gives 14, so the title is at
         // 14, the description at 15 and the note at 20.
-        int tbdIndex = charIndex * 7;
-        if (tbdIndex < s_charInfoTexts.Length)
+        int entryIndex = charIndex * 7;
+        if (entryIndex < s_charInfoTexts.Length)
         {
             // Each kind adds its offset to the record start: NOTE adds 6 and DESCRIPTION adds 1.
             switch (charInfo)
             {
                 case CharInfoType.NOTE:
-                    tbdIndex += 6;
+                    entryIndex += 6;
                     break;
                 case CharInfoType.DESCRIPTION:
-                    tbdIndex += 1;
+                    entryIndex += 1;
                     break;
                 // TITLE falls through here and keeps offset 0, the first entry of the record.
                 default: break;
             }
 
-            return s_charInfoTexts[tbdIndex];
+            return s_charInfoTexts[entryIndex];
         }
         else
         {
