@@ -840,16 +840,16 @@ public partial class EnglishTranslator
 		// Each character owns a block of 7 entries in s_charInfoTexts: title at offset 0,
 		// description at 1, four names at 2 to 5, note at 6. Character 3 starts at 21, so its
 		// names sit at 23 to 26.
-		int num = charIndex * 7 + 2;
+		int nameStart = charIndex * 7 + 2;
 		// The clamp keeps nameIndex inside the four name slots, so a value past 3 reads the last
 		// name instead of running into the note slot.
 		nameIndex = Mathf.Clamp(nameIndex, 0, 3);
 		// Only the first name slot is checked against the array length, so this check alone keeps
 		// the index in range only when every character's block of 7 is complete. A negative
 		// charIndex is not caught here.
-		if (num < EnglishTranslator.s_charInfoTexts.Length)
+		if (nameStart < EnglishTranslator.s_charInfoTexts.Length)
 		{
-			return EnglishTranslator.s_charInfoTexts[num + nameIndex];
+			return EnglishTranslator.s_charInfoTexts[nameStart + nameIndex];
 		}
 		// A character index past the table gives this fixed placeholder instead of throwing.
 		return "name";
@@ -859,19 +859,19 @@ public partial class EnglishTranslator
 	{
 		// Same block of 7 per character as TranslateCharacterName; TITLE keeps offset 0 because no
 		// case in the switch changes it.
-		int num = charIndex * 7;
-		if (num < EnglishTranslator.s_charInfoTexts.Length)
+		int entryIndex = charIndex * 7;
+		if (entryIndex < EnglishTranslator.s_charInfoTexts.Length)
 		{
 			switch (charInfo)
 			{
 			case CharInfoType.NOTE:
-				num += 6;
+				entryIndex += 6;
 				break;
 			case CharInfoType.DESCRIPTION:
-				num++;
+				entryIndex++;
 				break;
 			}
-			return EnglishTranslator.s_charInfoTexts[num];
+			return EnglishTranslator.s_charInfoTexts[entryIndex];
 		}
 		// An out-of-range character gives an empty string, unlike TranslateCharacterName's
 		// placeholder.
