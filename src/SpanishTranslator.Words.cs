@@ -139,15 +139,15 @@ public partial class SpanishTranslator
 	/// </summary>
 	public static string TranslateCharacterName(int charIndex, int nameIndex)
 	{
-		int num = charIndex * 7 + 2;
+		int nameStart = charIndex * 7 + 2;
 		// Any nameIndex outside 0 to 3 is clamped to the nearest variant, never rejected. For
 		// example, charIndex 3 and nameIndex 5 read entry 3*7+2+3 = 26.
 		nameIndex = Mathf.Clamp(nameIndex, 0, 3);
 		// Only the start of the name range is checked against the table length. A character whose
 		// block starts past the end gets the literal "name".
-		if (num < s_charInfoTexts.Length)
+		if (nameStart < s_charInfoTexts.Length)
 		{
-			return s_charInfoTexts[num + nameIndex];
+			return s_charInfoTexts[nameStart + nameIndex];
 		}
 		return "name";
 	}
@@ -159,20 +159,20 @@ public partial class SpanishTranslator
 	/// </summary>
 	public static string TranslateCharacterInfo(CharInfoType charInfo, int charIndex)
 	{
-		int num = charIndex * 7;
+		int entryIndex = charIndex * 7;
 		// A charIndex whose block starts past the table returns an empty string.
-		if (num < s_charInfoTexts.Length)
+		if (entryIndex < s_charInfoTexts.Length)
 		{
 			switch (charInfo)
 			{
 			case CharInfoType.NOTE:
-				num += 6;
+				entryIndex += 6;
 				break;
 			case CharInfoType.DESCRIPTION:
-				num++;
+				entryIndex++;
 				break;
 			}
-			return s_charInfoTexts[num];
+			return s_charInfoTexts[entryIndex];
 		}
 		return string.Empty;
 	}
