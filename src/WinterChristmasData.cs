@@ -91,17 +91,17 @@ public class WinterChristmasData
 	/// </summary>
 	private static int _GetUglySweaterDBIndex(int senpaiIndex)
 	{
-		int num = 0;
-		num = 927 + senpaiIndex;
+		int dbIndex = 0;
+		dbIndex = 927 + senpaiIndex;
 		if (senpaiIndex == 26)
 		{
-			num++;
+			dbIndex++;
 		}
 		else if (senpaiIndex == 27)
 		{
-			num--;
+			dbIndex--;
 		}
-		return num;
+		return dbIndex;
 	}
 
 	private static void _SaveInt(DatabaseManager.IntBoolID boolID, int newVal)
@@ -269,7 +269,7 @@ public class WinterChristmasData
 		if (character != null)
 		{
 			DateTime confessionCharTimeStamp = WinterChristmasData.GetConfessionCharTimeStamp(senpaiIndex);
-			bool flag = false;
+			bool isNewDay = false;
 			// Within the same calendar month, a later day of the month counts as a new day even
 			// when fewer than 24 hours have passed. For example, 23:59 followed by 00:01 the next
 			// day passes this check.
@@ -277,7 +277,7 @@ public class WinterChristmasData
 			{
 				if (confessionCharTimeStamp.Day < DateTime.Now.Day)
 				{
-					flag = true;
+					isNewDay = true;
 				}
 			}
 			else
@@ -285,11 +285,11 @@ public class WinterChristmasData
 				// Across a month or year boundary, a new day needs at least one full 24 hours,
 				// because the cast truncates. A stamp 20 hours old in the previous month gives 0
 				// and does not count as a new day.
-				flag = ((int)DateTime.Now.Subtract(confessionCharTimeStamp).TotalDays > 0);
+				isNewDay = ((int)DateTime.Now.Subtract(confessionCharTimeStamp).TotalDays > 0);
 			}
 			// Both conditions must hold: the character has been visited again since the last play,
 			// and it is a new day by the rules above.
-			return DataManager.Instance.GetNewSLMSenpaiLastVisitNum(senpaiIndex) < character.VisitCount && flag;
+			return DataManager.Instance.GetNewSLMSenpaiLastVisitNum(senpaiIndex) < character.VisitCount && isNewDay;
 		}
 		return false;
 	}
@@ -392,8 +392,8 @@ public class WinterChristmasData
 		DateTime confessionCharTimeStamp = WinterChristmasData.GetConfessionCharTimeStamp(charIndex);
 		// Casting truncates the hours, so 47.9 hours becomes 47 and still counts. A timestamp in
 		// the future gives a negative value, which also counts as within 48 hours.
-		int num = (int)DateTime.Now.Subtract(confessionCharTimeStamp).TotalHours;
-		return num < 48;
+		int hoursSince = (int)DateTime.Now.Subtract(confessionCharTimeStamp).TotalHours;
+		return hoursSince < 48;
 	}
 
 	public static void SetConfessionTimestamp(int charIndex, DateTime stringVal)
