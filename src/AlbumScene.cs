@@ -607,14 +607,14 @@ public class AlbumScene : Scene
             DatabaseManager.Instance.IsBatchCommit = true;
         }
 
-        int num;
+        int photoIndex;
         // Deletion goes by the original indices, so all deletions must happen before ArrangePhotos
         // moves the remaining photos.
         foreach (string photoIndexStr in m_delList)
         {
-            num = -1;
-            int.TryParse(photoIndexStr, out num);
-			DataManager.Instance.DeletePhoto(m_charIndex, num);
+            photoIndex = -1;
+            int.TryParse(photoIndexStr, out photoIndex);
+			DataManager.Instance.DeletePhoto(m_charIndex, photoIndex);
         }
 
 		// Rearranging changes photo indices, so the favourite indices are read again rather than
