@@ -124,17 +124,17 @@ public partial class GameScene : Scene {
                     UtilityLib.SafeSetActive(infoRoot.FindChild(i.ToString()), i < interact);
                 }
 
-                string s1 = Translator.Translate(Translator.WordType.CAFE);
+                string cafeWord = Translator.Translate(Translator.WordType.CAFE);
                 // Spanish puts the word before the cafe name; other languages put it after.
                 if (Translator.APP_LANGUAGE == GameParam.Language.SPANISH)
                 {
-                    UtilityLib.ChangeText(infoRoot.FindChild("text"),s1 +" "+ DataManager.Instance.Get(DataManager.DataID.CafeName).ToString());
-                    UtilityLib.ChangeText(infoRoot.FindChild("cafeName"),s1+" "+ DataManager.Instance.Get(DataManager.DataID.CafeName).ToString());
+                    UtilityLib.ChangeText(infoRoot.FindChild("text"),cafeWord +" "+ DataManager.Instance.Get(DataManager.DataID.CafeName).ToString());
+                    UtilityLib.ChangeText(infoRoot.FindChild("cafeName"),cafeWord+" "+ DataManager.Instance.Get(DataManager.DataID.CafeName).ToString());
                 }
                 else
                 {
-                    UtilityLib.ChangeText(infoRoot.FindChild("text"), DataManager.Instance.Get(DataManager.DataID.CafeName).ToString() +" "+s1);
-                    UtilityLib.ChangeText(infoRoot.FindChild("cafeName"), DataManager.Instance.Get(DataManager.DataID.CafeName).ToString() +" "+s1);
+                    UtilityLib.ChangeText(infoRoot.FindChild("text"), DataManager.Instance.Get(DataManager.DataID.CafeName).ToString() +" "+cafeWord);
+                    UtilityLib.ChangeText(infoRoot.FindChild("cafeName"), DataManager.Instance.Get(DataManager.DataID.CafeName).ToString() +" "+cafeWord);
                 }
             }
             if (DataManager.Instance != null)
@@ -369,15 +369,15 @@ public partial class GameScene : Scene {
         {
             return;
         }
-        // tempIndex keeps the area whose splash plays; the paired buttons 21-26 point it at a
+        // splashAreaIndex keeps the area whose splash plays; the paired buttons 21-26 point it at a
         // different area than the one they read the character from.
-        int tempIndex = index;
+        int splashAreaIndex = index;
         if (GameParam.s_isCoffeeEquip || GameParam.s_equipItemIndex == -1) //if coffee, or if not equipping
         {
             //get the Senpai in the specific area, pass in 
             Area[] areaArray = GameManager.Instance.GetCafe.CurrentAreaArray;
-            int index1 = -1;
-            int index2 = -1;
+            int seatCharIndex = -1;
+            int pairedCharIndex = -1;
             // Seats 0-11 and 14-18 hold a character directly; 21-26 read the character from a
             // table or coffee area instead, and any other index leaves both at -1.
             switch (index)
@@ -394,55 +394,55 @@ public partial class GameScene : Scene {
                 case 9:
                 case 10:
                 case 11:
-                    index1 = areaArray[index].CharacterIndexInArea;
+                    seatCharIndex = areaArray[index].CharacterIndexInArea;
                     break;
                 case 14:
                 case 15:
                 case 16:
                 case 17:
                 case 18:
-                    index1 = areaArray[index].CharacterIndexInArea;
+                    seatCharIndex = areaArray[index].CharacterIndexInArea;
                     break;
                 case 21:
-                    index2 = GameManager.Instance.GetCafe.CurrentAreaArray[PREV_AREA_TABLE_COUNT].CharacterIndexInArea;
-                    tempIndex = PREV_AREA_TABLE_COUNT;
+                    pairedCharIndex = GameManager.Instance.GetCafe.CurrentAreaArray[PREV_AREA_TABLE_COUNT].CharacterIndexInArea;
+                    splashAreaIndex = PREV_AREA_TABLE_COUNT;
                     break;
                 case 22:
-                    index2 = GameManager.Instance.GetCafe.CurrentAreaArray[PREV_AREA_OBJECT_COUNT].CharacterIndexInArea;
-                    tempIndex = 11;
+                    pairedCharIndex = GameManager.Instance.GetCafe.CurrentAreaArray[PREV_AREA_OBJECT_COUNT].CharacterIndexInArea;
+                    splashAreaIndex = 11;
                     break;
                 case 23:
-                    index2 = GameManager.Instance.GetCafe.CurrentAreaArray[11].CharacterIndexInArea;
-                    tempIndex = PREV_AREA_TABLE_COUNT;
+                    pairedCharIndex = GameManager.Instance.GetCafe.CurrentAreaArray[11].CharacterIndexInArea;
+                    splashAreaIndex = PREV_AREA_TABLE_COUNT;
                     break;
                 case 24:
-                    index2 = GameManager.Instance.GetCafe.CurrentAreaArray[13].CharacterIndexInArea;
-                    tempIndex = 11;
+                    pairedCharIndex = GameManager.Instance.GetCafe.CurrentAreaArray[13].CharacterIndexInArea;
+                    splashAreaIndex = 11;
                     break;
                 case 25:
-                    index2 = GameManager.Instance.GetCafe.CurrentAreaArray[19].CharacterIndexInArea;
-                    tempIndex = 17;
+                    pairedCharIndex = GameManager.Instance.GetCafe.CurrentAreaArray[19].CharacterIndexInArea;
+                    splashAreaIndex = 17;
                     break;
                 case 26:
-                    index2 = GameManager.Instance.GetCafe.CurrentAreaArray[20].CharacterIndexInArea;
-                    tempIndex = 17;
+                    pairedCharIndex = GameManager.Instance.GetCafe.CurrentAreaArray[20].CharacterIndexInArea;
+                    splashAreaIndex = 17;
                     break;
                 default:
                     break;
             }
             
-            if (index1 != -1)
+            if (seatCharIndex != -1)
             {
                 
                 // Order matters: a pending White Day gift comes before the boyfriend gem bonus,
                 // which comes before the birthday scene, and only then the normal coin tap.
-                if (GameParam.IsWhiteDayAvailable && ValentinesData.SenpaiChocolateLevel(index1) >= 3 && !WhiteDayData.IsGiftReceived(index1))
+                if (GameParam.IsWhiteDayAvailable && ValentinesData.SenpaiChocolateLevel(seatCharIndex) >= 3 && !WhiteDayData.IsGiftReceived(seatCharIndex))
                 {
                     if (m_senpaiToButtonDict != null)
-                        UtilityLib.SafeSetActive(m_whiteDayButtons[m_senpaiToButtonDict[index1]], false);
-                    this._OnChangeScreen<WhiteDaySequence>(index1);
+                        UtilityLib.SafeSetActive(m_whiteDayButtons[m_senpaiToButtonDict[seatCharIndex]], false);
+                    this._OnChangeScreen<WhiteDaySequence>(seatCharIndex);
                 }
-                else if (WinterChristmasData.GetBoyfriendIndex() == index1 && WinterChristmasData.CanGetGemsFromBF())
+                else if (WinterChristmasData.GetBoyfriendIndex() == seatCharIndex && WinterChristmasData.CanGetGemsFromBF())
                 {
                     SoundManager.Instance.PlaySFX(SoundManager.SfxID.TGGemAward);
                     // Gem roll: above 0.95 gives 10 (about 5%), above 0.6 gives 5 (about 35%),
@@ -472,7 +472,7 @@ public partial class GameScene : Scene {
                     m_forceCurrencyRoll = true;
                     SceneManager.Instance.SetCurrentSceneChild<GenericScene>(GenericScene.SetupType.GENERIC_ONE, Translator.Translate(Translator.WordType.GEMS), Translator.Translate(Translator.WordType.EXTRA332).Replace("(number)", gemNumber.ToString()));
                 }
-                else if (index1 == m_bdayCharIndex)
+                else if (seatCharIndex == m_bdayCharIndex)
                 {
                     SetSenpaiAnimations(false); //fix for interactions
                     _OnBdayButtonPress();
@@ -480,15 +480,15 @@ public partial class GameScene : Scene {
                 else
                 {
                     GameParam.IsFromCafe = true;
-                    _OnSenpaiPressForCoins(index1, null); //if just normal from equip it will be blank
-                    Character loveTarget = CharacterManager.Instance.GetCharacterFromIndex(index1);
+                    _OnSenpaiPressForCoins(seatCharIndex, null); //if just normal from equip it will be blank
+                    Character loveTarget = CharacterManager.Instance.GetCharacterFromIndex(seatCharIndex);
                     // Theme 22 plays a splash at the tapped area when the character wears the
                     // onsen outfit and that area has a splash object.
                     if (GameManager.Instance.GetCafe.CafeTheme == 22) // onsen  
                     {
-                        if (loveTarget.CurrentBody.IsOnsenOutfit && m_areaSplashes != null && tempIndex < m_areaSplashes.Length)
+                        if (loveTarget.CurrentBody.IsOnsenOutfit && m_areaSplashes != null && splashAreaIndex < m_areaSplashes.Length)
                         {
-                            GameObject obj = m_areaSplashes[tempIndex];
+                            GameObject obj = m_areaSplashes[splashAreaIndex];
                             if (obj != null)
                             {
                                 Animator anim = obj.GetComponent<Animator>();
@@ -500,15 +500,15 @@ public partial class GameScene : Scene {
                 }
                 return;
             }
-            else if(index2 != -1)
+            else if(pairedCharIndex != -1)
             {
-                if (GameParam.IsWhiteDayAvailable && ValentinesData.SenpaiChocolateLevel(index2) >= 3 && !WhiteDayData.IsGiftReceived(index2))
+                if (GameParam.IsWhiteDayAvailable && ValentinesData.SenpaiChocolateLevel(pairedCharIndex) >= 3 && !WhiteDayData.IsGiftReceived(pairedCharIndex))
                 {
                     if (m_senpaiToButtonDict != null)
-                        UtilityLib.SafeSetActive(m_whiteDayButtons[m_senpaiToButtonDict[index2]], false);
-                    this._OnChangeScreen<WhiteDaySequence>(index2);
+                        UtilityLib.SafeSetActive(m_whiteDayButtons[m_senpaiToButtonDict[pairedCharIndex]], false);
+                    this._OnChangeScreen<WhiteDaySequence>(pairedCharIndex);
                 }
-                else if (WinterChristmasData.GetBoyfriendIndex() == index2 && WinterChristmasData.CanGetGemsFromBF())
+                else if (WinterChristmasData.GetBoyfriendIndex() == pairedCharIndex && WinterChristmasData.CanGetGemsFromBF())
                 {
                     SoundManager.Instance.PlaySFX(SoundManager.SfxID.TGGemAward);
                     float roll = UnityEngine.Random.Range(0.0f, 1.0f);
@@ -533,7 +533,7 @@ public partial class GameScene : Scene {
                     m_forceCurrencyRoll = true;
                     SceneManager.Instance.SetCurrentSceneChild<GenericScene>(GenericScene.SetupType.GENERIC_ONE, Translator.Translate(Translator.WordType.GEMS), Translator.Translate(Translator.WordType.EXTRA332).Replace("(number)", gemNumber.ToString()));
                 }
-                else if (index2 == m_bdayCharIndex)
+                else if (pairedCharIndex == m_bdayCharIndex)
                 {
                     SetSenpaiAnimations(false); //fix for interactions
                     _OnBdayButtonPress();
@@ -541,13 +541,13 @@ public partial class GameScene : Scene {
                 else
                 {
                     GameParam.IsFromCafe = true;
-                    _OnSenpaiPressForCoins(index2, null); //if just normal from equip it will be blank
-                    Character loveTarget = CharacterManager.Instance.GetCharacterFromIndex(index2);
+                    _OnSenpaiPressForCoins(pairedCharIndex, null); //if just normal from equip it will be blank
+                    Character loveTarget = CharacterManager.Instance.GetCharacterFromIndex(pairedCharIndex);
                     if (GameManager.Instance.GetCafe.CafeTheme == 22) // onsen  
                     {
-                        if (loveTarget.CurrentBody.IsOnsenOutfit && m_areaSplashes != null && tempIndex < m_areaSplashes.Length)
+                        if (loveTarget.CurrentBody.IsOnsenOutfit && m_areaSplashes != null && splashAreaIndex < m_areaSplashes.Length)
                         {
-                            GameObject obj = m_areaSplashes[tempIndex];
+                            GameObject obj = m_areaSplashes[splashAreaIndex];
                             if (obj != null)
                             {
                                 Animator anim = obj.GetComponent<Animator>();
@@ -855,8 +855,8 @@ public partial class GameScene : Scene {
         {
             //get the Senpai in the specific area, pass in 
             Area[] areaArray = GameManager.Instance.GetCafe.CurrentAreaArray;
-            int index1 = -1;
-            int index2 = -1;
+            int seatCharIndex = -1;
+            int pairedCharIndex = -1;
             switch (index)
             {
                 case 0:
@@ -871,32 +871,32 @@ public partial class GameScene : Scene {
                 case 9:
                 case 10:
                 case 11:
-                    index1 = areaArray[index].CharacterIndexInArea;
+                    seatCharIndex = areaArray[index].CharacterIndexInArea;
                     break;
                 case 14:
                 case 15:
                 case 16:
                 case 17:
                 case 18:
-                    index1 = areaArray[index].CharacterIndexInArea;
+                    seatCharIndex = areaArray[index].CharacterIndexInArea;
                     break;
                 case 21:
-                    index2 = GameManager.Instance.GetCafe.CurrentAreaArray[PREV_AREA_TABLE_COUNT].CharacterIndexInArea;
+                    pairedCharIndex = GameManager.Instance.GetCafe.CurrentAreaArray[PREV_AREA_TABLE_COUNT].CharacterIndexInArea;
                     break;
                 case 22:
-                    index2 = GameManager.Instance.GetCafe.CurrentAreaArray[PREV_AREA_OBJECT_COUNT].CharacterIndexInArea;
+                    pairedCharIndex = GameManager.Instance.GetCafe.CurrentAreaArray[PREV_AREA_OBJECT_COUNT].CharacterIndexInArea;
                     break;
                 case 23:
-                    index2 = GameManager.Instance.GetCafe.CurrentAreaArray[11].CharacterIndexInArea;
+                    pairedCharIndex = GameManager.Instance.GetCafe.CurrentAreaArray[11].CharacterIndexInArea;
                     break;
                 case 24:
-                    index2 = GameManager.Instance.GetCafe.CurrentAreaArray[13].CharacterIndexInArea;
+                    pairedCharIndex = GameManager.Instance.GetCafe.CurrentAreaArray[13].CharacterIndexInArea;
                     break;
                 case 25:
-                    index2 = GameManager.Instance.GetCafe.CurrentAreaArray[19].CharacterIndexInArea;
+                    pairedCharIndex = GameManager.Instance.GetCafe.CurrentAreaArray[19].CharacterIndexInArea;
                     break;
                 case 26:
-                    index2 = GameManager.Instance.GetCafe.CurrentAreaArray[20].CharacterIndexInArea;
+                    pairedCharIndex = GameManager.Instance.GetCafe.CurrentAreaArray[20].CharacterIndexInArea;
                     break;
                 default:
                     break;
@@ -904,13 +904,13 @@ public partial class GameScene : Scene {
 
             // A seat character wins over a paired-button character; if both are -1 the last
             // recorded profile stays.
-            if (index1 != -1)
+            if (seatCharIndex != -1)
             {
-                m_charIndexProfile = index1;
+                m_charIndexProfile = seatCharIndex;
             }
-            else if (index2 != -1)
+            else if (pairedCharIndex != -1)
             {
-                m_charIndexProfile = index2;
+                m_charIndexProfile = pairedCharIndex;
             }
             return;
         }
