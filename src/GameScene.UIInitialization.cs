@@ -26,7 +26,7 @@ public partial class GameScene : Scene
 
         // Nothing in this method ever sets this flag to true, so the "-360" repositioning blocks
         // and the hiding of the backup button below never change the layout as written.
-        bool _p = false;
+        bool _isBdayCakeLayout = false;
         Transform _speechTrans = m_root.transform.FindChild("speech root");
         if(_speechTrans != null)
         {
@@ -585,23 +585,23 @@ public partial class GameScene : Scene
                     _btn.HoverOverDeleg = () => { m_specialBtnTMP.color = GameParam.TEXT_COLOR2; };
 
                     // NEW BUTTON RIBBON
-                    bool _new3 = false;
+                    bool _showValentinesNew = false;
                     // The ribbon shows on first run, or while the stored value is 0. The shop uses
                     // the opposite convention below, where 1 means show.
                     if(!PlayerPrefs.HasKey("willShowValentinesNew"))
                     {
-                        _new3 = true;
+                        _showValentinesNew = true;
                     }
                     else
                     {
-                        _new3 = PlayerPrefs.GetInt("willShowValentinesNew") == 0;
+                        _showValentinesNew = PlayerPrefs.GetInt("willShowValentinesNew") == 0;
                     }
                     Transform _specialNew3 = _specialBtn1.FindChild("new");
                     if (_specialNew3 != null)
                     {
                         m_newRibbonObj3 = _specialNew3.gameObject;
                         AnimationLib.PingPongLerpLocalScaleGameObject(m_newRibbonObj3, Vector3.one * 1.2f, 0.5f);
-                        m_newRibbonObj3.SetActive(_new3);
+                        m_newRibbonObj3.SetActive(_showValentinesNew);
                         UtilityLib.ChangeText(_specialNew3.FindChild("text"), Translator.Translate(Translator.WordType.EXTRA133));
                     }
 
@@ -635,21 +635,21 @@ public partial class GameScene : Scene
                     _btn.HoverOverDeleg = () => { m_specialBtnTMP.color = GameParam.TEXT_COLOR2; };
 
                     // NEW BUTTON RIBBON
-                    bool _new4 = false;
+                    bool _showWhiteDayNew = false;
                     if (!PlayerPrefs.HasKey("willShowWhiteDayNew"))
                     {
-                        _new4 = true;
+                        _showWhiteDayNew = true;
                     }
                     else
                     {
-                        _new4 = PlayerPrefs.GetInt("willShowWhiteDayNew") == 0;
+                        _showWhiteDayNew = PlayerPrefs.GetInt("willShowWhiteDayNew") == 0;
                     }
                     Transform _specialNew4 = _specialBtn2.FindChild("new");
                     if (_specialNew4 != null)
                     {
                         m_newRibbonObj4 = _specialNew4.gameObject;
                         AnimationLib.PingPongLerpLocalScaleGameObject(m_newRibbonObj4, Vector3.one * 1.2f, 0.5f);
-                        m_newRibbonObj4.SetActive(_new4);
+                        m_newRibbonObj4.SetActive(_showWhiteDayNew);
                         UtilityLib.ChangeText(_specialNew4.FindChild("text"), Translator.Translate(Translator.WordType.EXTRA133));
                     }
 
@@ -740,7 +740,7 @@ public partial class GameScene : Scene
                 _btn.HoverOverDeleg = () => { m_photoBtnTMP.color = GameParam.TEXT_COLOR2; };
 
                 // BIRTHDAY CAKE SCENE IS AVAIL, PHOTO BUTTON IS 2ND
-                if (_p)
+                if (_isBdayCakeLayout)
                 {
                     Vector3 _pos = _photoButton.localPosition;
                     _pos.y = -360f;
@@ -760,18 +760,18 @@ public partial class GameScene : Scene
                 _btn.HoverOverDeleg = () => { m_senpaiBtnTMP.color = GameParam.TEXT_COLOR2; };
 
                 // NEW BUTTON RIBBON
-                bool _new = false;
+                bool _showSenpaiNew = false;
                 if(DatabaseManager.Instance != null)
                 {
                     // The ribbon stays until the closet tutorial has been done.
-                    _new = DatabaseManager.Instance.GetIntegerValue(DatabaseManager.IntBoolID.HAS_DONE_CLOSET_TUTORIAL) == 0;
+                    _showSenpaiNew = DatabaseManager.Instance.GetIntegerValue(DatabaseManager.IntBoolID.HAS_DONE_CLOSET_TUTORIAL) == 0;
                 }
                 Transform _specialNew = _senpaiButton.FindChild("new");
                 if(_specialNew != null)
                 {
                     m_newRibbonObj = _specialNew.gameObject;
                     AnimationLib.PingPongLerpLocalScaleGameObject(m_newRibbonObj, Vector3.one * 1.2f, 0.5f);
-                    m_newRibbonObj.SetActive(_new);
+                    m_newRibbonObj.SetActive(_showSenpaiNew);
                     UtilityLib.ChangeText(_specialNew.FindChild("text"), Translator.Translate(Translator.WordType.EXTRA133));
                 }
             }
@@ -787,22 +787,22 @@ public partial class GameScene : Scene
                 _btn.HoverOffDeleg = () => { m_shopBtnTMP.color = GameParam.TEXT_COLOR; };
                 _btn.HoverOverDeleg = () => { m_shopBtnTMP.color = GameParam.TEXT_COLOR2; };
 
-                bool _new2 = false;
+                bool _showShopNew = false;
                 // On first run the ribbon shows, then only while the stored value is 1.
                 if(!PlayerPrefs.HasKey("willShowShopNew"))
                 {
-                    _new2 = true;
+                    _showShopNew = true;
                 }
                 else
                 {
-                    _new2 = PlayerPrefs.GetInt("willShowShopNew") == 1;
+                    _showShopNew = PlayerPrefs.GetInt("willShowShopNew") == 1;
                 }
                 Transform _specialNew2 = _shopButton.FindChild("new");
                 if(_specialNew2 != null)
                 {
                     m_newRibbonObj2 = _specialNew2.gameObject;
                     AnimationLib.PingPongLerpLocalScaleGameObject(m_newRibbonObj2, Vector3.one * 1.2f, 0.5f);
-                    m_newRibbonObj2.SetActive(_new2);
+                    m_newRibbonObj2.SetActive(_showShopNew);
                     UtilityLib.ChangeText(_specialNew2.FindChild("text"), Translator.Translate(Translator.WordType.EXTRA133));
                 }
 
@@ -864,7 +864,7 @@ public partial class GameScene : Scene
                 _btn.HoverOverDeleg = () => { m_dailyBtnTMP.color = GameParam.TEXT_COLOR2; };
 
                 // BIRTHDAY CAKE SCENE IS AVAIL, DAILY
-                if (_p)
+                if (_isBdayCakeLayout)
                 {
                     Vector3 _pos = _dailyButton.localPosition;
                     _pos.y = -360f;
@@ -903,17 +903,17 @@ public partial class GameScene : Scene
 
                 // This is always false, so the backup ribbon stays hidden. It also overwrites
                 // m_newRibbonObj4, which points to the white day ribbon.
-                bool _new5 = false;
+                bool _showBackupNew = false;
                 Transform _specialNew5 = _dataBackupButton.FindChild("new");
                 if (_specialNew5 != null)
                 {
                     m_newRibbonObj4 = _specialNew5.gameObject;
                     AnimationLib.PingPongLerpLocalScaleGameObject(m_newRibbonObj4, Vector3.one * 1.2f, 0.5f);
-                    m_newRibbonObj4.SetActive(_new5);
+                    m_newRibbonObj4.SetActive(_showBackupNew);
                     UtilityLib.ChangeText(_specialNew5.FindChild("text"), Translator.Translate(Translator.WordType.EXTRA133));
                 }
 
-                UtilityLib.SafeSetActive(_dataBackupButton, !_p);
+                UtilityLib.SafeSetActive(_dataBackupButton, !_isBdayCakeLayout);
             }
 
             // REDEEM CODE BUTTON
@@ -940,7 +940,7 @@ public partial class GameScene : Scene
                 _btn.HoverOverDeleg = () => { m_faqBtnTMP.color = GameParam.TEXT_COLOR2; };
 
                 // BIRTHDAY CAKE SCENE IS AVAIL, DAILY
-                if (_p)
+                if (_isBdayCakeLayout)
                 {
                     Vector3 _pos = _faqButton.localPosition;
                     _pos.y = -360f;
@@ -959,7 +959,7 @@ public partial class GameScene : Scene
                 _btn.HoverOffDeleg = () => { m_optionBtnTMP.color = GameParam.TEXT_COLOR; };
                 _btn.HoverOverDeleg = () => { m_optionBtnTMP.color = GameParam.TEXT_COLOR2; };
 
-                if (_p)
+                if (_isBdayCakeLayout)
                 {
                     Vector3 _pos = _optionsButton.localPosition;
                     _pos.y = -360f;
