@@ -704,10 +704,10 @@ public class BGassetBundleCreator
             yield break;
         }
         
-        var X = s_cgBundle.assetBundle.LoadAsync(assetName, typeof(Sprite));
-        yield return X;
+        var request = s_cgBundle.assetBundle.LoadAsync(assetName, typeof(Sprite));
+        yield return request;
         
-        var s = X.asset as Sprite;
+        var s = request.asset as Sprite;
         
         for (int i = 1; i < 16; i++)
         {
