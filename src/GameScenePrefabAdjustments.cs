@@ -4211,8 +4211,8 @@ public class GameScenePrefabAdjustments {
 						{
 							// CurrentSpecial indexes the variants in that headgear slot, so it
 							// must be in range for the chosen list.
-							SVGAssetID tidySVGId = selectCharacter.CharacterHeadGearList[specialIndex][selectCharacter.CurrentSpecial];
-							head_01_Renderer.vectorGraphics = ResourceLoader.GetResource(tidySVGId);
+							SVGAssetID headgearSVGId = selectCharacter.CharacterHeadGearList[specialIndex][selectCharacter.CurrentSpecial];
+							head_01_Renderer.vectorGraphics = ResourceLoader.GetResource(headgearSVGId);
 						}
 						else
 						{
@@ -4253,8 +4253,8 @@ public class GameScenePrefabAdjustments {
 					//  Apply costume
 					if(selectCharacter.GetAvailableHeadgear > specialIndex)
 					{
-						SVGAssetID tidySVGId = selectCharacter.CharacterHeadGearList[specialIndex][selectCharacter.CurrentSpecial];
-						head_02_Renderer.vectorGraphics = ResourceLoader.GetResource(tidySVGId);
+						SVGAssetID headgearSVGId = selectCharacter.CharacterHeadGearList[specialIndex][selectCharacter.CurrentSpecial];
+						head_02_Renderer.vectorGraphics = ResourceLoader.GetResource(headgearSVGId);
 					}
 					else
 					{
