@@ -432,7 +432,7 @@ public partial class GameScene : Scene
         else if (GameParam.DaysTilHalloween > 0) { _OnChangeScreen<PreHalloweenMenu>(); }
         else if (GameParam.DaysLeftChristmas > 0) { _OnChangeScreen<PreChristmasMenu>(); }
         else if (GameParam.DaysLeftWinterChristmas > 0) { _OnChangeScreen<WinterChristmasTracker>(); }
-        else if (GameParam.IsPajamaPartyAvailable) { _OnMiniGameButtonPress2(); return; }
+        else if (GameParam.IsPajamaPartyAvailable) { _OpenPajamaTracker(); return; }
         else if (GameParam.DaysLeftSportsFest > 0)
         {
             // Below the 10 flags that the first game needs, the festival's lock screen shows instead.
@@ -447,7 +447,7 @@ public partial class GameScene : Scene
         }
     }
 
-    private void _OnMiniGameButtonPress2()
+    private void _OpenPajamaTracker()
     {
         if(SoundManager.Instance != null) {
             SoundManager.Instance.PlaySFX(SoundManager.SfxID.Confirm);
