@@ -75,7 +75,7 @@ public class ChristmasData {
             SceneManager.Instance.SetCurrentSceneChild<SenpaiScene>(senpaiIndex);
             // The scene child is set first so that SenpaiScene.Instance refers to the scene this
             // call opens.
-            SenpaiScene.Instance.ShowSenpaiCloset2(senpaiIndex);
+            SenpaiScene.Instance.ShowSenpaiHeadgearCloset(senpaiIndex);
         }
     }
     #region Internal Functions

@@ -92,7 +92,7 @@ public class PajamaPillowData
         if(SceneManager.Instance != null)
         {
             SceneManager.Instance.SetCurrentSceneChild<SenpaiScene>(senpaiIndex);
-            SenpaiScene.Instance.ShowSenpaiCloset2(senpaiIndex);
+            SenpaiScene.Instance.ShowSenpaiHeadgearCloset(senpaiIndex);
         }
     }
     //private section

@@ -3010,7 +3010,7 @@ public class SenpaiScene : Scene
 		_OnClosetItemPress(m_halloweenToCenter);
 	}
 
-	public void ShowSenpaiCloset2(int charIndex)
+	public void ShowSenpaiHeadgearCloset(int charIndex)
 	{
 		m_halloweenToCenter2 = -2;
 		_ShowCloset(charIndex);
