@@ -1780,7 +1780,7 @@ public class InventoryScene : Scene
                         {
                             m_selectedUIObj.SetName(Translator.CAFE_THEME_NAMES[cafeThemeIndex]);
                         }
-                        m_selectedUIObj.SetSprite2(null, 0.7f);
+                        m_selectedUIObj.SetBitmapSprite(null, 0.7f);
                     }
                 }
                 else
@@ -1908,7 +1908,7 @@ public class InventoryScene : Scene
                             Translator.Translate(Translator.WordType.EXTRA130)
                         );
                     }
-                    m_imageObjs[tempIndex].SetSprite2(
+                    m_imageObjs[tempIndex].SetBitmapSprite(
                         coffee.GetSprite,
                         ShopScene.m_itemScales[checkItemIndex] * scale
                     );
@@ -1922,7 +1922,7 @@ public class InventoryScene : Scene
                         if (m_selectedUIObj != null)
                         {
                             m_selectedUIObj.SetName(coffee.CoffeeName);
-                            m_selectedUIObj.SetSprite2(
+                            m_selectedUIObj.SetBitmapSprite(
                                 coffee.GetSprite,
                                 ShopScene.m_itemScales[checkItemIndex]
                             );
@@ -1949,7 +1949,7 @@ public class InventoryScene : Scene
                 else if (tempRealItemIndex == m_unlockedItemList.Count)
                 {
                     m_imageObjs[i].SetMoreActive(true);
-                    m_imageObjs[i].SetSprite2(null, 0.7f);
+                    m_imageObjs[i].SetBitmapSprite(null, 0.7f);
                 }
                 else
                 {
@@ -1971,7 +1971,7 @@ public class InventoryScene : Scene
                     m_imageObjs[i].SetBigActive(item.ItemSize == 2);
                     m_imageObjs[i].SetNewActive(item.IsNew);
                     m_imageObjs[i].SetName(item.ItemName);
-                    m_imageObjs[i].SetSprite2(
+                    m_imageObjs[i].SetBitmapSprite(
                         item.GetSprite,
                         ShopScene.m_itemScales[item.ItemIndex + 7] * 0.6f
                     );
@@ -1986,7 +1986,7 @@ public class InventoryScene : Scene
                         if (m_selectedUIObj != null)
                         {
                             m_selectedUIObj.SetName(item.ItemName);
-                            m_selectedUIObj.SetSprite2(
+                            m_selectedUIObj.SetBitmapSprite(
                                 item.GetSprite,
                                 ShopScene.m_itemScales[item.ItemIndex + 7]
                             );
@@ -2179,7 +2179,7 @@ public class InventoryScene : Scene
                 }
             }
         }
-        public void SetSprite2(Sprite s)
+        public void SetBitmapSprite(Sprite s)
         {
             if (m_sRend2 != null)
             {
@@ -2201,7 +2201,7 @@ public class InventoryScene : Scene
         /// <summary>
         /// Shows the bitmap sprite at the given scale and hides the vector one.
         /// </summary>
-        public void SetSprite2(Sprite s, float scale = 0.7f)
+        public void SetBitmapSprite(Sprite s, float scale = 0.7f)
         {
             if (m_sRend2 != null)
             {

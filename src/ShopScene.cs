@@ -4068,7 +4068,7 @@ public class ShopScene : Scene
                 {
                     m_selectedUIObj.SetIsOwned(isOwned);
                     m_selectedUIObj.SetIconSprite(ResourceLoader.GetResource(SVGAssetID.IconGem));
-                    m_selectedUIObj.SetSprite2(null, 0.7f);
+                    m_selectedUIObj.SetBitmapSprite(null, 0.7f);
                     m_selectedUIObj.SetName(Translator.Translate(Translator.WordType.EXTRA160));
                     m_selectedUIObj.SetCost(500);
                 }
@@ -4097,7 +4097,7 @@ public class ShopScene : Scene
                     
                     m_selectedUIObj.SetIsOwned(isOwned);
                     m_selectedUIObj.SetIconSprite(ResourceLoader.GetResource(SVGAssetID.IconGem));
-                    m_selectedUIObj.SetSprite2(null, 0.7f);
+                    m_selectedUIObj.SetBitmapSprite(null, 0.7f);
                 }
 
                 m_themeObjs[ii].SetExtensionActive(false);
@@ -4210,7 +4210,7 @@ public class ShopScene : Scene
                         m_imageObjs[actualIndex].SetIconSprite(ResourceLoader.GetResource(SVGAssetID.IconGem));
                     }
 
-                    m_imageObjs[actualIndex].SetSprite2(toBuy.GetSprite, m_itemScales[index + 1 - m_buffer]);
+                    m_imageObjs[actualIndex].SetBitmapSprite(toBuy.GetSprite, m_itemScales[index + 1 - m_buffer]);
 
                     if (actualIndex - 1 == m_currentSelectedIndex)
                     {
@@ -4232,7 +4232,7 @@ public class ShopScene : Scene
                                 m_selectedUIObj.SetIconSprite(ResourceLoader.GetResource(SVGAssetID.IconGem));
                             } 
 
-                            m_selectedUIObj.SetSprite2(toBuy.GetSprite, m_itemScales[index + 1 - m_buffer]);
+                            m_selectedUIObj.SetBitmapSprite(toBuy.GetSprite, m_itemScales[index + 1 - m_buffer]);
                         }
                     }
                 }
@@ -4272,7 +4272,7 @@ public class ShopScene : Scene
 
                     // Scale entry = catalogue index + 7, skipping the coffee scales at the start
                     // of m_itemScales.
-                    m_imageObjs[ii].SetSprite2(toBuy.GetSprite, m_itemScales[(ShopScene.s_itemOrder[index + 1 - m_buffer - 7] + 7)]);
+                    m_imageObjs[ii].SetBitmapSprite(toBuy.GetSprite, m_itemScales[(ShopScene.s_itemOrder[index + 1 - m_buffer - 7] + 7)]);
 
                     if (index == m_currentSelectedIndex)
                     {
@@ -4294,7 +4294,7 @@ public class ShopScene : Scene
                                 m_selectedUIObj.SetIconSprite(ResourceLoader.GetResource(SVGAssetID.IconGem));
                             }
 
-                            m_selectedUIObj.SetSprite2(toBuy.GetSprite, m_itemScales[(ShopScene.s_itemOrder[index + 1 - m_buffer - 7] + 7)]);
+                            m_selectedUIObj.SetBitmapSprite(toBuy.GetSprite, m_itemScales[(ShopScene.s_itemOrder[index + 1 - m_buffer - 7] + 7)]);
                         }
                     }
                 }
@@ -4823,7 +4823,7 @@ public class ShopScene : Scene
             }
         }
 
-        public void SetSprite2(Sprite s)
+        public void SetBitmapSprite(Sprite s)
         {
             if (m_sRend2 != null)
             {
@@ -4838,7 +4838,7 @@ public class ShopScene : Scene
         /// <summary>
         /// Shows bitmap art at the given scale and hides the vector renderer.
         /// </summary>
-        public void SetSprite2(Sprite s, float scale = 0.7f)
+        public void SetBitmapSprite(Sprite s, float scale = 0.7f)
         {
             if (m_sRend2 != null)
             {
