@@ -285,7 +285,7 @@ public class CollectionScene : Scene
 			
 			// Fraction of characters visited at least once. For example, 12 of 30 gives 0.4, which
 			// puts the clip at 286 * 0.4 + 38 = 152.4.
-			float progress = (float)unlockCount / CharacterManager.Instance.EffectiveCharacterList.Count;
+			float progress = unlockCount / CharacterManager.Instance.EffectiveCharacterList.Count;
 			
 			// UPDATE TEXT			
 			UtilityLib.ChangeText(senpaiRoot.FindChild("count"), 

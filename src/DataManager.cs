@@ -111,18 +111,18 @@ public class DataManager : Manager
             SaveTool.Write(w, (int)coffeeEquip);
             SaveTool.Write(w, (int)coffeeEquip2);
 
-            SaveTool.Write(w, (float)coffeeAmount);
-            SaveTool.Write(w, (float)coffeeAmount2);
+            SaveTool.Write(w, coffeeAmount);
+            SaveTool.Write(w, coffeeAmount2);
 
             SaveTool.Write(w, (int)themeEquip);
             SaveTool.Write(w, daysPlaying);
 
-            SaveTool.Write(w, (int)year.Value);
-            SaveTool.Write(w, (int)month.Value);
-            SaveTool.Write(w, (int)day.Value);
-            SaveTool.Write(w, (int)hour.Value);
-            SaveTool.Write(w, (int)minute.Value);
-            SaveTool.Write(w, (int)second.Value);
+            SaveTool.Write(w, year.Value);
+            SaveTool.Write(w, month.Value);
+            SaveTool.Write(w, day.Value);
+            SaveTool.Write(w, hour.Value);
+            SaveTool.Write(w, minute.Value);
+            SaveTool.Write(w, second.Value);
 
             SaveTool.Write(w, (int)salesCoins);
             SaveTool.Write(w, (int)salesGems);

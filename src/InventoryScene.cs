@@ -523,7 +523,7 @@ public class InventoryScene : Scene
                 {
                     foreach (Item coinItem in coinItemList)
                     {
-                        if ((int)item.ItemCost >= (int)coinItem.ItemCost)
+                        if (item.ItemCost >= coinItem.ItemCost)
                         {
                             break;
                         }
@@ -538,7 +538,7 @@ public class InventoryScene : Scene
                 {
                     foreach (Item gemItem in gemItemList)
                     {
-                        if ((int)item.ItemCost >= (int)gemItem.ItemCost)
+                        if (item.ItemCost >= gemItem.ItemCost)
                         {
                             break;
                         }

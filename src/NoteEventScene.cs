@@ -55,7 +55,7 @@ public class NoteEventScene : Scene
                 SVGImporter.SVGRenderer rend = photo.GetComponent<SVGImporter.SVGRenderer>();
                 if (rend != null)
                 {
-                    SVGImporter.SVGAsset asset = ResourceLoader.GetResource((SVGAssetID)(SVGAssetID.NOTE_CHAR_BROCOLI + charId));
+                    SVGImporter.SVGAsset asset = ResourceLoader.GetResource(SVGAssetID.NOTE_CHAR_BROCOLI + charId);
                     rend.vectorGraphics = asset;
                 }
             }

@@ -413,7 +413,7 @@ public class NotesScene : Scene
             {
                 // Note assets are laid out in character-index order after NOTE_CHAR_BROCOLI, so
                 // adding the character index picks the right asset.
-                SVGImporter.SVGAsset asset = ResourceLoader.GetResource((SVGAssetID)(SVGAssetID.NOTE_CHAR_BROCOLI + curChar.CharacterIndex));
+                SVGImporter.SVGAsset asset = ResourceLoader.GetResource(SVGAssetID.NOTE_CHAR_BROCOLI + curChar.CharacterIndex);
                 m_noteRends[i*2 + 0].gameObject.SetActive(true);
                 m_noteRends[i*2 + 0].vectorGraphics = asset;
                 m_noteRends[i*2 + 1].vectorGraphics = asset;

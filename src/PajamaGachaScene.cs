@@ -78,7 +78,7 @@ public class PajamaGachaScene : Scene  {
 
 		m_TMPList = new List<TextMeshPro>();
 
-		m_rootObj = Resources.Load<GameObject>("Prefabs/PajamaGachaRoot") as GameObject;
+		m_rootObj = Resources.Load<GameObject>("Prefabs/PajamaGachaRoot");
 		if(m_rootObj != null)    {
 			m_rootObj = (GameObject)GameObject.Instantiate(m_rootObj);
 			m_rootObj.transform.localScale = Main.Instance.AspectScale;

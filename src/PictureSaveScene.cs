@@ -43,7 +43,7 @@ public class PictureSaveScene : Scene
 	{
 		if(GameScene.Instance != null) GameScene.Instance.SetSenpaiAnimations(true);
 
-		m_rootObj = ResourceLoader.GetResource(PrefabID.PhotoRoot) as GameObject;
+		m_rootObj = ResourceLoader.GetResource(PrefabID.PhotoRoot);
 		if(m_rootObj == null) return;
 
 		if(DatabaseManager.Instance.GetIntegerValue(DatabaseManager.IntBoolID.HAS_UPGRADED_CAFE) != 1)

@@ -49,7 +49,7 @@ public class ReferralScene : Scene
 	
 	protected override void _InitializeScene(params object[] param)
 	{
-		m_rootObj = Resources.Load<GameObject>("Prefabs/Redeem Root") as GameObject;
+		m_rootObj = Resources.Load<GameObject>("Prefabs/Redeem Root");
 		if (m_rootObj == null)
 		{
 			return;

@@ -2848,7 +2848,7 @@ public class SportsDayScene : Scene
                 if (m_senpaiSelectionFinger.gameObject.activeInHierarchy == false)
                 {
                     m_senpaiSelectionFinger.transform.parent = m_senpaiSelectionBtnList[i].transform;
-                    m_senpaiSelectionFinger.transform.localPosition = (Vector2)new Vector2(105, -80);
+                    m_senpaiSelectionFinger.transform.localPosition = new Vector2(105, -80);
                     UtilityLib.SafeSetActive(m_senpaiSelectionFinger, true);
                 }
             }

@@ -231,7 +231,7 @@ public class ValentinesTracker : Scene
 					// "complete" child just above.
 					if(ValentinesData.ChocolateBoxesGiven() == 34)
 					{
-						((SVGRenderer)m_counterColorRend).vectorGraphics = m_counterAltColor;
+						m_counterColorRend.vectorGraphics = m_counterAltColor;
 					}
 				}
 			}
@@ -400,7 +400,7 @@ public class ValentinesTracker : Scene
 						m_gemTextMesh = gemText.GetComponent<TextMeshPro>();
 
 						Transform sparkle = gemText.parent.FindChild ("sparkle root");
-						AnimationLib.AddSparkleAnimations ((sparkle as Transform).gameObject, 1f, 3);
+						AnimationLib.AddSparkleAnimations (sparkle.gameObject, 1f, 3);
 					}
 				}
 

@@ -957,7 +957,7 @@ public class WinterChristmasScene : Scene
 					// The counter runs from the old balance to the new one, both clamped to the
 					// cap, so a balance near the cap does not count past it.
 					int gemBal = Mathf.Clamp((int)(SecureInt)DataManager.Instance.Get(DataManager.DataID.Gems), 0, GameParam.MAX_GEMS);
-					int gemFinal = Mathf.Clamp((int)((SecureInt)DataManager.Instance.Get(DataManager.DataID.Gems) + 5), 0, GameParam.MAX_GEMS);
+					int gemFinal = Mathf.Clamp((SecureInt)DataManager.Instance.Get(DataManager.DataID.Gems) + 5, 0, GameParam.MAX_GEMS);
 					AnimationLib.CountAnimation(m_gemText, gemBal, gemFinal, 0.5f);
 					DataManager.Instance.IncreaseGems(5);
 
@@ -967,7 +967,7 @@ public class WinterChristmasScene : Scene
 				{
 					UtilityLib.SafeSetActive(m_coinSet, true);
 					int coinBal = Mathf.Clamp((int)(SecureInt)DataManager.Instance.Get(DataManager.DataID.Coins), 0, GameParam.MAX_COINS);
-					int coinFinal = Mathf.Clamp((int)((SecureInt)DataManager.Instance.Get(DataManager.DataID.Coins) + 200), 0, GameParam.MAX_COINS);
+					int coinFinal = Mathf.Clamp((SecureInt)DataManager.Instance.Get(DataManager.DataID.Coins) + 200, 0, GameParam.MAX_COINS);
 					AnimationLib.CountAnimation(m_coinText, coinBal, coinFinal, 0.5f);
 					DataManager.Instance.IncreaseCoins(200);
 
@@ -983,7 +983,7 @@ public class WinterChristmasScene : Scene
 
 				// Each non-outfit prize lowers the guarantee counter by one; no lower bound is
 				// applied here.
-				int countNext = (int)WinterChristmasData.GetPrizeGuaranteeCounter();
+				int countNext = WinterChristmasData.GetPrizeGuaranteeCounter();
 				
 				WinterChristmasData.SetPrizeGuaranteeCounter(countNext-1);
 			}

@@ -220,8 +220,8 @@ public class WinterChristmasTracker : Scene {
     for(int i = 0; i < 16; i++) {
       int j = (i + (m_pageNumber * 16));
       if(WinterChristmasData.IsUglySweaterUnlocked(j)) {
-        m_portraits[i].vectorGraphics = CharacterManager.Instance.GetCharacterFromIndex((int)j).GetCharacterFaceSVG();
-        if(!DataManager.Instance.IsSenpaiSeen((int)j)) {
+        m_portraits[i].vectorGraphics = CharacterManager.Instance.GetCharacterFromIndex(j).GetCharacterFaceSVG();
+        if(!DataManager.Instance.IsSenpaiSeen(j)) {
           m_portraits[i].color = new Color(49f/255f, 49f/255f, 49f/255f);
         }else {
           m_portraits[i].color = new Color(1, 1, 1);
