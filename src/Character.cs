@@ -178,10 +178,8 @@ public class Character {
             {
                 case GameParam.Language.PORTUGUESE:
                     {
-                        string temp = string.Empty;
                         string[] newString = Translator.TranslateBday(m_bday).Split(' ');
-                        temp = newString[1] + "/" + newString[0];
-                        return temp;
+                        return newString[1] + "/" + newString[0];
                     }
                 case GameParam.Language.ENGLISH:
                     return m_bday;

@@ -42,8 +42,7 @@ public class PajamaPillowData
         int senpaiDBIndex = _GetHeadgearDBIndex(senpaiIndex);
         CharacterCostume headgearClass = new CharacterCostume(senpaiDBIndex);
         // specialIndex must be within HeadGearAssetIDArray or this throws.
-        SVGAssetID headgear = headgearClass.CostumeData.HeadGearAssetIDArray[specialIndex];
-        return headgear;
+        return headgearClass.CostumeData.HeadGearAssetIDArray[specialIndex];
     }
 
     public static void UnlockEyemask(int senpaiIndex)

@@ -91,8 +91,7 @@ public class WinterChristmasData
 	/// </summary>
 	private static int _GetUglySweaterDBIndex(int senpaiIndex)
 	{
-		int dbIndex = 0;
-		dbIndex = 927 + senpaiIndex;
+		int dbIndex = 927 + senpaiIndex;
 		if (senpaiIndex == 26)
 		{
 			dbIndex++;
