@@ -551,7 +551,7 @@ public class CGEventScene : Scene {
 							if (index < 3) {
 								int retIndex = -1;
 								int.TryParse(m_nameMesh.text, out retIndex);
-								if (retIndex >= 0 && retIndex < 34) {
+								if (retIndex >= 0 && retIndex < DataManager.MAN_NUMBER) {
 									Character currChar = CharacterManager.Instance.CharacterList[retIndex];
 									m_nameMesh.text = currChar.CharacterName;
 								}

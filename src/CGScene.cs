@@ -1048,7 +1048,7 @@ public class CGScene : Scene
                 int totalValue = 0;
                 // The Star Festival unlocks once at least 28 of the 34 characters (34 - 6) have
                 // special outfit 0 in a state above 0. The same rule appears in _PopulateSpecial.
-                for (int i = 0; i < 34; i++)
+                for (int i = 0; i < DataManager.MAN_NUMBER; i++)
                 {
                     if (DataManager.Instance.GetSpecialOutfitState(i, 0) > 0)
                     {
@@ -1056,7 +1056,7 @@ public class CGScene : Scene
                     }
                 }
 
-                bool isUnlockedSF = (totalValue >= (34 - 6));
+                bool isUnlockedSF = (totalValue >= (DataManager.MAN_NUMBER - 6));
                 if (GameParam.IsCheatBuild)
                 {
                     isUnlockedSF = true;
@@ -1269,7 +1269,7 @@ public class CGScene : Scene
             // Star Festival rule.
             DatabaseManager.Instance.IsBatchCommit = true;
 
-            for (int i = 0; i < 34; i++)
+            for (int i = 0; i < DataManager.MAN_NUMBER; i++)
             {
                 DataManager.Instance.SetSpecialOutfitState(i, 2);
             }
@@ -1488,7 +1488,7 @@ public class CGScene : Scene
             {
                 case 0:
                     int totalValue = 0;
-                    for (int j = 0; j < 34; j++)
+                    for (int j = 0; j < DataManager.MAN_NUMBER; j++)
                     {
                         if (DataManager.Instance.GetSpecialOutfitState(j, 0) > 0)
                         {
@@ -1496,7 +1496,7 @@ public class CGScene : Scene
                         }
                     }
 
-                    bool isUnlockedSF = (totalValue >= (34 - 6));
+                    bool isUnlockedSF = (totalValue >= (DataManager.MAN_NUMBER - 6));
                     if (GameParam.IsCheatBuild)
                     {
                         isUnlockedSF = true;

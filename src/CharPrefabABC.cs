@@ -62,9 +62,9 @@ public class CharPrefabABC
 		}
 
 		// One cache slot per character index; _GetSenpaiIndex must stay within 0..33.
-		s_cgBundle = new Dictionary<PrefabID, WWW>[34];
+		s_cgBundle = new Dictionary<PrefabID, WWW>[DataManager.MAN_NUMBER];
 
-		for(int i =0 ;i < 34 ;i ++)
+		for(int i =0 ;i < DataManager.MAN_NUMBER ;i ++)
 		{
 			s_cgBundle[i] = new Dictionary<PrefabID, WWW>();
 		}

@@ -249,7 +249,7 @@ public partial class GameScene : Scene
 	/// </summary>
 	private void _OnSenpaiPressForCoins(int charIndex, Transform heartParent = null)
 	{
-		if (charIndex >= 0 && charIndex < 34)
+		if (charIndex >= 0 && charIndex < DataManager.MAN_NUMBER)
 		{
 			if (this.m_coinTapTimer <= 0f)
 			{

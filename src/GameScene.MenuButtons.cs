@@ -525,7 +525,7 @@ public partial class GameScene : Scene
         // days left the three-page intro is shown; otherwise a single reminder page is shown.
         int tanabataTotalRemaining = 0;
 
-        for(int i = 0; i < 34; i++)
+        for(int i = 0; i < DataManager.MAN_NUMBER; i++)
         {
             if(DataManager.Instance.GetSpecialOutfitState(i, 0) > 0)
             {

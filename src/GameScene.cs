@@ -364,7 +364,7 @@ public partial class GameScene : Scene
     /// Fixed at 34 slots. An index of 34 or more throws, so any character index used here must stay
     /// below 34.
     /// </summary>
-    private Transform[] m_charTransformsIndexed = new Transform[34];
+    private Transform[] m_charTransformsIndexed = new Transform[DataManager.MAN_NUMBER];
     /// <summary>
     /// Starts empty. A lookup of a key that was never added throws with the indexer, so use
     /// TryGetValue when a senpai may have no button.

@@ -271,7 +271,7 @@ public class HalloweenData
   /// </summary>
   public static bool isHalloweenNewVisit(int senpaiIndex)
   {
-    if (senpaiIndex < 0 || senpaiIndex >= 34 ||
+    if (senpaiIndex < 0 || senpaiIndex >= DataManager.MAN_NUMBER ||
       DataManager.Instance == null ||
       CharacterManager.Instance == null)
       return false;
@@ -290,7 +290,7 @@ public class HalloweenData
   /// </summary>
   public static void SetHalloweenPlayed(int senpaiIndex)
   {
-    if (senpaiIndex < 0 || senpaiIndex >= 34 ||
+    if (senpaiIndex < 0 || senpaiIndex >= DataManager.MAN_NUMBER ||
       DataManager.Instance == null ||
       CharacterManager.Instance == null)
       return;

@@ -241,7 +241,7 @@ public class InteractionHUD : Scene
 			// Indices 0 to 33 are scanned, but the shown total is fixed at 28. The count can
 			// therefore read higher than 28, and the purple board only appears when it equals
 			// exactly 28.
-			for (int a = 0; a < 34; a++)
+			for (int a = 0; a < DataManager.MAN_NUMBER; a++)
 			{
 				if (DataManager.Instance.GetSpecialOutfitState(a, 0) > 0)
 					acquiredCount++;

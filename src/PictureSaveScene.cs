@@ -315,7 +315,7 @@ public class PictureSaveScene : Scene
 				// A character counts only if its index is in the 0..33 range; any other value is
 				// treated as empty. When the area array is null, the check is skipped and the
 				// press goes through.
-				if(area != null && area.CharacterIndexInArea > -1 && area.CharacterIndexInArea < 34)
+				if(area != null && area.CharacterIndexInArea > -1 && area.CharacterIndexInArea < DataManager.MAN_NUMBER)
 				{
 					existChar = true;
 				}

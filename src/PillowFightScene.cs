@@ -199,7 +199,7 @@ public class PillowFightScene : Scene {
     {
         // Character indices below 9 are always included, so there are enough distinct candidates
         // for nine spots. Indices from 9 up to 33 are added only once the player has seen them.
-        for (int i = 0; i < 34; ++i)
+        for (int i = 0; i < DataManager.MAN_NUMBER; ++i)
         {
             if (DataManager.Instance.IsSenpaiSeen(i) || i < 9)
             {

@@ -608,7 +608,7 @@ public class ReferralScene : Scene
 			string finalMessage = Translator.Translate(Translator.WordType.OPTIONS6) + " " + Translator.Translate(Translator.WordType.SUCCESS);
 
 			int bdayUnlock = _RedeemBdayUnlock(m_promoInputMesh.text);
-			if (bdayUnlock >= 0 && bdayUnlock < 34)
+			if (bdayUnlock >= 0 && bdayUnlock < DataManager.MAN_NUMBER)
 			{
 				Character unlockedChar = CharacterManager.Instance.CharacterList[bdayUnlock];
 				finalMessage = "Unlocked " + unlockedChar.CharacterName + " Birthday CG!";
@@ -631,7 +631,7 @@ public class ReferralScene : Scene
 				case 1:
 					finalMessage = "All Star Festival wishes collected!";
 					DatabaseManager.Instance.IsBatchCommit = true;
-					for (int i = 0; i < 34; i++)
+					for (int i = 0; i < DataManager.MAN_NUMBER; i++)
 					{
 						DataManager.Instance.SetSpecialOutfitState(i, 2, 0);
 					}
@@ -787,7 +787,7 @@ public class ReferralScene : Scene
 	private int _RedeemBdayUnlock(string code)
 	{
 		int result = -1;
-		for (int i = 0; i < 34; i++)
+		for (int i = 0; i < DataManager.MAN_NUMBER; i++)
 		{
 			string finalPassword = "805ssl" + DataManager.Instance.GetPlayerID() + i.ToString();
 			byte[] finalData = System.Text.Encoding.UTF8.GetBytes(finalPassword);

@@ -2297,7 +2297,7 @@ public class SenpaiScene : Scene
 
 		// Character indices are only accepted in the range 0..33.
 		if(CharacterManager.Instance == null || DataManager.Instance == null || 
-			charIndex < 0 || charIndex >= 34)
+			charIndex < 0 || charIndex >= DataManager.MAN_NUMBER)
 			return;
 
 		if(m_isLoveTutorial)
@@ -2929,7 +2929,7 @@ public class SenpaiScene : Scene
 		// Counter
 		int counter = 0;
 
-		for(int i = 0; i < 34; ++i)
+		for(int i = 0; i < DataManager.MAN_NUMBER; ++i)
 		{
 			if(DataManager.Instance.GetSpecialOutfitState(i, 0) > 0)
 				counter++;
@@ -3831,7 +3831,7 @@ public class SenpaiScene : Scene
 		m_currClosetSelIndex = -1;
 
 		if(CharacterManager.Instance == null || 
-			charIndex < 0 || charIndex >= 34)
+			charIndex < 0 || charIndex >= DataManager.MAN_NUMBER)
 			return;
 
 		Character chara = CharacterManager.Instance.CharacterList[charIndex];

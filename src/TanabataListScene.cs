@@ -35,7 +35,7 @@ public class TanabataListScene : Scene
     private SVGRenderer[] m_senpaiHeads;
     private Transform[] m_wishTags;
     private UIButton[] m_wishTagButton;
-    private UIButton[] m_senpaiBranchButtons = new UIButton[34];
+    private UIButton[] m_senpaiBranchButtons = new UIButton[DataManager.MAN_NUMBER];
     private UIButton m_fwdButton;
     private UIButton m_bckButton;
     private UIButton m_treeViewButton;
@@ -181,7 +181,7 @@ public class TanabataListScene : Scene
 
         // Checks all 34 characters. A branch child named by the character index is turned on only
         // when that character's wish was collected.
-        for (int i = 0; i < 34;i++)
+        for (int i = 0; i < DataManager.MAN_NUMBER;i++)
 		{
             bool wasWished = false;
 
@@ -262,7 +262,7 @@ public class TanabataListScene : Scene
             // 33); slots 2 to 7 give 34 to 39 and are hidden.
             int targetSenpaiIndex = i + 8 * m_pageCount;
 
-            if (targetSenpaiIndex < 34)
+            if (targetSenpaiIndex < DataManager.MAN_NUMBER)
             {
                 UtilityLib.SafeSetActive(m_senpaiHeads[i].transform.parent, true);
 
@@ -287,7 +287,7 @@ public class TanabataListScene : Scene
             m_wishTagButton[i].SetAnimation(PRIRORA.UI.UIButton.HoverAnimTypes.SPRITE_SWAP, null, ResourceLoader.GetResource(SVGAssetID.TanabataIcon_Pressed));
 
             //De-activate the wish tag's wish outfit.
-            if (targetSenpaiIndex < 34)
+            if (targetSenpaiIndex < DataManager.MAN_NUMBER)
             {
                 // A tag is visible only when that character's wish has been collected.
                 UtilityLib.SafeSetActive(m_wishTags[i], DataManager.Instance.GetSpecialOutfitState(targetSenpaiIndex, (int)DataManager.SpecialOutfitCheck.TANABATA) > 0 ? true : false);
@@ -328,7 +328,7 @@ public class TanabataListScene : Scene
         // offset to zero.
         m_treeRoot.localScale = ((Vector3.one) * 3.5f);
 
-        for (int i = 0; i < 34; i++)
+        for (int i = 0; i < DataManager.MAN_NUMBER; i++)
         {
             Transform senpaiBranch = m_treeRoot.FindChild(i.ToString());
 
@@ -390,7 +390,7 @@ public class TanabataListScene : Scene
         // Zooming out clears any drag offset so the tree is centered again.
         m_treeRoot.localPosition = Vector3.zero;
 
-        for (int i = 0; i < 34; i++)
+        for (int i = 0; i < DataManager.MAN_NUMBER; i++)
         {
             if (m_treeRoot.FindChild(i.ToString()).gameObject.activeInHierarchy)
             {
@@ -503,7 +503,7 @@ public class TanabataListScene : Scene
 
         int wishCount = 0;
 
-        for (int i = 0; i < 34; i++)
+        for (int i = 0; i < DataManager.MAN_NUMBER; i++)
         {
             if (DataManager.Instance.GetSpecialOutfitState(i, (int)DataManager.SpecialOutfitCheck.TANABATA) > 0)
             {

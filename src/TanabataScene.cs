@@ -331,7 +331,7 @@ public class TanabataScene : Scene {
                 m_wishesCount = 0;
                 // Counts indices 0..33, while the tree and the "/28" label cover only 28 wishes;
                 // any saved state at 28..33 would raise this count too.
-                for (int i = 0; i < 34; i++)
+                for (int i = 0; i < DataManager.MAN_NUMBER; i++)
                 {
                     if (DataManager.Instance.GetSpecialOutfitState(i, 0) > 0)
                     {
@@ -945,7 +945,7 @@ public class TanabataScene : Scene {
         int wishesComplete = 0;
         // Same 0..33 scan as at setup, run after saving this wish so the new one is included; at
         // 28 or more the finale scene replaces this screen instead of exiting.
-        for (int i = 0; i < 34; ++i)
+        for (int i = 0; i < DataManager.MAN_NUMBER; ++i)
         {
             if (DataManager.Instance.GetSpecialOutfitState(i, 0) > 0)
             {

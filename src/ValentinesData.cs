@@ -2,14 +2,14 @@
 /// Static Valentine state, with a cached chocolate level from 0 to 3 for each of 34 characters.
 /// </summary>
 public class ValentinesData {
-    private static int[] chocolateLevels = new int[34];
+    private static int[] chocolateLevels = new int[DataManager.MAN_NUMBER];
 
     //////////////////////////////////////////////////////////////////////
     //	LOCAL DATA
     //////////////////////////////////////////////////////////////////////
     public static void InitializeLocalData() {
         // Resets every level to 0 and replaces the array.
-        chocolateLevels = new int[34];
+        chocolateLevels = new int[DataManager.MAN_NUMBER];
     }
 
     public static void UpdateLocalData(int index, int intVal) {
@@ -47,7 +47,7 @@ public class ValentinesData {
         int number = 0;
         if (DataManager.Instance == null) return number;
         number = 0;
-        for (int i = 0; i < 34; ++i) {
+        for (int i = 0; i < DataManager.MAN_NUMBER; ++i) {
             // Only full level-3 boxes are counted, giving a result from 0 to 34 that the HUD shows
             // as "n/34".
             if (SenpaiChocolateLevel(i) >= 3) ++number;
@@ -60,7 +60,7 @@ public class ValentinesData {
     //	SENPAI NEW VISIT DATA
     //////////////////////////////////////////////////////////////////////
     public static bool isValentinesNewVisit(int senpaiIndex) {
-        if (senpaiIndex < 0 || senpaiIndex >= 34 || DataManager.Instance == null || CharacterManager.Instance == null) return false;
+        if (senpaiIndex < 0 || senpaiIndex >= DataManager.MAN_NUMBER || DataManager.Instance == null || CharacterManager.Instance == null) return false;
 
         if (GameParam.IsCheatBuild) return true;
         Character tempChar = CharacterManager.Instance.CharacterList[senpaiIndex];
@@ -74,7 +74,7 @@ public class ValentinesData {
     }
 
     public static void SetValentinesPlayed(int senpaiIndex) {
-        if (senpaiIndex < 0 || senpaiIndex >= 34 || DataManager.Instance == null || CharacterManager.Instance == null) return;
+        if (senpaiIndex < 0 || senpaiIndex >= DataManager.MAN_NUMBER || DataManager.Instance == null || CharacterManager.Instance == null) return;
 
         Character tempChar = CharacterManager.Instance.CharacterList[senpaiIndex];
         if (tempChar != null) {

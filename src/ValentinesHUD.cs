@@ -86,7 +86,7 @@ public class ValentinesHUD : Scene {
                         m_counterColorRend = counterNode3.GetComponent<SVGImporter.SVGRenderer>();
                         // Once all 34 boxes are given, the counter switches to the graphic taken
                         // from the "complete" child.
-                        if (ValentinesData.ChocolateBoxesGiven() == 34) m_counterColorRend.vectorGraphics = m_counterAltColor;
+                        if (ValentinesData.ChocolateBoxesGiven() == DataManager.MAN_NUMBER) m_counterColorRend.vectorGraphics = m_counterAltColor;
                     }
                 }
             }
@@ -211,7 +211,7 @@ public class ValentinesHUD : Scene {
         UtilityLib.SafeSetActive(m_upperLeft, true);
 
         //COLLECTIBLE COUNTER
-        if (ValentinesData.ChocolateBoxesGiven() == 34) m_counterColorRend.vectorGraphics = m_counterAltColor;
+        if (ValentinesData.ChocolateBoxesGiven() == DataManager.MAN_NUMBER) m_counterColorRend.vectorGraphics = m_counterAltColor;
         UtilityLib.ChangeText(m_counter, ValentinesData.ChocolateBoxesGiven().ToString() + "/34");
 
         //RESET
@@ -219,7 +219,7 @@ public class ValentinesHUD : Scene {
             int charIndex = GameManager.Instance.GetCafe.CurrentAreaArray[i].CharacterIndexInArea;
             // Refreshes each frame to the current level after returning, for indices from 0 to 33
             // only.
-            if (charIndex >= 0 && charIndex < 34) {
+            if (charIndex >= 0 && charIndex < DataManager.MAN_NUMBER) {
                 SVGImporter.SVGFrameAnimator senpaiFrameAnim = m_buttonObjs[i].transform.GetComponent<SVGImporter.SVGFrameAnimator>();
                 senpaiFrameAnim.frameIndex = ValentinesData.SenpaiChocolateLevel(charIndex);
             }

@@ -229,7 +229,7 @@ public class ValentinesTracker : Scene
 					m_counterColorRend = countColor.GetComponent<SVGRenderer>();
 					// Same completion check as on unpause. Here m_counterAltColor is read from the
 					// "complete" child just above.
-					if(ValentinesData.ChocolateBoxesGiven() == 34)
+					if(ValentinesData.ChocolateBoxesGiven() == DataManager.MAN_NUMBER)
 					{
 						m_counterColorRend.vectorGraphics = m_counterAltColor;
 					}
@@ -451,7 +451,7 @@ public class ValentinesTracker : Scene
 
 		// A full 34/34 switches the counter background to the "complete" graphic taken from the
 		// prefab at setup.
-		if (m_counterColorRend != null && ValentinesData.ChocolateBoxesGiven() == 34) 
+		if (m_counterColorRend != null && ValentinesData.ChocolateBoxesGiven() == DataManager.MAN_NUMBER) 
 		{
 			m_counterColorRend.vectorGraphics = m_counterAltColor;
 		}
@@ -513,7 +513,7 @@ public class ValentinesTracker : Scene
 			int chocoIndex = i + (m_pageNumber * m_chocolateBoxes.Length);
 			// 34 is the character count used throughout this screen. Three pages of twelve give 36
 			// slots, which covers every character.
-			if(chocoIndex < 34)
+			if(chocoIndex < DataManager.MAN_NUMBER)
 			{
 				if(!DataManager.Instance.IsSenpaiSeen(chocoIndex))
 				{
@@ -559,7 +559,7 @@ public class ValentinesTracker : Scene
 		for(int i = 0; i < m_chocolateBoxes.Length; i++)
 		{
 			int chocoIndex = i + (m_pageNumber * m_chocolateBoxes.Length);
-			if(chocoIndex < 34)
+			if(chocoIndex < DataManager.MAN_NUMBER)
 			{
 				// Boxes pulse only in buy mode and only when they are not yet full. A character at
 				// level 3 can't receive more, so it stays still.

@@ -35,7 +35,7 @@ public class WhiteDayData {
 
         number = 0;
         // Counts over all 34 characters, so the result runs from 0 to 34.
-        for (int i = 0; i < 34; ++i) {
+        for (int i = 0; i < DataManager.MAN_NUMBER; ++i) {
             if (IsGiftReceived(i)) ++number;
         }
 
@@ -188,7 +188,7 @@ public class WhiteDayData {
         Character tempChar = null;
         // Assumes CharacterList holds at least 34 entries, none of them null, since tempChar is
         // used without a check.
-        for (int i = 0; i < 34; i++) {
+        for (int i = 0; i < DataManager.MAN_NUMBER; i++) {
             tempChar = CharacterManager.Instance.CharacterList[i];
             int tempInd = ((int)DatabaseLib.CostumeID.WhiteDay_Kirino) + i;
             if (i == 26) tempInd += 1;

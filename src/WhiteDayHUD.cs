@@ -94,7 +94,7 @@ public class WhiteDayHUD : Scene
             this.m_counterColorRend = counterColor.GetComponent<SVGRenderer>();
             // 34 boxes is the full count; reaching it swaps the counter board to the "complete"
             // graphic taken from its child.
-            if(ValentinesData.ChocolateBoxesGiven() == 34) {
+            if(ValentinesData.ChocolateBoxesGiven() == DataManager.MAN_NUMBER) {
               this.m_counterColorRend.vectorGraphics = this.m_counterAltColor;
             }
           }
@@ -261,7 +261,7 @@ public class WhiteDayHUD : Scene
 
     // Unpausing after the gift scene refreshes the counter and frames, since a box may have been
     // given meanwhile.
-    if(ValentinesData.ChocolateBoxesGiven() == 34) {
+    if(ValentinesData.ChocolateBoxesGiven() == DataManager.MAN_NUMBER) {
       this.m_counterColorRend.vectorGraphics = this.m_counterAltColor;
     }
     UtilityLib.ChangeText(m_counter,ValentinesData.ChocolateBoxesGiven().ToString() + "/34");
@@ -271,7 +271,7 @@ public class WhiteDayHUD : Scene
       int charIndex = GameManager.Instance.GetCafe.CurrentAreaArray[i].CharacterIndexInArea;
       // Only character indices 0 to 33 have gift data; other values, such as a negative index for
       // an empty area, are skipped.
-      if(charIndex >= 0 &&  charIndex < 34) 
+      if(charIndex >= 0 &&  charIndex < DataManager.MAN_NUMBER) 
       {
         SVGFrameAnimator chocAnim = m_buttonObjs[i].GetComponent<SVGFrameAnimator>();
         chocAnim.frameIndex = ValentinesData.SenpaiChocolateLevel(charIndex);

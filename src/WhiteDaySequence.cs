@@ -79,7 +79,7 @@ public class WhiteDaySequence : Scene
         WhiteDayData.SetOutfitToWhiteDay(m_senpaiIndex);
         // The illustration unlocks only when the received count is exactly 34. A count that
         // skipped past 34 would never unlock it here.
-        if (WhiteDayData.WhiteDayGiftsReceived() == 34)
+        if (WhiteDayData.WhiteDayGiftsReceived() == DataManager.MAN_NUMBER)
         {
             WhiteDayData.UnlockWhiteDayCG();
         }
@@ -161,7 +161,7 @@ public class WhiteDaySequence : Scene
 
                     GameScene.Instance.ResetTheme(28);
 
-                    if (WhiteDayData.WhiteDayGiftsReceived() == 34)
+                    if (WhiteDayData.WhiteDayGiftsReceived() == DataManager.MAN_NUMBER)
                     {
                         _LaunchWhiteDayCG();
                     }
@@ -212,7 +212,7 @@ public class WhiteDaySequence : Scene
                 // Declining skips the theme change but ends exactly as accepting does.
                 UIButton cancelButt = UILib.AddDefaultButton(m_cancelButton, delegate()
                 {
-                    if (WhiteDayData.WhiteDayGiftsReceived() == 34)
+                    if (WhiteDayData.WhiteDayGiftsReceived() == DataManager.MAN_NUMBER)
                     {
                         _LaunchWhiteDayCG();
                     }
@@ -543,7 +543,7 @@ public class WhiteDaySequence : Scene
                 m_isSecondGift = true;
             };
         }
-        else if (WhiteDayData.WhiteDayGiftsReceived() == 34)
+        else if (WhiteDayData.WhiteDayGiftsReceived() == DataManager.MAN_NUMBER)
         {
             _LaunchWhiteDayCG();
         }

@@ -115,7 +115,7 @@ public class WhiteDayTracker : Scene
                 this.m_actualPrize = prize;
                 // The prize object is shown only when all 34 gifts are in; the button on it still
                 // calls _LaunchCGCheck, which checks the count again.
-                if(WhiteDayData.WhiteDayGiftsReceived() == 34)
+                if(WhiteDayData.WhiteDayGiftsReceived() == DataManager.MAN_NUMBER)
                 {
                     UtilityLib.SafeSetActive(this.m_actualPrize, true);
                 }
@@ -157,7 +157,7 @@ public class WhiteDayTracker : Scene
                     this.m_counterColorRend = countColor.GetComponent<SVGRenderer>();
                     // This check reads ValentinesData, while _UnpauseScene makes the same colour
                     // swap from WhiteDayData.
-                    if(ValentinesData.ChocolateBoxesGiven() == 34)
+                    if(ValentinesData.ChocolateBoxesGiven() == DataManager.MAN_NUMBER)
                     {
                         // m_counterAltColor stays null when the "complete" child or its renderer
                         // is missing, and then this would clear the graphic.
@@ -341,7 +341,7 @@ public class WhiteDayTracker : Scene
         _SetSenpaiChocolates();
         _ActivateAnimations();
 
-        if (this.m_counterColorRend != null && WhiteDayData.WhiteDayGiftsReceived() == 34)
+        if (this.m_counterColorRend != null && WhiteDayData.WhiteDayGiftsReceived() == DataManager.MAN_NUMBER)
         {
             this.m_counterColorRend.vectorGraphics = m_counterAltColor;
         }
@@ -351,7 +351,7 @@ public class WhiteDayTracker : Scene
             m_brownMeter.localScale = new Vector3(1f - ((float)WhiteDayData.WhiteDayGiftsReceived() / 34f), 1f, 1f);
         }
 
-        if (WhiteDayData.WhiteDayGiftsReceived() == 34)
+        if (WhiteDayData.WhiteDayGiftsReceived() == DataManager.MAN_NUMBER)
         {
             UtilityLib.SafeSetActive(this.m_actualPrize, true);
         }
@@ -419,7 +419,7 @@ public class WhiteDayTracker : Scene
         for(int i = 0; i < 12; i++)
         {
             int j = i + (this.m_pageNumber * 12);
-            if(j < 34)
+            if(j < DataManager.MAN_NUMBER)
             {
                 if(DataManager.Instance.IsSenpaiSeen(j) == false)
                 {
@@ -451,7 +451,7 @@ public class WhiteDayTracker : Scene
         for(int i = 0; i < 12; i++)
         {
             int j = i + (this.m_pageNumber * 12);
-            if(j < 34)
+            if(j < DataManager.MAN_NUMBER)
             {
                 if(WhiteDayData.IsGiftReceived(j) == false && this.isBuyMode == true)
                 {
@@ -669,7 +669,7 @@ public class WhiteDayTracker : Scene
     /// </summary>
     private void _LaunchCGCheck()
     {
-        if (WhiteDayData.WhiteDayGiftsReceived() == 34)
+        if (WhiteDayData.WhiteDayGiftsReceived() == DataManager.MAN_NUMBER)
         {
             WhiteDayData.LaunchWhiteDayCG();
         }

@@ -148,7 +148,7 @@ public class WinterChristmasData
 	/// </summary>
 	public static bool isXmasCookieNewVisit(int senpaiIndex)
 	{
-		if (senpaiIndex < 0 || senpaiIndex >= 34 || DataManager.Instance == null || CharacterManager.Instance == null)
+		if (senpaiIndex < 0 || senpaiIndex >= DataManager.MAN_NUMBER || DataManager.Instance == null || CharacterManager.Instance == null)
 		{
 			return false;
 		}
@@ -162,7 +162,7 @@ public class WinterChristmasData
 
 	public static void SetXmasCookiePlayed(int senpaiIndex)
 	{
-		if (senpaiIndex < 0 || senpaiIndex >= 34 || DataManager.Instance == null || CharacterManager.Instance == null)
+		if (senpaiIndex < 0 || senpaiIndex >= DataManager.MAN_NUMBER || DataManager.Instance == null || CharacterManager.Instance == null)
 		{
 			return;
 		}
@@ -247,7 +247,7 @@ public class WinterChristmasData
 
 	public static void SetNewSLMPlayed(int senpaiIndex)
 	{
-		if (senpaiIndex < 0 || senpaiIndex >= 34 || DataManager.Instance == null || CharacterManager.Instance == null)
+		if (senpaiIndex < 0 || senpaiIndex >= DataManager.MAN_NUMBER || DataManager.Instance == null || CharacterManager.Instance == null)
 		{
 			return;
 		}
@@ -260,7 +260,7 @@ public class WinterChristmasData
 
 	public static bool NewSLMisNewDay(int senpaiIndex)
 	{
-		if (senpaiIndex < 0 || senpaiIndex >= 34 || DataManager.Instance == null || CharacterManager.Instance == null)
+		if (senpaiIndex < 0 || senpaiIndex >= DataManager.MAN_NUMBER || DataManager.Instance == null || CharacterManager.Instance == null)
 		{
 			return false;
 		}
@@ -295,7 +295,7 @@ public class WinterChristmasData
 
 	public static bool NewSLMisNewVisit(int senpaiIndex)
 	{
-		if (senpaiIndex < 0 || senpaiIndex >= 34 || DataManager.Instance == null || CharacterManager.Instance == null)
+		if (senpaiIndex < 0 || senpaiIndex >= DataManager.MAN_NUMBER || DataManager.Instance == null || CharacterManager.Instance == null)
 		{
 			return false;
 		}
@@ -323,7 +323,7 @@ public class WinterChristmasData
 
 	public static string GetSLMText(int senpaiIndex, int randomIndex)
 	{
-		if (senpaiIndex < 0 || senpaiIndex >= 34)
+		if (senpaiIndex < 0 || senpaiIndex >= DataManager.MAN_NUMBER)
 		{
 			return string.Empty;
 		}
@@ -348,7 +348,7 @@ public class WinterChristmasData
 	public static bool CanGetGemsFromBF()
 	{
 		int boyfriendIndex = WinterChristmasData.GetBoyfriendIndex();
-		if (boyfriendIndex < 0 || boyfriendIndex >= 34)
+		if (boyfriendIndex < 0 || boyfriendIndex >= DataManager.MAN_NUMBER)
 		{
 			return false;
 		}
@@ -361,7 +361,7 @@ public class WinterChristmasData
 	public static void SetHasReceivedGemsFromBF()
 	{
 		int boyfriendIndex = WinterChristmasData.GetBoyfriendIndex();
-		if (boyfriendIndex < 0 || boyfriendIndex >= 34)
+		if (boyfriendIndex < 0 || boyfriendIndex >= DataManager.MAN_NUMBER)
 		{
 			return;
 		}
@@ -374,7 +374,7 @@ public class WinterChristmasData
 
 	public static string GetConfessionText(int senpaiIndex)
 	{
-		if (senpaiIndex < 0 || senpaiIndex >= 34)
+		if (senpaiIndex < 0 || senpaiIndex >= DataManager.MAN_NUMBER)
 		{
 			return string.Empty;
 		}
@@ -384,7 +384,7 @@ public class WinterChristmasData
 
 	public static bool IsSenpaiConsecutiveInteractionPlayer48HR(int charIndex)
 	{
-		if (charIndex < 0 || charIndex >= 34)
+		if (charIndex < 0 || charIndex >= DataManager.MAN_NUMBER)
 		{
 			return false;
 		}
