@@ -3986,9 +3986,9 @@ public class ShopScene : Scene
                     // 29 themes, plus one slot for the extension tile, at 4 per page: 30 / 4 =
                     // 7.5, rounded up to 8 pages.
                     if (IS_2ND_EXTENSION_AVAILABLE)
-                        MAX_PAGES = Mathf.CeilToInt(((float)(29 + 1) / 4f));
+                        MAX_PAGES = Mathf.CeilToInt(((float)(GameConst.kThemeMaxNum + 1) / 4f));
                     else
-                        MAX_PAGES = Mathf.CeilToInt(((float)29 / 4f));
+                        MAX_PAGES = Mathf.CeilToInt(((float)GameConst.kThemeMaxNum / 4f));
 
                     m_themeButton.IsEnabled = false;
                     m_themeButton.SetPressedSprite();

@@ -612,7 +612,7 @@ public class ThemeScene : Scene {
 
 		// Must match the number of previews in GetCafePreview (cases 0 to 28) and the index < 29
 		// check in _PopulateImages.
-		int numThemes = 29;
+		int numThemes = GameConst.kThemeMaxNum;
 
 		MAX_PAGES = Mathf.CeilToInt((numThemes) / (float)MAX_ITEMS_PER_PAGE);
 
@@ -1172,7 +1172,7 @@ public class ThemeScene : Scene {
 
 			// Slots past the last theme on the final page are hidden; with 29 themes the last page
 			// shows only slot 0.
-			m_imageObjs[i].SetActive(index < 29);
+			m_imageObjs[i].SetActive(index < GameConst.kThemeMaxNum);
 
 			if (index == m_currentSelectedIndex) {
 				m_imageObjs[i].SetFrameSprite(ResourceLoader.GetResource(SVGAssetID.InventoryFramePressed));
