@@ -488,8 +488,8 @@ public class DatabaseManager : Manager
         arrDataStruct.actualSizes = new int[GameParam.PhotoSize][];
         for(int i = 0; i < GameParam.PhotoSize; ++i)
         {
-          arrDataStruct.actualSizes[i] = new int[20];
-          arrDataStruct.photoData[i] = new byte[20][];
+          arrDataStruct.actualSizes[i] = new int[GameConst.kPhotoMaxCount];
+          arrDataStruct.photoData[i] = new byte[GameConst.kPhotoMaxCount][];
         }
 
         for(int i = 0; i < row.Length; ++i)
@@ -501,7 +501,7 @@ public class DatabaseManager : Manager
             int charSlotID = (int)columns[1];
             byte[] actualByteData = (byte[])columns[2];
             int actualSize = (int)columns[3];
-            if(charID >= 0 && charID < GameParam.PhotoSize && charSlotID >= 0 && charSlotID < 20)
+            if(charID >= 0 && charID < GameParam.PhotoSize && charSlotID >= 0 && charSlotID < GameConst.kPhotoMaxCount)
             {
               arrDataStruct.actualSizes[charID][charSlotID] = actualSize;
 
