@@ -284,7 +284,7 @@ public class DailyMenuScene : Scene
 			return;
 		}
 		// The total is fixed at 2, so "1/2" or "2/2".
-		this.m_pageTextMesh.text = newNumber.ToString() + "/" + 2.ToString();
+		this.m_pageTextMesh.text = newNumber.ToString() + "/" + MAX_PAGES.ToString();
 	}
 
 	private void _DetectSwipes(float dt)
