@@ -213,9 +213,9 @@ public class FlagGivingHUD : Scene
                 var pProp = m_senpaiObjs[i].transform.FindChild("prop");
                 if(pProp != null)
                 {
-                    // Props are hidden while the screen is open. _DisposeScene re-enables the props
-                    // of every character.
-                    m_propRend = pProp.GetComponentsInChildren<SVGRenderer>(true);
+                    // Props are hidden while the screen is open. m_propRend collects every
+                    // character's renderers, so _DisposeScene re-enables them all.
+                    m_propRend = UtilityLib.AppendRenderers(m_propRend, pProp.GetComponentsInChildren<SVGRenderer>(true));
                     if (m_propRend != null)
                     {
                         for (int j = 0; j < m_propRend.Length; j++)
@@ -228,7 +228,7 @@ public class FlagGivingHUD : Scene
                 var pProp2 = m_senpaiObjs[i].transform.FindChild("Inflatable mini pool");
                 if (pProp2 != null)
                 {
-                    m_propRend2 = pProp2.GetComponentsInChildren<SVGRenderer>(true);
+                    m_propRend2 = UtilityLib.AppendRenderers(m_propRend2, pProp2.GetComponentsInChildren<SVGRenderer>(true));
                     if (m_propRend2 != null)
                     {
                         for (int j = 0; j < m_propRend2.Length; j++)
@@ -319,24 +319,6 @@ public class FlagGivingHUD : Scene
                         foreach (Transform t in tForms)
                         {
                             t.gameObject.layer = LayerMask.NameToLayer("Default");
-                        }
-                    }
-
-                    var pProp = sO.transform.FindChild("prop");
-                    if (pProp != null)
-                    {
-                        foreach (SVGRenderer r in pProp.GetComponentsInChildren<SVGRenderer>(true))
-                        {
-                            r.enabled = true;
-                        }
-                    }
-
-                    var pProp2 = sO.transform.FindChild("Inflatable mini pool");
-                    if (pProp2 != null)
-                    {
-                        foreach (SVGRenderer r in pProp2.GetComponentsInChildren<SVGRenderer>(true))
-                        {
-                            r.enabled = true;
                         }
                     }
                 }

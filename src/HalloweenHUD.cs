@@ -236,7 +236,7 @@ public class HalloweenHUD : Scene
 							m_propRend[j].enabled = false;
 						}
 					}
-					m_propRend = _AppendRenderers(prevRend, m_propRend);
+					m_propRend = UtilityLib.AppendRenderers(prevRend, m_propRend);
 				}
 
 				Transform prop2 = m_senpaiObjs[i].transform.FindChild("Inflatable mini pool");
@@ -253,7 +253,7 @@ public class HalloweenHUD : Scene
 							m_propRend2[j].enabled = false;
 						}
 					}
-					m_propRend2 = _AppendRenderers(prevRend2, m_propRend2);
+					m_propRend2 = UtilityLib.AppendRenderers(prevRend2, m_propRend2);
 				}
 
 				// The button is reparented under its character so it follows it, placed 230 units
@@ -347,7 +347,7 @@ public class HalloweenHUD : Scene
 			{
 				if(m_buttonObjs[i] != null)
 				{
-					Object.Destroy(m_buttonObjs[i].gameObject);
+					UtilityLib.SafeDestroy(m_buttonObjs[i].gameObject);
 				}
 			}
 		}
@@ -447,15 +447,5 @@ public class HalloweenHUD : Scene
 		SceneManager.Instance.ExitCurrentScene();
 		SceneManager.Instance.SetCurrentSceneChild<HalloweenScene>(charIndex);
 		UtilityLib.SafeSetActive(GameScene.Instance.Root,false);
-	}
-
-	private static SVGImporter.SVGRenderer[] _AppendRenderers(SVGImporter.SVGRenderer[] a, SVGImporter.SVGRenderer[] b)
-	{
-		if(a == null) return b;
-		if(b == null) return a;
-		SVGImporter.SVGRenderer[] result = new SVGImporter.SVGRenderer[a.Length + b.Length];
-		a.CopyTo(result, 0);
-		b.CopyTo(result, a.Length);
-		return result;
 	}
 }

@@ -178,16 +178,6 @@ public class InteractionHUD : Scene
 		}
 	}
 
-	private static SVGImporter.SVGRenderer[] _AppendRenderers(SVGImporter.SVGRenderer[] first, SVGImporter.SVGRenderer[] second)
-	{
-		if (first == null)
-			return second;
-		SVGImporter.SVGRenderer[] result = new SVGImporter.SVGRenderer[first.Length + second.Length];
-		first.CopyTo(result, 0);
-		second.CopyTo(result, first.Length);
-		return result;
-	}
-
     protected override void _InitializeScene(params object[] param)
     {
 		if (param == null)
@@ -350,7 +340,7 @@ public class InteractionHUD : Scene
 				{
 					// m_propRend collects the props of every character that has one, so
 					// _DisposeScene re-enables all of them.
-					m_propRend = _AppendRenderers(m_propRend, getProp.GetComponentsInChildren<SVGImporter.SVGRenderer>(true));
+					m_propRend = UtilityLib.AppendRenderers(m_propRend, getProp.GetComponentsInChildren<SVGImporter.SVGRenderer>(true));
 					Debug.Log (m_propRend.Length);
 					if (m_propRend != null)
 					{
@@ -364,7 +354,7 @@ public class InteractionHUD : Scene
 				getProp = m_senpaiObjs[a].transform.FindChild("Inflatable mini pool");
 				if (getProp != null)
 				{
-					m_propRend2 = _AppendRenderers(m_propRend2, getProp.GetComponentsInChildren<SVGImporter.SVGRenderer>(true));
+					m_propRend2 = UtilityLib.AppendRenderers(m_propRend2, getProp.GetComponentsInChildren<SVGImporter.SVGRenderer>(true));
 					Debug.Log (m_propRend2.Length);
 					if (m_propRend2 != null)
 					{

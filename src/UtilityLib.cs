@@ -89,6 +89,18 @@ public static class UtilityLib {
 		}
 	}
 
+	/// <summary>
+	/// Both arrays in one, first then second; either may be null.
+	/// </summary>
+	public static SVGImporter.SVGRenderer[] AppendRenderers(SVGImporter.SVGRenderer[] first, SVGImporter.SVGRenderer[] second) {
+		if (first == null) return second;
+		if (second == null) return first;
+		SVGImporter.SVGRenderer[] result = new SVGImporter.SVGRenderer[first.Length + second.Length];
+		first.CopyTo(result, 0);
+		second.CopyTo(result, first.Length);
+		return result;
+	}
+
 	public static void SafeSetActive(this GameObject gameObj, bool isActive) {
 		if (gameObj != null) {
 			gameObj.SetActive(isActive);

@@ -3,7 +3,6 @@ using UnityEngine;
 public class ValentinesHUD : Scene {
     private SVGImporter.SVGRenderer[] m_propRend;
     private SVGImporter.SVGRenderer[] m_propRend2;
-    private System.Collections.Generic.List<SVGImporter.SVGRenderer> m_hiddenProps = new System.Collections.Generic.List<SVGImporter.SVGRenderer>();
     private SVGImporter.SVGAsset m_counterAltColor;
     private SVGImporter.SVGRenderer m_counterColorRend;
 
@@ -137,30 +136,33 @@ public class ValentinesHUD : Scene {
 
                 UnityEngine.Transform tempTrans = m_senpaiObjs[i].transform.FindChild("prop");
                 if (tempTrans != null) {
+                    SVGImporter.SVGRenderer[] prevRend = m_propRend;
                     m_propRend = tempTrans.GetComponentsInChildren<SVGImporter.SVGRenderer>(true);
                     if (m_propRend != null) {
-                        m_hiddenProps.AddRange(m_propRend);
                         // Each prop renderer is cycled off and on, then hidden; _DisposeScene
-                        // enables every character's props again from m_hiddenProps.
+                        // enables them again from m_propRend and m_propRend2, which collect every
+                        // character's props.
                         for (int j = 0; j < m_propRend.Length; ++j) {
                             m_propRend[j].gameObject.SetActive(false);
                             m_propRend[j].gameObject.SetActive(true);
                             m_propRend[j].enabled = false;
                         }
                     }
+                    m_propRend = UtilityLib.AppendRenderers(prevRend, m_propRend);
                 }
 
                 tempTrans = m_senpaiObjs[i].transform.FindChild("Inflatable mini pool");
                 if (tempTrans != null) {
+                    SVGImporter.SVGRenderer[] prevRend2 = m_propRend2;
                     m_propRend2 = tempTrans.GetComponentsInChildren<SVGImporter.SVGRenderer>(true);
                     if (m_propRend2 != null) {
-                        m_hiddenProps.AddRange(m_propRend2);
                         for (int j = 0; j < m_propRend2.Length; ++j) {
                             m_propRend2[j].gameObject.SetActive(false);
                             m_propRend2[j].gameObject.SetActive(true);
                             m_propRend2[j].enabled = false;
                         }
                     }
+                    m_propRend2 = UtilityLib.AppendRenderers(prevRend2, m_propRend2);
                 }
 
                 // The button is reparented under the character and placed 230 units below it.
@@ -236,7 +238,7 @@ public class ValentinesHUD : Scene {
         if (m_buttonObjs != null) {
             for (int i = 0; i < m_buttonObjs.Length; ++i) {
                 if (m_buttonObjs[i] != null) {
-                    UnityEngine.Object.Destroy(m_buttonObjs[i].gameObject);
+                    UtilityLib.SafeDestroy(m_buttonObjs[i].gameObject);
                 }
             }
         }
@@ -265,13 +267,6 @@ public class ValentinesHUD : Scene {
                 m_propRend2[i].enabled = true;
             }
         }
-
-        foreach (SVGImporter.SVGRenderer hidden in m_hiddenProps) {
-            if (hidden != null) {
-                hidden.enabled = true;
-            }
-        }
-        m_hiddenProps.Clear();
     }
 
     //////////////////////////////////////////////////////////////////////

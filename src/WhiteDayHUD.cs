@@ -167,12 +167,10 @@ public class WhiteDayHUD : Scene
           {
             // Renderers from every character with a "prop" child are collected here, so
             // _DisposeScene re-enables them all.
-            SVGRenderer[] found = prop.GetComponentsInChildren<SVGRenderer>(true);
-            int start = m_propRend == null ? 0 : m_propRend.Length;
-            Array.Resize(ref m_propRend, start + found.Length);
-            Array.Copy(found, 0, m_propRend, start, found.Length);
+            SVGRenderer[] prevRend = m_propRend;
+            m_propRend = prop.GetComponentsInChildren<SVGRenderer>(true);
             if (m_propRend != null) {
-              for (int i = start; i < m_propRend.Length; i++) {
+              for (int i = 0; i < m_propRend.Length; i++) {
                 // Toggling the object off and on before disabling the renderer leaves the prop in
                 // the hierarchy but hidden for this overlay; _DisposeScene re-enables these
                 // renderers.
@@ -181,21 +179,21 @@ public class WhiteDayHUD : Scene
                 m_propRend[i].enabled = false;
               }
             }
+            m_propRend = UtilityLib.AppendRenderers(prevRend, m_propRend);
           }
           Transform prop2 = m_senpaiObjs[index].transform.FindChild("Inflatable mini pool");
           if (prop2 != null) 
           {
-            SVGRenderer[] found2 = prop2.GetComponentsInChildren<SVGRenderer>(true);
-            int start2 = m_propRend2 == null ? 0 : m_propRend2.Length;
-            Array.Resize(ref m_propRend2, start2 + found2.Length);
-            Array.Copy(found2, 0, m_propRend2, start2, found2.Length);
+            SVGRenderer[] prevRend2 = m_propRend2;
+            m_propRend2 = prop2.GetComponentsInChildren<SVGRenderer>(true);
             if (m_propRend2 != null) {
-              for (int i = start2; i < m_propRend2.Length; i++) {
+              for (int i = 0; i < m_propRend2.Length; i++) {
                 m_propRend2[i].gameObject.SetActive(false);
                 m_propRend2[i].gameObject.SetActive(true);
                 m_propRend2[i].enabled = false;
               }
             }
+            m_propRend2 = UtilityLib.AppendRenderers(prevRend2, m_propRend2);
           }
 
           // The gift button is reparented under the character so it follows it, placed 230 units
@@ -293,7 +291,7 @@ public class WhiteDayHUD : Scene
       {
         if(m_buttonObjs[i] != null)
         {
-          UnityEngine.Object.Destroy(m_buttonObjs[i].gameObject);
+          UtilityLib.SafeDestroy(m_buttonObjs[i].gameObject);
         }
       }
     }

@@ -15,7 +15,6 @@ public class WinterChristmasHUD : Scene
 	private SVGRenderer[] m_propRend = null;
 
 	private SVGRenderer[] m_propRend2 = null;
-	private List<SVGRenderer> m_hiddenProps = new List<SVGRenderer>();
 
 	
 	
@@ -227,13 +226,13 @@ public class WinterChristmasHUD : Scene
                 Transform prop = m_senpaiObjs[i].transform.FindChild("prop");
                 if (prop != null)
                 {
+                    SVGRenderer[] prevRend = m_propRend;
                     m_propRend = prop.GetComponentsInChildren<SVGRenderer>(true);
                     if(m_propRend != null)
                     {
-                        m_hiddenProps.AddRange(m_propRend);
                         // Each prop renderer is hidden while its GameObject stays active. The
-                        // renderer is re-enabled in _DisposeScene for every character's props,
-                        // which are collected in m_hiddenProps.
+                        // renderer is re-enabled in _DisposeScene, from m_propRend and m_propRend2,
+                        // which collect every character's props.
                         for(int j = 0; j < m_propRend.Length; j++)
                         {
                             // The object is deactivated and reactivated before the renderer is
@@ -243,14 +242,15 @@ public class WinterChristmasHUD : Scene
                             m_propRend[j].enabled = false;
                         }
                     }
+                    m_propRend = UtilityLib.AppendRenderers(prevRend, m_propRend);
                 }
                 Transform prop2 = m_senpaiObjs[i].transform.FindChild("Inflatable mini pool");
                 if(prop2 != null)
                 {
+                    SVGRenderer[] prevRend2 = m_propRend2;
                     m_propRend2 = prop2.GetComponentsInChildren<SVGRenderer>(true);
                     if (m_propRend2 != null)
                     {
-                        m_hiddenProps.AddRange(m_propRend2);
                         for (int j = 0; j < m_propRend2.Length; j++)
                         {
                             m_propRend2[j].gameObject.SetActive(false);
@@ -260,6 +260,7 @@ public class WinterChristmasHUD : Scene
 
                         
                     }
+                    m_propRend2 = UtilityLib.AppendRenderers(prevRend2, m_propRend2);
                 }
 
 
@@ -608,19 +609,10 @@ public class WinterChristmasHUD : Scene
             {
                 if (m_buttonObjs[i] != null)
                 {
-                    Object.Destroy(m_buttonObjs[i].gameObject);
+                    UtilityLib.SafeDestroy(m_buttonObjs[i].gameObject);
                 }
             }
         }
-
-        for (int i = 0; i < m_hiddenProps.Count; i++)
-        {
-            if (m_hiddenProps[i] != null)
-            {
-                m_hiddenProps[i].enabled = true;
-            }
-        }
-        m_hiddenProps.Clear();
 
         if (m_propRend != null)
 		{
