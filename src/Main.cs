@@ -117,7 +117,7 @@ public class Main : MonoBehaviour
 	
 	/// <summary>
 	/// Pause and focus events can both fire for one trip to the background; hasSaved and hasLoaded
-	/// let the first event do the work and make the second a no-op.
+	/// let the first event do the work and make the second a no-op. A resume clears hasSaved.
 	/// </summary>
 	void OnApplicationPause (bool focusStatus)
 	{
@@ -140,8 +140,10 @@ public class Main : MonoBehaviour
 			}
 			else
 			{
-				// On resume, nothing is reloaded until resources have finished loading, and during
-				// the tutorial only from the suspend-text step.
+				// A resume ends the trip, so the next one saves again even when nothing is reloaded.
+				// Nothing is reloaded until resources have finished loading, and during the tutorial
+				// only from the suspend-text step.
+				hasSaved = false;
 				if (!ResourceLoader.HasFinishedLoading)
 				{
 					return;
@@ -240,6 +242,7 @@ public class Main : MonoBehaviour
 			}
 			else
 			{
+				hasSaved = false;
 				if (!ResourceLoader.HasFinishedLoading)
 				{
 					return;

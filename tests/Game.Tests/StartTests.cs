@@ -51,6 +51,13 @@ public class StartTests
 			DatabaseManager.Instance.SetStringValue(DatabaseManager.StringID.DATE_TIME, System.DateTime.Now.AddMinutes(-10).ToString());
 			run.Do("pause");
 			Assert.True(DataManager.Instance.GetTimeDifference().TotalMinutes < 1);
+			// Back on the daily screen, which reloads nothing on a resume: the next trip saves again.
+			run.Do("resume", "frames 5");
+			run.UntilCafe();
+			run.Do("tap daily button", "frames 60", "pause", "resume", "frames 5");
+			DatabaseManager.Instance.SetStringValue(DatabaseManager.StringID.DATE_TIME, System.DateTime.Now.AddMinutes(-10).ToString());
+			run.Do("pause");
+			Assert.True(DataManager.Instance.GetTimeDifference().TotalMinutes < 1);
 		}
 	}
 
