@@ -145,6 +145,9 @@ public class OptionsTests
 			run.Do("tap checkBox", "frames 5", "tap 1/fb button", "frames 60");
 			Assert.Contains("nameTMP \"Cid Moe\"", run.Screen());
 			Assert.DoesNotContain("[Exception]", run.Log);
+			// The list opens at its first friend, where its root stood when the spacing was set.
+			PRIRORA.UI.UIScroller scroller = GameRun.Field<PRIRORA.UI.UIScroller>(SceneManager.Instance.CurrentScene, "m_scroller");
+			Assert.Equal(GameRun.Field<Vector3>(scroller, "m_initRootPos").y, scroller.MinPos);
 		}
 	}
 

@@ -361,8 +361,7 @@ namespace PRIRORA.UI
 		}
 		/// <summary>
 		/// maxSize below 1 means the content count. The far bound is (n-1)*spacing from the initial
-		/// root, e.g. 5 items at 116 give 464. The near bound is offset by the root each time this
-		/// runs, so it accumulates when called again.
+		/// root, e.g. 5 items at 116 give 464. The near bound is the initial root.
 		/// </summary>
 		private void _SetSpacing(int maxSize = 0)
 		{
@@ -377,21 +376,21 @@ namespace PRIRORA.UI
 			if(m_scrollType == ScrollTypes.LEFT_TO_RIGHT)
 			{
 				m_minPos = (maxSize-1)*-m_spacing + m_initRootPos.x;
-				m_maxPos += m_initRootPos.x;
+				m_maxPos = m_initRootPos.x;
 			}
 			else if(m_scrollType == ScrollTypes.RIGHT_TO_LEFT)
 			{
-				m_minPos += m_initRootPos.x;
+				m_minPos = m_initRootPos.x;
 				m_maxPos = (maxSize-1)*m_spacing + m_initRootPos.x;
 			}
 			else if(m_scrollType == ScrollTypes.BOTTOM_TO_TOP)
 			{
 				m_minPos = (maxSize-1)*-m_spacing + m_initRootPos.y;
-				m_maxPos += m_initRootPos.y;
+				m_maxPos = m_initRootPos.y;
 			}
 			else if(m_scrollType == ScrollTypes.TOP_TO_BOTTOM)
 			{
-				m_minPos += m_initRootPos.y;
+				m_minPos = m_initRootPos.y;
 				m_maxPos = (maxSize-1)*m_spacing + m_initRootPos.y - 477.244f;
 			}
 			
