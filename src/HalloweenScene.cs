@@ -799,6 +799,12 @@ public class HalloweenScene : Scene
 
     public override void OnDeviceBackButtonPress()
     {
+        // While a pumpkin opens and its result is not shown yet, back does nothing, so leaving
+        // cannot drop a prize that is already paid for.
+        if (b_inputLock && !b_lockPrize)
+        {
+            return;
+        }
         // While the third stage is shown, back returns to the second stage instead of leaving the
         // scene, undoing what _OnInstantUnlockPumpkin and _OnWaitTapToOpenPumpkin turned on.
         if (m_thirdStage.gameObject.activeSelf)

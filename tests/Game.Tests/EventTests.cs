@@ -234,8 +234,9 @@ public class EventTests
 			Assert.Contains("second/topText", run.Screen());
 			Assert.Equal(0, _Gems());
 
+			// Back, pressed twice while the paid pumpkin opens, neither leaves nor drops the prize.
 			DataManager.Instance.IncreaseGems(400);
-			run.Do("tap second/unlock button", "frames 30", "tap third/unlock button", "wait 8");
+			run.Do("tap second/unlock button", "frames 30", "tap third/unlock button", "frames 5", "back", "frames 5", "back", "wait 8");
 			Assert.Equal(50, _Gems());
 			Assert.Contains("treat/countText \"1/16\"", run.Screen());
 			Assert.Contains("trick/countText \"0/16\"", run.Screen());
