@@ -186,7 +186,6 @@ public class Main : MonoBehaviour
 						GameParam.WillShowPopup = true;
 						
 						hasLoaded = true;
-						hasSaved = false;
 						// Scenes are popped until a GameScene is on top; the cap of 100 bounds the
 						// loop if no GameScene is ever reached.
 						for (int i = 0; i < 100; i++)
@@ -274,7 +273,6 @@ public class Main : MonoBehaviour
 						GameParam.WillShowPopup = true;
 						
 						hasLoaded = true;
-						hasSaved = false;
 						for (int i = 0; i < 100; i++)
 						{
 							Scene scene = SceneManager.Instance.CurrentScene;
